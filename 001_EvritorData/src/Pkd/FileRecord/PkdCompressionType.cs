@@ -1,0 +1,10 @@
+namespace Evritor.Data.Pkd.FileRecord
+{
+	public enum PkdCompressionType
+	{ 
+		/// <summary>
+		/// Lossless is 0 and Lossy is 1, matching the header comment.
+		/// </summary>
+		Lossless, Lossy
+	}
+}

@@ -1,0 +1,15 @@
+namespace Evritor.Data.Uhh.FileRecord
+{
+	public enum AbScaleType
+	{
+		Off,
+		Auto,
+		/// <summary>
+		/// Reserved holds position 2 so that AbLog stays at 3.
+		/// </summary>
+		Reserved,
+		AbLog,
+		AbLogLinear, /* Non-standard extension in uhHistory V2 files */
+		Unknown = int.MaxValue
+	}
+}

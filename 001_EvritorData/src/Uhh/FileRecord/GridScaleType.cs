@@ -1,0 +1,13 @@
+namespace Evritor.Data.Uhh.FileRecord
+{
+	public enum GridScaleType
+	{
+		/// <summary>
+		/// None is 0.
+		/// </summary>
+		None,
+		Linear,
+		Log,
+		Unknown = int.MaxValue
+	}
+}

@@ -1,0 +1,6 @@
+namespace Evritor.Reviewer.Api.Models.Validation;
+
+public abstract class SignatureValidation : ValidatedModel
+{
+    public SignatureAuthorisationPair Signatures { get; set; }
+}

@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+using Evritor.Reviewer.Api.Models.Validation;
+using Evritor.Reviewer.Common.Signature;
+
+namespace Evritor.Reviewer.Api.Models;
+
+public class ViewsSettingsSigned : SignatureValidation
+{
+    [PayloadObject]
+    public bool UsersCantSeeUnassignedViews { get; set; }
+}

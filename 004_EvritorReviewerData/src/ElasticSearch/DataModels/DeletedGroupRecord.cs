@@ -1,0 +1,12 @@
+using Nest;
+
+namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
+{
+    /// <summary>
+    /// Has the same shape as GroupRecord but is stored under its own type name.
+    /// </summary>
+    [ElasticsearchType(Name = "deletedGroup")]
+    public class DeletedGroupRecord : GroupRecord
+    {
+    }
+}

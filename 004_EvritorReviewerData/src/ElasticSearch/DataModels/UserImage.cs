@@ -1,0 +1,31 @@
+namespace Evritor.Reviewer.Data.ElasticSearch.DataModels;
+
+using System;
+using Evritor.Reviewer.Common.EsMigration;
+using Nest;
+using Nordemex.Bridge.Reviewer;
+
+[ElasticsearchType(Name = "userImage")]
+public class UserImage : BaseRecord
+{
+    /// <summary>
+    /// Timestamp defaults to the creation time in UTC. Deserialized documents overwrite it with
+    /// their stored value.
+    /// </summary>
+    public UserImage()
+    {
+        Timestamp = DateTime.UtcNow;
+    }
+
+    [Keyword]
+    public string UserName { get; set; }
+
+    /// <summary>
+    /// Data is mapped as a keyword, so it is matched as one exact whole value.
+    /// </summary>
+    [Keyword]
+    public string Data { get; set; }
+
+    [Date]
+    public DateTime Timestamp { get; set; }
+}

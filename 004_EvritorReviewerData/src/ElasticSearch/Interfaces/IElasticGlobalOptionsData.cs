@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+using Evritor.Reviewer.Data.ElasticSearch.DataModels;
+
+namespace Evritor.Reviewer.Data.ElasticSearch.Interfaces
+{
+    /// <summary>
+    /// Single global settings document, read and replaced as a whole.
+    /// </summary>
+    public interface IElasticGlobalOptionsData
+    {
+        Task<GlobalOptions> GetGlobalOptions();
+        Task SetGlobalOptions(GlobalOptions globalOptions);
+    }
+}

@@ -1,0 +1,14 @@
+namespace Evritor.Reviewer.Domain.Enumerations;
+
+/// <summary>
+/// Values are implicit, so reordering changes their integers.
+/// </summary>
+public enum CardSortOrder
+{
+    StartDateAscending,
+    StartDateDescending,
+    EndDateAscending,
+    EndDateDescending,
+    AlphanumericAscending,
+    AlphanumericDescending
+}

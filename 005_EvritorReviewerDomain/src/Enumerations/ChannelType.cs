@@ -1,0 +1,12 @@
+namespace Evritor.Reviewer.Domain.Enumerations;
+
+/// <summary>
+/// Values are implicit, so reordering changes their integers.
+/// </summary>
+public enum ChannelType
+{
+    RealChannel,
+    DerivedChannel,
+    TotaliserChannel,
+    CounterChannel
+}

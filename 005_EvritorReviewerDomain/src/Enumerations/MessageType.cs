@@ -1,0 +1,34 @@
+namespace Evritor.Reviewer.Domain.Enumerations;
+
+/// <summary>
+/// Values are implicit, so append new members at the end. AnnotationFail comes last and is not
+/// grouped with the other annotation members.
+/// </summary>
+public enum MessageType
+{
+    Unknown,
+    Batch,
+    AlarmAbsoluteLow,
+    AlarmAbsoluteHigh,
+    AlarmDeviationIn,
+    AlarmDeviationOut,
+    AlarmRateOfChangeRise,
+    AlarmRateOfChangeFall,
+    AlarmDeviationLow,
+    AlarmDeviationHigh,
+    AlarmDigital,
+    AnnotationAnnotate,
+    AnnotationApproved,
+    AnnotationReviewed,
+    AnnotationReleased,
+    System,
+    Power,
+    General,
+    Login,
+    Signing,
+    Audit,
+    Report,
+    Ams2750,
+    Alarm,
+    AnnotationFail
+}

@@ -1,0 +1,11 @@
+namespace Evritor.Reviewer.Domain.Enumerations;
+
+/// <summary>
+/// Values are implicit, so reordering changes their integers.
+/// </summary>
+public enum ReportMode
+{
+    ChartOnly,
+    ProcessValuesOnly,
+    ChartAndProcessValues
+}

@@ -1,0 +1,6 @@
+namespace Evritor.Reviewer.Domain;
+
+/// <summary>
+/// Values are implicit, so reordering changes their integers.
+/// </summary>
+public enum ReportType { EndOfBatch, ScheduledReport }

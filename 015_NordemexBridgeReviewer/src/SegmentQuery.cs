@@ -1,0 +1,15 @@
+using Evritor.Reviewer.Common;
+
+namespace Nordemex.Bridge.Reviewer;
+
+/// <summary>
+/// Filter for recording segments of one instrument and group within a time span.
+/// </summary>
+public class SegmentQuery
+{
+	public String? InstrumentName { get; set; }
+	public String? MacAddr { get; set; }
+	public String? GroupName { get; set; }
+	public DateTime Start { get; set; }
+	public DateTime End { get; set; }
+}

@@ -1,0 +1,9 @@
+using ReviewerServices.Data.Models;
+
+namespace ReviewerServices.Client.ModbusMaster
+{
+    public class ClientConfiguration
+    {
+        public ClientConfiguration() { }
+    }
+}

@@ -1,0 +1,67 @@
+#pragma warning disable 1591
+
+using NormeTra.UaBase;
+
+namespace NormeTra.UaServer
+{
+    #region AuditConditionEventModel Class
+
+    /// <summary>
+    /// The Event model for the AuditConditionEventType
+    /// </summary>
+	[UaTypeDefinition(NodeId = 2790, NamespaceUri = "http://opcfoundation.org/UA/")]
+    public class AuditConditionEventModel : AuditUpdateMethodEventModel
+    {
+        #region Constructors
+        /// <summary>
+        /// Initializes the object with default values.
+        /// </summary>
+        public AuditConditionEventModel() : this(null)
+        {
+        }
+
+        /// <summary>
+        /// Initializes the object with the specified values.
+        /// </summary>
+        public AuditConditionEventModel(AuditConditionEventModel template) : base(template)
+        {
+            // Adds no fields of its own; the cache is still shared with the template to keep the
+            // same pattern as derived models.
+            m_FieldHandles = (template != null)?template.m_FieldHandles:null;
+        }
+        #endregion
+
+        #region Event Administration Methods
+        /// <summary>
+        /// Updates the specified event.
+        /// </summary>
+        /// <remarks>
+        /// This method initializes the event (if needed) or refreshes it with the latest values.
+        /// </remarks>
+        public override void UpdateEvent(GenericEvent e)
+        {
+            // update fields defined by base class.
+            base.UpdateEvent(e);
+
+            // initialize field handles if first access.
+            if (m_FieldHandles == null)
+            {
+                // Created only so the pattern matches subclasses; it holds no handles.
+                m_FieldHandles = new FieldHandle();
+            }
+        }
+        #endregion
+
+        #region Private Members
+        /// <summary>
+        /// Empty because this type adds no event fields beyond those of its base class.
+        /// </summary>
+        private class FieldHandle
+        {
+        }
+        private FieldHandle m_FieldHandles;
+	#endregion
+    }
+	#endregion
+}
+#pragma warning restore 1591

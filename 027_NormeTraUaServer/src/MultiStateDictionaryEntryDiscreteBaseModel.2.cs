@@ -1,0 +1,45 @@
+namespace NormeTra.UaServer
+{
+    using NormeTra.UaBase;
+
+    /// <summary>
+    /// Typed variant of the dictionary-entry base model, exposing Value as T.
+    /// </summary>
+    public class MultiStateDictionaryEntryDiscreteBaseModel<T> : MultiStateDictionaryEntryDiscreteBaseModel
+    {
+        public MultiStateDictionaryEntryDiscreteBaseModel() : this((MultiStateDictionaryEntryDiscreteBaseModel<T>)null)
+        {
+        }
+
+        /// <summary>
+        /// The base copies entries and matrix first; only the typed value is copied here.
+        /// </summary>
+        public MultiStateDictionaryEntryDiscreteBaseModel(MultiStateDictionaryEntryDiscreteBaseModel<T> template) : base((MultiStateDictionaryEntryDiscreteBaseModel)template, (DummyArgument)null)
+        {
+            if (template != null)
+            {
+                this.Value = template.Value;
+            }
+        }
+
+        [UaInstanceDeclaration(NamespaceUri="http://opcfoundation.org/UA/", IsValue=true)]
+        public new T Value
+        {
+            get
+            {
+                object objA = base.Value;
+                object val1 = objA;
+                // A null stored value reads as default(T) instead of failing on the cast.
+                if (objA == null)
+                {
+                    val1 = default(T);
+                }
+                return (T)val1;
+            }
+            set
+            {
+                base.Value = value;
+            }
+        }
+    }
+}

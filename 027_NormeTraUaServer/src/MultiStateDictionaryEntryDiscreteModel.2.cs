@@ -1,0 +1,44 @@
+namespace NormeTra.UaServer
+{
+    using NormeTra.UaBase;
+
+    /// <summary>
+    /// Typed variant whose Value is exposed as T; the template's typed value is copied after the
+    /// base copies its other settings.
+    /// </summary>
+    public class MultiStateDictionaryEntryDiscreteModel<T> : MultiStateDictionaryEntryDiscreteModel
+    {
+        public MultiStateDictionaryEntryDiscreteModel() : this((MultiStateDictionaryEntryDiscreteModel<T>)null)
+        {
+        }
+
+        public MultiStateDictionaryEntryDiscreteModel(MultiStateDictionaryEntryDiscreteModel<T> template) : base((MultiStateDictionaryEntryDiscreteModel)template, (DummyArgument)null)
+        {
+            if (template != null)
+            {
+                this.Value = template.Value;
+            }
+        }
+
+        [UaInstanceDeclaration(NamespaceUri="http://opcfoundation.org/UA/", IsValue=true)]
+        public new T Value
+        {
+            get
+            {
+                object objA = base.Value;
+                object val1 = objA;
+                // Null maps to default(T); a stored value of an incompatible type throws
+                // InvalidCastException here.
+                if (objA == null)
+                {
+                    val1 = default(T);
+                }
+                return (T)val1;
+            }
+            set
+            {
+                base.Value = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+namespace NormeTra.UaServer
+{
+    using NormeTra.UaBase;
+
+    /// <summary>
+    /// Typed option set exposing Value as T; the base copies mask and names first.
+    /// </summary>
+    public class OptionSetModel<T> : OptionSetModel
+    {
+        public OptionSetModel() : this((OptionSetModel<T>)null)
+        {
+        }
+
+        public OptionSetModel(OptionSetModel<T> template) : base((OptionSetModel)template, (DummyArgument)null)
+        {
+            if (template != null)
+            {
+                this.Value = template.Value;
+            }
+        }
+
+        [UaInstanceDeclaration(NamespaceUri="http://opcfoundation.org/UA/", IsValue=true)]
+        public new T Value
+        {
+            get
+            {
+                object objA = base.Value;
+                object val1 = objA;
+                // Null maps to default(T), for example 0 for an integer T.
+                if (objA == null)
+                {
+                    val1 = default(T);
+                }
+                return (T)val1;
+            }
+            set
+            {
+                base.Value = value;
+            }
+        }
+    }
+}

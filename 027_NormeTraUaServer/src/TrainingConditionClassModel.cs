@@ -1,0 +1,35 @@
+using System.Linq;
+using NormeTra.UaBase;
+
+namespace NormeTra.UaServer
+{
+    /// <summary>
+    /// Condition class with no members of its own; it exists so instances get the
+    /// TrainingConditionClassType type definition.
+    /// </summary>
+    [UaTypeDefinition(NodeId = Ua.ObjectTypes.TrainingConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    public class TrainingConditionClassModel : BaseConditionClassModel
+    {
+        #region Constructors
+        /// <summary>
+        /// The default constructor.
+        /// </summary>
+        public TrainingConditionClassModel()
+        :
+            this(null, null)
+        {
+        }
+
+        /// <summary>
+        /// Initializes the object with a template.
+        /// </summary>
+        /// <param name="template">The template to construct this instance from. The template must have the same or a more derived type than the object itself.</param>
+        /// <param name="dummy"></param>
+        public TrainingConditionClassModel(TrainingConditionClassModel template, DummyArgument dummy = null)
+        :
+        base(template)
+        {
+        }
+        #endregion
+    }
+}
