@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Evritor.Data.ArchiveFileHandling;
 
 namespace Evritor.Data
 {

@@ -23,7 +23,6 @@ using Nest;
 using QueryContainer = Nest.QueryContainer;
 using Evritor.Reviewer.Domain;
 using System.Text.RegularExpressions;
-using Evritor.Reviewer.Common.Validation;
 using Evritor.Reviewer.Data.Search.BoolRequestBuilders.CustomGroupBuilders;
 using Evritor.Reviewer.Data.ElasticSearch.Models;
 using Evritor.Reviewer.Data.Interfaces;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Evritor.Reviewer.Common.Extensions;
-using Evritor.Reviewer.Common.Helpers;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Data.Extensions;

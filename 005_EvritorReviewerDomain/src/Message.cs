@@ -39,7 +39,7 @@ namespace Evritor.Reviewer.Domain
             get
             {
                 // Kinds whose Created time may be unset, so callers should check it before use.
-                return MessageType == MessageType.Undefined || MessageType == MessageType.System || MessageType == MessageType.Power || MessageType == MessageType.General || MessageType == MessageType.Login || MessageType == MessageType.Signing || MessageType == MessageType.Audit || MessageType == MessageType.Report || MessageType == MessageType.Ams2750 || MessageType == MessageType.Alarm;
+                return MessageType == MessageType.Unknown || MessageType == MessageType.System || MessageType == MessageType.Power || MessageType == MessageType.General || MessageType == MessageType.Login || MessageType == MessageType.Signing || MessageType == MessageType.Audit || MessageType == MessageType.Report || MessageType == MessageType.Ams2750 || MessageType == MessageType.Alarm;
             }
         }
     }

@@ -11,17 +11,17 @@ namespace Evritor.Reviewer.Domain
     {
         public static readonly Dictionary<StatusType, String> Map = new Dictionary<StatusType, string>()
         {
-            {StatusType.GoodPV, "GoodPv"},
-            {StatusType.Off, "Off"},
+            {StatusType.GoodPv, "GoodPv"},
+            {StatusType.ChannelOff, "Off"},
             {StatusType.OverRange, "Over range"},
             {StatusType.UnderRange, "Under range"},
-            {StatusType.Error, "Error"},
+            {StatusType.HwError, "Error"},
             {StatusType.Ranging, "Ranging"},
-            {StatusType.Overflow, "Overflow"},
-            {StatusType.Comms, "Error"},
-            {StatusType.LinRangeError, "Bad Range"},
+            {StatusType.OverflowPv, "Overflow"},
+            {StatusType.BadPv, "Error"},
+            {StatusType.HwCapsExceeded, "Bad Range"},
             {StatusType.NoData, "No data"},
-            {StatusType.BadLin, "Bad Lin"},
+            {StatusType.TooManyLinTables, "Bad Lin"},
         };
     }
 }

@@ -7,7 +7,6 @@ using ReviewerServices.Data;
 using ReviewerServices.Data.Models;
 using Evritor.Reviewer.Common;
 using Serilog;
-using Evritor.Reviewer.Common.Services.Concentrator;
 
 
 namespace ReviewerServices.FtpServices

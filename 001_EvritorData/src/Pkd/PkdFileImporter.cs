@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Evritor.Core;
-using Evritor.Core.Type;
-using Evritor.Data.DataImporter;
+using log4net;
 using Evritor.Data.Pkd.FileRecord;
 
 namespace Evritor.Data.Pkd;
@@ -16,6 +14,7 @@ public class PkdFileImporter : IPkdFileImporter
 
 	#region Private Data Members
 	private readonly PkdRecordReader pkdRecordReader;
+	private ILog logger;
 	#endregion
 	public PkdFileImporter()
 	{
@@ -35,6 +34,15 @@ public class PkdFileImporter : IPkdFileImporter
 	}
 
 	#endregion
+
+	/// <summary>
+	/// Set logger for importer
+	/// </summary>
+	/// <param name="log">Logger to be set</param>
+	public void SetLogger(ILog log)
+	{
+		logger = log;
+	}
 	
 	public bool IsPkdFile(BinaryReader dataStream, string fileName)
 	{

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Evritor.Core;
-using Evritor.Core.Type;
 using Evritor.Data.Pkd.FileRecord;
 
 namespace Evritor.Data.Pkd;

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Caching;
 using System.Globalization;
-using Evritor.Data.ArchiveFileHandling;
 
 namespace Evritor.Data.Uhh
 {

@@ -43,7 +43,7 @@ namespace Evritor.Data.Uhh
                 {
                     // Meta value is 0x100 plus the second byte, e.g. 0xFE 0x05 gives 0x105 and
                     // SetChecksum(302).
-                    nextByte = 0x100 + val;
+                    nextByte = (uint)(0x100 + val);
                     SetChecksum(297 + val);
                 }
             }

@@ -321,7 +321,7 @@ namespace Evritor.Data.Uhh
         internal ChannelHeader ParseChannelHeaderRecord(uint uhhSeq)
         {
             ChannelHeader channelHeader = new ChannelHeader();
-            channelHeader.ChanNo = UhhStream.ReadUInt16();
+            channelHeader.ChanNo = (uint)UhhStream.ReadUInt16();
             channelHeader.ChanType = enumMap.GetEnumFor<ChannelType>(UhhStream.ReadByte());
             channelHeader.AbPars = UhhStream.ReadAbBlocks();
             channelHeader.PvRep = UhhStream.ReadPvRep();

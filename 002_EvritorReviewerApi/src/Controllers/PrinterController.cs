@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Mvc;
 using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Api.Models.Validation;
 using Evritor.Reviewer.Common;
-using Evritor.Reviewer.Common.Interfaces;
 using Evritor.Reviewer.Context;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Domain;

@@ -8,8 +8,6 @@ using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Api.Models.Binding;
 using Evritor.Reviewer.Api.Models.Queries;
 using Evritor.Reviewer.Common;
-using Evritor.Reviewer.Common.Extensions;
-using Evritor.Reviewer.Common.Scheduler;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Services;

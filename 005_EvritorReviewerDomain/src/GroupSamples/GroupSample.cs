@@ -378,10 +378,15 @@ namespace Evritor.Reviewer.Domain.GroupSamples
 
         /// <summary>
         /// Measures rendered width with System.Drawing. The bitmap, graphics and font are not
-        /// disposed.
+        /// disposed. GDI+ runs only on Windows; elsewhere the width is Arial's average advance of
+        /// half an em per character (4 pt is 16/3 px at 96 dpi).
         /// </summary>
         private float GetLength(string text)
         {
+            if (!OperatingSystem.IsWindowsVersionAtLeast(6, 1))
+            {
+                return text.Length * 8f / 3f;
+            }
             //temporary draw box to measure the width of the text
             Image img = new Bitmap(1, 1);
             Graphics drawing = Graphics.FromImage(img);

@@ -5,12 +5,6 @@ using Evritor.Reviewer.Domain.Channels;
 
 namespace Evritor.Reviewer.Domain.GroupSamples
 {
-    public enum GroupSampleReaderType
-    {
-        Message,
-        Sample,
-        Both
-    }
     /// <summary>
     /// Walks a sample's messages and channel data points forward in time order, one timestamp per
     /// ReadNext call, without changing the sample's lists.
@@ -137,7 +131,7 @@ namespace Evritor.Reviewer.Domain.GroupSamples
                         Messages = both_messages,
                         DataPoints = both_dataPoints,
                         Recorded = date.Value,
-                        NumEntries = 1
+                        NumEntries = both_messages.Count + 1
                     };
                     break;
             }

@@ -1,7 +1,6 @@
 #region Using Directives
 
 using Evritor.Reviewer.Common;
-using Evritor.Reviewer.Common.Extensions;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.Interfaces;

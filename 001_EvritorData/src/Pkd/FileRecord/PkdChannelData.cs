@@ -1,5 +1,3 @@
-using Evritor.Core.Type;
-
 namespace Evritor.Data.Pkd.FileRecord;
 /// <summary>
 /// One channel's decoded sample; it also serves as the delta baseline for the next record.

@@ -1,4 +1,3 @@
-using Evritor.Reviewer.Common.Compliance;
 using System.Collections.Generic;
 
 namespace Evritor.Reviewer.Api.Controllers.Addons

@@ -1,0 +1,289 @@
+using Evritor.Data;
+using Evritor.Data.Pkd;
+using Evritor.Data.Pkd.FileRecord;
+using Evritor.Data.Uhh;
+using Evritor.Data.Uhh.FileRecord;
+using log4net;
+using Xunit;
+
+namespace Reviewer.Tests;
+
+public class EvritorDataTests
+{
+    private static readonly DateTimeOffset FileStart = new(2020, 1, 1, 1, 0, 0, TimeSpan.Zero);
+
+    [Fact]
+    public void UhhFileIsValidatedAndReadRecordByRecord()
+    {
+        var reader = new BinaryReader(new MemoryStream(BuildUhh(corruptEndChecksum: false)));
+        var importer = new UhhFileImporter();
+        var consumer = new UhhRecorder();
+
+        Assert.True(importer.IsUhhFile(reader, "line4.uhh"));
+        reader.BaseStream.Position = 0;
+        importer.ValidateUhhFile(reader, "line4.uhh");
+        reader.BaseStream.Position = 0;
+        importer.ReadUhhFile(reader, "line4.uhh", consumer);
+
+        Assert.Equal(FileStart, consumer.Get<UhhStartRecord>().Timestamp);
+        Assert.Equal("Line 4", consumer.Get<UhhSegmentRecord>().GroupName);
+        Assert.Equal("Temp", consumer.Get<ChannelHeader>().Descriptor);
+        Assert.Equal(20.0, consumer.Get<UhhReferenceDataRecord>().Data[0].Values[0].Value);
+        UhhSampleDataRecord sample = consumer.Get<UhhSampleDataRecord>();
+        Assert.Equal(21.5, sample.SampleData[0].Values[0].Value);
+        Assert.Equal(FileStart.AddSeconds(1), sample.Timestamp);
+        UhhMessageRecord message = consumer.Get<UhhMessageRecord>();
+        Assert.Equal("Alarm 1 on Channel 3", message.Message);
+        Assert.Equal(new List<int> { 3 }, message.ChannelIds);
+        Assert.Equal("line4", consumer.Get<UhhBatchStartRecord>().Fields[0].Data);
+        Assert.Equal(FileStart.AddSeconds(5), consumer.ClosedAt);
+        Assert.Null(consumer.Response.IssueInfo);
+    }
+
+    [Fact]
+    public void UhhChecksumErrorKeepsTheRecordsBeforeIt()
+    {
+        var consumer = new UhhRecorder();
+        new UhhFileImporter().ReadUhhFile(new BinaryReader(new MemoryStream(BuildUhh(corruptEndChecksum: true))), "line4.uhh", consumer);
+
+        Assert.Equal("ChecksumErrorException", consumer.Response.IssueInfo);
+        Assert.NotNull(consumer.Get<UhhMessageRecord>());
+        Assert.Null(consumer.Get<UhhEndRecord>());
+        Assert.Equal(FileStart.AddSeconds(3), consumer.ClosedAt);
+    }
+
+    [Fact]
+    public void UhhFileWithoutStartRecordIsRefused()
+    {
+        byte[] file = new UhhWriter().Record(258).Str("2.0").Checksum().ToArray();
+
+        Assert.Throws<RecordedDataFileInvalidException>(() =>
+            new UhhFileImporter().ValidateUhhFile(new BinaryReader(new MemoryStream(file)), "bad.uhh"));
+    }
+
+    [Fact]
+    public void DictionaryTranslatesKeysAndRefusesUnknownOnes()
+    {
+        var parser = new UhhMessageParser();
+
+        Assert.Equal("Überbereich", parser.GetTranslation(UhhLanguage.German, "IDS_PV_OVER"));
+        Assert.Equal("Job", parser.GetTranslation(UhhLanguage.English, "batchStartedByJob"));
+        Assert.Throws<DictionaryException>(() => parser.GetTranslation(UhhLanguage.French, "NO_SUCH_KEY"));
+    }
+
+    [Fact]
+    public void PkdFileIsReadAndABadChecksumIsRefused()
+    {
+        var consumer = new PkdRecorder();
+        var reader = new BinaryReader(new MemoryStream(BuildPkd(corruptData: false)));
+        var importer = new PkdFileImporter();
+        Assert.True(importer.IsPkdFile(reader, "trend.pkd"));
+        importer.ReadPkdFile(reader, "trend.pkd", consumer);
+
+        Assert.Equal("Group 1", consumer.Header.Group);
+        Assert.Equal(21.5, consumer.Data[0].ChannelsData[0].Value);
+        Assert.Equal(FileStart.AddSeconds(1), consumer.Data[0].Timestamp);
+        Assert.True(consumer.Closed);
+
+        Assert.Throws<ChecksumErrorException>(() =>
+            new PkdFileImporter().ReadPkdFile(new BinaryReader(new MemoryStream(BuildPkd(corruptData: true))), "trend.pkd", new PkdRecorder()));
+    }
+
+    /// <summary>
+    /// Start, history, segment, one real channel, reference value 20, one sample 21.5 a second
+    /// later, an alarm message at 3 s and the end record at 5 s (UHH 1.5, 1 tick per second).
+    /// </summary>
+    private static byte[] BuildUhh(bool corruptEndChecksum)
+    {
+        const string key = "alarmIdKey";
+        string[] tokens = { "Channel", "3", "1" };
+        int pairLength = 4 + 2 * (key.Length + 1) + tokens.Sum(t => 2 + 2 * (t.Length + 1));
+
+        var w = new UhhWriter();
+        w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 34).VarUInt(3600).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1).Checksum();
+        w.Record(258).Str("2.0").VarUInt(60).Bytes(0, 0x1A, 0x2B, 0x3C, 0x4D, 0xFE).Bytes(1).U16(2020).Bytes(1).Checksum();
+        w.Record(259).Str("1.0").Bytes(0).Str("Oven").Str("Line 4").Str("").U16(1).Bytes(0).VarUInt(1).VarUInt(1).Bytes(0)
+            .Str("en").Str("GB").Str("UTC").Bytes(0, 0, 0, 0).Str("").Str("").Bytes(0).Checksum();
+        w.Record(260).U16(2).Bytes(0);
+        for (int i = 0; i < 2; i++)
+        {
+            w.Bytes(0).F64(0).F64(100).F32(0).F32(100).Bytes(0, 5);
+        }
+        w.Bytes(0x04).F64(0).Bytes(0, 1).Str("Temp").Str("C").Str("").Str("").Bytes(0).Checksum();
+        w.Record(274).VarUInt(0).VarUInt(0).VarUInt(1).VarUInt(0).F32(20f).Bytes(0).Bytes(0).Checksum();
+        w.Record(508).Bytes(0x04).Bytes(Xor(20f, 21.5f)).Checksum();
+        w.Record(280).VarUInt(3).VarUInt((ulong)pairLength).U16(3).U16(tokens.Length).Str(key);
+        foreach (string token in tokens)
+        {
+            w.U16(4).Str(token);
+        }
+        w.Checksum();
+        w.Record(257).VarUInt(0).VarUInt(3605).VarUInt(0).VarUInt(1).Checksum(corruptEndChecksum);
+        return w.ToArray();
+    }
+
+    private static byte[] Xor(float from, float to)
+    {
+        byte[] a = BitConverter.GetBytes(from), b = BitConverter.GetBytes(to);
+        return Enumerable.Range(0, 4).Select(i => (byte)(a[3 - i] ^ b[3 - i])).ToArray();
+    }
+
+    /// <summary>
+    /// File header (one lossless real channel, 4 ticks per second) and one data record 4 ticks
+    /// later whose value is 21.5.
+    /// </summary>
+    private static byte[] BuildPkd(bool corruptData)
+    {
+        var bytes = new List<byte>();
+        int sum = 0;
+        void Id(byte id) { bytes.Add(id); sum = 42 + id; }
+        void Put(params byte[] data) { foreach (byte b in data) { bytes.Add(b); sum += b; } }
+        void Str(string s) { Put(s.Select(c => (byte)c).Append((byte)0).ToArray()); }
+        void Check(bool corrupt) { bytes.Add((byte)(sum + (corrupt ? 1 : 0))); }
+
+        uint ticks = (uint)ArchiveStream.CalculateTicks(FileStart, 2020, 4);
+        Id(0);
+        Str("nanodac");
+        Str("V5.5");
+        Put(1, 0);
+        Str("");
+        Put(2020 >> 8, 2020 & 0xFF, 4, (byte)(ticks >> 24), (byte)(ticks >> 16), (byte)(ticks >> 8), (byte)ticks, 0);
+        Str("Group 1");
+        Put(0, 1, 0);
+        Check(false);
+        Id(0x45);
+        Put(0x04);
+        Put(BitConverter.GetBytes(21.5f).Reverse().ToArray());
+        Check(corruptData);
+        return bytes.ToArray();
+    }
+
+    /// <summary>
+    /// Writes UHH records: 0xFE/0xFF data bytes escaped, checksum seeded from the record id.
+    /// </summary>
+    private sealed class UhhWriter
+    {
+        private readonly MemoryStream m_Out = new();
+        private int m_Sum;
+
+        public UhhWriter Record(int id)
+        {
+            if (id == 508)
+            {
+                m_Out.WriteByte(0xFF);
+                m_Sum = 298;
+            }
+            else
+            {
+                m_Out.WriteByte(0xFE);
+                m_Out.WriteByte((byte)(id - 256));
+                m_Sum = 297 + id - 256;
+            }
+            return this;
+        }
+
+        public UhhWriter Bytes(params byte[] data)
+        {
+            foreach (byte b in data)
+            {
+                if (b >= 0xFE)
+                {
+                    Put(0xFE);
+                    Put(b == 0xFE ? (byte)0xFC : (byte)0xFD);
+                }
+                else
+                {
+                    Put(b);
+                }
+            }
+            return this;
+        }
+
+        public UhhWriter U16(int value) => Bytes((byte)(value >> 8), (byte)value);
+
+        public UhhWriter VarUInt(ulong value)
+        {
+            do
+            {
+                byte b = (byte)(value & 0x7F);
+                value >>= 7;
+                Bytes(value > 0 ? (byte)(b | 0x80) : b);
+            }
+            while (value > 0);
+            return this;
+        }
+
+        public UhhWriter Str(string s)
+        {
+            foreach (char c in s)
+            {
+                U16(c);
+            }
+            return U16(0);
+        }
+
+        public UhhWriter F32(float value) => Bytes(BitConverter.GetBytes(value).Reverse().ToArray());
+
+        public UhhWriter F64(double value) => Bytes(BitConverter.GetBytes(value).Reverse().ToArray());
+
+        public UhhWriter Checksum(bool corrupt = false) => Bytes((byte)(m_Sum + (corrupt ? 1 : 0)));
+
+        public byte[] ToArray() => m_Out.ToArray();
+
+        private void Put(byte b)
+        {
+            m_Out.WriteByte(b);
+            m_Sum += b;
+        }
+    }
+
+    private sealed class UhhRecorder : IUhhDataConsumer
+    {
+        private readonly List<object> m_Records = new();
+
+        public string FileId { get; set; }
+        public string FileName { get; set; }
+        public Response Response { get; set; } = new();
+        public DateTimeOffset? ClosedAt { get; private set; }
+
+        public T Get<T>() => m_Records.OfType<T>().FirstOrDefault();
+
+        public void StartRecord(UhhStartRecord data) => m_Records.Add(data);
+        public void HistoryRecord(UhhHistoryRecord data) => m_Records.Add(data);
+        public bool SegmentRecord(UhhSegmentRecord data) { m_Records.Add(data); return true; }
+        public void ChannelHeader(ChannelHeader data, ChannelHeaderType channelHeaderType) => m_Records.Add(data);
+        public void ReferenceDataRecord(UhhReferenceDataRecord data) => m_Records.Add(data);
+        public void BatchStopRecord(UhhBatchStopRecord data) => m_Records.Add(data);
+        public void BatchStartRecord(UhhBatchStartRecord data) => m_Records.Add(data);
+        public void BatchHeaderRecord(UhhBatchHeaderRecord data) => m_Records.Add(data);
+        public void IntervalDecreaseRecord(UhhIntervalDecreaseRecord data) => m_Records.Add(data);
+        public void IntervalIncreaseRecord(UhhIntervalIncreaseRecord data) => m_Records.Add(data);
+        public void FullAlarmRecord(UhhFullAlarmRecord data) => m_Records.Add(data);
+        public void SingleAlarmRecord(UhhSingleAlarmRecord data) => m_Records.Add(data);
+        public void EndRecord(UhhEndRecord data) => m_Records.Add(data);
+        public void SampleDataRecord(UhhSampleDataRecord data) => m_Records.Add(data);
+        public void LostDataRecord(UhhLostDataRecord data) => m_Records.Add(data);
+        public void BatchPhaseRecord(UhhBatchPhaseRecord data) => m_Records.Add(data);
+        public void MessageRecord(UhhMessageRecord data) => m_Records.Add(data);
+        public void CloseFile(DateTimeOffset closeTime) => ClosedAt = closeTime;
+    }
+
+    private sealed class PkdRecorder : IPkdDataConsumer
+    {
+        public string FileId { get; set; }
+        public string FileName { get; set; }
+        public Response Response { get; set; } = new();
+        public PkdFileHeader Header { get; private set; }
+        public List<PkdStandardDataRecord> Data { get; } = new();
+        public bool Closed { get; private set; }
+
+        public void FileHeader(PkdFileHeader data) => Header = data;
+        public void RealChannelHeader(PkdRealChannelHeader data) { }
+        public void DerivedChannelHeader(PkdDerivedChannelHeader data) { }
+        public void TotaliserHeader(PkdTotaliserHeader data) { }
+        public void CounterHeader(PkdCounterHeader data) { }
+        public void StandardDataRecord(PkdStandardDataRecord data) => Data.Add(data);
+        public void TextDataRecord(PkdTextDataRecord data) { }
+        public void CloseFile() => Closed = true;
+    }
+}
