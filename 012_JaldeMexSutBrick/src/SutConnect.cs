@@ -98,7 +98,7 @@ namespace JaldeMex.SutBrick
                         EndpointAddress ea = new EndpointAddress(endpointUrl);
                         // CreateChannel does not connect; connection failures appear on the first
                         // call, in the catch blocks of the callers.
-                        _proxy = ChannelFactory<ISutService>.CreateChannel(binding, ea);
+                        _proxy = new ChannelFactory<ISutService>(binding, ea).CreateChannel();
                     }
                     catch (Exception ex)
                     {
