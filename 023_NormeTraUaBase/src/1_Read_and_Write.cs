@@ -355,6 +355,9 @@ namespace NormeTra.UaBase
 			m_nested = null;
 		}
 
+		// Field: The Good status code.
+		public static readonly StatusCode Good = new StatusCode(StatusCodes.Good);
+
 		// Property: The numeric code for the error.
 		[DataMember(Name = "Code", Order = 1, IsRequired = false)]
 		public UInt32 Code

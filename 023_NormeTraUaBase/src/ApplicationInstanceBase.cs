@@ -2749,7 +2749,7 @@ namespace NormeTra.UaBase
 
                 TraceSettings traceSettings = new TraceSettings();
                 traceSettings.MasterTraceEnabled = true;
-                traceSettings.DefaultTraceLevel = TraceLevel.Info;
+                traceSettings.DefaultTraceLevel = UaSchema.TraceLevel.Info;
                 traceSettings.MaxLogFileBackups = 5;
                 traceSettings.TraceFile = PlatformUtils.CombinePath(PlatformUtils.IsWindows() ? "%CommonApplicationData%" : "%LocalApplicationData%", "normetra", "logs", FilePathUtils.MakeValidFileName(configuration.ApplicationName) + ".log.txt");
                 traceSettings.ModuleSettings = new ModuleTraceSettings[]

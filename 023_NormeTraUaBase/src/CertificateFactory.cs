@@ -10,6 +10,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Collections.Generic;
 using System.Runtime.Versioning;
+using NormeTra.UaSchema;
 using TraceBase = NormeTra.UaBase.TraceBase<NormeTra.UaBase.TraceStackModuleInfo>;
 
 namespace NormeTra.UaBase

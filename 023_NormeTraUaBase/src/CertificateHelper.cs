@@ -328,7 +328,7 @@ namespace NormeTra.UaBase
         public static ICertificate CreateCertificate(
             CertificateIdentifier cid,
             List<string> domains,
-            EndpointConfiguration endpoint,
+            UaSchema.EndpointConfiguration endpoint,
             IConfiguration applicationSettings,
             ISecurityProvider securityProvider)
         {
@@ -524,7 +524,7 @@ namespace NormeTra.UaBase
         /// <returns></returns>
         public static bool AreEqual(
             ICertificate certificate,
-            EndpointConfiguration endpoint)
+            UaSchema.EndpointConfiguration endpoint)
         {
             // Each check is skipped when the endpoint field is null or empty, so an endpoint with
             // nothing set matches any certificate.

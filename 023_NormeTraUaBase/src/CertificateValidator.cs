@@ -14,7 +14,7 @@ namespace NormeTra.UaBase
         public CertificateValidator(
             ISecurityProvider securityProvider,
             ApplicationInstanceBase application,
-            EndpointConfiguration endpoint,
+            UaSchema.EndpointConfiguration endpoint,
             CertificateCheckSettings settings)
             : base(securityProvider, new CertificateValidatorSettings
             {

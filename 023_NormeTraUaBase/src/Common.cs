@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using NormeTra.UaBase.Diagnostics;
 
 namespace NormeTra.UaBase
 {
@@ -23,6 +22,11 @@ namespace NormeTra.UaBase
         /// Connection has been created the first time.
         /// </summary>
         Created,
+
+        /// <summary>
+        /// Connection is being opened: created, no message exchanged yet (the same as Created).
+        /// </summary>
+        Opening = Created,
 
         /// <summary>
         /// Connected to the server. 

@@ -14,7 +14,7 @@ namespace NormeTra.UaBase
 
         public CertificateIdentifier ApplicationCertificate { get; set; }
         public string ApplicationName { get; set; }
-        public ApplicationType ApplicationType { get; set; }
+        public UaSchema.ApplicationType ApplicationType { get; set; }
         public string ApplicationUri { get; set; }
         public ListOfBaseAddresses BaseAddresses { get; set; }
         public CertificateCheckSettings CertificateCheckSettings { get; set; }

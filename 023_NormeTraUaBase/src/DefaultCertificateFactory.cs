@@ -283,6 +283,12 @@ namespace NormeTra.UaBase
             return true;
         }
 
+        /// <inheritdoc cref="ICertificateFactory.CreateCertificate"/>
+        public abstract ICertificate CreateCertificate(string storePath, CreateCertificateSettings settings);
+
+        /// <inheritdoc cref="ICertificateFactory.LoadCRL"/>
+        public abstract ICertificateRevocationList LoadCRL(byte[] derData);
+
         /// <summary>
         /// Updates certificate with given certificate.
         /// </summary>

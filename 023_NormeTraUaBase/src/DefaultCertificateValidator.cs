@@ -253,7 +253,7 @@ public class DefaultCertificateValidator : ICertificateValidator, IDisposable
 		// to accept it.
 		if (validationErrorSet)
 		{
-			StatusCode[] flattened = validationError.Flattened;
+			List<StatusCode> flattened = validationError.Flattened;
 			foreach (StatusCode error in flattened)
 			{
 				if (error.IsGood())

@@ -2712,7 +2712,7 @@ namespace NormeTra.UaBase
                     // check if too many chunks are being sent.
                     if (m_cache.Count >= MaxIncomingChunkCount)
                     {
-                        throw new StatusException((StatusCode)((isRequest)?StatusCodes.BadRequestTooLarge:StatusCodes.BadResponseTooLarge), $"MaxIncomingChunkCount ({MaxIncomingChunkCount}) exceeded.");
+                        throw new StatusException((isRequest)?StatusCodes.BadRequestTooLarge:StatusCodes.BadResponseTooLarge, $"MaxIncomingChunkCount ({MaxIncomingChunkCount}) exceeded.");
                     }
 
                     // save the message.

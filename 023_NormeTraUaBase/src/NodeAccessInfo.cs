@@ -71,12 +71,12 @@ namespace NormeTra.UaBase
                         // The post-increment shifts by the old value, giving a shift of 10, then
                         // moves on to slot 2.
                         m_mode |= (uint)thisPermission << (int)(UA_NUM_PERMISSION_BITS * currentParameter++);
-                        m_groupId = scopeMapper.GroupId((uint)permission.ID);
+                        m_groupId = scopeMapper.GroupId(permission.ID);
                     }
                     else if (currentParameter == 2)
                     {
                         m_mode |= (uint)thisPermission << (int)(UA_NUM_PERMISSION_BITS * currentParameter++);
-                        m_ownerId = scopeMapper.GroupId((uint)permission.ID);
+                        m_ownerId = scopeMapper.GroupId(permission.ID);
                     }
                 }
             }
@@ -88,13 +88,13 @@ namespace NormeTra.UaBase
                     if (currentParameter == 1)
                     {
                         m_mode |= (uint)thisPermission << UA_NUM_PERMISSION_BITS;
-                        m_groupId = scopeMapper.UserId((uint)permission.ID);
+                        m_groupId = scopeMapper.UserId(permission.ID);
                         currentParameter++;
                     }
                     else if (currentParameter == 2)
                     {
                         m_mode |= (uint)thisPermission << (UA_NUM_PERMISSION_BITS* 2);
-                        m_ownerId = scopeMapper.UserId((uint)permission.ID);
+                        m_ownerId = scopeMapper.UserId(permission.ID);
                         currentParameter++;
                     }
                 }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using NormeTra.UaSchema;
 
 namespace NormeTra.UaBase
 {

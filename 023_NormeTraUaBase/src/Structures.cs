@@ -3,7 +3,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
-using NormeTra.UaBase.Diagnostics;
 
 #endregion
 

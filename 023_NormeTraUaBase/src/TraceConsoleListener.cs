@@ -71,6 +71,8 @@ namespace NormeTra.UaBase
                 message.Append("|");
                 message.Append(entry.Exception.Message);
             }
+
+            Console.WriteLine(message.ToString());
         }
 
         /// <summary>

@@ -17,6 +17,15 @@ namespace NormeTra.UaBase
     {
         #region Public Members
 
+        /// <summary>The URI scheme of UA TCP.</summary>
+        public const string UriSchemeOpcTcp = "opc.tcp";
+
+        /// <summary>The URI scheme of HTTP.</summary>
+        public const string UriSchemeHttp = "http";
+
+        /// <summary>The URI scheme of HTTPS.</summary>
+        public const string UriSchemeHttps = "https";
+
         /// <summary>
         /// Gets the base time for the Ticks value.
         /// </summary>

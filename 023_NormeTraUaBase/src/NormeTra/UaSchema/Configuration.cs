@@ -817,7 +817,7 @@ namespace NormeTra.UaSchema
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://normetra.com/schemas/2011/12/Application.xsd")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://normetra.com/schemas/2011/12/Application.xsd", IsNullable=false)]
-    public class CertificateStoreSettings {
+    public partial class CertificateStoreSettings {
         
         /// <remarks/>
         [System.ComponentModel.DefaultValueAttribute(typeof(uint), "100")]

@@ -71,7 +71,7 @@ namespace NormeTra.UaSchema
                 try
                 {
                     // read the file contents.
-                    SecuredApplication configuration = new DataContractSerializer(typeof(SecuredApplicationFile)).ReadObject(reader, false) as SecuredApplication;
+                    SecuredApplication configuration = new DataContractSerializer(typeof(SecuredApplication)).ReadObject(reader, false) as SecuredApplication;
                     // Overrides any path stored inside the file with the path actually read, so a
                     // later Save writes back to the same file.
                     configuration.ConfigurationFile = filename;

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace NormeTra.UaBase
+{
+	#region ReaderGroupTransportDataType Class
+	/// <summary>
+	/// The ReaderGroupTransportDataType structure.
+	/// </summary>
+	[DataContract(Namespace = "http://opcfoundation.org/UA/2008/02/Types.xsd")]
+	public class ReaderGroupTransportDataType : IEncodeable, ICloneable
+	{
+		#region Constructors
+		/// <summary>
+		/// The default constructor.
+		/// </summary>
+		public ReaderGroupTransportDataType()
+		{
+			Initialize();
+		}
+
+		/// <summary>
+		/// Called by the .NET framework during deserialization.
+		/// </summary>
+		[OnDeserializing]
+		private void Initialize(StreamingContext context)
+		{
+			Initialize();
+		}
+
+		/// <summary>
+		/// Sets private members to default values.
+		/// </summary>
+		private void Initialize()
+		{
+		}
+		#endregion
+
+		#region Public Properties
+		#endregion
+
+		#region IEncodeable Members
+		/// <summary>
+		/// The DataType Id for ReaderGroupTransportDataType.
+		/// </summary>
+		public virtual ExpandedNodeId TypeId { get { return DataTypeIds.ReaderGroupTransportDataType; } }
+
+		/// <summary>
+		/// The BinaryEncodingId for ReaderGroupTransportDataType.
+		/// </summary>
+		public virtual ExpandedNodeId BinaryEncodingId { get { return ObjectIds.ReaderGroupTransportDataType_Encoding_DefaultBinary; } }
+
+		/// <summary>
+		/// The XmlEncodingId for ReaderGroupTransportDataType.
+		/// </summary>
+		public virtual ExpandedNodeId XmlEncodingId { get { return ObjectIds.ReaderGroupTransportDataType_Encoding_DefaultXml; } }
+
+		/// <summary>
+		/// Encodes the object.
+		/// </summary>
+		public virtual void Encode(IEncoder encoder)
+		{
+			encoder.PushNamespace("http://opcfoundation.org/UA/2008/02/Types.xsd");
+			encoder.PopNamespace();
+		}
+
+		/// <summary>
+		/// Decodes the object.
+		/// </summary>
+		public virtual void Decode(IDecoder decoder)
+		{
+			decoder.PushNamespace("http://opcfoundation.org/UA/2008/02/Types.xsd");
+			decoder.PopNamespace();
+		}
+
+		/// <summary>
+		/// Checks if the object is equal to the specified encodeable.
+		/// </summary>
+		public virtual bool IsEqual(IEncodeable encodeable)
+		{
+			if (Object.ReferenceEquals(this, encodeable))
+			{
+				return true;
+			}
+
+			ReaderGroupTransportDataType value = encodeable as ReaderGroupTransportDataType;
+
+			if (value == null)
+			{
+				return false;
+			}
+
+			return true;
+		}
+		#endregion
+
+		#region ICloneable Members
+		/// <summary>
+		/// Creates a deep copy of the object.
+		/// </summary>
+		public virtual object Clone()
+		{
+			ReaderGroupTransportDataType clone = (ReaderGroupTransportDataType)this.MemberwiseClone();
+			return clone;
+		}
+		#endregion
+	}
+	#endregion
+}

@@ -1,0 +1,88 @@
+namespace NormeTra.UaBase;
+
+/// <summary>
+/// The NodeIds of the ReferenceType nodes that the OPC UA specification defines in namespace 0.
+/// </summary>
+public static class ReferenceTypeIds
+{
+    public static readonly NodeId References = new NodeId(31u);
+    public static readonly NodeId NonHierarchicalReferences = new NodeId(32u);
+    public static readonly NodeId HierarchicalReferences = new NodeId(33u);
+    public static readonly NodeId HasChild = new NodeId(34u);
+    public static readonly NodeId Organizes = new NodeId(35u);
+    public static readonly NodeId HasEventSource = new NodeId(36u);
+    public static readonly NodeId HasModellingRule = new NodeId(37u);
+    public static readonly NodeId HasEncoding = new NodeId(38u);
+    public static readonly NodeId HasDescription = new NodeId(39u);
+    public static readonly NodeId HasTypeDefinition = new NodeId(40u);
+    public static readonly NodeId GeneratesEvent = new NodeId(41u);
+    public static readonly NodeId Aggregates = new NodeId(44u);
+    public static readonly NodeId HasSubtype = new NodeId(45u);
+    public static readonly NodeId HasProperty = new NodeId(46u);
+    public static readonly NodeId HasComponent = new NodeId(47u);
+    public static readonly NodeId HasNotifier = new NodeId(48u);
+    public static readonly NodeId HasOrderedComponent = new NodeId(49u);
+    public static readonly NodeId FromState = new NodeId(51u);
+    public static readonly NodeId ToState = new NodeId(52u);
+    public static readonly NodeId HasCause = new NodeId(53u);
+    public static readonly NodeId HasEffect = new NodeId(54u);
+    public static readonly NodeId HasHistoricalConfiguration = new NodeId(56u);
+    public static readonly NodeId HasSubStateMachine = new NodeId(117u);
+    public static readonly NodeId HasArgumentDescription = new NodeId(129u);
+    public static readonly NodeId HasOptionalInputArgumentDescription = new NodeId(131u);
+    public static readonly NodeId AlwaysGeneratesEvent = new NodeId(3065u);
+    public static readonly NodeId HasTrueSubState = new NodeId(9004u);
+    public static readonly NodeId HasFalseSubState = new NodeId(9005u);
+    public static readonly NodeId HasCondition = new NodeId(9006u);
+    public static readonly NodeId HasPubSubConnection = new NodeId(14476u);
+    public static readonly NodeId DataSetToWriter = new NodeId(14936u);
+    public static readonly NodeId HasGuard = new NodeId(15112u);
+    public static readonly NodeId HasDataSetWriter = new NodeId(15296u);
+    public static readonly NodeId HasDataSetReader = new NodeId(15297u);
+    public static readonly NodeId HasAlarmSuppressionGroup = new NodeId(16361u);
+    public static readonly NodeId AlarmGroupMember = new NodeId(16362u);
+    public static readonly NodeId HasEffectDisable = new NodeId(17276u);
+    public static readonly NodeId HasDictionaryEntry = new NodeId(17597u);
+    public static readonly NodeId HasInterface = new NodeId(17603u);
+    public static readonly NodeId HasAddIn = new NodeId(17604u);
+    public static readonly NodeId HasEffectEnable = new NodeId(17983u);
+    public static readonly NodeId HasEffectSuppressed = new NodeId(17984u);
+    public static readonly NodeId HasEffectUnsuppressed = new NodeId(17985u);
+    public static readonly NodeId HasWriterGroup = new NodeId(18804u);
+    public static readonly NodeId HasReaderGroup = new NodeId(18805u);
+    public static readonly NodeId UsesDataTypeRefinement = new NodeId(19814u);
+    public static readonly NodeId HasFieldDescription = new NodeId(19815u);
+    public static readonly NodeId HasFieldDescriptionSetMandatory = new NodeId(19816u);
+    public static readonly NodeId IsDisabledOptionalField = new NodeId(19817u);
+    public static readonly NodeId UsesSubtypeRestriction = new NodeId(19818u);
+    public static readonly NodeId AllowedSubtype = new NodeId(19819u);
+    public static readonly NodeId HasSerializationEntity = new NodeId(19845u);
+    public static readonly NodeId HasDataTypeRefinement = new NodeId(19846u);
+    public static readonly NodeId AliasFor = new NodeId(23469u);
+    public static readonly NodeId IsDeprecated = new NodeId(23562u);
+    public static readonly NodeId HasStructuredComponent = new NodeId(24136u);
+    public static readonly NodeId AssociatedWith = new NodeId(24137u);
+    public static readonly NodeId UsesPriorityMappingTable = new NodeId(25237u);
+    public static readonly NodeId HasLowerLayerInterface = new NodeId(25238u);
+    public static readonly NodeId IsExecutableOn = new NodeId(25253u);
+    public static readonly NodeId Controls = new NodeId(25254u);
+    public static readonly NodeId Utilizes = new NodeId(25255u);
+    public static readonly NodeId Requires = new NodeId(25256u);
+    public static readonly NodeId IsPhysicallyConnectedTo = new NodeId(25257u);
+    public static readonly NodeId RepresentsSameEntityAs = new NodeId(25258u);
+    public static readonly NodeId RepresentsSameHardwareAs = new NodeId(25259u);
+    public static readonly NodeId RepresentsSameFunctionalityAs = new NodeId(25260u);
+    public static readonly NodeId IsHostedBy = new NodeId(25261u);
+    public static readonly NodeId HasPhysicalComponent = new NodeId(25262u);
+    public static readonly NodeId HasContainedComponent = new NodeId(25263u);
+    public static readonly NodeId HasAttachedComponent = new NodeId(25264u);
+    public static readonly NodeId IsExecutingOn = new NodeId(25265u);
+    public static readonly NodeId HasPushedSecurityGroup = new NodeId(25345u);
+    public static readonly NodeId AlarmSuppressionGroupMember = new NodeId(32059u);
+    public static readonly NodeId HasKeyValueDescription = new NodeId(32407u);
+    public static readonly NodeId HasEngineeringUnitDetails = new NodeId(32558u);
+    public static readonly NodeId HasQuantity = new NodeId(32559u);
+    public static readonly NodeId HasCurrentData = new NodeId(32633u);
+    public static readonly NodeId HasCurrentEvent = new NodeId(32634u);
+    public static readonly NodeId HasReferenceDescription = new NodeId(32679u);
+}

@@ -1,0 +1,88 @@
+namespace NormeTra.UaBase;
+
+/// <summary>
+/// The numeric identifiers of the ReferenceType nodes that the OPC UA specification defines in namespace 0.
+/// </summary>
+public static class ReferenceTypes
+{
+    public const uint References = 31;
+    public const uint NonHierarchicalReferences = 32;
+    public const uint HierarchicalReferences = 33;
+    public const uint HasChild = 34;
+    public const uint Organizes = 35;
+    public const uint HasEventSource = 36;
+    public const uint HasModellingRule = 37;
+    public const uint HasEncoding = 38;
+    public const uint HasDescription = 39;
+    public const uint HasTypeDefinition = 40;
+    public const uint GeneratesEvent = 41;
+    public const uint Aggregates = 44;
+    public const uint HasSubtype = 45;
+    public const uint HasProperty = 46;
+    public const uint HasComponent = 47;
+    public const uint HasNotifier = 48;
+    public const uint HasOrderedComponent = 49;
+    public const uint FromState = 51;
+    public const uint ToState = 52;
+    public const uint HasCause = 53;
+    public const uint HasEffect = 54;
+    public const uint HasHistoricalConfiguration = 56;
+    public const uint HasSubStateMachine = 117;
+    public const uint HasArgumentDescription = 129;
+    public const uint HasOptionalInputArgumentDescription = 131;
+    public const uint AlwaysGeneratesEvent = 3065;
+    public const uint HasTrueSubState = 9004;
+    public const uint HasFalseSubState = 9005;
+    public const uint HasCondition = 9006;
+    public const uint HasPubSubConnection = 14476;
+    public const uint DataSetToWriter = 14936;
+    public const uint HasGuard = 15112;
+    public const uint HasDataSetWriter = 15296;
+    public const uint HasDataSetReader = 15297;
+    public const uint HasAlarmSuppressionGroup = 16361;
+    public const uint AlarmGroupMember = 16362;
+    public const uint HasEffectDisable = 17276;
+    public const uint HasDictionaryEntry = 17597;
+    public const uint HasInterface = 17603;
+    public const uint HasAddIn = 17604;
+    public const uint HasEffectEnable = 17983;
+    public const uint HasEffectSuppressed = 17984;
+    public const uint HasEffectUnsuppressed = 17985;
+    public const uint HasWriterGroup = 18804;
+    public const uint HasReaderGroup = 18805;
+    public const uint UsesDataTypeRefinement = 19814;
+    public const uint HasFieldDescription = 19815;
+    public const uint HasFieldDescriptionSetMandatory = 19816;
+    public const uint IsDisabledOptionalField = 19817;
+    public const uint UsesSubtypeRestriction = 19818;
+    public const uint AllowedSubtype = 19819;
+    public const uint HasSerializationEntity = 19845;
+    public const uint HasDataTypeRefinement = 19846;
+    public const uint AliasFor = 23469;
+    public const uint IsDeprecated = 23562;
+    public const uint HasStructuredComponent = 24136;
+    public const uint AssociatedWith = 24137;
+    public const uint UsesPriorityMappingTable = 25237;
+    public const uint HasLowerLayerInterface = 25238;
+    public const uint IsExecutableOn = 25253;
+    public const uint Controls = 25254;
+    public const uint Utilizes = 25255;
+    public const uint Requires = 25256;
+    public const uint IsPhysicallyConnectedTo = 25257;
+    public const uint RepresentsSameEntityAs = 25258;
+    public const uint RepresentsSameHardwareAs = 25259;
+    public const uint RepresentsSameFunctionalityAs = 25260;
+    public const uint IsHostedBy = 25261;
+    public const uint HasPhysicalComponent = 25262;
+    public const uint HasContainedComponent = 25263;
+    public const uint HasAttachedComponent = 25264;
+    public const uint IsExecutingOn = 25265;
+    public const uint HasPushedSecurityGroup = 25345;
+    public const uint AlarmSuppressionGroupMember = 32059;
+    public const uint HasKeyValueDescription = 32407;
+    public const uint HasEngineeringUnitDetails = 32558;
+    public const uint HasQuantity = 32559;
+    public const uint HasCurrentData = 32633;
+    public const uint HasCurrentEvent = 32634;
+    public const uint HasReferenceDescription = 32679;
+}
