@@ -5,7 +5,13 @@ namespace Evritor.Data
 		/// <summary>
 		/// Values follow declaration order from 0, so order matters.
 		/// </summary>
-		AnalogueIn, DigitalIn, NetworkAnalogueIn, NetworkDigitalIn, AnalogueOut, DigitalOut, Unknown = int.MaxValue
+		AnalogueIn, DigitalIn, NetworkAnalogueIn, NetworkDigitalIn, AnalogueOut, DigitalOut, Unknown = int.MaxValue,
+
+		/// <summary>
+		/// A channel slot with nothing configured; Analog is the name PKD channels use for AnalogueIn.
+		/// </summary>
+		Unused = 6,
+		Analog = AnalogueIn
 	}
 
 }

@@ -22,7 +22,13 @@ namespace Evritor.Data
 		HwCapsExceeded = 8,
 		NoData = 9,
 		TooManyLinTables = 10,
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// Other names for a good process value, as the UHH (Ok) and PKD (Normal) imports test it.
+		/// </summary>
+		Ok = GoodPv,
+		Normal = GoodPv
 	}
 
 }

@@ -9,12 +9,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
 
 namespace Evritor.Reviewer.Data
 {
     public partial class GroupData: IGroupData
     {
-        private readonly IElasticGroupSampleData _groupSampleData;
         /// <summary>
         /// Here we build a virtual group from its source groups. The source group with the latest end time supplies
         /// the timezone and daylight savings settings
@@ -149,7 +149,7 @@ namespace Evritor.Reviewer.Data
                         Use = x.DaylightSavingsUse
                     },
                     BatchName = x.FieldData.Count > 0 ? x.FieldData[0] : string.Empty,
-                    Channels = groups[x.GroupId].Channels,
+                    Channels = groups[x.GroupId].Channels.Select(c => ConvertGroupChannelNoPointProps(groups[x.GroupId], c)).ToList(),
                     DataPartialyRemoved = x.DataPartialyRemoved,
                     DataPartialyRemovedBefore = x.DataPartialyRemovedBefore,
                     BatchFieldData = x.FieldData,

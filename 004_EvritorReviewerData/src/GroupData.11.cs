@@ -1,13 +1,7 @@
-using Evritor.Data.Definitions.Exceptions;
-using Evritor.LicenseManager;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
-using Evritor.Reviewer.Data.Filters;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Domain.Channels;
-using Evritor.Reviewer.Domain.Configuration.Security;
-using Evritor.Reviewer.Domain.SubEntities;
-using Evritor.Reviewer.Domain.SubEntities.Preferences;
 using Nest;
 using NextGen.LicenseManager.Api;
 using System.Collections.Concurrent;

@@ -74,7 +74,7 @@ namespace Evritor.Reviewer.Data
                     {
                         // Channels are matched on type plus number; a channel with no match in the
                         // first segment keeps its existing values.
-                        var sc = segments[0].Channels.FirstOrDefault(sc => sc.ChannelType == chan.ChannelHeaderType && sc.ChannelNumber == chan.ChanNo);
+                        var sc = segments[0].Channels.FirstOrDefault(sc => sc.ChannelType.ToString() == chan.ChannelHeaderType.ToString() && sc.ChannelNumber == chan.ChanNo);
 
                         if (sc != null)
                         {

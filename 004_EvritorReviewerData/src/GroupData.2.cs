@@ -6,7 +6,6 @@ using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
-using Evritor.Reviewer.Domain.Interfaces;
 using Evritor.Reviewer.Domain.Queries;
 using Microsoft.AspNetCore.Identity;
 using System.Linq;
@@ -20,7 +19,7 @@ namespace Evritor.Reviewer.Data
         /// Groups with data between query.Start and query.End, filtered by site access and then by
         /// the quick search.
         /// </summary>
-        public async Task<List<GroupRecord>> GetGroupRecordsFilteredByDateAndInstrument(ReviewerUser user, GroupDataRangeQuery query, bool usersCantSeeUnassignedViews)
+        public async Task<IEnumerable<GroupRecord>> GetGroupRecordsFilteredByDateAndInstrument(ReviewerUser user, GroupDataRangeQuery query, bool usersCantSeeUnassignedViews)
         {
             string siteId = query.SiteId;
             if (user == null)
@@ -101,7 +100,7 @@ namespace Evritor.Reviewer.Data
         /// Same site rules as the date-range method, applied to all groups, with no date or text
         /// filter.
         /// </summary>
-        public async Task<List<GroupRecord>> GetGroupRecordsNoPointProps(ReviewerUser user, string siteId, bool usersCantSeeUnassignedViews)
+        public async Task<IEnumerable<GroupRecord>> GetGroupRecordsNoPointProps(ReviewerUser user, string siteId, bool usersCantSeeUnassignedViews)
         {
             if (user == null)
             {

@@ -3,14 +3,9 @@ using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Data.Exceptions;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
-using Evritor.Reviewer.Domain.Algorithms.V1.Interfaces;
 using Evritor.Reviewer.Domain.Channels;
 using Evritor.Reviewer.Domain.Enumerations;
-using Evritor.Reviewer.Domain.Files;
-using Evritor.Reviewer.Domain.Instruments;
-using Evritor.Reviewer.Domain.MediaFiles;
 using Evritor.Reviewer.Domain.Queries;
-using Evritor.Reviewer.Domain.Services;
 using NextGen.LicenseManager.Api;
 using System;
 using System.Collections.Generic;
@@ -20,6 +15,7 @@ using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Group = Evritor.Reviewer.Domain.Group;
 
 namespace Evritor.Reviewer.Data
 {
@@ -27,7 +23,7 @@ namespace Evritor.Reviewer.Data
     {
         public async Task<FilterResponse> GetCustomGroupsWithFilters(ReviewerUser user, GroupDataRangeQuery query, bool usersCantSeeUnassignedViews)
         {
-            var customGroups = await GetCustomGroupRecords(user, query.SiteId, usersCantSeeUnassignedViews);
+            IEnumerable<CustomGroupRecord> customGroups = await GetCustomGroupRecords(user, query.SiteId, usersCantSeeUnassignedViews);
             if (!customGroups.Any())
             {
                 return new FilterResponse { TotalCount = 0, Groups = new List<Group>(), Instruments = new List<InstrumentResponse>() };

@@ -4,12 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
-using Evritor.Reviewer.Data.Extensions;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Domain.Enumerations;
-using Evritor.Reviewer.Domain.FilterData;
 using Evritor.Reviewer.Domain.Queries;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
 
 namespace Evritor.Reviewer.Data
 {

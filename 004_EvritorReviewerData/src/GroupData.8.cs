@@ -1,6 +1,5 @@
 using Evritor.Reviewer.Data.ElasticSearch;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
-using Evritor.Reviewer.Data.DataModels;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using System.Collections.Generic;
@@ -10,8 +9,8 @@ using System;
 using Nest;
 using Evritor.Reviewer.Domain.Queries;
 using Evritor.Reviewer.Domain.Enumerations;
-using Evritor.Reviewer.Data.Converters;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
 
 namespace Evritor.Reviewer.Data
 {

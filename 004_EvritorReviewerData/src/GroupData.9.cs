@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CustomInstrumentRecord = Evritor.Reviewer.Data.ElasticSearch.DataModels.CustomInstrumentRecord;
 
 namespace Evritor.Reviewer.Data
 {
@@ -148,15 +149,13 @@ namespace Evritor.Reviewer.Data
                         // Statuses are rebuilt from scratch for every batch, replacing anything
                         // held in memory.
                         batch.BatchStatuses = new List<BatchStatus>();
-                        // The batch's source group string is split on the custom channel separator
-                        // and compared with each group's string form; only the first match is
-                        // used.
-                        var group = groups.FirstOrDefault(x => batch.IdSourceGroups.Split(Evritor.Reviewer.Domain.Channels.CustomChannel.CustomChannelMatcher).Contains(x.ToString()));
+                        // The batch's own group supplies the messages.
+                        var group = groups.FirstOrDefault(x => x.GroupId == batch.GroupId);
                         if (group != null)
                         {
                             // Only messages created within the batch window count; an open batch
                             // (no end time) takes everything after its start.
-                            foreach (var message in messagesPerGroup[group.GroupId].Where(x => x.Created >= batch.StartTime && (!batch.EndTime.HasValue || x.Created <= batch.EndTime)).OrderByDescending(m => m.DataStartTime).ToList())
+                            foreach (var message in messagesPerGroup[group.GroupId].Where(x => x.Created >= batch.StartTime && (batch.EndTime == default || x.Created <= batch.EndTime)).OrderByDescending(m => m.Created).ToList())
                             {
                                 // Each message type maps to one status; every other type in the
                                 // list above, here only BatchStatusChange, becomes RejectOpen.
@@ -236,6 +235,99 @@ namespace Evritor.Reviewer.Data
         /// Copies only id, name, number and data range; unlike the others it does not accept a null
         /// record.
         /// </summary>
+        /// <summary>
+        /// A channel of a group as the client shows it, with its point properties: the channel's
+        /// saved properties where it has any, otherwise its own span, zone and scale with every
+        /// override off and plain deviation markers.
+        /// </summary>
+        private ChannelDescription ConvertGroupChannel(GroupRecord group, GroupChannel channel)
+        {
+            var channelDescription = ConvertGroupChannelNoPointProps(group, channel);
+            var saved = channel.GroupChannelPropertyInfo;
+            channelDescription.PointProperties = saved == null ? new PointProperties
+            {
+                GroupId = group.Id,
+                GroupName = group.GroupName,
+                ChannelName = channel.Descriptor,
+                ChanNo = channel.ChanNo,
+                ChannelType = channel.ChannelHeaderType,
+                EnablePointPropsDeviationMarkers = false,
+                PointPropsDeviationMarker1 = 0,
+                PointPropsDeviationMarker2 = 0,
+                PointPropsDeviationMarkerStyle = "1,1",
+                PointPropsDeviationMarkerWidth = "1",
+                EnablePointPropsDeviationMarkerColor = false,
+                PointPropsDeviationMarkerColor = null,
+                EnablePointPropsChangeSpan = false,
+                PointPropsSpanHigh = channel.PointPropsSpanHighDefault,
+                PointPropsSpanLow = channel.PointPropsSpanLowDefault,
+                PointPropsSpanHighDefault = channel.PointPropsSpanHighDefault,
+                PointPropsSpanLowDefault = channel.PointPropsSpanLowDefault,
+                EnablePointPropsChangeZone = false,
+                PointPropsZoneHigh = channel.PointPropsZoneHighDefault,
+                PointPropsZoneLow = channel.PointPropsZoneLowDefault,
+                PointPropsZoneHighDefault = channel.PointPropsZoneHighDefault,
+                PointPropsZoneLowDefault = channel.PointPropsZoneLowDefault,
+                EnablePointPropsChangeColor = false,
+                PointPropsColorA = null,
+                PointPropsColorB = null,
+                EnablePointPropsChangeScaleType = false,
+                PointPropsIsLogarithmic = channel.PointPropsIsLogarithmicDefault,
+                PointPropsIsLogarithmicDefault = channel.PointPropsIsLogarithmicDefault,
+            } : new PointProperties
+            {
+                GroupId = saved.GroupId,
+                ParentGroupId = saved.ParentGroupId,
+                ChannelName = channel.Descriptor,
+                ChanNo = channel.ChanNo,
+                ChannelType = channel.ChannelHeaderType,
+                EnablePointPropsDeviationMarkers = saved.ShowDeviationMarkers,
+                PointPropsDeviationMarker1 = saved.DeviationMarker1,
+                PointPropsDeviationMarker2 = saved.DeviationMarker2,
+                PointPropsDeviationMarkerStyle = saved.DeviationMarkerStyle,
+                PointPropsDeviationMarkerWidth = saved.DeviationMarkerWidth,
+                EnablePointPropsDeviationMarkerColor = saved.EnablePointPropsDeviationMarkerColor,
+                PointPropsDeviationMarkerColor = saved.DeviationMarkerColor,
+                EnablePointPropsChangeSpan = saved.EnablePointPropsChangeSpan,
+                PointPropsSpanHigh = saved.PointPropsSpanHigh,
+                PointPropsSpanLow = saved.PointPropsSpanLow,
+                PointPropsSpanHighDefault = channel.PointPropsSpanHighDefault,
+                PointPropsSpanLowDefault = channel.PointPropsSpanLowDefault,
+                EnablePointPropsChangeZone = saved.EnablePointPropsChangeZone,
+                PointPropsZoneHigh = saved.PointPropsZoneHigh,
+                PointPropsZoneLow = saved.PointPropsZoneLow,
+                PointPropsZoneHighDefault = channel.PointPropsZoneHighDefault,
+                PointPropsZoneLowDefault = channel.PointPropsZoneLowDefault,
+                EnablePointPropsChangeColor = saved.EnablePointPropsChangeColor,
+                PointPropsColorA = saved.PointPropsColorA,
+                PointPropsColorB = saved.PointPropsColorB,
+                EnablePointPropsChangeScaleType = saved.EnablePointPropsChangeScaleType,
+                PointPropsIsLogarithmic = saved.PointPropsIsLogarithmic,
+                PointPropsIsLogarithmicDefault = channel.PointPropsIsLogarithmicDefault,
+            };
+            return channelDescription;
+        }
+
+        /// <summary>
+        /// A channel of a group as the client shows it, without point properties. The channel's
+        /// group carries only its id, name, number and data range, and the pen colours are given as
+        /// "rgb(r,g,b)".
+        /// </summary>
+        private ChannelDescription ConvertGroupChannelNoPointProps(GroupRecord group, GroupChannel channel)
+        {
+            return new ChannelDescription
+            {
+                Active = channel.Active,
+                ChannelType = (ChannelType)Enum.Parse(typeof(ChannelType), channel.ChannelHeaderType.ToString()),
+                ChannelNumber = channel.ChanNo,
+                NormalColor = ConvertColor(channel.NormalColor),
+                AlternativeColor = ConvertColor(channel.AlternativeColor),
+                ChannelName = channel.Descriptor,
+                Units = channel.Units,
+                Group = ConvertGroupBASIC(group),
+            };
+        }
+
         private Group ConvertGroupBASIC(GroupRecord group)
         {
             return new Group

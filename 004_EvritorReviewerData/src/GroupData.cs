@@ -2,18 +2,16 @@ using AspNetCore.Identity.ElasticSearch;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Data.Exceptions;
-using Evritor.Reviewer.Data.Extensions;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Domain.Channels;
-using Evritor.Reviewer.Domain.Enums;
-using Evritor.Reviewer.Domain.SecurityModels;
-using Evritor.Reviewer.Domain.SecurityModels.Enums;
 using Microsoft.AspNetCore.Identity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
+using CustomInstrumentRecord = Evritor.Reviewer.Data.ElasticSearch.DataModels.CustomInstrumentRecord;
 
 namespace Evritor.Reviewer.Data
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 namespace Evritor.Reviewer.Data
 {
-    using Brick = NextGen.LicenseManager.Api.Services.Brick;
     public class LicenseManager : ILicense
     {
         /// <summary>
@@ -16,12 +15,12 @@ namespace Evritor.Reviewer.Data
         /// </summary>
         public List<FeatureModel> Features()
         {
-            return Brick.Features;
+            return NextGen.LicenseManager.Api.Services.Brick.Features;
         }
 
-        public async Task<Brick.ReviewerMode> GetMode()
+        public async Task<NextGen.LicenseManager.Api.Services.Brick.ReviewerMode> GetMode()
         {
-            return await Brick.GetMode();
+            return await NextGen.LicenseManager.Api.Services.Brick.GetMode();
         }
     }
 }

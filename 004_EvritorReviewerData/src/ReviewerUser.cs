@@ -14,6 +14,12 @@ namespace Evritor.Reviewer.Data
         public Dictionary<string, object> UserData { get; set; }
 
         ///<summary>
+        /// Gets or sets whether the user sees only the views of their own sites, and none that no
+        /// site holds.
+        ///</summary>
+        public bool UsersCantSeeUnassignedViews { get; set; }
+
+        ///<summary>
         /// Initializes a new instance of the "ReviewerUser" class.
         ///</summary>
         public ReviewerUser()

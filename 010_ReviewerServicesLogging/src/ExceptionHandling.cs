@@ -5,7 +5,7 @@ namespace ReviewerServices.Logging
 {
 	public static class ExceptionHandling
 	{
-        public static string Describe(Exception exception, bool showStackTrace = false)
+        public static string Describe(this Exception exception, bool includeStackTrace = false)
         {
             if (exception == null)
             {
@@ -20,7 +20,7 @@ namespace ReviewerServices.Logging
             {
                 foreach (Exception ex in ((AggregateException)exception).InnerExceptions)
                 {
-                    sb.Append(Describe(ex, showStackTrace)); sb.Append("\n");
+                    sb.Append(Describe(ex, includeStackTrace)); sb.Append("\n");
                 }
             }
             else
@@ -35,7 +35,7 @@ namespace ReviewerServices.Logging
                     sb.Append("; ");
                     sb.Append(exception.InnerException.Message);
                 }
-                if (showStackTrace)
+                if (includeStackTrace)
                 {
                     // The stack trace is appended with no separator after the type or inner
                     // message.

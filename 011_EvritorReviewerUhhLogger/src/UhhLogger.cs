@@ -842,7 +842,7 @@ namespace Evritor.Reviewer.UhhLogger
         {
             if (Directory.Exists(_sDirectory))
             {             
-                String[] sFileArr = Directory.GetFiles (_sDirectory, _sGroupName + "~~????????_" + _sMacAddr + "2300??????.UHH");
+                String[] sFileArr = Directory.GetFiles (_sDirectory, _sGroupName + "~~????????_" + _sMacAddr + "2300??????.UHH", new EnumerationOptions { MatchType = MatchType.Win32, MatchCasing = MatchCasing.CaseInsensitive, AttributesToSkip = 0 });
                 foreach (var s in sFileArr)
                 {                    
                     String sBaseName = s.Remove(s.Length - 4);
@@ -878,6 +878,13 @@ namespace Evritor.Reviewer.UhhLogger
         #region EncryptionHelpers
         private byte[] GetSalt()
         {
+            // Named CNG keys exist on Windows only. Elsewhere there is no key store, so the salt is
+            // made as for a missing key, and .dat files from earlier runs read as unreadable.
+            if (!OperatingSystem.IsWindows())
+            {
+                return RandomNumberGenerator.GetBytes(16);
+            }
+
             KeyValuePair<string, int> con = Utils.GetConst("kujgdik7");
             var s = con.Key;
 
@@ -1074,6 +1081,12 @@ namespace Evritor.Reviewer.UhhLogger
             if (String.IsNullOrWhiteSpace(message))
             {
                 throw new ArgumentNullException($"{nameof(message)} con not be null or empty");
+            }
+
+            if (!OperatingSystem.IsWindows())
+            {
+                Utils.WriteToWindowsEventLog(message);
+                return;
             }
 
             using(EventLog eventLog = new EventLog("Application"))

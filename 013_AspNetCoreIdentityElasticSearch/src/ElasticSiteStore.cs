@@ -19,7 +19,7 @@ namespace AspNetCore.Identity.ElasticSearch
     {
         private readonly ElasticUserStore<TUser, TRole> _userStore;
 
-        public ElasticSiteStore()
+        public ElasticSiteStore() : base(null, (ElasticOptions)null)
         {
         }
 
@@ -114,7 +114,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 var response = NestClient.Search<ElasticUserSite>(s =>
              s.MatchAll()
              .Index(Options.Index).Take(10000)
-            .Type(ElasticOptions.Sites));
+            .Query(q => q.Term(t => t.DocType, ElasticOptions.Sites)));
 
                 if (!response.IsValid)
                 {

@@ -30,6 +30,9 @@ namespace AspNetCore.Identity.ElasticSearch
         where TRole : ElasticRole
     {
         private static Logger _UhhLogger;
+
+        private ElasticIdentityOptionsStore<TUser, TRole> IdentityOptions { get; }
+
         public ElasticUserHistoryStore(IElasticClient nestClient, IOptions<ElasticOptions> options, ElasticIdentityOptionsStore<TUser, TRole> identityOptions) : base(nestClient, options)
         {
             IdentityOptions = identityOptions;
@@ -117,10 +120,9 @@ namespace AspNetCore.Identity.ElasticSearch
             // This overload has no lower date bound. It pages over entries at or before fromDate,
             // newest first.
             var esUserIds = await NestClient.SearchAsync<ElasticUserHistory>(r => r.Index(Options.Index)
-                            .Type(ElasticOptions.UserLogs)
                             .Size(ElasticOptions.DefaultQuerySize)
                             .Sort(s => s.Descending(f => f.Date))
-                            .Query(q => q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(fromDate)))
+                            .Query(q => q.Term(t => t.DocType, ElasticOptions.UserLogs) && q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(fromDate)))
                             .Skip((currentPage - 1) * pageSize)
                             .Take(pageSize)).ConfigureAwait(false);
 
@@ -142,8 +144,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 if (config.LogRetentionInDays > 0)
                 {
                     await NestClient.DeleteByQueryAsync<ElasticUserHistory>(r => r.Index(Options.Index)
-                        .Type(ElasticOptions.UserLogs)
-                        .Query(q => q.DateRange(d => d.Field(f => f.Date).LessThan(DateTime.Now.AddDays(-config.LogRetentionInDays))))).ConfigureAwait(false);
+                        .Query(q => q.Term(t => t.DocType, ElasticOptions.UserLogs) && q.DateRange(d => d.Field(f => f.Date).LessThan(DateTime.Now.AddDays(-config.LogRetentionInDays))))).ConfigureAwait(false);
                 }
                 var ipaddress = string.Empty;
                 if (httpContext != null && httpContext.Connection != null && httpContext.Connection.RemoteIpAddress != null)
@@ -192,12 +193,12 @@ namespace AspNetCore.Identity.ElasticSearch
         {
             return await NestClient.SearchAsync<ElasticUserHistory>(r =>
                      r.Index(Options.Index)
-                    .Type(ElasticOptions.UserLogs)
                     .Size(ElasticOptions.DefaultQuerySize)
                     .Sort(s => s.Descending(f => f.Date))
                     .Query(q =>
                     {
-                        var query = q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(toDate))
+                        var query = q.Term(t => t.DocType, ElasticOptions.UserLogs)
+                                    & q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(toDate))
                                     & q.DateRange(d => d.Field(f => f.Date).GreaterThanOrEquals(fromDate));
 
                         if (user != null)
@@ -243,12 +244,12 @@ namespace AspNetCore.Identity.ElasticSearch
         {
             return await NestClient.SearchAsync<ElasticUserHistory>(r =>
                      r.Index(Options.Index)
-                    .Type(ElasticOptions.UserLogs)
                     .Size(9999)
                     .Sort(s => s.Descending(f => f.Date))
                     .Query(q =>
                     {
-                        var query = q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(toDate))
+                        var query = q.Term(t => t.DocType, ElasticOptions.UserLogs)
+                                    & q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(toDate))
                                     & q.DateRange(d => d.Field(f => f.Date).GreaterThanOrEquals(fromDate));
 
                         if (user != null)

@@ -137,7 +137,7 @@ namespace OpenSSL.Net
                         // AddArgument passes the path as a single argument, so spaces in it need
                         // no quoting.
                         powerShellInstance.AddCommand("certutil").AddArgument("-addstore").AddArgument("Root").AddArgument(certName);
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)
@@ -181,7 +181,7 @@ namespace OpenSSL.Net
                     using (PowerShell powerShellInstance = PowerShell.Create())
                     {
                         powerShellInstance.AddCommand("certutil").AddArgument("-delstore").AddArgument("Root").AddArgument(certName);
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)

@@ -41,6 +41,15 @@ namespace OpenSSL.Net
             return sb.ToString();
         }
 
+        /// <summary>
+        /// The openssl.cnf shipped beside openssl in binPath on Windows; elsewhere the system's
+        /// openssl (binPath /usr/bin) reads its own configuration file.
+        /// </summary>
+        private static string OpenSslConf(string binPath)
+        {
+            return OperatingSystem.IsWindows() ? binPath + "\\openssl.cnf" : "/usr/lib/ssl/openssl.cnf";
+        }
+
         public bool GenerateRootKey()
         {
             Log.Logger.Information("Generate root key " + _CSRRequest.RootName.Sanitize() + ".key");
@@ -49,8 +58,9 @@ namespace OpenSSL.Net
                 Directory.CreateDirectory(_CSRRequest.CertPath);
             }
 
-            // Relative path, valid only after the script's cd into AppPath.
-            string binPath = @".\openSsl";
+            // On Windows a relative path, valid only after the script's cd into AppPath; elsewhere
+            // the system's openssl.
+            string binPath = OperatingSystem.IsWindows() ? @".\openSsl" : "/usr/bin";
             try
             {
                 using (Runspace runspace = RunspaceFactory.CreateRunspace(InitialSessionState.CreateDefault()))
@@ -62,11 +72,11 @@ namespace OpenSSL.Net
                         // the commands added after it, so the cd and OPENSSL_CONF settings must
                         // come first.
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
-                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + binPath + "\\openssl.cnf\"").Invoke();
+                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         // The key is DES3-encrypted with the sanitized password, and every later
                         // step must pass the same value with -passin to read it.
                         powerShellInstance.AddScript(binPath + $"\\openssl genrsa -des3 -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.key\" -passout \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\" 2048");
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)
@@ -109,7 +119,7 @@ namespace OpenSSL.Net
                 return false;
             }
 
-            string binPath = @".\openSsl";
+            string binPath = OperatingSystem.IsWindows() ? @".\openSsl" : "/usr/bin";
             try
             {
                 InitialSessionState iss = InitialSessionState.CreateDefault();
@@ -123,7 +133,7 @@ namespace OpenSSL.Net
                         string days = _CSRRequest.Days.HasValue ? _CSRRequest.Days.ToString() : "1825";
 
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
-                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + binPath + "\\openssl.cnf\"").Invoke();
+                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         StringBuilder command = new StringBuilder();
                         command.Append(binPath + "\\openssl");
                         command.Append(" req -new -nodes -x509");
@@ -140,7 +150,7 @@ namespace OpenSSL.Net
                         command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.pem\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
                         powerShellInstance.AddScript(command.ToString());
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)
@@ -209,7 +219,7 @@ namespace OpenSSL.Net
                 Directory.CreateDirectory(_CSRRequest.CertPath);
             }
 
-            string binPath = @".\openSsl";
+            string binPath = OperatingSystem.IsWindows() ? @".\openSsl" : "/usr/bin";
             try
             {
                 InitialSessionState iss = InitialSessionState.CreateDefault();
@@ -220,9 +230,9 @@ namespace OpenSSL.Net
                     using (PowerShell powerShellInstance = PowerShell.Create())
                     {
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
-                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + binPath + "\\openssl.cnf\"").Invoke();
+                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         powerShellInstance.AddScript(binPath + $"\\openssl genrsa -des3 -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.key\" -passout \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\" 2048");
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)
@@ -253,7 +263,7 @@ namespace OpenSSL.Net
                     using (PowerShell powerShellInstance = PowerShell.Create())
                     {
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
-                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + binPath + "\\openssl.cnf\"").Invoke();
+                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         StringBuilder command = new StringBuilder();
                         command.Append(binPath + "\\openssl");
                         command.Append(" req -new ");
@@ -262,7 +272,7 @@ namespace OpenSSL.Net
                         command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.csr\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
                         powerShellInstance.AddScript(command.ToString());
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)
@@ -315,7 +325,7 @@ namespace OpenSSL.Net
                     using (PowerShell powerShellInstance = PowerShell.Create())
                     {
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
-                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + binPath + "\\openssl.cnf\"").Invoke();
+                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         string days = _CSRRequest.Days.HasValue ? _CSRRequest.Days.ToString() : "1825";
                         StringBuilder command = new StringBuilder();
                         command.Append(binPath + "\\openssl");
@@ -328,10 +338,10 @@ namespace OpenSSL.Net
                         command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.crt\"");
                         command.Append($" -days {days}");
                         command.Append(" -sha256");
-                        command.Append($" -extfile \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.ext\"");
+                        command.Append($" -extfile \"{EscapeScriptString(extFilePath)}\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
                         powerShellInstance.AddScript(command.ToString());
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)
@@ -358,7 +368,7 @@ namespace OpenSSL.Net
                     using (PowerShell powerShellInstance = PowerShell.Create())
                     {
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
-                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + binPath + "\\openssl.cnf\"").Invoke();
+                        powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         StringBuilder command = new StringBuilder();
                         command.Append(binPath + "\\openssl");
                         command.Append(" pkcs12");
@@ -380,7 +390,7 @@ namespace OpenSSL.Net
                         // An empty export password, so the PFX can be imported without one.
                         command.Append(" -passout pass:");
                         powerShellInstance.AddScript(command.ToString());
-                        PSDataCollection<PSObject> results = powerShellInstance.Invoke();
+                        var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
                         foreach (PSObject result in results)

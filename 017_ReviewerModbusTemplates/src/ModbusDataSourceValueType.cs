@@ -24,5 +24,43 @@ namespace Reviewer.Modbus.Templates
         String = 120,
         String16Bit = 121,
         Boolean = 130,
+        ReadInputRegisters = 140,
+        ReadHoldingRegisters = 150,
+        HoldingRegistersAs32BitInteger = 160,
+        HoldingRegistry_UInt16Swap = 170,
+        ReadDiscreteInputs = 180,
+        SIngleFloat = 190,
+        Time = 200,
+        PTBTime = 210,
+        IRIGTime = 220,
+        NTPTime = 230,
+        ANALOGUECURRENTLOOPLIST = 240,
+        ANALOGUECURRENTLOOPLISTDBASE = 250,
+        ANALOGUECURRENTLOOPLISTSEXT = 260,
+        ANALOGUECURRENTLOOPLISTSINTERVAL = 270,
+        ANALOGUECURRENTLOOPLISTPERCENT = 280,
+        DIGITALENTITYDIGITALINPUTS = 290,
+        ENTITYDIGITALINPUTSNOTTIMED = 300,
+
+        /// <summary>
+        /// Other names the Modbus client, the device templates and the OPC UA configuration use
+        /// for the types above; each carries the value of the type it names.
+        /// </summary>
+        Int16 = IntUnsigned16,
+        SignedInt16 = IntSigned16,
+        Int32 = IntUnsigned32,
+        SignedInt32 = IntSigned32,
+        Long = IntSigned32,
+        ULong = IntUnsigned32,
+        Float = Float16,
+        Real4 = Float32,
+        Real8 = Float64,
+        DateTimeInt64 = DateTime_TickFrom19700101,
+        DateTimeDDMMYY = Date_StringDDMMYY_WithSlash,
+        DateTimeMMDDYY = Date_StringMMDDYY_WithSlash,
+        DateTimeYYMMDD = Date_StringYYMMDD_WithSlash,
+        StringHex = String16Bit,
+        InputRegister = ReadInputRegisters,
+        HoldingRegister = ReadHoldingRegisters,
     }
 }

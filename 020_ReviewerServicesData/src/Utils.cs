@@ -1,4 +1,5 @@
 using System;
+using ReviewerMode = NextGen.LicenseManager.Api.Services.Brick.ReviewerMode;
 
 namespace ReviewerServices.Data
 {

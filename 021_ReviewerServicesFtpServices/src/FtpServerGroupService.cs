@@ -160,7 +160,7 @@ namespace ReviewerServices.FtpServices
                     {
                         // Files are listed per instrument, so two instruments sharing a directory
                         // list it twice and may add duplicate entries to the result.
-                        var files = await ftpServerService.GetFileListAsync(client, ftpServer, instrument.Directory).ConfigureAwait(false);
+                        var files = await ftpServerService.GetFileListAsync(client, ftpServer, instrument.Directory, null, string.Empty, false).ConfigureAwait(false);
 
                         var instrumentList = await ftpServerService.GetInstrumentListFromFilesOnServerAsync(
                             false, client,
@@ -173,7 +173,7 @@ namespace ReviewerServices.FtpServices
                 }
                 else
                 {
-                    var files = await ftpServerService.GetFileListAsync(client, ftpServer, ftpServer.RootDirectory).ConfigureAwait(false);
+                    var files = await ftpServerService.GetFileListAsync(client, ftpServer, ftpServer.RootDirectory, null, string.Empty, false).ConfigureAwait(false);
 
                     var instrumentList = await ftpServerService.GetInstrumentListFromFilesOnServerAsync(
                         false, client,

@@ -8,5 +8,5 @@ public interface INetworkUtilities
     /// <summary>
     /// Takes a server record and a collecting flag instead of address, port and timeout.
     /// </summary>
-    bool InstrumentIsNotThere(FtpServer server, bool collecting);
+    bool InstrumentIsNotThere(FtpServer server, bool collecting = false);
 }

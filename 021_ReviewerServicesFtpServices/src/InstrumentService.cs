@@ -123,6 +123,19 @@ namespace ReviewerServices.FtpServices
                 .ConfigureAwait(false);
         }
 
+        /// <summary>
+        /// Keys of the soft-deleted rows of this instrument id whose group holds a server at
+        /// netAddress; empty when there are none.
+        /// </summary>
+        public async Task<List<int>> GetDeletedAsync(int instrumentId, string netAddress)
+        {
+            return await context.Instrument
+                .Where(x => x.Deleted && x.InstrumentId == instrumentId && x.FtpServerGroup.FtpServers.Any(y => y.NetAddress == netAddress))
+                .Select(x => x.Id)
+                .ToListAsync()
+                .ConfigureAwait(false);
+        }
+
         public async Task<InstrumentInfo> GetInstrumentInfo(BinaryReader uhhDataStream, string uhhFileName, bool fromNewInstrument = false)
         {
             if (uhhDataStream == null)

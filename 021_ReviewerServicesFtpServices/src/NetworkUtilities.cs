@@ -9,7 +9,7 @@ namespace ReviewerServices.FtpServices
     public class NetworkUtilities : INetworkUtilities
     {
 
-        public bool InstrumentIsNotThere(FtpServer server, bool collecting)
+        public bool InstrumentIsNotThere(FtpServer server, bool collecting = false)
         {
             if (server == null)
             {

@@ -2218,11 +2218,11 @@ namespace NormeTra.UaClient
 
         #region Helper Methods
 
-        private EndpointConfiguration GetEndpointConfiguration(RequestSettings settings)
+        private UaBase.EndpointConfiguration GetEndpointConfiguration(RequestSettings settings)
         {
             // The application's default configuration is copied and the operation timeout is
             // replaced by SecureChannelTimeout; the request settings argument is not used.
-            return new EndpointConfiguration(Application.DefaultEndpointConfiguration)
+            return new UaBase.EndpointConfiguration(Application.DefaultEndpointConfiguration)
             {
                 OperationTimeout = SecureChannelTimeout,
             };

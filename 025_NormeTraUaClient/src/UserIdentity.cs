@@ -39,7 +39,7 @@ namespace NormeTra.UaClient
 		/// Get/Set the provider for a KerberosIdentity. This object creates the KerberosToken.
 		/// </summary>
 		/// <value>The kerberos provider.</value>
-		public KerberosSecurityTokenProvider KerberosProvider { get; set; }
+		public SecurityTokenProvider KerberosProvider { get; set; }
 		
 		/// <summary>
 		/// Get/Set the type of xml token used with an XmlIdentity.

@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A type that represents a collection of statistics for an AlarmCondition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.AlarmMetricsType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.AlarmMetricsType, NamespaceUri = Namespaces.OpcUa)]
     public class AlarmMetricsModel : BaseObjectModel, IMethodDispatcher
     {
         /// <summary>

@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An Alias Name object.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.AliasNameType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.AliasNameType, NamespaceUri = Namespaces.OpcUa)]
     public class AliasNameModel : BaseObjectModel
     {
         #region Constructors

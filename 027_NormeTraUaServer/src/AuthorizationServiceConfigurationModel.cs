@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Configuration object for the Authorization Service.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.AuthorizationServiceConfigurationType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.AuthorizationServiceConfigurationType, NamespaceUri = Namespaces.OpcUa)]
     public class AuthorizationServiceConfigurationModel : BaseObjectModel
     {
         private string m_IssuerEndpointUrl;

@@ -1,5 +1,6 @@
 using System;
 using NormeTra.UaBase;
+using Range = NormeTra.UaBase.Range;
 
 namespace NormeTra.UaServer
 {

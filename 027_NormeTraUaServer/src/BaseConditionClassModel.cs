@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// The abstract base type for ConditionClasses.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.BaseConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.BaseConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class BaseConditionClassModel : BaseObjectModel
     {
         #region Constructors

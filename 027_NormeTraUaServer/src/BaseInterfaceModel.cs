@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// The base interface type from which other interfaces shall be inherited.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.BaseInterfaceType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.BaseInterfaceType, NamespaceUri = Namespaces.OpcUa)]
     public class BaseInterfaceModel : BaseObjectModel
     {
         #region Constructors

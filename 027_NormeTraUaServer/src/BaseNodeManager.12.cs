@@ -14,7 +14,6 @@ using System.Xml.Serialization;
 
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
-using NormeTra.UaSchema.UAProxy;
 
 using Trace = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerModuleInfo>;
 using TraceInternal = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerInternalModuleInfo>;
@@ -311,7 +310,7 @@ namespace NormeTra.UaServer
             var notifierId = default(NodeId);
 
             // named notifiers
-            if (uaNode is ObjectNode objectNotifier && ((objectNotifier.EventNotifier & (byte)EventNotifier.SubscribeToEvents) != 0))
+            if (uaNode is ObjectNode objectNotifier && ((objectNotifier.EventNotifier & (byte)EventNotifiers.SubscribeToEvents) != 0))
             {
                 notifierId = nodeId;
             }
@@ -331,7 +330,7 @@ namespace NormeTra.UaServer
                 {
                     if (uaNode is ObjectNode objectNode)
                     {
-                        objectNode.EventNotifier |= (byte)EventNotifier.SubscribeToEvents;
+                        objectNode.EventNotifier |= (byte)EventNotifiers.SubscribeToEvents;
                     }
                 }
             }

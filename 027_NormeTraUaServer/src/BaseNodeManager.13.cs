@@ -94,7 +94,7 @@ namespace NormeTra.UaServer
             if (!NodeId.IsNull(settings.ParentNodeId))
             {
                 if (StatusCode.IsBad(
-                    m_server.RootNodeManager.GetBrowseHandle(context, (BrowseHandle)null, settings.ParentNodeId, out handle)))
+                    m_server.RootNodeManager.GetBrowseHandle(context, (ViewHandle)null, settings.ParentNodeId, out handle)))
                 {
                     return StatusCodes.BadParentNodeIdInvalid;
                 }

@@ -802,7 +802,7 @@ namespace NormeTra.UaServer
             // IsForward are limited by the mask.
             description.TypeDefinition = (ExpandedNodeId)metadata.TypeDefinitionId;
 
-            if ((settings.ResultMask & (uint)BrowseResultMask.ReferenceType) != 0)
+            if ((settings.ResultMask & (uint)BrowseResultMask.ReferenceTypeId) != 0)
             {
                 description.ReferenceTypeId = reference.ReferenceTypeId;
             }
@@ -968,7 +968,7 @@ namespace NormeTra.UaServer
 
                 result.NodeId = references[ii].TargetId;
 
-                if ((continuationPoint.Settings.ResultMask & (uint)BrowseResultMask.ReferenceType) != 0)
+                if ((continuationPoint.Settings.ResultMask & (uint)BrowseResultMask.ReferenceTypeId) != 0)
                 {
                     result.ReferenceTypeId = references[ii].ReferenceTypeId;
                 }

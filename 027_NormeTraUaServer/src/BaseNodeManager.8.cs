@@ -626,7 +626,7 @@ namespace NormeTra.UaServer
                     {
                         // The node-level CurrentRead bit is tested first, so a node that cannot be
                         // read yields BadNotReadable even for a user who has Read permission.
-                        if ((subject.AccessLevel & AccessLevelTypes.CurrentRead) == 0)
+                        if ((subject.AccessLevel & AccessLevels.CurrentRead) == 0)
                         {
                             return new DataValue(StatusCodes.BadNotReadable);
                         }

@@ -821,7 +821,7 @@ namespace NormeTra.UaServer
                 ? nodeHandle.BrowseHandle.UserData as Node
                 : nodeHandle.UserData as Node;
 
-            return HasAccess(context, node, accessMasks);
+            return HasAccess(context, node, (PermissionTypeDataType)accessMasks);
         }
 
         /// <summary>
@@ -838,7 +838,7 @@ namespace NormeTra.UaServer
             Node node = nodeHandle.UserData as Node;
 
             // check node level access based on mask.
-            return HasAccess(context, node, accessMasks);
+            return HasAccess(context, node, (PermissionTypeDataType)accessMasks);
         }
 
 
@@ -856,7 +856,7 @@ namespace NormeTra.UaServer
             Node node = nodeHandle.UserData as Node;
 
             // check node level access based on mask.
-            return HasAccess(context, node, accessMasks);
+            return HasAccess(context, node, (PermissionTypeDataType)accessMasks);
         }
 
         /// <summary>
@@ -1077,7 +1077,7 @@ namespace NormeTra.UaServer
         /// </summary>
         /// <param name="context">The context.</param>
         /// <param name="nodes">The nodes.</param>
-        private void AddReverseReferences(RequestContext context, List<Node> nodes)
+        private void AddReverseReferences(RequestContext context, IList<Node> nodes)
         {
             foreach (Node node in nodes)
             {

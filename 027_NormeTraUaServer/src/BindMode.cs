@@ -19,7 +19,12 @@ namespace NormeTra.UaServer
         /// <summary>
         /// A two-directional binding. A value from the model will override the local node / remote uri values. A changed value at the local node or from remote uri reads will be written back to the model.
         /// </summary>
-        TwoWay
+        TwoWay,
+
+        /// <summary>
+        /// A one-directional binding. Values written to the node are passed to the model; the model does not write the node.
+        /// </summary>
+        FromNodeToModel
     }
     #endregion
 

@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A choice state in a state machine.
     /// </summary>
-    [UaTypeDefinition(15109, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 15109, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class ChoiceStateModel : StateModel
     {
         #region Constructors

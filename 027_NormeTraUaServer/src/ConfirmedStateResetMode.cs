@@ -19,7 +19,12 @@ namespace NormeTra.UaServer
         /// <summary>
         /// The confirmed state for an alarm is never confirmed automatically.
         /// </summary>
-        None
+        None,
+
+        /// <summary>
+        /// The confirmed state is reset when the condition becomes unacknowledged again.
+        /// </summary>
+        OnUnacknowledged
     }
     #endregion
 

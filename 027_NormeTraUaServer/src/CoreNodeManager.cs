@@ -5,6 +5,9 @@ using System.Xml;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
 using NormeTra.UaServer.Model;
+using ObjectIds = NormeTra.UaBase.ObjectIds;
+using MethodIds = NormeTra.UaBase.MethodIds;
+using DataTypeIds = NormeTra.UaBase.DataTypeIds;
 
 namespace NormeTra.UaServer
 {

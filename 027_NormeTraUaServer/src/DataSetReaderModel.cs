@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeTra.UaBase;
+using KeyValuePair = NormeTra.UaBase.KeyValuePair;
 
 namespace NormeTra.UaServer
 {

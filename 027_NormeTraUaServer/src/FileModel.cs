@@ -495,7 +495,7 @@ namespace NormeTra.UaServer
 
             if (this.RolePermissions != null)
             {
-                return this.RolePermissions.HasAccess(context.RoleIds, accessMasks);
+                return this.RolePermissions.HasAccess(context.RoleIds, (PermissionTypeDataType)accessMasks);
             }
 
             if (this.NodeAccessInfo != null)

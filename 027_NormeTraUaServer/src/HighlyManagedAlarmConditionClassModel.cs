@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// HighlyManagedAlarmConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.HighlyManagedAlarmConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.HighlyManagedAlarmConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class HighlyManagedAlarmConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

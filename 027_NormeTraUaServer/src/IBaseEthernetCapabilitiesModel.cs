@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface to describe the capabilities of an Ethernet interface.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IBaseEthernetCapabilitiesType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IBaseEthernetCapabilitiesType, NamespaceUri = Namespaces.OpcUa)]
     public class IBaseEthernetCapabilitiesModel : BaseInterfaceModel
     {
         /// <summary>

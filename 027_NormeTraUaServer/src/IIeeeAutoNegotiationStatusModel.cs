@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface to describe the status of the IEEE 802.3 auto-negotiation function of an Ethernet interface.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeAutoNegotiationStatusType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeAutoNegotiationStatusType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeAutoNegotiationStatusModel : BaseInterfaceModel
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface that exposes the basic configuration options of an 802.3 physical port (such as 10 BaseT, 100 BaseTX or 1000 BaseT, etc.).
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeBaseEthernetPortType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeBaseEthernetPortType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeBaseEthernetPortModel : BaseInterfaceModel
     {
         private Duplex m_Duplex;

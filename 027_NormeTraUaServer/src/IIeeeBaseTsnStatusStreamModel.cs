@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface that exposes the status of a TSN stream that was configured for a Talker or Listener.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeBaseTsnStatusStreamType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeBaseTsnStatusStreamType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeBaseTsnStatusStreamModel : BaseInterfaceModel
     {
         private TsnFailureCode m_FailureCode;

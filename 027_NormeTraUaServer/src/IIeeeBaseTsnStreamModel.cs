@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface that exposes the configuration of a TSN stream.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeBaseTsnStreamType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeBaseTsnStreamType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeBaseTsnStreamModel : BaseInterfaceModel
     {
         /// <summary>

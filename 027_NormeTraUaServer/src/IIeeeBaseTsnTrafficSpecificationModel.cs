@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface that exposes IEEE 802.1Qcc configuration for traffic specification.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeBaseTsnTrafficSpecificationType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeBaseTsnTrafficSpecificationType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeBaseTsnTrafficSpecificationModel : BaseInterfaceModel
     {
         /// <summary>

@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface to expose the status and the properties exclusive to TSN interface adaptors configured for the reception of TSN streams.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeTsnInterfaceConfigurationListenerType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeTsnInterfaceConfigurationListenerType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeTsnInterfaceConfigurationListenerModel : IIeeeTsnInterfaceConfigurationModel
     {
         /// <summary>

@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// An interface to expose the status and the properties common to all TSN interface adaptors.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.IIeeeTsnInterfaceConfigurationType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.IIeeeTsnInterfaceConfigurationType, NamespaceUri = Namespaces.OpcUa)]
     public class IIeeeTsnInterfaceConfigurationModel : BaseInterfaceModel
     {
         private string m_InterfaceName;

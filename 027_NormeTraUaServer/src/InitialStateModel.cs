@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// The initial state in a state machine.
     /// </summary>
-    [UaTypeDefinition(2309, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 2309, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class InitialStateModel : StateModel
     {
         #region Constructors

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// MaintenanceConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.MaintenanceConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.MaintenanceConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class MaintenanceConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

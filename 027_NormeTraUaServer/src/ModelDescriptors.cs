@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Collections.Specialized;
 using System.Runtime.ExceptionServices;
 using NormeTra.UaBase;
+using TypeInfo = NormeTra.UaBase.TypeInfo;
 
 #pragma warning disable 1591
 
@@ -209,7 +210,7 @@ namespace NormeTra.UaServer
             {
                 // A scalar-ranked ExtensionObject variant may still hold an array, so both forms
                 // are unwrapped to their Body.
-                if (variant.TypeInfo.ValueRank == ValueRank.Scalar)
+                if (variant.TypeInfo.ValueRank == ValueRanks.Scalar)
                 {
                     if (newValue is ExtensionObject extensionObject)
                     {

@@ -108,15 +108,6 @@ namespace NormeTra.UaServer
     }
     #endregion
 
-    #region IObjectModelDescriptor Interface
-    /// <summary>
-    /// The interface for object model descriptors.
-    /// </summary>
-    internal interface IObjectModelDescriptor : IModelDescriptor
-    {
-    }
-    #endregion
-
     #region IMethodsModelDescriptor Interface
     /// <summary>
     /// The interface for method model descriptors.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using NormeTra.UaBase;
+using Range = NormeTra.UaBase.Range;
 using NormeTra.UaServer;
 using System.Globalization;
 

@@ -47,7 +47,17 @@ namespace NormeTra.UaServer
         /// <summary>
         /// An event monitored item.
         /// </summary>
-        Event
+        Event,
+
+        /// <summary>
+        /// A data monitored item (the name the subscription code uses).
+        /// </summary>
+        DataVariable = Data,
+
+        /// <summary>
+        /// A data monitored item that reports data changes (same as Data).
+        /// </summary>
+        ReportDataChanges = Data
     }
 
     #endregion
@@ -88,6 +98,21 @@ namespace NormeTra.UaServer
         /// For vendor defined handles.
         /// </summary>
         public const uint VendorDefined = 100;
+
+        /// <summary>
+        /// A node kept in memory by the node manager (same as Internal).
+        /// </summary>
+        public const uint InMemoryNode = Internal;
+
+        /// <summary>
+        /// A node linked to a model and read through its mapper (same as InternalPolled).
+        /// </summary>
+        public const uint MappedNode = InternalPolled;
+
+        /// <summary>
+        /// An in-memory node whose changes are pushed to the monitored items (same as InternalPush).
+        /// </summary>
+        public const uint PushNode = InternalPush;
     }
     #endregion
 

@@ -8,7 +8,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A type that represents deviation alarms where the exclusivity of the Limit States is not required.
     /// </summary>
-    [UaTypeDefinition(NodeId = (uint)Objects.NonExclusiveDeviationAlarmType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = ObjectTypes.NonExclusiveDeviationAlarmType, NamespaceUri = Namespaces.OpcUa)]
     public class NonExclusiveDeviationAlarmModel : NonExclusiveLimitAlarmModel
     {
         #region Public Methods

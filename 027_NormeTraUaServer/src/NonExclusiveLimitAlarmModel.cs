@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A type that represents limit alarms where the exclusivity of the Limit States is not required.
     /// </summary>
-    [UaTypeDefinition(NodeId = (uint)Objects.NonExclusiveLimitAlarmType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = ObjectTypes.NonExclusiveLimitAlarmType, NamespaceUri = Namespaces.OpcUa)]
     public class NonExclusiveLimitAlarmModel : LimitAlarmModel
     {
         #region Overridden Methods

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml.Serialization;
 
 using NormeTra.UaBase;
+using KeyValuePair = NormeTra.UaBase.KeyValuePair;
 
 #nullable disable
 namespace NormeTra.UaServer

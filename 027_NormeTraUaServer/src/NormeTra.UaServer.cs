@@ -426,48 +426,48 @@ namespace NormeTra.UaServer
                 switch (detailsTypeId.Value)
                 {
                     case DataTypes.UpdateDataDetails:
-                    case ObjectIds.UpdateDataDetails_Encoding_DefaultXml:
-                    case ObjectIds.UpdateDataDetails_Encoding_DefaultBinary:
+                    case Objects.UpdateDataDetails_Encoding_DefaultXml:
+                    case Objects.UpdateDataDetails_Encoding_DefaultBinary:
                     {
                         transactionType = TransactionType.HistoryUpdateData;
                         break;
                     }
 
                     case DataTypes.UpdateEventDetails:
-                    case ObjectIds.UpdateEventDetails_Encoding_DefaultXml:
-                    case ObjectIds.UpdateEventDetails_Encoding_DefaultBinary:
+                    case Objects.UpdateEventDetails_Encoding_DefaultXml:
+                    case Objects.UpdateEventDetails_Encoding_DefaultBinary:
                     {
                         transactionType = TransactionType.HistoryUpdateEvents;
                         break;
                     }
 
                     case DataTypes.DeleteRawModifiedDetails:
-                    case ObjectIds.DeleteRawModifiedDetails_Encoding_DefaultXml:
-                    case ObjectIds.DeleteRawModifiedDetails_Encoding_DefaultBinary:
+                    case Objects.DeleteRawModifiedDetails_Encoding_DefaultXml:
+                    case Objects.DeleteRawModifiedDetails_Encoding_DefaultBinary:
                     {
                         transactionType = TransactionType.HistoryDeleteRaw;
                         break;
                     }
 
                     case DataTypes.DeleteAtTimeDetails:
-                    case ObjectIds.DeleteAtTimeDetails_Encoding_DefaultXml:
-                    case ObjectIds.DeleteAtTimeDetails_Encoding_DefaultBinary:
+                    case Objects.DeleteAtTimeDetails_Encoding_DefaultXml:
+                    case Objects.DeleteAtTimeDetails_Encoding_DefaultBinary:
                     {
                         transactionType = TransactionType.HistoryDeleteAtTime;
                         break;
                     }
 
                     case DataTypes.UpdateStructureDataDetails:
-                    case ObjectIds.UpdateStructureDataDetails_Encoding_DefaultXml:
-                    case ObjectIds.UpdateStructureDataDetails_Encoding_DefaultBinary:
+                    case Objects.UpdateStructureDataDetails_Encoding_DefaultXml:
+                    case Objects.UpdateStructureDataDetails_Encoding_DefaultBinary:
                     {
                         transactionType = TransactionType.HistoryUpdateStructured;
                         break;
                     }
 
                     case DataTypes.DeleteEventDetails:
-                    case ObjectIds.DeleteEventDetails_Encoding_DefaultXml:
-                    case ObjectIds.DeleteEventDetails_Encoding_DefaultBinary:
+                    case Objects.DeleteEventDetails_Encoding_DefaultXml:
+                    case Objects.DeleteEventDetails_Encoding_DefaultBinary:
                     {
                         transactionType = TransactionType.HistoryDeleteEvents;
                         break;

@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
-using NormeTra.UaSchema.Base;
 
 #endregion
 
@@ -223,6 +222,11 @@ namespace NormeTra.UaServer
     [Flags]
     public enum NodeMetadataMask
     {
+        /// <summary>
+        /// No attribute.
+        /// </summary>
+        None = 0,
+
         /// <summary>
         /// The node's NodeClass attribute.
         /// </summary>

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// ProcessConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.ProcessConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.ProcessConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class ProcessConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

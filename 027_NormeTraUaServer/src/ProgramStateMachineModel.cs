@@ -13,7 +13,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A predefined state machine in an OPC UA server.
     /// </summary>
-    [UaTypeDefinition(2391, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 2391, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class ProgramStateMachineModel : FiniteStateMachineModel
     {
         #region Enums

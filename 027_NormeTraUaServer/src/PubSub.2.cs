@@ -4,7 +4,6 @@ using System;
 using NormeTra.UaBase;
 using System.Collections.Generic;
 using NormeTra.UaSchema;
-using NormeTra.UaServer.Subscriptions;
 
 #endregion
 

@@ -7,6 +7,7 @@ namespace NormeTra.UaServer
     using System.Security.Cryptography.X509Certificates;
 
     using NormeTra.UaBase;
+    using KeyValuePair = NormeTra.UaBase.KeyValuePair;
 
     #endregion // Using Directives
 

@@ -6,6 +6,7 @@ namespace NormeTra.UaServer
     using System.Collections.Generic;
 
     using NormeTra.UaBase;
+    using KeyValuePair = NormeTra.UaBase.KeyValuePair;
 
     #endregion //Using Directives
 

@@ -8,6 +8,7 @@ namespace NormeTra.UaServer
     using System.Linq;
 
     using NormeTra.UaBase;
+    using KeyValuePair = NormeTra.UaBase.KeyValuePair;
 
     #endregion // Using Directives
 

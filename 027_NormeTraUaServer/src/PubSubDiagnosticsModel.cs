@@ -6,12 +6,14 @@ namespace NormeTra.UaServer
 	using System.Linq;
 	
 	using NormeTra.UaBase;
+	using UaNamespaces = NormeTra.UaBase.Namespaces;
+	using UaTypes = NormeTra.UaBase.ObjectTypes;
 	
 	/// <summary>
 	/// Diagnostics for a reader group: adds received message and error counters and reader counts
 	/// to the common diagnostics.
 	/// </summary>
-	[UaTypeDefinition(UaNamespaces.OpcUa, UaTypes.PubSubDiagnosticsReaderGroupType)]
+	[UaTypeDefinition(NodeId = UaTypes.PubSubDiagnosticsReaderGroupType, NamespaceUri = UaNamespaces.OpcUa)]
 	public class PubSubDiagnosticsReaderGroupModel : PubSubDiagnosticsModel
 	{
 		/// <summary>
@@ -132,7 +134,7 @@ namespace NormeTra.UaServer
 	/// Common diagnostics for publish/subscribe objects: state counters, totals and the Reset
 	/// method dispatch.
 	/// </summary>
-	[UaTypeDefinition(UaNamespaces.OpcUa, UaTypes.PubSubDiagnosticsType)]
+	[UaTypeDefinition(NodeId = UaTypes.PubSubDiagnosticsType, NamespaceUri = UaNamespaces.OpcUa)]
 	public class PubSubDiagnosticsModel : BaseObjectModel, IPubSubDiagnosticsMethods, IMethodDispatcher
 	{
 		private DiagnosticsLevel m_DiagnosticsLevel;
@@ -366,7 +368,7 @@ namespace NormeTra.UaServer
 	/// Diagnostics for a data set reader, with failed message and decryption counters and optional
 	/// live values.
 	/// </summary>
-	[UaTypeDefinition(UaNamespaces.OpcUa, UaTypes.PubSubDiagnosticsDataSetReaderType)]
+	[UaTypeDefinition(NodeId = UaTypes.PubSubDiagnosticsDataSetReaderType, NamespaceUri = UaNamespaces.OpcUa)]
 	public class PubSubDiagnosticsDataSetReaderModel : PubSubDiagnosticsModel
 	{
 		/// <summary>
@@ -486,7 +488,7 @@ namespace NormeTra.UaServer
 	/// <summary>
 	/// Diagnostics for a data set writer, with a failed message counter and optional live values.
 	/// </summary>
-	[UaTypeDefinition(UaNamespaces.OpcUa, UaTypes.PubSubDiagnosticsDataSetWriterType)]
+	[UaTypeDefinition(NodeId = UaTypes.PubSubDiagnosticsDataSetWriterType, NamespaceUri = UaNamespaces.OpcUa)]
 	public class PubSubDiagnosticsDataSetWriterModel : PubSubDiagnosticsModel
 	{
 		/// <summary>

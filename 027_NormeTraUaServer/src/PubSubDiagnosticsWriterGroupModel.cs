@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using NormeTra.UaBase;
+using KeyValuePair = NormeTra.UaBase.KeyValuePair;
 using System.Collections.Concurrent;
 
 #endregion
@@ -12,7 +13,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Diagnostics model class for PubSub WriterGroups.
     /// </summary>
-    [UaTypeDefinition(nodeId: 19834, namespaceUri: Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 19834, NamespaceUri = Namespaces.OpcUa)]
     public class PubSubDiagnosticsWriterGroupModel : PubSubDiagnosticsModel
     {
         /// <summary>
@@ -84,7 +85,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// The values of the diagnostic counters for the WriterGroup.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public new Counters_BaseObjectModel Counters
         {
             get
@@ -103,7 +104,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// The class containing properties and references related to the WriterGroup diagnostics object.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public new LiveValues_BaseObjectModel LiveValues
         {
             get
@@ -253,7 +254,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Part 14 - 9.2 PubSubGroupType
     /// </summary>
-    [UaTypeDefinition(nodeId: 14232, namespaceUri: Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 14232, NamespaceUri = Namespaces.OpcUa)]
     public class PubSubGroupModel : BaseObjectModel
     {
         /// <summary>
@@ -336,7 +337,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Equals the NodeId attribute.
         /// </summary>
-        [UaInstanceDeclaration(attributeId: Attributes.NodeId, isAttribute: true)]
+        [UaInstanceDeclaration(AttributeId = Attributes.NodeId, IsAttribute = true)]
         public NodeId NodeId { get; set; }
 
         /// <summary>
@@ -391,7 +392,7 @@ namespace NormeTra.UaServer
         /// without incrementing the configuration version, these properties may not be available from the PubSub
         /// Configuration. For those situations, this variable may also be used as a source for those properties.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public KeyValuePair[] GroupProperties
         {
             get
@@ -406,7 +407,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Contains the property MaxNetworkMessageSize.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public uint MaxNetworkMessageSize
         {
             get
@@ -421,7 +422,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// IffSecurityMode != NONE, then SecurityGroupId shall contain a string id of the SecurityGroup. Otherwise it shall be Null or empty.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public string SecurityGroupId
         {
             get
@@ -436,7 +437,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Iff SecurityMode != NONE, the SecurityKeyServices array shall specify at least one Endpoint of a Security Key Server from which the Subscriber can get keys for the SecurityGroup. Otherwise it may contain Endpoints where keys for this and other SecurityGroups can be acquired.Technically, this specifies Endpoints which implement a SecurityGroups folder containing configuration of each of those Security groups.This configuration is available from Objects implementing the SecurityGroupFolderType.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public EndpointDescription[] SecurityKeyServices
         {
             get
@@ -451,7 +452,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Contains the property SecurityMode.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public MessageSecurityMode SecurityMode
         {
             get
@@ -466,7 +467,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Contains the object Status.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public PubSubStatusModel Status { get; set; }
         private IPubSubConnection m_connection;
         private KeyValuePair[] m_GroupProperties;

@@ -40,7 +40,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Model class allowing clients to determine the status of an associated PubSub element.
     /// </summary>
-    [UaTypeDefinition(nodeId: 14643, namespaceUri: Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 14643, NamespaceUri = Namespaces.OpcUa)]
     public class PubSubStatusModel : BaseObjectModel, IPubSubStatusMethods, IDisposable, IMethodDispatcher
     {
         private readonly CancellationTokenSource m_cts;
@@ -525,7 +525,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// The publisher or subscriber state.
         /// </summary>
-        [UaInstanceDeclaration(namespaceUri: Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = Namespaces.OpcUa)]
         public PubSubState State
         {
             get

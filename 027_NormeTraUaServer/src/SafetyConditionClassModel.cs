@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// SafetyConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.SafetyConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.SafetyConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class SafetyConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 
 using NormeTra.UaBase;
 using NormeTra.UaServer.Model;
+using DataTypes = NormeTra.UaBase.DataTypes;
 
 using Trace = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerModuleInfo>;
 using TraceStack = NormeTra.UaBase.TraceBase<NormeTra.UaBase.TraceStackModuleInfo>;

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
 using NormeTra.UaServer.Model;
+using ObjectIds = NormeTra.UaBase.ObjectIds;
+using VariableIds = NormeTra.UaBase.VariableIds;
 using System.Linq;
 using System.Net;
 

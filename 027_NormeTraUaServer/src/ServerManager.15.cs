@@ -6,6 +6,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using NormeTra.UaBase;
 using NormeTra.UaServer.Model;
+using ObjectIds = NormeTra.UaBase.ObjectIds;
 using NormeTra.UaServer.UserManagement;
 using System.IO;
 using NormeTra.UaSchema;
@@ -354,7 +355,7 @@ namespace NormeTra.UaServer
                     {
                         throw new StatusException(StatusCodes.BadConfigurationError, "Number of configured users is higher than allowed by server configuration.");
                     }
-                    manager = new FileBasedUserManager(this, profiles);
+                    manager = new FileBasedUserManager(this, profiles.ToList());
                 }
 
                 return manager;

@@ -4,6 +4,9 @@ using System.Collections.Concurrent;
 using System.Linq;
 using NormeTra.UaBase;
 using NormeTra.UaServer.Model;
+using BrowseNames = NormeTra.UaBase.BrowseNames;
+using DataTypeIds = NormeTra.UaBase.DataTypeIds;
+using DataTypes = NormeTra.UaBase.DataTypes;
 
 namespace NormeTra.UaServer
 {

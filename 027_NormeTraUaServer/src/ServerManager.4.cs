@@ -7,6 +7,7 @@ using System.Security.Principal;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
 using NormeTra.UaServer.Model;
+using TraceObject = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerModuleInfo>;
 
 namespace NormeTra.UaServer
 {

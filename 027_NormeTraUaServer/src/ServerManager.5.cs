@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeTra.UaBase;
+using TraceServerModule = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerModuleInfo>;
 
 namespace NormeTra.UaServer
 {

@@ -8,6 +8,9 @@ using NormeTra.UaBase;
 using NormeTra.UaSchema;
 using NormeTra.UaServer;
 using NormeTra.UaServer.Model;
+using MethodIds = NormeTra.UaBase.MethodIds;
+using ObjectIds = NormeTra.UaBase.ObjectIds;
+using VariableIds = NormeTra.UaBase.VariableIds;
 
 #endregion
 

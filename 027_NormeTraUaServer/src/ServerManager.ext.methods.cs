@@ -5,6 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
 using NormeTra.UaServer.Model;
+using ObjectIds = NormeTra.UaBase.ObjectIds;
 using System.Xml.Serialization;
 using System.Threading;
 using System.Collections.Concurrent;

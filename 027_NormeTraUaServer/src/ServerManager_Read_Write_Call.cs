@@ -4,6 +4,9 @@ using System.Linq;
 using NormeTra.UaBase;
 using NormeTra.UaServer;
 using NormeTra.UaServer.Model;
+using ObjectIds = NormeTra.UaBase.ObjectIds;
+using DataTypes = NormeTra.UaBase.DataTypes;
+using Objects = NormeTra.UaBase.Objects;
 
 namespace NormeTra.UaServer
 {
@@ -457,33 +460,33 @@ namespace NormeTra.UaServer
                 {
                     // Each details type is accepted by its data type id or by either of its
                     // encoding ids.
-                    case ObjectIds.ReadRawModifiedDetails:
-                    case ObjectIds.ReadRawModifiedDetails_Encoding_DefaultBinary:
-                    case ObjectIds.ReadRawModifiedDetails_Encoding_DefaultXml:
+                    case DataTypes.ReadRawModifiedDetails:
+                    case Objects.ReadRawModifiedDetails_Encoding_DefaultBinary:
+                    case Objects.ReadRawModifiedDetails_Encoding_DefaultXml:
                         {
                             transactionType = TransactionType.HistoryReadRaw;
                             break;
                         }
 
-                    case ObjectIds.ReadProcessedDetails:
-                    case ObjectIds.ReadProcessedDetails_Encoding_DefaultBinary:
-                    case ObjectIds.ReadProcessedDetails_Encoding_DefaultXml:
+                    case DataTypes.ReadProcessedDetails:
+                    case Objects.ReadProcessedDetails_Encoding_DefaultBinary:
+                    case Objects.ReadProcessedDetails_Encoding_DefaultXml:
                         {
                             transactionType = TransactionType.HistoryReadProcessed;
                             break;
                         }
 
-                    case ObjectIds.ReadAtTimeDetails:
-                    case ObjectIds.ReadAtTimeDetails_Encoding_DefaultBinary:
-                    case ObjectIds.ReadAtTimeDetails_Encoding_DefaultXml:
+                    case DataTypes.ReadAtTimeDetails:
+                    case Objects.ReadAtTimeDetails_Encoding_DefaultBinary:
+                    case Objects.ReadAtTimeDetails_Encoding_DefaultXml:
                         {
                             transactionType = TransactionType.HistoryReadAtTime;
                             break;
                         }
 
-                    case ObjectIds.ReadEventDetails:
-                    case ObjectIds.ReadEventDetails_Encoding_DefaultBinary:
-                    case ObjectIds.ReadEventDetails_Encoding_DefaultXml:
+                    case DataTypes.ReadEventDetails:
+                    case Objects.ReadEventDetails_Encoding_DefaultBinary:
+                    case Objects.ReadEventDetails_Encoding_DefaultXml:
                         {
                             transactionType = TransactionType.HistoryReadEvents;
                             break;

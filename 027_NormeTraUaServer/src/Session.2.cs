@@ -1,7 +1,6 @@
 #region Using Directives
 
 using System.Collections.Generic;
-using NormeTra.Configuration;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
 

@@ -613,7 +613,7 @@ namespace NormeTra.UaServer
 						throw new StatusException(StatusCodes.BadSecurityPolicyRejected);
 					}
 
-					if (m_endpoint.SecurityPolicyUri != SecurityProfileUris.None && m_clientCertificate != null && m_serverCertificate != null)
+					if (m_endpoint.SecurityPolicyUri != SecurityPolicies.None && m_clientCertificate != null && m_serverCertificate != null)
 					{
 						if (clientSignature == null || clientSignature.Signature == null)
 						{

@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A state in a state machine.
     /// </summary>
-    [UaTypeDefinition(2307, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 2307, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class StateModel : BaseObjectModel
     {
         #region Private Fields

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// StatisticalConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.StatisticalConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.StatisticalConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class StatisticalConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

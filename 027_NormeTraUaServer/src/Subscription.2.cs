@@ -1,7 +1,6 @@
 #region Using Directives
 
 using NormeTra.UaBase;
-using NormeTra.UaServer.Subscriptions;
 using NormeTra.UaSchema;
 
 #endregion

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// SystemConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.SystemConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.SystemConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class SystemConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

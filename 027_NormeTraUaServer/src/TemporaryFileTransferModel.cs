@@ -11,7 +11,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A generic temporary file transfer object.
     /// </summary>
-    [UaTypeDefinition(15744, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 15744, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class TemporaryFileTransferModel : BaseObjectModel, IMethodDispatcher
     {
         #region Private Fields

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// TestingConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.TestingConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.TestingConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class TestingConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

@@ -7,7 +7,7 @@ namespace NormeTra.UaServer
     /// Condition class with no members of its own; it exists so instances get the
     /// TrainingConditionClassType type definition.
     /// </summary>
-    [UaTypeDefinition(NodeId = Ua.ObjectTypes.TrainingConditionClassType, NamespaceUri = Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = UaBase.ObjectTypes.TrainingConditionClassType, NamespaceUri = Namespaces.OpcUa)]
     public class TrainingConditionClassModel : BaseConditionClassModel
     {
         #region Constructors

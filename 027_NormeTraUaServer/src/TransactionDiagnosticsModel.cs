@@ -10,7 +10,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A base interface for all diagnostics relating to a configuration transaction.
     /// </summary>
-    [UaTypeDefinition(32286, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 32286, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class TransactionDiagnosticsModel : BaseObjectModel
     {
         #region Private Fields

@@ -1589,6 +1589,16 @@ namespace NormeTra.UaServer
 		public object CallbackData { get; private set; }
 
 		/// <summary>
+		/// The maximum age of values a read may return from a cache (milliseconds).
+		/// </summary>
+		public double MaxAge { get; set; }
+
+		/// <summary>
+		/// The timestamps to return with the values read.
+		/// </summary>
+		public TimestampsToReturn TimestampsToReturn { get; set; }
+
+		/// <summary>
 		/// Returns TRUE if the transaction has been completed.
 		/// </summary>
 		/// <value><c>true</c> if done; otherwise, <c>false</c>.</value>

@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A transition between two states in a state machine.
     /// </summary>
-    [UaTypeDefinition(2310, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 2310, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class TransitionModel : BaseObjectModel
     {
         #region Private Fields

@@ -6,7 +6,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Provides access to a UadpWriterGroupMessageType.
     /// </summary>
-    [UaTypeDefinition(NodeId = NormeTra.UaServer.ObjectTypes.UadpWriterGroupMessageType, NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = NormeTra.UaBase.ObjectTypes.UadpWriterGroupMessageType, NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
     public class UadpWriterGroupMessageModel : WriterGroupMessageModel
     {
         #region Private Members
@@ -110,7 +110,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the DataSetOrdering property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public NormeTra.UaBase.DataSetOrderingType DataSetOrdering
         {
             get { return m_DataSetOrdering;  }
@@ -120,7 +120,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the GroupVersion property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public uint GroupVersion
         {
             get { return m_GroupVersion;  }
@@ -130,7 +130,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the NetworkMessageContentMask property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public NormeTra.UaBase.UadpNetworkMessageContentMask NetworkMessageContentMask
         {
             get { return m_NetworkMessageContentMask;  }
@@ -140,7 +140,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the PublishingOffset property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public double[] PublishingOffset
         {
             get { return m_PublishingOffset;  }
@@ -150,7 +150,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the SamplingOffset property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public double? SamplingOffset
         {
             get { return m_SamplingOffset;  }

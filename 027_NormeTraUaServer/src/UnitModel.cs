@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// A representation of a unit in the Unified Code for Units of Measurement (UCUM).
     /// </summary>
-    [UaTypeDefinition(32442, NamespaceUri = UaBase.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = 32442, NamespaceUri = UaBase.Namespaces.OpcUa)]
     public class UnitModel : BaseObjectModel
     {
         #region Private Fields

@@ -87,5 +87,15 @@ namespace NormeTra.UaServer
 		/// The user has access to write the historizing attribute.
 		/// </summary>
 		WriteHistorizing = 1 << 4,
+
+		/// <summary>
+		/// Read the current value (same as Read).
+		/// </summary>
+		CurrentRead = Read,
+
+		/// <summary>
+		/// Write the current value (same as Write).
+		/// </summary>
+		CurrentWrite = Write
 	}
 }

@@ -5,7 +5,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Provides access to a WriterGroupMessageType.
     /// </summary>
-    [UaTypeDefinition(NodeId = NormeTra.UaServer.ObjectTypes.WriterGroupMessageType, NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = NormeTra.UaBase.ObjectTypes.WriterGroupMessageType, NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
     public class WriterGroupMessageModel : BaseObjectModel
     {
         #region Internal Methods

@@ -9,7 +9,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Provides access to a WriterGroupType.
     /// </summary>
-    [UaTypeDefinition(NodeId = NormeTra.UaServer.ObjectTypes.WriterGroupType, NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = NormeTra.UaBase.ObjectTypes.WriterGroupType, NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
     [UaAutoNodeVersion]
     public class WriterGroupModel : PubSubGroupModel, System.Collections.Specialized.INotifyCollectionChanged, IEnumerable<DataSetWriterModel>, IDisposable, IMethodDispatcher
     {
@@ -546,7 +546,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the HeaderLayoutUri property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public string HeaderLayoutUri
         {
             get { return m_HeaderLayoutUri;  }
@@ -556,7 +556,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the KeepAliveTime property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public double KeepAliveTime
         {
             get { return m_KeepAliveTime;  }
@@ -566,7 +566,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the LocaleIds property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public string[] LocaleIds
         {
             get { return m_LocaleIds;  }
@@ -576,7 +576,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the Priority property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public byte Priority
         {
             get { return m_Priority;  }
@@ -586,7 +586,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the PublishingInterval property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public double PublishingInterval
         {
             get { return m_PublishingInterval;  }
@@ -596,7 +596,7 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the WriterGroupId property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public ushort WriterGroupId
         {
             get { return m_WriterGroupId;  }
@@ -608,21 +608,21 @@ namespace NormeTra.UaServer
         /// <summary>
         /// Provides access to the Diagnostics property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public PubSubDiagnosticsWriterGroupModel Diagnostics { get; set; }
 
 
         /// <summary>
         /// Provides access to the MessageSettings property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public WriterGroupMessageModel MessageSettings { get; set; }
 
 
         /// <summary>
         /// Provides access to the TransportSettings property.
         /// </summary>
-        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+        [UaInstanceDeclaration(NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
         public WriterGroupTransportModel TransportSettings { get; set; }
 
         #endregion

@@ -5,7 +5,7 @@ namespace NormeTra.UaServer
     /// <summary>
     /// Provides access to a WriterGroupTransportType.
     /// </summary>
-    [UaTypeDefinition(NodeId = NormeTra.UaServer.ObjectTypes.WriterGroupTransportType, NamespaceUri = NormeTra.UaServer.Namespaces.OpcUa)]
+    [UaTypeDefinition(NodeId = NormeTra.UaBase.ObjectTypes.WriterGroupTransportType, NamespaceUri = NormeTra.UaBase.Namespaces.OpcUa)]
     public class WriterGroupTransportModel : BaseObjectModel
     {
         #region Internal Methods

@@ -109,7 +109,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         {
             return await _elastic.SearchAsync<Batch>(s =>
             {
-                s.Type(ESExtensions.GetDocType<Batch>());
+                s.Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<Batch>()));
                 s.Index(_metadataIndex);
                 s.Sort(x => x.Ascending(z => z.StartTime));
                 s.Size(_maxElasticResults);

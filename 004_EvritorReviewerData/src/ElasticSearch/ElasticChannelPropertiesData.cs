@@ -95,7 +95,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 throw new ArgumentNullException("Missing argument");
             }
 
-            await _elastic.UpdateDocument(channelProperties.Id, _metadataIndex, channelProperties).ConfigureAwait(false);
+            await _elastic.UpdateDocument<ChannelPropertiesRecord>(channelProperties.Id, _metadataIndex, channelProperties).ConfigureAwait(false);
         }
 
         public async Task DeleteChannelProperties(ChannelPropertiesRecord channelProperties)

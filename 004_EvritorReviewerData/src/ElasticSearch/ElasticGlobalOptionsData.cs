@@ -11,6 +11,8 @@ using AspNetCore.Identity.ElasticSearch;
 
 namespace Evritor.Reviewer.Data.ElasticSearch
 {
+    using GlobalOptions = Evritor.Reviewer.Data.ElasticSearch.DataModels.GlobalOptions;
+
     public class ElasticGlobalOptionsData : IElasticGlobalOptionsData
     {
         private readonly int _maxElasticResults;
@@ -41,7 +43,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         {
             // Sorting by TimeStamp and taking 10000 only limits which hits come back. The record
             // finally chosen is the hit with the highest document version.
-            var response = await _elastic.SearchAsync<GlobalOptions>(r => r.Index(_metadataIndex).Type(ElasticOptions.GlobalOptions).Version(true)
+            var response = await _elastic.SearchAsync<GlobalOptions>(r => r.Index(_metadataIndex).Query(q => q.Term(t => t.DocType, ElasticOptions.GlobalOptions)).Version(true)
                 .Sort(sort => sort.Descending(i => i.TimeStamp))
                 .Take(10000)).ConfigureAwait(false);
 
@@ -79,7 +81,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
             else
             {
-                await _elastic.UpdateDocument(response.Id, _metadataIndex, globalOptions).ConfigureAwait(false);
+                await _elastic.UpdateDocument<GlobalOptions>(response.Id, _metadataIndex, globalOptions).ConfigureAwait(false);
             }
         }
     }

@@ -259,9 +259,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             var response = await _elastic.SearchAsync<MessageRecord>(s =>
                     {
-                        s.Type(ESExtensions.GetDocType<MessageRecord>());
                         s.Index(_timeSeriesIndex);
-                        s.Query(q => messageQuery.Invoke(q));
+                        s.Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<MessageRecord>()) && messageQuery.Invoke(q));
                         s.Sort(x => x.Descending(z => z.Timestamp));
                         // Only the newest record of the group is returned, so the collection holds
                         // zero or one item.
@@ -324,11 +323,10 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             var response = await _elastic.SearchAsync<MessageRecord>(s =>
                 {
-                    s.Type(ESExtensions.GetDocType<MessageRecord>());
                     s.Index(_timeSeriesIndex);
                     // Size 0 returns no documents, only the aggregation buckets.
                     s.Size(0);
-                    s.Query(x => messageQuery.Invoke(x));
+                    s.Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<MessageRecord>()) && messageQuery.Invoke(x));
                     s.Aggregations(a => a
                         .Terms("message_ids_used", t => t
                             .Field("messageTypeId").Size(9999)

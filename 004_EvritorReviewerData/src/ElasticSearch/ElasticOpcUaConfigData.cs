@@ -59,7 +59,7 @@ public class ElasticOpcUaConfigData : IElasticOpcUaConfigData
         // stored yet, so the next step inserts instead of updating.
         var indexName = (await _elastic
             .SearchAsync<OpcUaConfig>(s =>
-                s.Type(ESExtensions.GetDocType<OpcUaConfig>()).Index(_metadataIndex).Query(x => opcUaConfigQuery(x)).Size(1))
+                s.Index(_metadataIndex).Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<OpcUaConfig>()) && opcUaConfigQuery(x)).Size(1))
             .ConfigureAwait(false)).Hits.FirstOrDefault()?.Id;
 
         // The index is expected to hold at most one OpcUaConfig document, and this upsert keeps it
@@ -67,6 +67,6 @@ public class ElasticOpcUaConfigData : IElasticOpcUaConfigData
         if (string.IsNullOrEmpty(indexName))
             await _elastic.InsertDocument(_metadataIndex, opcUaConfig).ConfigureAwait(false);
         else
-            await _elastic.UpdateDocument(indexName, _metadataIndex, opcUaConfig).ConfigureAwait(false);
+            await _elastic.UpdateDocument<OpcUaConfig>(indexName, _metadataIndex, opcUaConfig).ConfigureAwait(false);
     }
 }

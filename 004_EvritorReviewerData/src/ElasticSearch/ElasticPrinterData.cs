@@ -53,7 +53,7 @@ public class ElasticPrinterData : IElasticPrinterData
 
         ISearchResponse<Printer> printers = await _elastic.SearchAsync<Printer>(searchDescriptor =>
         {
-            return searchDescriptor.Type(ESExtensions.GetDocType<Printer>()).Index(_metadataIndex)
+            return searchDescriptor.Index(_metadataIndex)
                 .Query(x => printerQuery(x)).Size(9999);
         }).ConfigureAwait(false);
 
@@ -84,8 +84,8 @@ public class ElasticPrinterData : IElasticPrinterData
         ElasticQuery<PrintingService> printingServiceQuery = query => query.Term(s => s.ServicesId, servicesId);
 
         ISearchResponse<PrintingService> printingService = await _elastic.SearchAsync<PrintingService>(searchDescriptor =>
-                searchDescriptor.Type(ESExtensions.GetDocType<PrintingService>()).Index(_metadataIndex)
-                    .Query(x => printingServiceQuery(x)).Size(1))
+                searchDescriptor.Index(_metadataIndex)
+                    .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<PrintingService>()) && printingServiceQuery(x)).Size(1))
             .ConfigureAwait(false);
 
         // With no hit, both Key and Value are null rather than an exception being thrown.
@@ -112,7 +112,7 @@ public class ElasticPrinterData : IElasticPrinterData
 
         // Only the Selected flag is sent as a partial update; other changes to the passed printer
         // are not stored.
-        await _elastic.UpdateDocument(printerId, _metadataIndex, new {printer.Selected}).ConfigureAwait(false);
+        await _elastic.UpdateDocument<Printer>(printerId, _metadataIndex, new {printer.Selected}).ConfigureAwait(false);
     }
 
     public async Task<string> GetPrintingServiceId(string serverId)
@@ -129,7 +129,7 @@ public class ElasticPrinterData : IElasticPrinterData
     public async Task UpdatePrintingService(string printingServiceId, string connectionId)
     {
         // Partial update that replaces only ConnectionId on the existing registration.
-        await _elastic.UpdateDocument(printingServiceId, _metadataIndex, new {ConnectionId = connectionId})
+        await _elastic.UpdateDocument<PrintingService>(printingServiceId, _metadataIndex, new {ConnectionId = connectionId})
             .ConfigureAwait(false);
     }
 

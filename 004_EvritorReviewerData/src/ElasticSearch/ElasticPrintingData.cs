@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 namespace Evritor.Reviewer.Data.ElasticSearch
 {
     using static ElasticSearchExtentions;
+    using GlobalOptions = Evritor.Reviewer.Data.ElasticSearch.DataModels.GlobalOptions;
 
     /// <summary>
     /// Reads and writes printing settings, user images and print entries, all kept in the
@@ -97,9 +98,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             };
 
             ISearchResponse<UserImage> response = await _elastic.SearchAsync<UserImage>(s => s
-                      .Type(ESExtensions.GetDocType<UserImage>())
                       .Index(_metadataIndex)
-                      .Query(x => imageQuery(x))
+                      .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<UserImage>()) && imageQuery(x))
                       .Size(1)
                   ).ConfigureAwait(false);
 
@@ -129,8 +129,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         public async Task<List<PrintingOptions>> GetAllPrintingOptions()
         {
             return (await _elastic.SearchAsync<PrintingOptions>(s => s
-                       .Type(ESExtensions.GetDocType<PrintingOptions>())
-                       .MatchAll()
+                       .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<PrintingOptions>()))
                        .Index(_metadataIndex)
                        .Take(10000))
                        .ConfigureAwait(false)).Hits.Select(h => h.Source).AsQueryable().ToList();
@@ -185,9 +184,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             };
 
             return (await _elastic.SearchAsync<PrintingOptions>(s => s
-                      .Type(ESExtensions.GetDocType<PrintingOptions>())
                       .Index(_metadataIndex)
-                      .Query(x => printingQuery(x))
+                      .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<PrintingOptions>()) && printingQuery(x))
                       .Size(1)
                   ).ConfigureAwait(false)).Hits.FirstOrDefault()?.Id;
         }
@@ -255,11 +253,10 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             // No size is set here, so the result is capped at the search default page size rather
             // than the configured maximum.
             return (await _elastic.SearchAsync<PrintEntry>(s => s
-                      .Type(ESExtensions.GetDocType<PrintEntry>())
                       .Index(_metadataIndex)
                       .Sort(s => s.Descending(f => f.BatchEnd))
-                      .Query(q => q
-                          .Term(term => term.Field(printEntry => printEntry.BatchId).Value(batchId))
+                      .Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<PrintEntry>())
+                          && q.Term(term => term.Field(printEntry => printEntry.BatchId).Value(batchId))
                     && q.Term(term => term.Field(printEntry => printEntry.GroupId).Value(groupId))
                           && q.DateRange(printEntry => printEntry.Field(printEntry => printEntry.Created).LessThanOrEquals(end))
                     && q.DateRange(printEntry => printEntry.Field(printEntry => printEntry.Created).GreaterThanOrEquals(start)))
@@ -279,9 +276,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             };
 
             return (await _elastic.SearchAsync<PrintEntry>(s => s
-                      .Type(ESExtensions.GetDocType<PrintEntry>())
                       .Index(_metadataIndex)
-                      .Query(x => printingQuery(x))
+                      .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<PrintEntry>()) && printingQuery(x))
                       .Size(1)
                   ).ConfigureAwait(false)).Hits.FirstOrDefault()?.Id;
         }
@@ -324,10 +320,9 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
 
             return (await _elastic.SearchAsync<PrintEntry>(s => s
-                      .Type(ESExtensions.GetDocType<PrintEntry>())
                       .Index(_metadataIndex)
-                      .Query(query => query
-                          .Term(term => term.Field(printEntry => printEntry.BatchId).Value(batchId))
+                      .Query(query => query.Term(t => t.DocType, ESExtensions.GetDocType<PrintEntry>())
+                          && query.Term(term => term.Field(printEntry => printEntry.BatchId).Value(batchId))
                           && query.Term(term => term.Field(printEntry => printEntry.GroupId).Value(groupId)))
                       .Size(1))
                   .ConfigureAwait(false)).Documents;

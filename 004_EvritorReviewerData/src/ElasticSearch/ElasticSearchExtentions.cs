@@ -32,7 +32,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             // Returns at most one document (MatchAll with Take(1)). The collection is empty when
             // the index holds none.
-            return (await elastic.SearchAsync<T>(s => s.Index(index).Type<T>(ESExtensions.GetDocType<T>()).MatchAll().Take(1)).ConfigureAwait(false)).Documents;
+            return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>())).Take(1)).ConfigureAwait(false)).Documents;
         }
 
         public delegate QueryContainer ElasticQuery<T>(QueryContainerDescriptor<T> descriptor) where T : class;
@@ -49,8 +49,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             // matches comes back.
             return (await elastic.SearchAsync<T>(s => s
                 .Index(index)
-                .Type<T>(ESExtensions.GetDocType<T>())
-                .Query(x => query(x))).ConfigureAwait(false)).Documents;
+                .Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x))).ConfigureAwait(false)).Documents;
         }
 
         public static async Task<IReadOnlyCollection<T>> SearchDocuments<T>(this IElasticClient elastic, string index,
@@ -63,8 +62,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             return (await elastic.SearchAsync<T>(s => s
                 .Index(index)
-                .Type<T>(ESExtensions.GetDocType<T>())
-                .Query(x => query(x)).Size(size)).ConfigureAwait(false)).Documents;
+                .Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x)).Size(size)).ConfigureAwait(false)).Documents;
         }
 
         public delegate IPromise<IList<ISort>> ElasticSort<T>(SortDescriptor<T> descripter) where T : class;
@@ -79,8 +77,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             return (await elastic.SearchAsync<T>(s => s
                 .Index(index)
-                .Type<T>(ESExtensions.GetDocType<T>())
-                .Query(x => query(x))
+                .Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x))
                 .Sort(x => sort(x))
                 .Size(size)).ConfigureAwait(false)).Documents;
         }
@@ -103,8 +100,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             var result = await elastic.SearchAsync<T>(s => s
                 .Index(index)
-                .Type<T>(ESExtensions.GetDocType<T>())
-                .Query(x => query(x))
+                .Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x))
                 .Sort(x => sort(x))
                 .Size(size)).ConfigureAwait(false);
 
@@ -125,8 +121,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             return (await elastic.SearchAsync<T>(s => s
                 .Index(index)
-                .Type<T>(ESExtensions.GetDocType<T>())
-                .Query(x => query(x))
+                .Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x))
                 .Sort(x => sort(x))
                 .Size(Convert.ToInt32(esQuery.Total))).ConfigureAwait(false)).Documents;
         }
@@ -140,7 +135,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
 
             // One hit is enough to answer whether any document matches.
-            return (await elastic.SearchAsync<T>(s => s.Index(index).Type<T>(ESExtensions.GetDocType<T>()).Query(x => query(x)).Size(1)).ConfigureAwait(false)).Documents.Any();
+            return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x)).Size(1)).ConfigureAwait(false)).Documents.Any();
         }
 
         public static async Task<T> RetrieveDocument<T>(this IElasticClient elastic, string index, 
@@ -152,7 +147,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
 
             // Null when nothing matches. With no sort, the first hit in score order is returned.
-            return (await elastic.SearchAsync<T>(s => s.Index(index).Type<T>(ESExtensions.GetDocType<T>()).Query(x => query(x)).Size(1)).ConfigureAwait(false)).Documents.FirstOrDefault();
+            return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x)).Size(1)).ConfigureAwait(false)).Documents.FirstOrDefault();
         }
 
         public static async Task<T> RetrieveDocument<T>(this IElasticClient elastic, string index,
@@ -164,7 +159,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
 
             // The sort decides which of several matches is returned.
-            return (await elastic.SearchAsync<T>(s => s.Index(index).Type<T>(ESExtensions.GetDocType<T>()).Query(x => query(x)).Size(1).Sort(x => sort(x))).ConfigureAwait(false)).Documents.FirstOrDefault();
+            return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x)).Size(1).Sort(x => sort(x))).ConfigureAwait(false)).Documents.FirstOrDefault();
         }
 
         public static async Task<IHit<T>> RetrieveHit<T>(this IElasticClient elastic, string index,
@@ -177,7 +172,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             // Unlike RetrieveDocument, this returns the hit itself, so callers also get metadata
             // such as the document id. Null when nothing matches.
-            return (await elastic.SearchAsync<T>(s => s.Index(index).Type<T>(ESExtensions.GetDocType<T>()).Query(x => query(x)).Size(1)).ConfigureAwait(false)).Hits.FirstOrDefault();
+            return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x)).Size(1)).ConfigureAwait(false)).Hits.FirstOrDefault();
         }
 
         public static async Task<IReadOnlyCollection<IHit<T>>> RetrieveHits<T>(this IElasticClient elastic, string index,
@@ -189,7 +184,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
 
             // No Size is set, so only the server's default page of hits is returned.
-            return (await elastic.SearchAsync<T>(s => s.Index(index).Type<T>(ESExtensions.GetDocType<T>()).Query(x => query(x))).ConfigureAwait(false)).Hits;
+            return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x))).ConfigureAwait(false)).Hits;
         }
 
         public static async Task UpdateDocument<T>(this IElasticClient elastic, string documentId, string index, 
@@ -263,7 +258,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         private static void LowAuth(IElasticClient elastic, HttpClient client)
         {
             var user = elastic.ConnectionSettings.BasicAuthenticationCredentials.Username;
-            var pass = elastic.ConnectionSettings.BasicAuthenticationCredentials.Password.ToNormalString();
+            var pass = elastic.ConnectionSettings.BasicAuthenticationCredentials.Password.CreateString();
 
             if (!string.IsNullOrEmpty(user)) client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(string.Format("{0}:{1}", user, pass))));
 

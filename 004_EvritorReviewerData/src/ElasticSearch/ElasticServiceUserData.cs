@@ -96,9 +96,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             });
 
             return (await _elastic.SearchAsync<ServiceUser>(searchDescriptor =>
-                searchDescriptor.Type(ESExtensions.GetDocType<ServiceUser>())
-                .Index(_metadataIndex)
-                .Query(x => serviceUserQuery(x))
+                searchDescriptor.Index(_metadataIndex)
+                .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<ServiceUser>()) && serviceUserQuery(x))
                 .Size(1))
             .ConfigureAwait(false))
             .Documents
@@ -122,7 +121,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             // twice leaves one document rather than two.
             if (await GetServiceUserByUid(serviceUser.UId).ConfigureAwait(false) != null)
             {
-                await _elastic.UpdateDocument(serviceUser.UId, _metadataIndex, serviceUser).ConfigureAwait(false);
+                await _elastic.UpdateDocument<ServiceUser>(serviceUser.UId, _metadataIndex, serviceUser).ConfigureAwait(false);
             }
             else
             {
@@ -164,7 +163,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             }
 
             // Unlike CreateServiceUser, this does not check that the document exists first.
-            await _elastic.UpdateDocument(serviceUser.UId, _metadataIndex, serviceUser).ConfigureAwait(false);
+            await _elastic.UpdateDocument<ServiceUser>(serviceUser.UId, _metadataIndex, serviceUser).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -204,9 +203,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             });
 
             return (await _elastic.SearchAsync<ServiceUser>(searchDescriptor =>
-                searchDescriptor.Type(ESExtensions.GetDocType<ServiceUser>())
-                .Index(_metadataIndex)
-                .Query(x => serviceUserQuery(x))
+                searchDescriptor.Index(_metadataIndex)
+                .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<ServiceUser>()) && serviceUserQuery(x))
                 .Size(1))
             .ConfigureAwait(false))
             .Documents

@@ -102,7 +102,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 GroupIds = userProfile.GroupIds
             };
 
-            await _elastic.UpdateDocument(userProfileDocumentId, _metadataIndex, userProfileData).ConfigureAwait(false);
+            await _elastic.UpdateDocument<UserProfileData>(userProfileDocumentId, _metadataIndex, userProfileData).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 {
                     var groupSearch = await _elastic.SearchAsync<GroupRecord>(s =>
                     {
-                        s.Type(ESExtensions.GetDocType<GroupRecord>());
+                        s.Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<GroupRecord>()));
                         s.Index(_metadataIndex);
                         // Groups beyond the first 10000 returned are not included.
                         s.Size(10000);
@@ -175,9 +175,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             {
                 var searchResult = await _elastic.SearchAsync<GroupRecord>(s =>
                 {
-                    s.Type(ESExtensions.GetDocType<GroupRecord>());
                     s.Index(_metadataIndex);
-                    s.Query(x => null);
+                    s.Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<GroupRecord>()));
                     s.Size(10000);
 
                     return s;

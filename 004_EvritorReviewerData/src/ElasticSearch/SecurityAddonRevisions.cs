@@ -4,7 +4,7 @@ using Nest;
 
 namespace Evritor.Reviewer.Data.ElasticSearch
 {
-    [ElasticsearchType(Name = "revisions", IdProperty = "Id")]
+    [ElasticsearchType(RelationName = "revisions", IdProperty = "Id")]
     public class SecurityAddonRevisions : ElasticBaseRecord
     {
         [Date(Name = "@timestamp")]

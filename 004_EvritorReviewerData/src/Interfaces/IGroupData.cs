@@ -1,6 +1,5 @@
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Domain;
-using Evritor.Reviewer.Domain.ElasticSearch;
 using Evritor.Reviewer.Domain.Queries;
 using System.Collections.Generic;
 using System.Threading.Tasks;

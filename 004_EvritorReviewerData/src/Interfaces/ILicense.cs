@@ -1,5 +1,5 @@
 using NextGen.LicenseManager.Api.Models;
-using NextGen.LicenseManager.Api.Services.Brick;
+using static NextGen.LicenseManager.Api.Services.Brick;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

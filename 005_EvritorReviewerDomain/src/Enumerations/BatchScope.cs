@@ -6,5 +6,11 @@ namespace Evritor.Reviewer.Domain.Enumerations;
 public enum BatchScope
 {
     Group = 0,
-    Instrument = 1
+    Instrument = 1,
+
+    /// <summary>
+    /// Names the Reviewer data layer uses.
+    /// </summary>
+    BATCH = 2,
+    Overlapping = 3
 }

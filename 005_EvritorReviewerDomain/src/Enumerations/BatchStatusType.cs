@@ -11,5 +11,14 @@ public enum BatchStatusType
     Reviewed,
     Released,
     Failed,
-    Validated
+    Validated,
+
+    /// <summary>
+    /// Names the Reviewer data layer uses.
+    /// </summary>
+    Downloaded = 7,
+    Open = 8,
+    Raised = 9,
+    RejectOpen = 10,
+    Review = 11
 }

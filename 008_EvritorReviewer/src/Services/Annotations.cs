@@ -12,7 +12,6 @@ using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Domain.Enumerations;
-using Evritor.Reviewer.Domain.Response;
 using Evritor.Reviewer.Services.Interfaces;
 using Serilog;
 using File = System.IO.File;

@@ -98,7 +98,7 @@ namespace Evritor.Reviewer.Services
                     Units = channel.Units,
                     Active = channel.Active,
                     Group = group,
-                    PointProperties = new PointProperties()
+                    PointProperties = new Domain.PointProperties()
                     {
                         GroupId = group.GroupId,
                         EnablePointPropsDeviationMarkers = channel.PointProperties.EnablePointPropsDeviationMarkers,

@@ -23,16 +23,16 @@ namespace Evritor.Reviewer.Services
         public FileStorage(IDataConfiguration dataConfiguration)
         {
             _dataConfiguration = dataConfiguration;
-            // The data path may be written with forward slashes; it is turned into backslashes so
-            // it matches the backslash subfolders combined below.
-            var basePath = _dataConfiguration.DataPath.Replace("/", @"\");
+            // The data path may be written with either slash; both are turned into this system's
+            // separator, as are the subfolders combined below.
+            var basePath = _dataConfiguration.DataPath.Replace('/', Path.DirectorySeparatorChar).Replace('\\', Path.DirectorySeparatorChar);
             // The five folders are fixed below the data path and are worked out once, here in the
             // constructor.
-            InBoxPath = Path.Combine(basePath, @"Evritor\Reviewer\InBox");
-            InBoxWorkPath = Path.Combine(basePath, @"Evritor\Reviewer\InBoxWork");
-            InBoxFastPath = Path.Combine(basePath, @"Evritor\Reviewer\InBoxFast");
-            InBoxFastWorkPath = Path.Combine(basePath, @"Evritor\Reviewer\InBoxFastWork");
-            RejectsPath = Path.Combine(basePath, @"Evritor\Reviewer\Rejects");
+            InBoxPath = Path.Combine(basePath, "Evritor", "Reviewer", "InBox");
+            InBoxWorkPath = Path.Combine(basePath, "Evritor", "Reviewer", "InBoxWork");
+            InBoxFastPath = Path.Combine(basePath, "Evritor", "Reviewer", "InBoxFast");
+            InBoxFastWorkPath = Path.Combine(basePath, "Evritor", "Reviewer", "InBoxFastWork");
+            RejectsPath = Path.Combine(basePath, "Evritor", "Reviewer", "Rejects");
         }
 
         /// <summary>
@@ -151,9 +151,9 @@ namespace Evritor.Reviewer.Services
         }
 
         /// <inheritdoc />
-        public async Task<Dictionary<string, (string name, Stream stream)>> GetArchivedEntities(Stream fileStream)
+        public async Task<Dictionary<string, (string entityType, Stream stream)>> GetArchivedEntities(Stream fileStream)
         {
-            var result = new Dictionary<string, (string name, Stream stream)>();
+            var result = new Dictionary<string, (string entityType, Stream stream)>();
             // Each entry is copied into a MemoryStream so its contents outlive the archive, which
             // is disposed at the end of this block.
             using (var archive = new ZipArchive(fileStream, ZipArchiveMode.Read))

@@ -5,13 +5,13 @@ using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Domain;
-using Evritor.Reviewer.Services.AggregateReport;
 using Evritor.Reviewer.Services.Interfaces;
 using NextGen.LicenseManager.Api.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 
 #endregion
 

@@ -5,18 +5,15 @@ using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
-using Evritor.Reviewer.Domain.Interfaces;
 using Evritor.Reviewer.Domain.Queries;
-using Evritor.Reviewer.Services.AggregateReport;
 using Evritor.Reviewer.Services.Interfaces;
-using Evritor.Reviewer.Services.Workers;
 using NextGen.LicenseManager.Api.Models;
 using NextGen.LicenseManager.Api.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static Evritor.Reviewer.Services.Workers.ArchiveReportBaseWorker;
+using Batch = Evritor.Reviewer.Domain.Batch;
 
 #endregion
 

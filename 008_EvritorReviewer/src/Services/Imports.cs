@@ -541,7 +541,7 @@ namespace Evritor.Reviewer.Services
         {
             if (!string.IsNullOrEmpty(userId))
             {
-                UserProfile profile = await _userProfile.GetUserProfile(userId).ConfigureAwait(false);
+                Domain.UserProfile profile = await _userProfile.GetUserProfile(userId).ConfigureAwait(false);
                 if (profile != null)
                 {
                     if (profile.GroupIds != null)
@@ -577,14 +577,14 @@ namespace Evritor.Reviewer.Services
         {
             // The group folder name comes from the data file's own group name and id, so it must
             // not form a rooted path.
-            string secondLevel = Utils.NormalizePath(groupName + "_" + groupId);
+            string secondLevel = Common.Utils.NormalizePath(groupName + "_" + groupId);
             if (Path.IsPathRooted(secondLevel))
             {
                 throw new ArgumentNullException("error");
             }
 
             string archiveRoot = Path.Combine(_fileStorage.GetCommonDataPath(), _configuration.ArchivePath);
-            string archiveDirectory = Path.Combine(archiveRoot, Utils.NormalizePath(instrumentName + "_" + macAddress), secondLevel);
+            string archiveDirectory = Path.Combine(archiveRoot, Common.Utils.NormalizePath(instrumentName + "_" + macAddress), secondLevel);
             // The instrument folder is also built from file content. Both it and the upload name
             // must stay under the archive root.
             if (Path.IsPathRooted(fileName) || !IsInsideDirectory(archiveRoot, archiveDirectory))

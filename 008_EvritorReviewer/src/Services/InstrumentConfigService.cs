@@ -1,4 +1,3 @@
-using Evritor.Licensing.Encryption;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Common.ApiToClientService;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
@@ -10,9 +9,7 @@ using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json;
-using Reviewer.Modbus.DLL;
 using Reviewer.Modbus.Templates;
-using ReviewerServices.Data.Interfaces;
 using ReviewerServices.Data.Models;
 using ReviewerServices.Data.Models.ViewModels;
 using System;

@@ -9,7 +9,6 @@ using Evritor.Reviewer.Services.Hubs;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Http;
 using ReviewerServices.Data.Models;
-using ReviewerServices.Data.Models.Request;
 using ReviewerServices.Data.Models.ViewModels;
 using Serilog;
 

@@ -31,6 +31,7 @@ using NextGen.LicenseManager.Api.Services;
 using Serilog;
 using Printer = Evritor.Reviewer.Domain.Printer;
 using PrintEntry = Evritor.Reviewer.Domain.PrintEntry;
+using Batch = Evritor.Reviewer.Domain.Batch;
 
 namespace Evritor.Reviewer.Services
 {

@@ -30,9 +30,8 @@ namespace Evritor.Reviewer.Services
             SecurityAddonRevisions revisions = new SecurityAddonRevisions();
 
             var revs = await _nestClient.SearchAsync<SecurityAddonRevisions>(r =>
-           r.Type(ESExtensions.GetDocType<SecurityAddonRevisions>())
+           r.Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<SecurityAddonRevisions>()))
           .Index(SecurityAddonOptions.Index).Sort(x => x.Descending(y => y.TimeStamp)).Size(1)
-          .Type(SecurityAddonOptions.RevisionsType)
           ).ConfigureAwait(false);
 
             if (revs.IsValid && revs.Hits.Count > 0)
@@ -66,9 +65,8 @@ namespace Evritor.Reviewer.Services
             // 10000 documents come back. An invalid response or no hits yields an empty list,
             // never null.
             var revs = await _nestClient.SearchAsync<SecurityAddonRevisions>(r =>
-           r.Type(ESExtensions.GetDocType<SecurityAddonRevisions>())
-          .Index(SecurityAddonOptions.Index)
-              .Query(q => q
+           r.Index(SecurityAddonOptions.Index)
+              .Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<SecurityAddonRevisions>()) & q
                       .DateRange(d => d
                       .Field("@timestamp")
                       .LessThanOrEquals((DateMath)end))
@@ -77,7 +75,6 @@ namespace Evritor.Reviewer.Services
                       .Field("@timestamp")
                       .GreaterThanOrEquals((DateMath)start)))
               .Sort(x => x.Descending(y => y.TimeStamp)).Size(10000)
-              .Type(SecurityAddonOptions.RevisionsType)
           ).ConfigureAwait(false);
 
             if (revs.IsValid && revs.Hits.Count > 0)

@@ -22,6 +22,7 @@ using Evritor.Reviewer.Services.Enumerations;
 using Evritor.Reviewer.Services.Interfaces;
 using Evritor.Reviewer.Services.Scheduler.Data;
 using Evritor.Reviewer.Services.Scheduler.Jobs;
+using ITrigger = Quartz.ITrigger;
 
 namespace Evritor.Reviewer.Services
 {
@@ -508,8 +509,7 @@ namespace Evritor.Reviewer.Services
             // Fetches at most 10000 documents of this type. Jobs beyond that are not scheduled or
             // listed.
             var results = await _elastic.SearchAsync<T>(s => s
-               .Type(ESExtensions.GetDocType<T>())
-               .MatchAll()
+               .Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<T>()))
                .Index(_metadataIndex)
                .Take(10000)
             ).ConfigureAwait(false);
@@ -946,8 +946,7 @@ namespace Evritor.Reviewer.Services
         public async Task<CleanUpJobHistoryResponse> GetCleanUpJobHistory(string jobUid, int currentPage, int pageSize, DateTime start, DateTime end)
         {
             var searchResult = await _elastic.SearchAsync<CleanUpJobHistory>(s => s
-                .Type(ESExtensions.GetDocType<CleanUpJobHistory>())
-                 .Query(q => q
+                 .Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<CleanUpJobHistory>()) && q
                     .DateRange(dr => dr
                         .Field(f => f.StartDate)
                         .GreaterThanOrEquals(start)
@@ -978,8 +977,7 @@ namespace Evritor.Reviewer.Services
         public async Task<ScheduledReportJobHistoryResponse> GetScheduledReportJobHistory(string jobUid, int currentPage, int pageSize, DateTime start, DateTime end)
         {
             var searchResult = await _elastic.SearchAsync<ScheduledReportJobHistory>(s => s
-                .Type(ESExtensions.GetDocType<ScheduledReportJobHistory>())
-                 .Query(q => q
+                 .Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<ScheduledReportJobHistory>()) && q
                     .DateRange(dr => dr
                         .Field(f => f.StartDate)
                         .GreaterThanOrEquals(start)

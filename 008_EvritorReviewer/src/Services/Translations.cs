@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Services.Enumerations;
 using Evritor.Reviewer.Services.Interfaces;
@@ -36,6 +37,28 @@ namespace Evritor.Reviewer.Services
                 // dictionary, so either case returns the key name with the marker instead of
                 // throwing.
                 return translationKey.ToString() + " !MISSING DICTIONARY!";
+            }
+        }
+
+        /// <summary>
+        /// The list separator of the language's culture, which keeps the CSV columns apart from
+        /// the decimal commas of languages that write numbers with a comma. The language is picked
+        /// as Translate picks it; an unknown one gives ",".
+        /// </summary>
+        public string GetCsvDelimiter(string language)
+        {
+            if (string.IsNullOrEmpty(language) || language == "none")
+            {
+                language = BrowserLanguage.CurrentBrowserLanguage ?? "en";
+            }
+
+            try
+            {
+                return CultureInfo.GetCultureInfo(language.Substring(0, 2)).TextInfo.ListSeparator;
+            }
+            catch
+            {
+                return ",";
             }
         }
 

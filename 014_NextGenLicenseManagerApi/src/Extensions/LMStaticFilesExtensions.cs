@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using System.Linq;
 
 namespace NextGen.LicenseManager.Api.Extensions

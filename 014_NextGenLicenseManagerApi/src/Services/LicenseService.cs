@@ -28,7 +28,7 @@ namespace NextGen.LicenseManager.Api.Services
         {
             // The path ends in a separator, so Path.Combine with a bare file name lands inside the
             // License folder.
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Talvevan\\License\\"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Talvevan", "License") + Path.DirectorySeparatorChar; }
         }
 
         private string ProxySettingsFile

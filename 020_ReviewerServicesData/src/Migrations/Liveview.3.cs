@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace ReviewerServices.Data.Migrations
 {
-    [DbContext(typeof(ServicesDbContext))]
-    [Migration("20231211150933_Liveview")]
     public partial class Liveview : Migration
     {
         /// <summary>

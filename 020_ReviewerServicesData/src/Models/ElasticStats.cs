@@ -26,4 +26,16 @@ namespace ReviewerServices.Data.Models
         public string LicenseMode { get; set; }
         public int TrialDaysLeft { get; set; }
     }
+
+    /// <summary>
+    /// Disk and Elasticsearch states as the web service reports them in ElasticStats; it sends
+    /// them by name, so the names are those of the web service's enum.
+    /// </summary>
+    public enum ElasticStatStatusEnum
+    {
+        Ok = 0,
+        Warning = 1,
+        Unknown = 2,
+        ErrorDiskFull = 3
+    }
 }

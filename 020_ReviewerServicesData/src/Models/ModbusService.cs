@@ -8,6 +8,8 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ReviewerServices.Data.Models
 {
+    using Utils = Evritor.Reviewer.Common.Utils;
+
     /// <summary>
     /// Stored service record. The constructor taking a ModbusServiceModel copies the form fields
     /// and keeps Namespaces as a JSON string.

@@ -13,7 +13,14 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// The explicit int.MaxValue keeps Unknown apart from every value that is numbered in
 		/// order.
 		/// </summary>
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		Disable = 7,
+		InsideDeviation = DeviationIn,
+		OutsideDeviation = DeviationOut
 	}
 
 }

@@ -5,6 +5,11 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Lossless is 0 and Lossy is 1, matching the header comment.
 		/// </summary>
-		Lossless, Lossy
+		Lossless, Lossy,
+
+		/// <summary>
+		/// Lossy files keep values as floating point with a per-format offset.
+		/// </summary>
+		FloatingPoint = Lossy
 	}
 }

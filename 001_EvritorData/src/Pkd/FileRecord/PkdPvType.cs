@@ -8,6 +8,14 @@ namespace Evritor.Data.Pkd.FileRecord
 		RealChannel,
 		MathChannel,
 		TotaliserChannel,
-		CounterChannel 
+		CounterChannel,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		Area = 4,
+		Dot = 5,
+		Line = 6,
+		NoPoint = 7 
 	}
 }

@@ -5,6 +5,14 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Unknown is placed far from the valid values.
 		/// </summary>
-		ScaleOff, ScaleAuto, ScaleCustom, Unknown=int.MaxValue 
+		ScaleOff, ScaleAuto, ScaleCustom, Unknown=int.MaxValue,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		A = 3,
+		Ab = 4,
+		B = 5,
+		NotUsed = 6 
 	}
 }

@@ -10,6 +10,11 @@ namespace Evritor.Data.Uhh.FileRecord
 		Reserved,
 		AbLog,
 		AbLogLinear, /* Non-standard extension in uhHistory V2 files */
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// A linear scale, and the PKD scale choices: scale A, scale B, both (Ab), or none.
+		/// </summary>
+		Linear = 5, A, B, Ab, NotUsed
 	}
 }

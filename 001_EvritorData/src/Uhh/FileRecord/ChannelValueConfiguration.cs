@@ -7,7 +7,17 @@ namespace Evritor.Data.Uhh.FileRecord
 	{
 		NormalChannel,
 		MinMaxChannel,
-		Unknown=int.MaxValue
+		Unknown=int.MaxValue,
+
+		/// <summary>
+		/// The single value a PKD channel records, read as a normal channel's value.
+		/// </summary>
+		ValueIndex0 = NormalChannel,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		MinMax = MinMaxChannel
 	}
 
 }

@@ -9,6 +9,11 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// Adds FormPoint to the grid scale kinds.
 		/// </summary>
 		FormPoint,
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// No chart grid, and the 24-hour grid drawn without a frame.
+		/// </summary>
+		Off = 4, Over24HoursNoFrame
 	}
 }

@@ -30,7 +30,13 @@ namespace Evritor.Data.Uhh.FileRecord
 		Versadac = 62,
 		//4000
 		Series4000 = 2,
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		PKD = 63,
+		SoftwarePacket = 64
 	}
 
 }

@@ -15,6 +15,11 @@ namespace Evritor.Data.Uhh.FileRecord
 		Left = 0x10,
 		Right = 0x20,
 		Primary = 0x40,
-		Secondary = 0x80
+		Secondary = 0x80,
+
+		/// <summary>
+		/// The standby recorder of a cluster is its secondary.
+		/// </summary>
+		Standby = Secondary
 	}
 }

@@ -13,6 +13,15 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// </summary>
 		DeviationLow,
 		DeviationHigh,
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		HighDeviation = DeviationHigh,
+		InsideDeviation = DeviationIn,
+		LowDeviation = DeviationLow,
+		OutsideDeviation = DeviationOut,
+		Undefined = Unknown
 	}
 }

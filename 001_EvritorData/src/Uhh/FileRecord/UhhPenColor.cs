@@ -62,6 +62,25 @@ namespace Evritor.Data.Uhh.FileRecord
 		LightGray,
 		LtLtGray,
 		White,
-		Unknown = int.MaxValue
+		Unknown = int.MaxValue,
+
+		/// <summary>
+		/// Names the Reviewer data layer uses.
+		/// </summary>
+		AlarmBlink = 56,
+		BrightBlue = 57,
+		BrightGreen = 58,
+		BrightRed = 59,
+		BrightTurquoise = 60,
+		BrightYellow = 61,
+		Fuchsia = 62,
+		Grey = Gray,
+		LightGrey = LightGray,
+		LightTurquoise = 63,
+		MagentaPurple = 64,
+		Maroon = 65,
+		NavyBlue = 66,
+		Olive = 67,
+		ScadaBlueControlStation = 68
 	}
 }

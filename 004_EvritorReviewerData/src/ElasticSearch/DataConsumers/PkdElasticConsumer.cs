@@ -8,7 +8,9 @@ using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Domain.Enumerations;
-using Evritor.Reviewer.Domain.Extensions;
+using TimeZoneAndDst = Evritor.Reviewer.Common.TimeZoneAndDst;
+using ChannelHeader = Evritor.Reviewer.Data.ElasticSearch.DataModels.ChannelHeader;
+using ChannelType = Evritor.Data.ChannelType;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers;
 

@@ -14,6 +14,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using TimeZoneAndDst = Evritor.Reviewer.Common.TimeZoneAndDst;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
+using BatchPhase = Evritor.Reviewer.Data.ElasticSearch.DataModels.BatchPhase;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers
 {
@@ -340,7 +343,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers
             ElasticSearch.DataModels.ChannelHeader segmentRecordChannelHeader = new ElasticSearch.DataModels.ChannelHeader
             {
                 // The index of the sample value from this channel has to match the JCS samples data
-                ChanNo = data.ChanNo + 1,
+                ChanNo = (int)data.ChanNo + 1,
                 ChanType = data.ChanType,
                 AbPars = new List<AbDisplaySettings>(),
                 PvRepresentation = new PvRep { ChannelDataValue = data.PvRep.ChannelValueConfiguration },
@@ -367,7 +370,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers
 
             foreach (AbDisplaySettings display in data.AbPars.Select(param => new AbDisplaySettings
             {
-                Colour = param.Color == Color.Unset ? 47 : (int)param.Color,
+                Colour = param.Color == UhhPenColor.Unknown ? 47 : (int)param.Color,
                 ScaleType = param.ScaleType,
                 ScaleDivsMajor = param.ScaleDivsMajor,
                 SpanHi = param.SpanHi,

@@ -8,7 +8,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
     /// <summary>
     /// Stored under the document type name "abDisplaySettings".
     /// </summary>
-    [ElasticsearchType(Name = "abDisplaySettings")]
+    [ElasticsearchType(RelationName = "abDisplaySettings")]
     public class AbDisplaySettings : BaseRecord
     {
         #region constructor

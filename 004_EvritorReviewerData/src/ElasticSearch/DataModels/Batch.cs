@@ -5,7 +5,7 @@ using Nest;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
 {
-    [ElasticsearchType(Name = "batch")]
+    [ElasticsearchType(RelationName = "batch")]
     public class Batch : BaseRecord
     {
         /// <summary>

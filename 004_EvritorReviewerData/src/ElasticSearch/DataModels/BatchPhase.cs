@@ -3,7 +3,7 @@ using Nest;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
 {
-    [ElasticsearchType(Name = "batchPhase")]
+    [ElasticsearchType(RelationName = "batchPhase")]
     public class BatchPhase : BaseRecord
     {
         /// <summary>

@@ -3,7 +3,7 @@ using Nest;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
 {
-    [ElasticsearchType(Name = "channelProperties")]
+    [ElasticsearchType(RelationName = "channelProperties")]
     public class ChannelPropertiesRecord : BaseGroupRecord
     {
         /// <summary>

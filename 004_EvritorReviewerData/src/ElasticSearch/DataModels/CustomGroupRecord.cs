@@ -3,7 +3,7 @@ using Nest;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
 {
-    [ElasticsearchType(Name = "customGroupRecord")]
+    [ElasticsearchType(RelationName = "customGroupRecord")]
     public class CustomGroupRecord : BaseGroupRecord
     {
         /// <summary>

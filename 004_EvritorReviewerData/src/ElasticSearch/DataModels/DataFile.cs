@@ -3,7 +3,7 @@ using Nest;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
 {
-    [ElasticsearchType(Name = "dataFile")]
+    [ElasticsearchType(RelationName = "dataFile")]
     public class DataFile : BaseRecord
     {
         public DataFile(string id = "", string groupId = "", string segmentId = "", DateTime startTime = new DateTime(),

@@ -12,7 +12,7 @@ using System.Security.Cryptography;
 /// Mapped as a search document of type "segment". Id, TimeStamp, StartTime and EndTime are stored
 /// but left out of ToString, so they do not affect DocumentId.
 /// </summary>
-[ElasticsearchType(Name = "segment")]
+[ElasticsearchType(RelationName = "segment")]
 public class SegmentRecord : BaseRecord
 {
     /// <summary>

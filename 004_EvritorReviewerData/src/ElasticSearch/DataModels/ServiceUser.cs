@@ -3,7 +3,6 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using System;
 using System.Security.Cryptography;
 using Evritor.Data;
-using Evritor.Data.AppProperties;
 using Evritor.Data.Pkd.FileRecord;
 using Evritor.Reviewer.Common.EsMigration;
 using Nest;
@@ -13,7 +12,7 @@ using Nordemex.Bridge.Reviewer;
 /// UId is used as the document id, so saving a second ServiceUser with the same UId replaces the
 /// first rather than adding a new one.
 /// </summary>
-[ElasticsearchType(Name = "ServiceUser", IdProperty = nameof(UId))]
+[ElasticsearchType(RelationName = "ServiceUser", IdProperty = nameof(UId))]
 public class ServiceUser : BaseRecord
 {
     /// <summary>

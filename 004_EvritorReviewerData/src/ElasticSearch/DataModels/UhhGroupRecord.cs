@@ -4,7 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using Nest;
 
-[ElasticsearchType(Name = "group")]
+[ElasticsearchType(RelationName = "group")]
 public class UhhGroupRecord : GroupRecord
 {
     /// <summary>

@@ -5,7 +5,7 @@ using Evritor.Reviewer.Common.EsMigration;
 using Nest;
 using Nordemex.Bridge.Reviewer;
 
-[ElasticsearchType(Name = "userImage")]
+[ElasticsearchType(RelationName = "userImage")]
 public class UserImage : BaseRecord
 {
     /// <summary>

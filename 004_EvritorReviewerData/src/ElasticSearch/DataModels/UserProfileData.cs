@@ -5,7 +5,7 @@ using Evritor.Reviewer.Common.EsMigration;
 using Nest;
 using Nordemex.Bridge.Reviewer;
 
-[ElasticsearchType(Name = "UserProfile")]
+[ElasticsearchType(RelationName = "UserProfile")]
 public class UserProfileData : BaseRecord
 {
     /// <summary>

@@ -8,6 +8,8 @@ using Nordemex.Bridge.Reviewer;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
+using BatchPhase = Evritor.Reviewer.Data.ElasticSearch.DataModels.BatchPhase;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.Interfaces
 {

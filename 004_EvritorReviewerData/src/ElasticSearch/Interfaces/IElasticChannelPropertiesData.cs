@@ -12,7 +12,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch.Interfaces
     {
         Task<ChannelPropertiesRecord> GetSingleChannelPropertiesByChannelId(PointProperties pointProperties);
 
-        Task<List<ChannelPropertiesRecord>> GetAllChannelPropertiesByGroupId(string groupId, string customGroupId);
+        Task<List<ChannelPropertiesRecord>> GetAllChannelPropertiesByGroupId(string groupId, string customGroupId = null);
 
         Task CreateChannelProperties(ChannelPropertiesRecord channelProperties);
 

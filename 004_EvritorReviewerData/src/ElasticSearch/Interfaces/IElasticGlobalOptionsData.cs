@@ -3,6 +3,8 @@ using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.Interfaces
 {
+    using GlobalOptions = Evritor.Reviewer.Data.ElasticSearch.DataModels.GlobalOptions;
+
     /// <summary>
     /// Single global settings document, read and replaced as a whole.
     /// </summary>

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using static Evritor.Reviewer.Data.ElasticSearch.ElasticSearchExtentions;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Domain.Enumerations;
+using Batch = Evritor.Reviewer.Data.ElasticSearch.DataModels.Batch;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.Interfaces
 {
@@ -51,6 +52,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch.Interfaces
         Task<IReadOnlyCollection<GroupRecord>> GetGroupsWithDataInRange(IEnumerable<string> parentGroupIds, DateTime start, DateTime end);
 
         Task<IReadOnlyCollection<GroupRecord>> GetGroupsWithDataInRange(DateTime start, DateTime end);
+
+        Task<IReadOnlyCollection<GroupRecord>> GetGroupsWithData();
 
         Task<IQueryable<GroupRecord>> GetGroups();
 

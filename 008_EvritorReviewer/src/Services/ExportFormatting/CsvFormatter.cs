@@ -10,6 +10,8 @@ using Evritor.Reviewer.Services.Interfaces;
 
 using static Evritor.Reviewer.Services.Enumerations.TranslationKey;
 using static Evritor.Reviewer.Common.Utils;
+using DateTime = System.DateTime;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evritor.Reviewer.Services.ExportFormatting;
 
@@ -233,7 +235,7 @@ public class CsvFormatter : ExportFormatter, ICsvFormatter
     internal void TranslateAnnotationMessageTitles(string language, GroupSample sample)
     {
         var translatedUser = _translations.Translate(User, language);
-        var translateAnnotation = _translations.Translate(Annotation, language) + ":";
+        var translateAnnotation = _translations.Translate(Enumerations.TranslationKey.Annotation, language) + ":";
 
         foreach (var message in sample.Messages)
         {

@@ -281,7 +281,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                 // The channel settings are matched on channel number, header type and group. A
                 // channel with no matching, used setting still gets a summary with zero
                 // excursions.
-                var config = scheduledReportDefinition.ReportConfig.ChannelConfigurations.FirstOrDefault(rp => rp.ChanNo == channel.ChannelNumber && rp.ChannelHeaderType == channel.ChannelType && rp.GroupId == channel.Group.GroupId);
+                var config = scheduledReportDefinition.ReportConfig.ChannelConfigurations.FirstOrDefault(rp => rp.ChanNo == channel.ChannelNumber && (int)rp.ChannelHeaderType == (int)channel.ChannelType && rp.GroupId == channel.Group.GroupId);
                 if (config != null && config.ChannelIsUsed)
                 {
 

@@ -12,6 +12,7 @@ using Evritor.Reviewer.Services.Scheduler.Data;
 using Microsoft.AspNetCore.SignalR;
 using ReviewerServices.Data.Models;
 using ReviewerServices.Data.Models.ViewModels;
+using ElasticStats = Evritor.Reviewer.Data.ElasticSearch.DataModels.ElasticStats;
 
 #endregion
 

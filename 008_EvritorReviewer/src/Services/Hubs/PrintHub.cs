@@ -1,6 +1,5 @@
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.Interfaces;
-using Evritor.Reviewer.Data.Queries.PrinterQueries;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.SignalR;
@@ -20,6 +19,7 @@ using Serilog;
 using Evritor.Reviewer.OpcUa.Interfaces;
 using Evritor.Reviewer.Services.Enumerations;
 using Reviewer.Modbus.Templates;
+using Printer = Evritor.Reviewer.Domain.Printer;
 namespace Evritor.Reviewer.Services.Hubs
 {
     [Authorize(AuthenticationSchemes = "SharedSecret,Bearer")]
@@ -100,13 +100,13 @@ namespace Evritor.Reviewer.Services.Hubs
                 }
                 if (_serviceList.Count == 0) // Service not started
                 {
-                    throw new HttpException(500, new Translations().Translate(TranslationKey.ServicesNotStarted, "none"));
+                    throw new Microsoft.AspNetCore.Http.BadHttpRequestException(new Translations().Translate(TranslationKey.ServicesNotStarted, "none"), 500);
                 }
                 // Service no available return first key.
                 var firstItem = _serviceList.FirstOrDefault();
                 return firstItem.Key;
             }
-            throw new HttpException(500, new Translations().Translate(TranslationKey.ServicesNotStarted, "none"));
+            throw new Microsoft.AspNetCore.Http.BadHttpRequestException(new Translations().Translate(TranslationKey.ServicesNotStarted, "none"), 500);
         }
 
         public static string GetConnectionId()
@@ -116,7 +116,7 @@ namespace Evritor.Reviewer.Services.Hubs
                 var firstItem = _serviceList.FirstOrDefault();
                 return firstItem.Key;
             }
-            throw new HttpException(500, new Translations().Translate(TranslationKey.ServicesNotStarted, "none"));
+            throw new Microsoft.AspNetCore.Http.BadHttpRequestException(new Translations().Translate(TranslationKey.ServicesNotStarted, "none"), 500);
         }
 
         public static string GetUId(string connectionId)

@@ -3,6 +3,7 @@ using ReviewerServices.Data.Models.ViewModels;
 using Microsoft.AspNetCore.Http;
 using Task = System.Threading.Tasks.Task;
 using Evritor.Reviewer.Domain;
+using SSLConfigModel = Evritor.Reviewer.Domain.SSLConfigModel;
 
 namespace Evritor.Reviewer.Services.Interfaces
 {

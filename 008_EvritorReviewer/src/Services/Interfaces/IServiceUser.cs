@@ -3,6 +3,8 @@ using ReviewerServices.Data.Models.ViewModels;
 
 namespace Evritor.Reviewer.Services.Interfaces
 {
+    using ServiceUser = Evritor.Reviewer.Data.ElasticSearch.DataModels.ServiceUser;
+
     /// <summary>
     /// Stores service users, found by uId, token or connection id.
     /// </summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Nordemex.Bridge.Reviewer;
-using Nordemex.Bridge.Reviewer.Opcua.DataGenerations;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers.Interfaces
 {

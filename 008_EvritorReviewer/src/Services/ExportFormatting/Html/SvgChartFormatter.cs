@@ -948,7 +948,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
 
             // The offset is in ms and is applied with AddMilliseconds. Ticks are rounded in local
             // time and then moved back to UTC to be placed.
-            int utcOffset = TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, start);
+            int utcOffset = Common.TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, start);
             DateTime localStart = start.AddMilliseconds(utcOffset);
 
             DateTime firstTick = DateTime.MinValue;
@@ -996,7 +996,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
                 DateTime currTime = adjustedFirstTick.AddSeconds(i * interval);
 
                 // need to find the daylight savings time, if applicable to format the string
-                utcOffset = TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, currTime);
+                utcOffset = Common.TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, currTime);
                 DateTime tickTime = currTime.AddMilliseconds(utcOffset);
 
                 // generate the string to be displayed

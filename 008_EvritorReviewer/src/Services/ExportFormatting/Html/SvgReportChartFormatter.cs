@@ -776,7 +776,7 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
         // 600 s, and the first graduation above that is 1800 s.
         double axisIncrement = duration / (width / 30);
         // Tick rounding is done in local time, so marks fall on whole local minutes and hours.
-        var offsetMilliseconds = TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, start);
+        var offsetMilliseconds = Common.TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, start);
         var startDateTime = start.AddMilliseconds(offsetMilliseconds);
         DateTime beginAxisMark = DateTime.MinValue;
         //Find the axis divisions that most closely matches the width of the graph's X-axis.
@@ -824,7 +824,7 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
 
             // The offset is looked up again for each tick so that a daylight-saving change partway
             // through the page labels correctly.
-            offsetMilliseconds = TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, testTime);
+            offsetMilliseconds = Common.TimeZoneAndDst.OffsetFromUtc(Definition.Sample.TimezoneOffset, Definition.Sample.DaylightSavings.Use, Definition.Sample.DaylightSavings.StartRules, Definition.Sample.DaylightSavings.EndRules, testTime);
             var symbolTime = testTime.AddMilliseconds(offsetMilliseconds);
             // The date is included in a label only when the day differs from the previous tick's
             // day.

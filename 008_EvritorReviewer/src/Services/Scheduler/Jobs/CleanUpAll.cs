@@ -187,7 +187,7 @@ namespace Evritor.Reviewer.Services.Scheduler.Jobs
 							// empty-index check can see it.
 							var response = _elastic.DeleteByQuery<object>(d => d
 																.Index(index.Index)
-																.Conflicts(Conflicts.Proceed)
+																.Conflicts(Elasticsearch.Net.Conflicts.Proceed)
 																.Refresh(true)
 																.Query(x => query));
 							if (response.Deleted > 0)

@@ -112,7 +112,7 @@ namespace Evritor.Reviewer.Services.Scheduler.Jobs
             };
             // Saving first makes the Started entry visible to readers during a long report.
             await _schedulerService.SaveQuartzJob(job).ConfigureAwait(false);
-            await _scheduledReports.GenerateScheduledReport(job, d, _jobDescription).ConfigureAwait(false);
+            await _scheduledReports.GenerateScheduledReport(job, d, _jobDescription, null).ConfigureAwait(false);
             //If the job will run next time
             if (context.NextFireTimeUtc.HasValue)
             {
