@@ -95,7 +95,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 // Version(true) returns each hit's version, so the newest document is picked if
                 // several exist. Take caps the search at 10000 hits.
                 var res = await NestClient.SearchAsync<ElasticIdentityOptions>(r =>
-                    r.Index(Options.Index).Query(q => q.Term(t => t.DocType, ElasticOptions.IdentityOptionType))
+                    r.Index(Options.Index).Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.IdentityOptionType))
                         .Version(true)
                         .Take(10000)).ConfigureAwait(false);
                 if (res.IsValid && res.Hits.Count > 0)

@@ -52,7 +52,7 @@ namespace AspNetCore.Identity.ElasticSearch
             {
                 var response = NestClient.Search<TRole>(s => s
                     .Index(Options.Index)
-                    .Query(q => q.Term(t => t.DocType, RoleDocType))
+                    .Query(q => q.Term(t => t.DocType.Suffix("keyword"), RoleDocType))
                     .Take(ElasticOptions.DefaultQuerySize));
 
                 if (!response.IsValid)
@@ -133,7 +133,7 @@ namespace AspNetCore.Identity.ElasticSearch
 
             var response = await NestClient.SearchAsync<TRole>(s => s
                 .Index(Options.Index)
-                .Query(q => q.Term(t => t.DocType, RoleDocType) && q.Ids(i => i.Values(roleId)))
+                .Query(q => q.Term(t => t.DocType.Suffix("keyword"), RoleDocType) && q.Ids(i => i.Values(roleId)))
                 .Take(1), cancellationToken).ConfigureAwait(false);
 
             if (!response.IsValid)

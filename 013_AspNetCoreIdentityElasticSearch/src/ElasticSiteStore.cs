@@ -114,7 +114,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 var response = NestClient.Search<ElasticUserSite>(s =>
              s.MatchAll()
              .Index(Options.Index).Take(10000)
-            .Query(q => q.Term(t => t.DocType, ElasticOptions.Sites)));
+            .Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.Sites)));
 
                 if (!response.IsValid)
                 {

@@ -122,7 +122,7 @@ namespace AspNetCore.Identity.ElasticSearch
             var esUserIds = await NestClient.SearchAsync<ElasticUserHistory>(r => r.Index(Options.Index)
                             .Size(ElasticOptions.DefaultQuerySize)
                             .Sort(s => s.Descending(f => f.Date))
-                            .Query(q => q.Term(t => t.DocType, ElasticOptions.UserLogs) && q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(fromDate)))
+                            .Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.UserLogs) && q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(fromDate)))
                             .Skip((currentPage - 1) * pageSize)
                             .Take(pageSize)).ConfigureAwait(false);
 
@@ -144,7 +144,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 if (config.LogRetentionInDays > 0)
                 {
                     await NestClient.DeleteByQueryAsync<ElasticUserHistory>(r => r.Index(Options.Index)
-                        .Query(q => q.Term(t => t.DocType, ElasticOptions.UserLogs) && q.DateRange(d => d.Field(f => f.Date).LessThan(DateTime.Now.AddDays(-config.LogRetentionInDays))))).ConfigureAwait(false);
+                        .Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.UserLogs) && q.DateRange(d => d.Field(f => f.Date).LessThan(DateTime.Now.AddDays(-config.LogRetentionInDays))))).ConfigureAwait(false);
                 }
                 var ipaddress = string.Empty;
                 if (httpContext != null && httpContext.Connection != null && httpContext.Connection.RemoteIpAddress != null)
@@ -197,7 +197,7 @@ namespace AspNetCore.Identity.ElasticSearch
                     .Sort(s => s.Descending(f => f.Date))
                     .Query(q =>
                     {
-                        var query = q.Term(t => t.DocType, ElasticOptions.UserLogs)
+                        var query = q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.UserLogs)
                                     & q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(toDate))
                                     & q.DateRange(d => d.Field(f => f.Date).GreaterThanOrEquals(fromDate));
 
@@ -248,7 +248,7 @@ namespace AspNetCore.Identity.ElasticSearch
                     .Sort(s => s.Descending(f => f.Date))
                     .Query(q =>
                     {
-                        var query = q.Term(t => t.DocType, ElasticOptions.UserLogs)
+                        var query = q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.UserLogs)
                                     & q.DateRange(d => d.Field(f => f.Date).LessThanOrEquals(toDate))
                                     & q.DateRange(d => d.Field(f => f.Date).GreaterThanOrEquals(fromDate));
 

@@ -63,7 +63,7 @@ namespace AspNetCore.Identity.ElasticSearch
             {
                 var response = NestClient.Search<TUser>(s => s
                     .Index(Options.Index)
-                    .Query(q => q.Term(t => t.DocType, UserDocType))
+                    .Query(q => q.Term(t => t.DocType.Suffix("keyword"), UserDocType))
                     .Take(ElasticOptions.DefaultQuerySize));
 
                 if (!response.IsValid)
@@ -126,7 +126,7 @@ namespace AspNetCore.Identity.ElasticSearch
 
             var response = await NestClient.SearchAsync<TUser>(s => s
                 .Index(Options.Index)
-                .Query(q => q.Term(t => t.DocType, UserDocType) && q.Ids(i => i.Values(userId)))
+                .Query(q => q.Term(t => t.DocType.Suffix("keyword"), UserDocType) && q.Ids(i => i.Values(userId)))
                 .Take(1), cancellationToken).ConfigureAwait(false);
 
             if (!response.IsValid)
@@ -454,7 +454,7 @@ namespace AspNetCore.Identity.ElasticSearch
 
             var response = await NestClient.SearchAsync<ElasticUserRoleGroup>(s => s
                 .Index(Options.Index)
-                .Query(q => q.Term(t => t.DocType, ElasticOptions.Groups) && q.Ids(i => i.Values(groupIds)))
+                .Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.Groups) && q.Ids(i => i.Values(groupIds)))
                 .Take(ElasticOptions.DefaultQuerySize), cancellationToken).ConfigureAwait(false);
 
             if (!response.IsValid)
@@ -565,7 +565,7 @@ namespace AspNetCore.Identity.ElasticSearch
         {
             var response = await NestClient.SearchAsync<T>(s => s
                 .Index(Options.Index)
-                .Query(q => q.Term(t => t.DocType, docType))
+                .Query(q => q.Term(t => t.DocType.Suffix("keyword"), docType))
                 .Take(ElasticOptions.DefaultQuerySize), cancellationToken).ConfigureAwait(false);
 
             if (!response.IsValid)

@@ -20,13 +20,13 @@ namespace ReviewerServices.Client
             // manager.
             if (HaveVisibleConsole())
             {
-                await new WindowService().TestOnStartAndOnStop(args);
+                await new WindowService(false).TestOnStartAndOnStop(args);
             }
             else
             {
                 // Blocks until the service stops; outside the service control manager this call
                 // fails to connect.
-                ServiceBase.Run(new WindowService());
+                ServiceBase.Run(new WindowService(false));
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 using Microsoft.Extensions.Options;
 
@@ -14,6 +15,7 @@ using ReviewerServices.Data.Models.ViewModels;
 
 using ReviewerServices.PushServices;
 using Evritor.Reviewer.Common;
+using Evritor.Reviewer.Common.ClientToApiService;
 using ReviewerServices.Client.Printing;
 using ReviewerServices.Client.Notifications;
 using ReviewerServices.FtpServices;
@@ -339,12 +341,13 @@ namespace ReviewerServices.Client
                     await hubConnection.StartAsync();
                     // Services receive the connection only after StartAsync succeeds, so they
                     // never hold one that failed to start.
-                    _printingService.SetHubConnection(hubConnection);
-                    _notificationService.SetHubConnection(hubConnection);
-                    _errorStoreService.SetHubConnection(hubConnection);
-                    _instrumentConfigService.SetHubConnection(hubConnection);
-                    _ftpPullGroups.SetHubConnection(hubConnection);
-                    _auditLogService.SetHubConnection(hubConnection);
+                    var connection = new ClientToApiSignalR(hubConnection);
+                    _printingService.SetConnection(connection);
+                    _notificationService.SetConnection(connection);
+                    _errorStoreService.SetConnection(connection);
+                    _instrumentConfigService.SetConnection(connection);
+                    _ftpPullGroups.SetConnection(connection);
+                    _auditLogService.SetConnection(connection);
                     _logger.Information("Hub connected. Attempting client connection...");
                     try
                     {

@@ -17,7 +17,7 @@ namespace NormeTra.UaBase
     public interface IEnumDefinitionSettings : IDataTypeDefinitionSettings
     {
         /// <summary>The fields of the enumeration.</summary>
-        EnumFieldCollection Fields { get; set; }
+        EnumFieldCollection Fields { get; }
     }
 
     /// <summary>
@@ -26,18 +26,21 @@ namespace NormeTra.UaBase
     public interface IStructureDefinitionSettings : IDataTypeDefinitionSettings
     {
         /// <summary>The kind of the structure.</summary>
-        StructureType Type { get; set; }
+        StructureType Type { get; }
 
         /// <summary>The fields, those of the super type first.</summary>
-        StructureFieldDataSettingsCollection Fields { get; set; }
+        StructureFieldDataSettingsCollection Fields { get; }
 
         /// <summary>The super type.</summary>
         NodeId SuperTypeId { get; set; }
 
         /// <summary>The node id of the binary encoding.</summary>
-        NodeId BinaryEncodingId { get; set; }
+        NodeId BinaryEncodingId { get; }
 
         /// <summary>The node id of the XML encoding.</summary>
-        NodeId XmlEncodingId { get; set; }
+        NodeId XmlEncodingId { get; }
+
+        /// <summary>The node of the data type the definition belongs to.</summary>
+        DataTypeNode DataTypeNode { get; set; }
     }
 }

@@ -359,7 +359,7 @@ namespace NormeTra.UaBase
 
             var settings = new StructureDefinitionSettings
             {
-                Type = TypeClass == GenericDataTypeClass.Union ? StructureType.Union : StructureType.Structure,
+                Type = this is GenericUnionDataType ? StructureType.Union : StructureType.Structure,
                 BinaryEncodingId = BinaryEncodingNodeId != null ? ExpandedNodeId.ToNodeId(BinaryEncodingNodeId, namespaceUris) : null,
                 XmlEncodingId = XmlEncodingNodeId != null ? ExpandedNodeId.ToNodeId(XmlEncodingNodeId, namespaceUris) : null
             };

@@ -120,6 +120,14 @@ namespace NormeTra.UaBase
     {
         /// <summary>The transport profiles the provider supports.</summary>
         string[] SupportedTransportProfiles { get; }
+
+        /// <summary>Creates the transport of a PubSub connection.</summary>
+        IPubSubConnection CreateConnection(
+            Variant publisherId,
+            string transportProfileUri,
+            NetworkAddressDataType address,
+            KeyValuePair[] connectionProperties,
+            ConnectionTransportDataType transportSettings);
     }
 
     /// <summary>

@@ -212,6 +212,11 @@ namespace NormeTra.UaBase
         /// XML extensions of the node that an address space file carried.
         /// </summary>
         public List<XmlElement> Extensions { get; set; }
+
+        /// <summary>
+        /// Data that the application (e.g. a node manager) attaches to the node; not encoded.
+        /// </summary>
+        public object UserData { get; set; }
         #endregion
 
         #region References

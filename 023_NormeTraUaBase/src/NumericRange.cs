@@ -421,7 +421,7 @@ namespace NormeTra.UaBase
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            return HashCode.Combine(m_begin, m_end, Dimensions);
+            return ((m_begin * 397) ^ m_end) * 31 + Dimensions;
         }
 
         /// <summary>Whether two ranges are the same.</summary>

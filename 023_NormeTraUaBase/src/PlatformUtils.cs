@@ -36,6 +36,19 @@ namespace NormeTra.UaBase
         }
 
         /// <summary>
+        /// Returns the assembly that defines a type.
+        /// </summary>
+        public static Assembly GetAssembly(Type type)
+        {
+            if (type == null)
+            {
+                throw new ArgumentNullException(nameof(type));
+            }
+
+            return type.Assembly;
+        }
+
+        /// <summary>
         /// Returns the custom attributes of a type that are of type T.
         /// </summary>
         public static IEnumerable<T> GetCustomAttributes<T>(Type type, bool inherit) where T : Attribute

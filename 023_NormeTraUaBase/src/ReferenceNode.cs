@@ -74,6 +74,11 @@ namespace NormeTra.UaBase
             get { return m_targetId; }
             set { m_targetId = value; }
         }
+
+        /// <summary>
+        /// Data that the application attaches to the reference (e.g. the target node); not encoded.
+        /// </summary>
+        public object UserData { get; set; }
         #endregion
 
         #region IEncodeable Members

@@ -173,7 +173,15 @@ namespace NormeTra.UaBase
         {
             // Looks up the same license identifier that FindSdkLicense uses, but without its
             // server-SDK and product-URI checks.
-            return ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
+            try
+            {
+                return ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
+            }
+            catch (FormatException)
+            {
+                // The product key is a placeholder that does not parse: there is no licence.
+                return null;
+            }
         }
 
         /// <summary>
@@ -1084,7 +1092,16 @@ namespace NormeTra.UaBase
 
         internal virtual void FindSdkLicense()
         {
-            m_license = ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
+            try
+            {
+                m_license = ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
+            }
+            catch (FormatException)
+            {
+                // The product key is a placeholder that does not parse: there is no licence, so the
+                // server runs in the evaluation time that ScheduleIncomingRequest gives it.
+                m_license = null;
+            }
 
             // A license that does not enable the server SDK is rejected outright rather than given
             // the 60-minute grace period.

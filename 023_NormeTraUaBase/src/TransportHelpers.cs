@@ -43,7 +43,7 @@ namespace NormeTra.UaBase
     {
         /// <summary>
         /// Lets a task run without awaiting it. A task that has already failed throws its
-        /// exception here; a later failure is traced.
+        /// exception here; a later failure is traced (a closed socket only as information).
         /// </summary>
         public static void ForgetOrThrow(this Task task)
         {
@@ -58,7 +58,22 @@ namespace NormeTra.UaBase
             }
 
             task.ContinueWith(
-                t => TraceBase<TraceStackModuleInfo>.Error(t.Exception.GetBaseException(), "Unexpected error in a background task."),
+                t =>
+                {
+                    Exception e = t.Exception.GetBaseException();
+
+                    // A socket that is closed while a task waits on it ends the task this way; that
+                    // is the normal end of a listener, not an error.
+                    if (e is ObjectDisposedException || e is OperationCanceledException ||
+                        (e is System.Net.Sockets.SocketException se &&
+                        (se.SocketErrorCode == System.Net.Sockets.SocketError.OperationAborted || se.SocketErrorCode == System.Net.Sockets.SocketError.Interrupted)))
+                    {
+                        TraceBase<TraceStackModuleInfo>.Info("Background task ended: {0}", e.Message);
+                        return;
+                    }
+
+                    TraceBase<TraceStackModuleInfo>.Error(e, "Unexpected error in a background task.");
+                },
                 TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
         }
     }

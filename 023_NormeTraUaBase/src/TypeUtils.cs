@@ -247,8 +247,8 @@ namespace NormeTra.UaBase
             return value1.Equals(value2);
         }
         /// <summary>
-        /// Returns true for the values that stand for null: the null node ids, names, texts and XML,
-        /// and empty arrays or lists.
+        /// Returns true for the values that stand for null: the null node ids, names, texts, XML and
+        /// extension objects, and empty arrays or lists.
         /// </summary>
         private static bool IsNullValue(object value)
         {
@@ -259,6 +259,7 @@ namespace NormeTra.UaBase
                 case QualifiedName qualifiedName: return QualifiedName.IsNull(qualifiedName);
                 case LocalizedText localizedText: return localizedText.Text == null && localizedText.Locale == null;
                 case XmlString xml: return XmlString.IsNull(xml);
+                case ExtensionObject extension: return extension.Body == null && NodeId.IsNull(extension.TypeId);
                 case string _: return false;
                 case ICollection collection: return collection.Count == 0;
             }

@@ -660,6 +660,8 @@ namespace NormeTra.UaBase
 
             if (m_listener != null)
             {
+                // stops the task that reads the connection, then frees the listener.
+                m_listener.CloseAsync(CancellationToken.None).Wait(5000);
                 m_listener.Dispose();
                 m_listener = null;
             }

@@ -140,6 +140,16 @@ namespace NormeTra.UaBase
 
         /// <summary cref="IEncodeable.XmlEncodingId" />
         public override ExpandedNodeId XmlEncodingId => ObjectIds.VariableNode_Encoding_DefaultXml;
+
+        /// <summary>
+        /// The status code of the stored value (not an attribute of its own; not encoded).
+        /// </summary>
+        public StatusCode StatusCode { get; set; }
+
+        /// <summary>
+        /// The source timestamp of the stored value; DateTime.MinValue when not set (not encoded).
+        /// </summary>
+        public DateTime Timestamp { get; set; }
         #endregion
 
         #region IEncodeable Members

@@ -35,6 +35,12 @@ namespace NormeTra.UaBase
 		}
 
 		/// <summary>
+		/// Constructs a Variant from an arbitrary value; the type is taken from the value.
+		/// </summary>
+		/// <param name="source">The source to be wrapped in a Variant object.</param>
+		public Variant(object source) : this(source, (TypeInfo)null) { }
+
+		/// <summary>
 		/// The Variant constructor.
 		/// </summary>
 		/// <param name="source">the source.</param>

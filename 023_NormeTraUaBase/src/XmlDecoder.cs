@@ -812,7 +812,17 @@ namespace NormeTra.UaBase
                 return null;
             }
 
-            return element.InnerText;
+            // an element that only holds layout whitespace (an indenting writer may put it into an
+            // empty element) has an empty text.
+            foreach (XmlNode child in element.ChildNodes)
+            {
+                if (child.NodeType == XmlNodeType.Text || child.NodeType == XmlNodeType.CDATA || child.NodeType == XmlNodeType.Element)
+                {
+                    return element.InnerText;
+                }
+            }
+
+            return (element.InnerText.Trim().Length == 0) ? String.Empty : element.InnerText;
         }
 
         private static T Parse<T>(string text, Func<string, T> parse)

@@ -765,7 +765,13 @@ namespace NormeTra.UaBase
             }
 
             m_writer.WriteStartElement(fieldName, m_namespaces.Peek());
-            m_writer.WriteString(text);
+
+            // an empty text is an empty element, which an indenting writer leaves empty.
+            if (!String.IsNullOrEmpty(text))
+            {
+                m_writer.WriteString(text);
+            }
+
             m_writer.WriteEndElement();
         }
 

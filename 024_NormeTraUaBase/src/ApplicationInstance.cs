@@ -714,16 +714,16 @@ namespace NormeTra.UaBase
                     }
                 }
                 // use atleast 25 threads
-                ThreadPool.GetMinThreads(out int wMT, out int cPT);
+                System.Threading.ThreadPool.GetMinThreads(out int wMT, out int cPT);
                 // Raises only the worker-thread minimum, to at least 25, and keeps the
                 // completion-port minimum unchanged. A higher existing minimum is left alone.
-                ThreadPool.SetMinThreads(Math.Max(wMT, 25), cPT);
+                System.Threading.ThreadPool.SetMinThreads(Math.Max(wMT, 25), cPT);
 
 #pragma warning disable CA1416 // This call site is reachable on all platforms. 'WindowsService' is unsupported on: 'ios', 'maccatalyst', 'tvos'
-                // Runs as a Windows service only when no user is interactive and auto-start is not
-                // disabled. ServiceBase.Run blocks until the service stops, so the callback here
+                // Runs as a Windows service only on Windows, when no user is interactive and
+                // auto-start is not disabled. ServiceBase.Run blocks until the service stops, so the callback here
                 // is invoked by the service thread instead.
-                if (!NoAutoStartService && !Environment.UserInteractive)
+                if (!NoAutoStartService && !Environment.UserInteractive && Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
                     // Start as a service
                     StartWindowsService(server, this, callback, userData);
@@ -766,7 +766,9 @@ namespace NormeTra.UaBase
         /// <param name="application">The application instance.</param>
         /// <param name="callback">The callback.</param>
         /// <param name="userData">The user data.</param>
+#if NET
         [System.Runtime.Versioning.SupportedOSPlatform("windows")]
+#endif
         protected virtual void StartWindowsService(
             ServerBase server,
             ApplicationInstanceBase application,

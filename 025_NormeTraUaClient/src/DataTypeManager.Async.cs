@@ -2383,7 +2383,7 @@ namespace NormeTra.UaClient
 					// The XML form stamps the value's TypeId as the XML encoding id.
 					instanceType.XmlEncodingNodeId = value.TypeId;
 
-					using (UaBase.XmlDecoder decoder = new UaBase.XmlDecoder(xml, UaBase.MessageContext.GlobalContext))
+					using (UaBase.XmlDecoder decoder = new UaBase.XmlDecoder((System.Xml.XmlElement)xml, UaBase.MessageContext.GlobalContext))
 					{
 						return decoder.ReadGenericEncodeable(null, instanceType);
 					}

@@ -54,7 +54,22 @@ namespace NormeTra.UaClient
         /// <summary>
         /// Selects the best security available.
         /// </summary>
-        BestAvailable
+        BestAvailable,
+
+        /// <summary>
+        /// Selects the best security available (same as <see cref="BestAvailable"/>).
+        /// </summary>
+        Best = BestAvailable,
+
+        /// <summary>
+        /// Selects the best security available (same as <see cref="BestAvailable"/>).
+        /// </summary>
+        BestSecure = BestAvailable,
+
+        /// <summary>
+        /// Sets no security (same as <see cref="None"/>).
+        /// </summary>
+        Unsecured = None
     }
 
     /// <summary>

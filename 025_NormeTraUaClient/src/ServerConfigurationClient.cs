@@ -3,7 +3,7 @@ namespace NormeTra.UaClient
     using System;
     using System.Collections.Generic;
     using NormeTra.UaBase;
-    using NormeTra.UaGds;
+    using ApplicationRecordDataType = NormeTra.UaGds.ApplicationRecordDataType;
 
     /// <summary>
     /// Calls the standard ServerConfiguration methods of a server. Each operation connects first

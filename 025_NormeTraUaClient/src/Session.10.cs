@@ -495,7 +495,7 @@ namespace NormeTra.UaClient
                     // hold the same subscription.
                     if (!ReferenceEquals(subscription.Session, this))
                     {
-                        if (subscription.Session.ConnectionStatus != ConnectionStatus.Disconnected)
+                        if (subscription.Session.ConnectionStatus != ServerConnectionStatus.Disconnected)
                         {
                             throw new ArgumentException("Transferring from a connected session");
                         }

@@ -892,7 +892,7 @@ namespace NormeTra.UaClient
         /// </summary>
         /// <param name="status">The status.</param>
         /// <param name="error">The error.</param>
-        private void RaiseConnectionStatusUpdateEvent(ServerConnectionStatus status, StatusCode error)
+        private void RaiseConnectionStatusUpdateEvent(ServerConnectionStatus status, StatusCode error = default)
         {
             RaiseConnectionStatusUpdateEvent(status, ConnectionStatus, error);
         }

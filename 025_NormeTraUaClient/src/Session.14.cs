@@ -217,7 +217,9 @@ namespace NormeTra.UaClient
             Reconnecting = 3,
             Connected = 4,
             Reactivating = 5,
-            Disposed = 6
+            Disposed = 6,
+            Closed = 7,
+            Disposing = 8
         }
         #endregion
     }
@@ -687,7 +689,7 @@ namespace NormeTra.UaClient
             if (!IsConnected)
             {
                 Disconnect();
-                throw new StatusException((StatusCode)StatusCodes.BadNotConnected, "A fatal error occurred when trying to connect to the GDS.");
+                throw new StatusException(StatusCodes.BadNotConnected, "A fatal error occurred when trying to connect to the GDS.");
             }
         }
 

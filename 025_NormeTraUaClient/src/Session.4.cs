@@ -774,7 +774,7 @@ namespace NormeTra.UaClient
                 IncludeSubtypes = true,
                 MaxReferencesToReturn = 0,
                 NodeClassMask = (uint)NormeTra.UaBase.NodeClass.Unspecified,
-                ResultMask = (uint)(BrowseResultMask.ReferenceType | BrowseResultMask.IsForward |
+                ResultMask = (uint)(BrowseResultMask.ReferenceTypeId | BrowseResultMask.IsForward |
                     BrowseResultMask.NodeClass | BrowseResultMask.TypeDefinition | BrowseResultMask.DisplayName |
                     BrowseResultMask.BrowseName)
             };
@@ -806,7 +806,7 @@ namespace NormeTra.UaClient
                 IncludeSubtypes = true,
                 MaxReferencesToReturn = 0,
                 NodeClassMask = (uint)NormeTra.UaBase.NodeClass.Unspecified,
-                ResultMask = (uint)(BrowseResultMask.ReferenceType | BrowseResultMask.IsForward |
+                ResultMask = (uint)(BrowseResultMask.ReferenceTypeId | BrowseResultMask.IsForward |
                     BrowseResultMask.NodeClass | BrowseResultMask.TypeDefinition | BrowseResultMask.DisplayName |
                     BrowseResultMask.BrowseName)
             };

@@ -430,7 +430,7 @@ namespace NormeTra.UaClient
                 // read again after activation.
                 result.Session.MessageContext.NamespaceUris = m_currentNamespaceTable;
 
-                ClientSignature clientSignature = null;
+                SignatureData clientSignature = null;
                 UserIdentityToken identityToken = null;
                 SignatureData userTokenSignature = null;
 

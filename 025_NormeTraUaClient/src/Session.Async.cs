@@ -756,7 +756,7 @@ namespace NormeTra.UaClient
                 CheckSessionState(State.Connected);
 
                 // ensure source session is disconnected.
-                if (sourceSession.ConnectionStatus != ConnectionStatus.Disconnected)
+                if (sourceSession.ConnectionStatus != ServerConnectionStatus.Disconnected)
                 {
                     throw new InvalidOperationException("Cannot transfer subscriptions from sessions that have not been disconnected.");
                 }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 using NormeTra.UaBase;
+using TypeInfo = NormeTra.UaBase.TypeInfo;
 
 namespace NormeTra.UaClient.Controls
 {

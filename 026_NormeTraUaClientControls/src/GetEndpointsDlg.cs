@@ -197,7 +197,7 @@ namespace NormeTra.UaClient.Controls
             {
                 // EndGetEndpoints rethrows any discovery failure, which is then shown in the error
                 // dialog.
-                EndpointDescriptionCollection endpointDescriptions = m_discovery.EndGetEndpoints(result);
+                EndpointDescriptionCollection endpointDescriptions = new EndpointDescriptionCollection(m_discovery.EndGetEndpoints(result));
 
                 foreach (EndpointDescription endpointDescription in endpointDescriptions)
                 {   

@@ -14,6 +14,7 @@ using System.Xml.Serialization;
 
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
 
 using Trace = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerModuleInfo>;
 using TraceInternal = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerInternalModuleInfo>;
@@ -205,7 +206,7 @@ namespace NormeTra.UaServer
                     modelChangeEvent.Initialize(
                         eventId: null,
                         eventType: ObjectTypeIds.GeneralModelChangeEventType,
-                        sourceId: ObjectIds.Server,
+                        sourceNode: ObjectIds.Server,
                         sourceName: "Server",
                         severity: EventSeverity.Low,
                         message: (LocalizedText)"The address space has changed.");

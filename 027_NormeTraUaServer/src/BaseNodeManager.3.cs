@@ -31,7 +31,7 @@ namespace NormeTra.UaServer
 
                 if (status.IsGood() && browsePathReslult.StatusCode.IsGood() && browsePathReslult.Targets.Count == 1)
                 {
-                    return browsePathReslult.Targets[0].TargetId;
+                    return (NodeId)browsePathReslult.Targets[0].TargetId;
                 }
                 return null;
             }
@@ -201,18 +201,18 @@ namespace NormeTra.UaServer
                 if (description.NodeId.NamespaceIndex != 0 && description.TypeDefinition == ObjectTypeIds.RoleType && NamespaceIndexes.Contains(description.NodeId.NamespaceIndex))
                 {
                     RoleRecolvedAnyNode = true;
-                    SetNodePermissions(description.NodeId, SecurityAdminPermissions, true);
+                    SetNodePermissions((NodeId)description.NodeId, SecurityAdminPermissions, true);
                     // Each RoleType node under the RoleSet receives two permission sets:
                     // SecurityAdmin-only on the first call (flag true) and SecurityAdmin plus
                     // Anonymous browse on the second (flag false). The shown code does not say
                     // what the boolean selects; keep the pair and its order together.
-                    SetNodePermissions(description.NodeId, ConfigureAccessAdminPermissions, false);
+                    SetNodePermissions((NodeId)description.NodeId, ConfigureAccessAdminPermissions, false);
 
                     // Access restrictions follow the same paired pattern. EncryptionRequired goes
                     // with the true flag and None with the false flag, matching the permission
                     // calls above.
-                    SetNodeAccessRestriction(description.NodeId, AccessRestrictionType.EncryptionRequired, true);
-                    SetNodeAccessRestriction(description.NodeId, AccessRestrictionType.None, false);
+                    SetNodeAccessRestriction((NodeId)description.NodeId, AccessRestrictionType.EncryptionRequired, true);
+                    SetNodeAccessRestriction((NodeId)description.NodeId, AccessRestrictionType.None, false);
                 }
             }
 
@@ -247,7 +247,7 @@ namespace NormeTra.UaServer
                 if (referenceDescription.TypeDefinition == ObjectTypeIds.NamespaceMetadataType
                     && m_namespaceIndexes.Contains(referenceDescription.NodeId.NamespaceIndex))
                 {
-                    namespaceNodeMetaDataIds.Add(referenceDescription.NodeId);
+                    namespaceNodeMetaDataIds.Add((NodeId)referenceDescription.NodeId);
                 }
             }
 

@@ -118,18 +118,18 @@ namespace NormeTra.UaServer
                     // determine the valid length.
                     else
                     {
-                        // BITS_32 stays in place for any built-in type not listed below.
-                        GenericOptionSetDataTypeDefinition.Length length = GenericOptionSetDataTypeDefinition.Length.BITS_32;
+                        // Bits_32 stays in place for any built-in type not listed below.
+                        GenericOptionSetDataTypeDefinition.Length length = GenericOptionSetDataTypeDefinition.Length.Bits_32;
 
                         switch (builtInType)
                         {
-                            case BuiltInType.Byte: length = GenericOptionSetDataTypeDefinition.Length.BITS_8; break;
-                            case BuiltInType.UInt16: length = GenericOptionSetDataTypeDefinition.Length.BITS_16; break;
-                            case BuiltInType.UInt32: length = GenericOptionSetDataTypeDefinition.Length.BITS_32; break;
-                            case BuiltInType.UInt64: length = GenericOptionSetDataTypeDefinition.Length.BITS_64; break;
+                            case BuiltInType.Byte: length = GenericOptionSetDataTypeDefinition.Length.Bits_8; break;
+                            case BuiltInType.UInt16: length = GenericOptionSetDataTypeDefinition.Length.Bits_16; break;
+                            case BuiltInType.UInt32: length = GenericOptionSetDataTypeDefinition.Length.Bits_32; break;
+                            case BuiltInType.UInt64: length = GenericOptionSetDataTypeDefinition.Length.Bits_64; break;
                             // An OptionSet derived as an ExtensionObject has no fixed bit width,
-                            // so it is marked VARIABLE.
-                            case BuiltInType.ExtensionObject: length = GenericOptionSetDataTypeDefinition.Length.VARIABLE; break;
+                            // so it is marked Dynamic.
+                            case BuiltInType.ExtensionObject: length = GenericOptionSetDataTypeDefinition.Length.Dynamic; break;
                         }
 
                         var optionSetDef = new GenericOptionSetDataTypeDefinition(length)

@@ -554,7 +554,7 @@ namespace NormeTra.UaServer
                     // In modified mode both references point at the same object, so values go into
                     // the shared DataValues list while modification infos are added through
                     // historyUpdateData. The two lists stay aligned one-to-one.
-                    historyUpdateData = historyData = new HistoryModifiedData();
+                    historyData = historyUpdateData = new HistoryModifiedData();
                 }
 
                 else

@@ -742,10 +742,9 @@ namespace NormeTra.UaServer
             }
 
             // With no node, or no permission source for it, the answer depends only on the
-            // requested types: every right is granted except the delete rights and
-            // StateNumberWriteAllowed. Example: BrowseAllowed alone gives true, and BrowseAllowed
-            // together with DeleteNodeAllowed gives false.
-            return (types & (PermissionTypeDataType.DeleteAllowed | PermissionTypeDataType.DeleteRefsAllowed | PermissionTypeDataType.DeleteNodeAllowed | PermissionTypeDataType.StateNumberWriteAllowed)) == 0;
+            // requested types: every right is granted except the delete rights. Example: Browse
+            // alone gives true, and Browse together with DeleteNode gives false.
+            return (types & (PermissionTypeDataType.DeleteHistory | PermissionTypeDataType.RemoveReference | PermissionTypeDataType.DeleteNode)) == 0;
         }
 
         /// <summary>
@@ -761,7 +760,7 @@ namespace NormeTra.UaServer
             Node node = browseHandle.UserData as Node;
 
             // check permissions on the node itself.
-            if (!HasAccess(context, node, PermissionTypeDataType.BrowseAllowed))
+            if (!HasAccess(context, node, PermissionTypeDataType.Browse))
             {
                 return false;
             }
@@ -791,13 +790,13 @@ namespace NormeTra.UaServer
             }
 
             // check permissions on the node itself.
-            if (!HasAccess(context, methodNode, PermissionTypeDataType.CallAtInstanceAllowed))
+            if (!HasAccess(context, methodNode, PermissionTypeDataType.Call))
             {
                 return false;
             }
 
             // check default instance access
-            if (!HasAccess(context, objectNode, PermissionTypeDataType.CallAtDefaultInstanceAllowed))
+            if (!HasAccess(context, objectNode, PermissionTypeDataType.Call))
             {
                 return false;
             }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
 using NormeTra.UaServer.Model;
 using ObjectIds = NormeTra.UaBase.ObjectIds;
 using MethodIds = NormeTra.UaBase.MethodIds;
@@ -343,40 +344,40 @@ namespace NormeTra.UaServer
             // values.
             lock (InMemoryNodeLock)
             {
-                // An enum value not listed in the switch leaves the level at 0, the same as
-                // Irrelevant.
+                // An enum value not listed in the switch (Default) leaves the level at 0, the same
+                // as None.
                 int traceLevel = 0;
 
                 // Update TraceLevel
                 switch (settings.DefaultTraceLevel)
                 {
-                    // These numbers follow the enum order from Irrelevant = 0 to Trace = 8, and
+                    // These numbers follow the enum order from None = 0 to Data = 8, and
                     // the DefaultTraceLevel variable stores them as plain integers.
-                    case TraceLevel.Irrelevant:
+                    case NormeTra.UaSchema.TraceLevel.None:
                         traceLevel = 0;
                         break;
-                    case TraceLevel.Disabled:
+                    case NormeTra.UaSchema.TraceLevel.Error:
                         traceLevel = 1;
                         break;
-                    case TraceLevel.Critical:
+                    case NormeTra.UaSchema.TraceLevel.Warning:
                         traceLevel = 2;
                         break;
-                    case TraceLevel.Error:
+                    case NormeTra.UaSchema.TraceLevel.System:
                         traceLevel = 3;
                         break;
-                    case TraceLevel.Warn:
+                    case NormeTra.UaSchema.TraceLevel.Info:
                         traceLevel = 4;
                         break;
-                    case TraceLevel.Info:
+                    case NormeTra.UaSchema.TraceLevel.InterfaceCall:
                         traceLevel = 5;
                         break;
-                    case TraceLevel.Detail:
+                    case NormeTra.UaSchema.TraceLevel.Constructor:
                         traceLevel = 6;
                         break;
-                    case TraceLevel.Debug:
+                    case NormeTra.UaSchema.TraceLevel.ProgramFlow:
                         traceLevel = 7;
                         break;
-                    case TraceLevel.Trace:
+                    case NormeTra.UaSchema.TraceLevel.Data:
                         traceLevel = 8;
                         break;
                 }

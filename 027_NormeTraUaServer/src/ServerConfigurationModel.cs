@@ -320,7 +320,7 @@ namespace NormeTra.UaServer
                 // A null subject name variant is passed on as null instead of being converted to
                 // text.
                 string subjectName = inputArguments[2].IsNull?null:inputArguments[2].ToString();
-                bool? regeneratePrivateKey = inputArguments[3].ToBoolean();
+                bool regeneratePrivateKey = inputArguments[3].ToBoolean();
                 byte[] nonce = inputArguments[4].ToByteString();
 
                 byte[] csr;

@@ -347,7 +347,8 @@ namespace NormeTra.UaServer
         }
 
         /// <summary>
-        /// Browses the references that another node manager holds for a node (cross references).
+        /// Browses the references that another node manager holds for a node (cross references);
+        /// without a node manager, the manager that owns the node browses it (one page).
         /// </summary>
         public StatusCode Browse(
             RequestContext context,
@@ -360,10 +361,25 @@ namespace NormeTra.UaServer
         {
             continuationPoint = null;
 
-            if (nodeManager == null) throw new ArgumentNullException(nameof(nodeManager));
+            BrowseHandle handle = null;
 
-            // the handle is owned by the caller's manager, so the other manager browses its cross references.
-            BrowseHandle handle = new BrowseHandle(nodeManager, null, nodeToBrowse.NodeId);
+            if (nodeManager == null)
+            {
+                // no manager given: the manager that owns the node browses it.
+                StatusCode status = m_server.RootNodeManager.GetBrowseHandle(context, view, nodeToBrowse.NodeId, out handle);
+
+                if (StatusCode.IsBad(status))
+                {
+                    return status;
+                }
+
+                nodeManager = handle.NodeManager;
+            }
+            else
+            {
+                // the handle is owned by the caller's manager, so the other manager browses its cross references.
+                handle = new BrowseHandle(nodeManager, null, nodeToBrowse.NodeId);
+            }
 
             ContinuationPoint start = new ContinuationPoint()
             {

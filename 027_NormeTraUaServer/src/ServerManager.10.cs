@@ -625,7 +625,7 @@ namespace NormeTra.UaServer
                             RequestedNodeId = requestedNodeId,
                             BrowseName = item.BrowseName,
                             TypeDefinitionId = item.TypeDefinition.ToNodeId(NamespaceUris),
-                            Attributes = item.NodeAttributes.GetObject<NodeAttributes>(),
+                            Attributes = ExtensionObject.GetObject<NodeAttributes>(item.NodeAttributes),
                             Persistent = true
                         };
 

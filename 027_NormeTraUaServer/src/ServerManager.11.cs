@@ -544,10 +544,7 @@ namespace NormeTra.UaServer
                             CacheAfterValidation = false,
                             DefaultCheckSettings = settings?.Default,
                             PerCertificateCheckSettings = settings?.PerCertificateSettings
-                        },
-
-                        // start thread after all objects reference to validator.
-                        autoStart: true);
+                        });
 
                     // Untrusted or invalid user certificates are passed on to the hosting
                     // application through this handler.

@@ -892,7 +892,7 @@ namespace NormeTra.UaServer
                 }
 
                 // find a suitable endpoint of the Discovery Server.
-                string transportProfileUri = TransportProfiles.ChooseProfile(url);
+                string transportProfileUri = TransportProfiles.ChooseProfile(url?.ToString());
 
                 using (DiscoveryClient client = DiscoveryClient.Create(Application, null, url, transportProfileUri, ThreadPool))
                 {

@@ -10,6 +10,7 @@ using ObjectIds = NormeTra.UaBase.ObjectIds;
 using NormeTra.UaServer.UserManagement;
 using System.IO;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
 
 #endregion
 

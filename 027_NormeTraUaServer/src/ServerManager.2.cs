@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
 using NormeTra.UaServer.Model;
 
 namespace NormeTra.UaServer

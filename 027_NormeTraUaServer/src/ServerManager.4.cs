@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using EndpointConfiguration = NormeTra.UaSchema.EndpointConfiguration;
 using NormeTra.UaServer.Model;
 using TraceObject = NormeTra.UaBase.TraceBase<NormeTra.UaServer.TraceServerModuleInfo>;
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
 using NormeTra.UaServer;
 using NormeTra.UaServer.Model;
 using MethodIds = NormeTra.UaBase.MethodIds;
@@ -282,7 +283,7 @@ namespace NormeTra.UaServer
                 // value ServerModel starts with.
                 if (m_settings.RedundancyCapabilities != null)
                 {
-                    m_serverObject.ServerRedundancy.RedundancySupport = m_settings.RedundancyCapabilities.RedundancySupport;
+                    m_serverObject.ServerRedundancy.RedundancySupport = (NormeTra.UaBase.RedundancySupport)m_settings.RedundancyCapabilities.RedundancySupport;
                 }
 
                 m_serverObject.ServerMethods = this;

@@ -4,6 +4,8 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
+using EndpointConfiguration = NormeTra.UaSchema.EndpointConfiguration;
 using NormeTra.UaServer.Model;
 using ObjectIds = NormeTra.UaBase.ObjectIds;
 using System.Xml.Serialization;

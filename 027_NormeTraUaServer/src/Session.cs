@@ -3,6 +3,7 @@ using System.Security.Principal;
 using System.Collections.Generic;                
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
 
 namespace NormeTra.UaServer
 {

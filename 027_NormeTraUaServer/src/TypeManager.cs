@@ -51,7 +51,7 @@ namespace NormeTra.UaServer
             lock (m_lock)
             {
                 NodeId superType = null;
-                if (!m_types.TryGetValue(typeId, out superType))
+                if (!m_types.TryGetValue((NodeId)typeId, out superType))
                 {
                     return false;
                 }
@@ -90,7 +90,7 @@ namespace NormeTra.UaServer
             lock (m_lock)
             {
                 NodeId superType = null;
-                if (!m_types.TryGetValue(typeId, out superType))
+                if (!m_types.TryGetValue((NodeId)typeId, out superType))
                 {
                     return null;
                 }
@@ -141,7 +141,7 @@ namespace NormeTra.UaServer
 
                     NodeId temp = null;
 
-                    if (!m_types.TryGetValue(subTypeId, out temp))
+                    if (!m_types.TryGetValue((NodeId)subTypeId, out temp))
                     {
                         return false;
                     }
@@ -237,7 +237,7 @@ namespace NormeTra.UaServer
             {
                 NodeId dataTypeId = null;
 
-                if (m_encodings != null && !m_encodings.TryGetValue(encodingId, out dataTypeId))
+                if (m_encodings != null && !m_encodings.TryGetValue((NodeId)encodingId, out dataTypeId))
                 {
                     return null;
                 }

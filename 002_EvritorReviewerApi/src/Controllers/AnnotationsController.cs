@@ -4,7 +4,6 @@ using AspNetCore.Identity.ElasticSearch;
 using Microsoft.AspNetCore.Authorization;
 using Evritor.Reviewer.Api.Controllers.Addons;
 using Evritor.Reviewer.Api.Extensions;
-using Evritor.Reviewer.Api.Models.Paging;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Domain.Constants;
 using Evritor.Reviewer.Domain.Enumerations;
@@ -14,7 +13,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Evritor.Reviewer.Api.Models;
-using Evritor.Reviewer.Services.DataModels;
 
 namespace Evritor.Reviewer.Api.Controllers
 { 

@@ -1,14 +1,11 @@
 using AspNetCore.Identity.ElasticSearch;
-using AspNetCore.Identity.ElasticSearch.Constants;
 using AspNetCore.Identity.ElasticSearch.Models;
 using Evritor.Reviewer.Api.Controllers.Addons;
 using Evritor.Reviewer.Api.Extensions;
 using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Api.Models.Queries;
-using Evritor.Reviewer.Api.Models.ResultActions;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Data;
-using Evritor.Reviewer.Data.ElasticSearch.Constants;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Domain;

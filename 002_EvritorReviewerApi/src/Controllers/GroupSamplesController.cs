@@ -23,6 +23,11 @@ using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Domain.Queries;
 using Microsoft.AspNetCore.Identity;
 using Serilog;
+using GroupSampleQuery = Evritor.Reviewer.Api.Models.Queries.GroupSampleQuery;
+using GroupSamplePrintQuery = Evritor.Reviewer.Api.Models.Queries.GroupSamplePrintQuery;
+using GroupSampleStatisticsQuery = Evritor.Reviewer.Api.Models.Queries.GroupSampleStatisticsQuery;
+using GroupSampleWithMessageTypesQuery = Evritor.Reviewer.Api.Models.Queries.GroupSampleWithMessageTypesQuery;
+using PrintOptions = Evritor.Reviewer.Api.Models.PrintOptions;
 
 namespace Evritor.Reviewer.Api.Controllers
 {

@@ -1,7 +1,6 @@
 using AspNetCore.Identity.ElasticSearch;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Api.Controllers.Addons;
-using Evritor.Data.Logging;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Microsoft.AspNetCore.Authorization;
@@ -22,11 +21,8 @@ namespace Evritor.Reviewer.Api.Controllers
     using Evritor.Reviewer.OpcUa.Interfaces;
     using Evritor.Reviewer.Api.Models;
     using Evritor.Reviewer.Data;
-    using Evritor.Reviewer.Services.Filters;
-    using Evritor.Reviewer.Services.Interfaces;
-    using Evritor.Reviewer.Services.Readers;
-    using Evritor.Reviewer.Services.Abstracts;
-
+        using Evritor.Reviewer.Services.Interfaces;
+        
     [Authorize]
     public class OpcUaConfigController : ReviewerController
     {

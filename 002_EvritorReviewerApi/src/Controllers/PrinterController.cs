@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Mvc;
 using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Api.Models.Validation;
 using Evritor.Reviewer.Common;
-using Evritor.Reviewer.Context;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Services.Interfaces;
@@ -22,8 +21,7 @@ namespace Evritor.Reviewer.Api.Controllers
     using Domain = Evritor.Reviewer.Domain;
     using Microsoft.AspNetCore.WebUtilities;
     using System.Net.Http.Headers;
-    using Evritor.Reviewer.Services.Features;
-    using Evritor.Data;
+        using Evritor.Data;
     using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 
     /// <summary>

@@ -1,3 +1,4 @@
+using AspNetCore.Identity.ElasticSearch;
 using Evritor.Reviewer.Api.Controllers.Addons;
 using Evritor.Reviewer.Api.Extensions;
 using Evritor.Reviewer.Api.Hosting.Authentication;
@@ -14,7 +15,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using NextGen.LicenseManager.Api.Services;
-using NextGen.LicenseManager.Api.Services.Brick;
 using OpenSSL.Net;
 using System;
 using System.Linq;

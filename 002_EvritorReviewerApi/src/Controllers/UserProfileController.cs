@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Evritor.Reviewer.Api.Hosting.Authentication;
 using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Data;
-using Evritor.Reviewer.Data.Brick;
+using ReviewerMode = NextGen.LicenseManager.Api.Services.Brick.ReviewerMode;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Services.Interfaces;

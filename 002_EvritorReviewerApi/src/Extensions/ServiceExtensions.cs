@@ -87,13 +87,15 @@ namespace Evritor.Reviewer.Api.Extensions
       services.AddTransient<IUhhFileImporter, UhhFileImporter>();
       services.AddTransient<ISSLConfig, SSLConfig>();
       services.AddSingleton<IWebHostEvent, WebHostEvent>();
-      // The factory is built by hand from three resolved services; GetService returns null for an
-      // unregistered one, so the three registrations it uses must stay in place.
+      // The factory is built by hand from four resolving delegates, so each import gets fresh
+      // importers and consumers; GetService returns null for an unregistered one, so the four
+      // registrations it uses must stay in place.
       services.AddTransient<ImportServiceFactory, ImportServiceFactory>(
           provider => new ImportServiceFactory(
-              provider.GetService<IImports>(),
-              provider.GetService<IPkdFileImporter>(),
-              provider.GetService<IUhhFileImporter>()));
+              () => provider.GetService<IUhhFileImporter>(),
+              () => provider.GetService<IPkdFileImporter>(),
+              () => provider.GetService<IUhhDataConsumer>(),
+              () => provider.GetService<IPkdDataConsumer>()));
       services.AddTransient<ILoginService, LoginService>();
       // Singletons shared across the process, so any state they hold persists between requests.
       services.AddSingleton<ISchedulerService, SchedulerService>();

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using Serilog;
 using System;
 using System.Threading.Tasks;
-using Evritor.Reviewer.Logging;
 
 namespace Evritor.Reviewer.Api.Hosting
 {

@@ -1,8 +1,6 @@
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Data;
-using Evritor.Reviewer.Data.Brick;
 using Evritor.Reviewer.Domain;
-using Evritor.Reviewer.Services.Data;
 using Evritor.Reviewer.Services.Interfaces;
 
 namespace Evritor.Reviewer.Api.Models

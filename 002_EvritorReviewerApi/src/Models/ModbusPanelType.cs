@@ -1,5 +1,3 @@
-using Reviewer.Modbus.Templates.Panels;
-using Reviewer.Modbus.Templates.Panels.Definitions;
 
 namespace Evritor.Reviewer.Api.Models
 {

@@ -37,7 +37,7 @@ public class UserSignatureRequest
             return false;
         }
 
-        var user = Extensions.GetPrincipalFromExpiredToken(Token);
+        var user = Token.GetPrincipalFromExpiredToken();
         string userToSign = user.Identity.Name;
         if (SignedBy != userToSign)
         {

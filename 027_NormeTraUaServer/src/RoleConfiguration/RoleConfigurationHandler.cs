@@ -6,6 +6,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
+using EndpointType = NormeTra.UaSchema.EndpointType;
 
 namespace NormeTra.UaServer.RoleConfiguration
 {

@@ -1,4 +1,3 @@
-using Evritor.Reviewer.Api.Resources;
 using System;
 
 namespace Evritor.Reviewer.Api.Controllers.Addons;

@@ -40,13 +40,17 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
         private readonly bool _changeSecurityRevision;
         private readonly bool _changeConfigurationRevision;
 
-        public MustFeatureAttribute(string policy, ElasticUserHistoryType auditType, string auditlogMessage, bool changeSecurityRevision, bool changeConfigurationRevision)
+        /// <summary>
+        /// The controllers name the audit type and message as type and description, and some pass
+        /// isForceQuestionKey or override_allowed instead of the two revision flags.
+        /// </summary>
+        public MustFeatureAttribute(string policy, ElasticUserHistoryType type, string description, bool changeSecurityRevision = false, bool changeConfigurationRevision = false, bool isForceQuestionKey = false, bool override_allowed = false)
         {
             _policy = policy;
-            _auditlogMessage = auditlogMessage;
+            _auditlogMessage = description;
             _changeSecurityRevision = changeSecurityRevision;
             _changeConfigurationRevision = changeConfigurationRevision;
-            _auditType = auditType;
+            _auditType = type;
         }
         public override async Task OnActionExecutionAsync(ActionExecutingContext actionContext, ActionExecutionDelegate next)
         {

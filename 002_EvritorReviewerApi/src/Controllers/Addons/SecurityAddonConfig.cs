@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Common.Signature;
-using Evritor.Reviewer.Domain.Users;
+using AspNetCore.Identity.ElasticSearch;
 using Nest;
 
 namespace Evritor.Reviewer.Api.Controllers.Addons

@@ -1,5 +1,4 @@
 using AspNetCore.Identity.ElasticSearch;
-using AspNetCore.Identity.ElasticSearch.Constants;
 using AspNetCore.Identity.ElasticSearch.Models;
 using AspNetCore.Identity.ElasticSearch.Token;
 using Evritor.Reviewer.Api.Controllers.Addons;

@@ -1,10 +1,8 @@
 using AspNetCore.Identity.ElasticSearch;
 using AspNetCore.Identity.ElasticSearch.Models;
 using Evritor.Data.Uhh.FileRecord;
-using Evritor.Reviewer.Api.Commands;
 using Evritor.Reviewer.Api.Extensions;
 using Evritor.Reviewer.Api.Hosting.Authentication;
-using Evritor.Reviewer.Api.Hosting.Security;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
@@ -21,11 +19,11 @@ using NormeTra.UaBase;
 using NormeTra.UaServer;
 using Variant = NormeTra.UaBase.Variant;
 using OpcUaOffset = Evritor.Reviewer.OpcUa.Interfaces.OpcUaOffset;
+using ChannelHeader = Evritor.Reviewer.Data.ElasticSearch.DataModels.ChannelHeader;
 using NextGen.LicenseManager.Api.Services;
 using Microsoft.AspNetCore.Identity;
 using Reviewer.Modbus.Templates;
 using ReviewerServices.Data.Models.ViewModels;
-using Evritor.Reviewer.Services.Slmp.Service;
 using Evritor.Reviewer.OpcUa;
 using NextGen.LicenseManager.Api.Models;
 using Newtonsoft.Json;
@@ -109,7 +107,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
             return Brick.Features.Any(x => x.Code == ReviewerFeatures.OPCUAAddOn) && Brick.Mode == Brick.ReviewerMode.Advanced;
         }
 
-        public Models.OpcUaConfig GetConfig()
+        public Evritor.Reviewer.OpcUa.Models.OpcUaConfig GetConfig()
         {
             try
             {

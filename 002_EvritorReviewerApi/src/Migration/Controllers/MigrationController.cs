@@ -1,9 +1,7 @@
 using Evritor.Reviewer.Api.Controllers;
 using Evritor.Reviewer.Api.Controllers.Addons;
 using Evritor.Reviewer.Api.Extensions;
-using Evritor.Reviewer.Api.Migration.Tools;
 using Evritor.Reviewer.Api.Models;
-using Evritor.Reviewer.Api.Utils;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Services;
 using Evritor.Reviewer.Services.Enumerations;
@@ -20,7 +18,7 @@ using AspNetCore.Identity.ElasticSearch;
 using AspNetCore.Identity.ElasticSearch.Models;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Api.Migration.Data;
-using Evritor.Reviewer.Services.Logger;
+using Evritor.Reviewer.Api.Migration.Tools;
 using Evritor.Reviewer.Api.Hosting;
 using NextGen.LicenseManager.Api.Services;
 

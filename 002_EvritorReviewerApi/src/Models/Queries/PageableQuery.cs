@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using Evritor.Reviewer.Api.Models.Validation;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Data;
-using ReviewerServices.Data.Models.DTO;
 using ReviewerServices.Data.Models.ViewModels;
 
 namespace Evritor.Reviewer.Api.Models.Queries

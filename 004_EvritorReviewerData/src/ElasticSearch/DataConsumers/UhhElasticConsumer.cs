@@ -20,6 +20,8 @@ using BatchPhase = Evritor.Reviewer.Data.ElasticSearch.DataModels.BatchPhase;
 
 namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers
 {
+    using ChannelData = Evritor.Data.Uhh.FileRecord.ChannelData;
+
     public class UhhElasticConsumer : ElasticConsumer, IUhhDataConsumer, Interfaces.IBatchedConsumer
     {
         private const int MaximumNumberOfRecords = 20000;

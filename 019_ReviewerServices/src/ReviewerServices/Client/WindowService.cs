@@ -63,14 +63,14 @@ namespace ReviewerServices.Client
             ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(ReviewerOPCUAApplication)), "License.lic");
 
             // Creating an event source needs administrative rights, so a first run without them
-            // throws here, before any logging is set up.
-            if (!EventLog.SourceExists(MyServiceName))
+            // throws here, before any logging is set up. The event log is Windows-only: elsewhere
+            // there is none and its entries are skipped.
+            if (OperatingSystem.IsWindows() && !EventLog.SourceExists(MyServiceName))
             {
                 EventLog.CreateEventSource(MyServiceName, "Application");
             }
 
-            _eventLog = new EventLog("Application");
-            _eventLog.Source = MyServiceName;
+            _eventLog = OperatingSystem.IsWindows() ? new EventLog("Application") { Source = MyServiceName } : null;
 
             ServiceName = MyServiceName;
             AutoLog = true;
@@ -85,8 +85,8 @@ namespace ReviewerServices.Client
             }
             catch (Exception ex)
             {
-                _eventLog.WriteEntry("Exception occurred in configuration. Message: " + ex.Message);
-                _eventLog.WriteEntry("Stack trace: " + ex.StackTrace);
+                _eventLog?.WriteEntry("Exception occurred in configuration. Message: " + ex.Message);
+                _eventLog?.WriteEntry("Stack trace: " + ex.StackTrace);
                 throw;
             }
         }
@@ -109,9 +109,8 @@ namespace ReviewerServices.Client
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore
             };
 
-            // CodeBase is a file URI, so the directory part is still URI-shaped and Uri.LocalPath
-            // turns it back into a local path below.
-            string serviceInstallDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+            // The folder of the program's assembly; Uri.LocalPath below gives it as a local path.
+            string serviceInstallDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             if (serviceInstallDir == null)
             {
@@ -133,7 +132,7 @@ namespace ReviewerServices.Client
             // The log folder is fixed below DataPath; a DataPath of C:\Data gives
             // C:\Data\Evritor\Reviewer\Logs\ and the trailing separator is needed because the file
             // name is appended by string concatenation.
-            string LogDir = Path.Combine(dataFolderRoot, (@"Evritor\Reviewer\Logs\"));
+            string LogDir = Path.Combine(dataFolderRoot, "Evritor", "Reviewer", "Logs") + Path.DirectorySeparatorChar;
 
             // Daily rolling files capped at 1 GB each, with the newest 31 kept, so about a month
             // of logs stays on disk.
@@ -263,8 +262,8 @@ namespace ReviewerServices.Client
             services.AddSingleton<IPushService, PushService>();
             services.AddTransient<IHttpUploadService, HttpUploadService>();
             services.AddSingleton<Push.IPushFilesToReviewer, Push.PushFilesToReviewer>();
-            services.AddTransient<INotificationService, NotificationService>();
-            services.AddSingleton<IInstrumentConfigService, InstrumentConfigService>();
+            services.AddTransient<Notifications.INotificationService, Notifications.NotificationService>();
+            services.AddSingleton<InstrumentConfig.IInstrumentConfigService, InstrumentConfig.InstrumentConfigService>();
             
             // Read once at startup; changing LiveViewEnabled later has no effect until the service
             // restarts.
@@ -280,17 +279,17 @@ namespace ReviewerServices.Client
 
         protected override void OnStart(string[] args)
         {
-            _eventLog.WriteEntry("Starting Printing Service");
+            _eventLog?.WriteEntry("Starting Printing Service");
             ServiceProvider.GetService<IConnectorService>().Connect();
 
-            _eventLog.WriteEntry("Starting Audit log Service");
+            _eventLog?.WriteEntry("Starting Audit log Service");
             ServiceProvider.GetService<IAuditLogService>().Start();
 
-            _eventLog.WriteEntry("Starting Collect service");
+            _eventLog?.WriteEntry("Starting Collect service");
             // The first collection runs after one TimerPeriod and then repeats every TimerPeriod.
             ServiceProvider.GetRequiredService<ICollectDataScheduler>().Start(CollectDataScheduler.TimerPeriod, CollectDataScheduler.TimerPeriod);
 
-            _eventLog.WriteEntry("Starting PushFilesToReview service");
+            _eventLog?.WriteEntry("Starting PushFilesToReview service");
             ServiceProvider.GetRequiredService<Push.IPushFilesToReviewer>().Start();
 
             base.OnStart(args);
@@ -383,7 +382,7 @@ namespace ReviewerServices.Client
             // first await inside it and not for Disconnect to finish.
             Task t0 = Task.Factory.StartNew(async () =>
             {
-                _eventLog.WriteEntry("Stopping Printing Service");
+                _eventLog?.WriteEntry("Stopping Printing Service");
                 var connector = ServiceProvider.GetService<IConnectorService>();
                 if (connector != null)
                 {
@@ -393,7 +392,7 @@ namespace ReviewerServices.Client
 
             Task t1 = Task.Factory.StartNew(() =>
             {
-                _eventLog.WriteEntry("Stopping Collect service");
+                _eventLog?.WriteEntry("Stopping Collect service");
                 var collectDataScheduler = ServiceProvider.GetRequiredService<ICollectDataScheduler>();
                 if (collectDataScheduler != null)
                 {
@@ -403,7 +402,7 @@ namespace ReviewerServices.Client
 
             Task t2 = Task.Factory.StartNew(() =>
             {
-                _eventLog.WriteEntry("Stoping PushFilesToReview service");
+                _eventLog?.WriteEntry("Stoping PushFilesToReview service");
                 var pushFilesToReviewer = ServiceProvider.GetRequiredService<Push.IPushFilesToReviewer>();
                 if (pushFilesToReviewer != null)
                 {

@@ -104,6 +104,9 @@ namespace NormeTra.UaSchema
 
         /// <remarks>The listed entries do not pass.</remarks>
         Exclude,
+
+        /// <remarks>The list replaces the one of the configuration file.</remarks>
+        Replace,
     }
     #endregion
 

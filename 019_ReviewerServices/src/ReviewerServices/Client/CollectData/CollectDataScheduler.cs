@@ -411,7 +411,7 @@ namespace ReviewerServices.Client.CollectData
                 using (var client = new CommonFTPClient(server.Protocol))
                 {
                     this.logger.Information($"Starting Collect thread for redundant {server.Protocol}://{server.R_NetAddress}:{server.R_NetPort}");
-                    await this.ftpPullGroups.CollectFilesFromServerGroupsAsync(client, groupToPull, pullState, this.RemoveFromThreadList, isRedundant: true);
+                    await this.ftpPullGroups.CollectFilesFromServerGroupsAsync(client, groupToPull, pullState, this.RemoveFromThreadList, redundantInstrument: true);
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace ReviewerServices.Client.CollectData
 		/// releaseThread receives an int and returns whether the caller should give up its thread;
 		/// redundantInstrument selects the backup instrument of the group.
 		/// </summary>
-		Task CollectFilesFromServerGroupsAsync(CommonFTPClient client, FtpServerGroup ftpServerGroup, FtpPullState ftpPullState, Func<int, bool> releaseThread, bool redundantInstrument);
+		Task CollectFilesFromServerGroupsAsync(CommonFTPClient client, FtpServerGroup ftpServerGroup, FtpPullState ftpPullState, Func<int, bool> releaseThread, bool redundantInstrument = false);
 
 		/// <summary>
 		/// Returned as a TimeSpan so a scheduler can pass it straight to a delay.

@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using NormeTra.UaBase;
 using NormeTra.UaClient;
+using AttributeIds = NormeTra.UaBase.Attributes;
 
 namespace ReviewerServices.Client.ModbusMaster
 {

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Evritor.Reviewer.Services.Interfaces;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Services.Enumerations;
-using Evritor.Reviewer.Services.Translations;
 using System.IO;
 using System;
 using System.Threading.Tasks;
@@ -36,7 +35,8 @@ public class PrintingService : ClientToApiServiceBase,IPrintingService
     public async Task GetPrinterList(string queryId, string nameIdentifier, string msg)
     {
         _logger.Information("GetPrinterList : " + msg);
-        PrinterSettings.StringCollection printers = PrinterSettings.InstalledPrinters;
+        // Installed printers are read from Windows' print spooler; elsewhere there are none.
+        PrinterSettings.StringCollection printers = OperatingSystem.IsWindows() ? PrinterSettings.InstalledPrinters : new PrinterSettings.StringCollection(new string[0]);
 
         List<Printer> list = new List<Printer>();
         for (int i = 0; i < printers.Count; i++) {
