@@ -10,7 +10,7 @@ namespace Evritor.Data
 		/// <summary>
 		/// A channel slot with nothing configured; Analog is the name PKD channels use for AnalogueIn.
 		/// </summary>
-		Unused = 6,
+		Unused = 256,
 		Analog = AnalogueIn
 	}
 

@@ -34,6 +34,8 @@ using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Nest;
 using Evritor.Reviewer.Domain.GroupSamples;
 using Microsoft.Extensions.Options;
+using Segment = Evritor.Reviewer.Domain.GroupSamples.Segment;
+using PointProperties = Evritor.Reviewer.Domain.PointProperties;
 
 //---------------Group Data Request Starts----------------//
 
@@ -102,9 +104,9 @@ namespace Evritor.Reviewer.Data
                     // null or empty. For example, a group named "Run1" with no instrument and
                     // UploadedBy "lab" matches only the pair ("Run1", "lab").
                     groups = groups.Where(group => groupsSelected.Any(groupName =>
-                        groupName.Key == group.Name && groupName.Value == (string.IsNullOrEmpty(group.Instrument?.Name)
+                        groupName.Key == group.GroupName && groupName.Value == (string.IsNullOrEmpty(group.InstrumentName)
                             ? group.UploadedBy
-                            : group.Instrument?.Name)));
+                            : group.InstrumentName)));
                 }
             }
 
@@ -112,7 +114,7 @@ namespace Evritor.Reviewer.Data
             List<InstrumentResponse> instrumentList = allGroups
                 .GroupBy(group => new
                 {
-                    RecordedBy = group.Instrument?.Name ?? group.UploadedBy,
+                    RecordedBy = group.InstrumentName ?? group.UploadedBy,
                     UserName = group.Username ?? group.OriginalUsername
                 })
                 .Select(groupings => new InstrumentResponse
@@ -120,7 +122,7 @@ namespace Evritor.Reviewer.Data
                     RecordedBy = groupings.Key.RecordedBy,
                     UserName = groupings.Key.UserName,
                     GroupNameInstrument = groupings
-                        .Select(group => group.Name)
+                        .Select(group => group.GroupName)
                         .Distinct()
                         .ToDictionary(groupName => groupName, groupName => groupings.Key.RecordedBy)
                 })
@@ -148,11 +150,11 @@ namespace Evritor.Reviewer.Data
                     break;
 
                 case CardSortOrder.CardNameAscending:
-                    groups = groups.OrderBy(group => group.Name).ToList();
+                    groups = groups.OrderBy(group => group.GroupName).ToList();
                     break;
 
                 case CardSortOrder.CardNameDescending:
-                    groups = groups.OrderByDescending(group => group.Name).ToList();
+                    groups = groups.OrderByDescending(group => group.GroupName).ToList();
                     break;
             }
 
@@ -175,7 +177,7 @@ namespace Evritor.Reviewer.Data
                 if (segments != null && segments.Count > 0)
                 {
                     // Order by segment start-time
-                    var ordered = segments.OrderBy(v => v.StartTime);
+                    var ordered = segments.OrderBy(v => v.Start);
 
                     // OD10013 - Group raw sampling interval and channels properties do not match in status bar when opening any group. 
                     // The raw-sampling-interval shown in the status bar is the 'fastest', or smallest sampling-interval recorded. 
@@ -194,7 +196,7 @@ namespace Evritor.Reviewer.Data
                         // sequence. The first segment may therefore differ from the one used for
                         // the interval above.
                         ChannelDescription chanDescriptionFirst =
-                            segments[0].Channels.FirstOrDefault(channel => channel.Id == chan.Id);
+                            segments[0].Channels.FirstOrDefault(channel => channel.ChannelNumber == chan.ChanNo);
                         // Channels that are absent from the first segment keep their existing
                         // point properties.
                         if (chanDescriptionFirst != null)
@@ -227,7 +229,7 @@ namespace Evritor.Reviewer.Data
                                  .ConfigureAwait(false))
                     {
                         var foundChan =
-                            group.Channels.FirstOrDefault(x => x.ChannelId == channelProperty.ChannelId);
+                            group.Channels.FirstOrDefault(x => x.ChanNo == channelProperty.ChanNo);
                         if (foundChan is not null)
                         {
                             foundChan.GroupChannelPropertyInfo = channelProperty;
@@ -244,15 +246,15 @@ namespace Evritor.Reviewer.Data
                 TotalCount = groups.Count(),
                 Groups = paginatedGroups.Select(group => new Group
                 {
-                    Id = group.Id,
+                    GroupId = group.Id,
                     OriginalName = group.OriginalName,
                     OriginalUsername = group.OriginalUsername,
                     Username = group.Username,
                     Title = group.Title,
-                    Name = group.Name,
+                    GroupName = group.GroupName,
                     UploadedBy = group.UploadedBy,
-                    StartTime = group.StartTime,
-                    EndTime = group.EndTime,
+                    DataStart = group.StartTime,
+                    DataEnd = group.EndTime,
                     Description = group.Description,
                     EcgExists = group.EcgExists,
                     EcgThumbnail = group.EcgThumbnail,
@@ -272,8 +274,8 @@ namespace Evritor.Reviewer.Data
                     OpCompleteTotalizers = group.OpCompleteTotalizers,
                     OpCompleteAlarms = group.OpCompleteAlarms,
                     NeTables = new List<Evritor.Reviewer.Domain.NeTable>(),
-                    GroupSoftwareVersion = group.Instrument != null
-                        ? group.Instrument.SoftwareVersion
+                    GroupSoftwareVersion = group.UhhVersion != null
+                        ? group.UhhVersion
                         : group.DateFormat,
                     RawExists = group.RawExists,
                     Thumbnail = group.Thumbnail,
@@ -283,33 +285,36 @@ namespace Evritor.Reviewer.Data
                     EstimatedRawDataSampleInterval = group.EstimatedRawDataSampleInterval,
                     ReviewerGroupType = group.ReviewerGroupType,
                     ChannelViewData = group.ChannelViewData,
-                    Channels = group.Channels.Select(channel => new Evritor.Reviewer.Domain.GroupChannel
+                    Channels = group.Channels.Select(channel => new ChannelDescription
                     {
-                        Group = new Evritor.Reviewer.Domain.Group { Id = channel.GroupId },
-                        ChannelId = channel.ChannelId,
-                        CustomName = channel.ChanCustomName,
+                        Group = new Evritor.Reviewer.Domain.Group { GroupId = group.Id },
+                        ChannelNumber = channel.ChanNo,
+                        ChannelName = channel.Descriptor,
                         Units = channel.Units,
                         ResolutionMode = channel.ResolutionMode,
                         HardMin = channel.HardMin,
                         HardMax = channel.HardMax,
-                        UpperDisplayScale = channel.UpperDisplayScale,
-                        LowerDisplayScale = channel.LowerDisplayScale,
-                        PointPropsSpanLow = channel.PointPropsSpanLow,
-                        PointPropsSpanHigh = channel.PointPropsSpanHigh,
-                        PointPropsZoneLow = channel.PointPropsZoneLow,
-                        PointPropsZoneHigh = channel.PointPropsZoneHigh,
-                        PointPropsIsLogarithmic = channel.PointPropsIsLogarithmic,
-                        PointPropsSpanLowDefault = channel.PointPropsSpanLowDefault,
-                        PointPropsSpanHighDefault = channel.PointPropsSpanHighDefault,
-                        PointPropsZoneLowDefault = channel.PointPropsZoneLowDefault,
-                        PointPropsZoneHighDefault = channel.PointPropsZoneHighDefault,
-                        PointPropsIsLogarithmicDefault = channel.PointPropsIsLogarithmicDefault,
+                        ScaleMax = channel.UpperDisplayScale,
+                        ScaleMin = channel.LowerDisplayScale,
+                        PointProperties = new PointProperties
+                        {
+                            PointPropsSpanLow = channel.PointPropsSpanLow,
+                            PointPropsSpanHigh = channel.PointPropsSpanHigh,
+                            PointPropsZoneLow = channel.PointPropsZoneLow,
+                            PointPropsZoneHigh = channel.PointPropsZoneHigh,
+                            PointPropsIsLogarithmic = channel.PointPropsIsLogarithmic,
+                            PointPropsSpanLowDefault = channel.PointPropsSpanLowDefault,
+                            PointPropsSpanHighDefault = channel.PointPropsSpanHighDefault,
+                            PointPropsZoneLowDefault = channel.PointPropsZoneLowDefault,
+                            PointPropsZoneHighDefault = channel.PointPropsZoneHighDefault,
+                            PointPropsIsLogarithmicDefault = channel.PointPropsIsLogarithmicDefault
+                        },
                         GroupChannelPropertyInfo = channel.GroupChannelPropertyInfo == null
                             ? null
                             : new Evritor.Reviewer.Domain.GroupChannelProperty
                             {
                                 GroupId = channel.GroupChannelPropertyInfo.GroupId,
-                                ChannelId = channel.GroupChannelPropertyInfo.ChannelId,
+                                ChannelId = channel.GroupChannelPropertyInfo.ChanNo,
                                 StartChannelDate = channel.GroupChannelPropertyInfo.StartChannelDate,
                                 EndChannelDate = channel.GroupChannelPropertyInfo.EndChannelDate,
                                 LowerDisplayScale = channel.GroupChannelPropertyInfo.LowerDisplayScale,
@@ -317,12 +322,12 @@ namespace Evritor.Reviewer.Data
                                 HardMin = channel.GroupChannelPropertyInfo.HardMin,
                                 HardMax = channel.GroupChannelPropertyInfo.HardMax,
                                 Units = channel.GroupChannelPropertyInfo.Units,
-                                Color = ColorHelper.TranslateColor(Convert.ToInt32(channel.GroupChannelPropertyInfo.Color)),
-                                IsLogarithmic = channel.GroupChannelPropertyInfo.IsLogarithmic,
-                                ZoneLow = channel.GroupChannelPropertyInfo.ZoneLow,
-                                ZoneHigh = channel.GroupChannelPropertyInfo.ZoneHigh,
-                                SpanLow = channel.GroupChannelPropertyInfo.SpanLow,
-                                SpanHigh = channel.GroupChannelPropertyInfo.SpanHigh,
+                                Color = channel.GroupChannelPropertyInfo.PointPropsColorA,
+                                IsLogarithmic = channel.GroupChannelPropertyInfo.PointPropsIsLogarithmic,
+                                ZoneLow = channel.GroupChannelPropertyInfo.PointPropsZoneLow,
+                                ZoneHigh = channel.GroupChannelPropertyInfo.PointPropsZoneHigh,
+                                SpanLow = channel.GroupChannelPropertyInfo.PointPropsSpanLow,
+                                SpanHigh = channel.GroupChannelPropertyInfo.PointPropsSpanHigh,
                                 ResolutionMode = channel.GroupChannelPropertyInfo.ResolutionMode,
                                 EquationStatus = channel.GroupChannelPropertyInfo.EquationStatus,
                                 IsRealtime = channel.GroupChannelPropertyInfo.IsRealtime

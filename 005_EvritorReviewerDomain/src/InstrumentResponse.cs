@@ -40,6 +40,17 @@ namespace Evritor.Reviewer.Domain
         /// Set when another instrument in the same response has the same identity.
         /// </summary>
         public bool IsDuplicated { get; set; } = false;
+
+        /// <summary>
+        /// The instrument (or, without one, the uploader) that recorded the groups, the user
+        /// they belong to, and each group name with its recorded-by value, as the group filter
+        /// lists and reads them.
+        /// </summary>
+        public string RecordedBy { get; set; } = null!;
+
+        public string UserName { get; set; } = null!;
+
+        public Dictionary<string, string> GroupNameInstrument { get; set; } = null!;
     }
 
     public class GroupResponse

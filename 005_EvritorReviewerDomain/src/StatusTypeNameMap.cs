@@ -22,6 +22,19 @@ namespace Evritor.Reviewer.Domain
             {StatusType.HwCapsExceeded, "Bad Range"},
             {StatusType.NoData, "No data"},
             {StatusType.TooManyLinTables, "Bad Lin"},
+            {StatusType.LowAlarm, "Low alarm"},
+            {StatusType.LowFail, "Low fail"},
+            {StatusType.Signed, "Signed"},
+            {StatusType.HighAlarm, "High alarm"},
+            {StatusType.HighFail, "High fail"},
+            {StatusType.Missing, "Missing"},
+            {StatusType.NotANumber, "NaN"},
+            {StatusType.ABOVE_VALUES_RANGE, "Above range"},
+            {StatusType.PositivePast9s, "Above 9s"},
+            {StatusType.PositiveInfinity, "+Infinity"},
+            {StatusType.NegInfinity, "-Infinity"},
+            {StatusType.NegativeBeyond9s, "Below 9s"},
+            {StatusType.BELOW_SENSOR_RANGE, "Below sensor range"},
         };
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using NormeTra.UaBase;
 using NormeTra.UaServer;
 using Microsoft.Extensions.DependencyInjection;
+using AttributeId = NormeTra.UaBase.Attributes;
 
 namespace Evritor.Reviewer.OpcUa
 {

@@ -14,6 +14,10 @@ using NormeTra.UaBase;
 using NormeTra.UaSchema;
 using NormeTra.UaServer;
 using ServerState = NormeTra.UaBase.ServerState;
+using LocalizedText = NormeTra.UaBase.LocalizedText;
+using EndpointConfiguration = NormeTra.UaSchema.EndpointConfiguration;
+using ServerSettings = NormeTra.UaSchema.ServerSettings;
+using TraceLevel = NormeTra.UaSchema.TraceLevel;
 
 namespace Evritor.Reviewer.OpcUa;
 
@@ -56,7 +60,7 @@ public class OpcUaService : IDisposable, IOpcUaService, IHostedService
             }
 
             // The SDK license is registered before the server manager is created and started.
-            UaBase.ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(OpcUaService)), "License.lic");
+            NormeTra.UaBase.ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(OpcUaService)), "License.lic");
 
             _server = new OpcUaServerManager(_serviceProvider);
 
@@ -618,7 +622,7 @@ public class OpcUaService : IDisposable, IOpcUaService, IHostedService
         var configuration = new ConfigurationInMemory {
             ApplicationName = settings.ApplicationName,
             ApplicationUri = settings.ApplicationUri,
-            ApplicationType = ApplicationType.Server,
+            ApplicationType = NormeTra.UaSchema.ApplicationType.Server_0,
             ProductName = settings.ProductName,
             SessionSettings = new SessionSettings {
                 MaxHistoryDataValuesPerRead = settings.MaxHistoryDataValuesPerRead

@@ -56,7 +56,7 @@ public class ReviewerBatch : IEncodeable, ICloneable
             {
                 var item = new ReviewerBatchStatus() {
                     AuthorizedBy = batchStatus.AuthorizedBy,
-                    BatchStatusType = batchStatus.BatchStatusType,
+                    BatchStatusType = (ReviewerBatchStatusType)batchStatus.BatchStatusType,
                     Date = batchStatus.Date,
                     User = batchStatus.User,
                     SignedBy = batchStatus.SignedBy,

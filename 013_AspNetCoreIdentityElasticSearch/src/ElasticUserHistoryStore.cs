@@ -130,7 +130,7 @@ namespace AspNetCore.Identity.ElasticSearch
             return response.Select(x => x.Source).ToList();
         }
 
-        public async Task<ElasticUserHistory> AddUserLogElastic(TUser user, HttpContext httpContext, ElasticUserHistoryType type, string result, string description, bool auditorAddonEnabled, string reasonDiff)
+        public async Task<ElasticUserHistory> AddUserLogElastic(TUser user, HttpContext httpContext, ElasticUserHistoryType type, string result, string description, bool auditorAddonEnabled, string reasonDiff = "")
         {
             try
             {

@@ -877,6 +877,7 @@ namespace NormeTra.UaBase
                     case byte[] identifier: return new ExpandedNodeId(identifier, NamespaceUri);
                     case string identifier: return new ExpandedNodeId(identifier, NamespaceUri);
                     case uint identifier: return new ExpandedNodeId(identifier, NamespaceUri);
+                    case int identifier when identifier >= 0: return new ExpandedNodeId((uint)identifier, NamespaceUri);
                     case Guid identifier: return new ExpandedNodeId(identifier, NamespaceUri);
                     case Uuid identifier: return new ExpandedNodeId((Guid)identifier, NamespaceUri);
                     case null: return null;
@@ -919,6 +920,7 @@ namespace NormeTra.UaBase
                     case byte[] identifier: return new ExpandedNodeId(identifier, NamespaceUri);
                     case string identifier: return new ExpandedNodeId(identifier, NamespaceUri);
                     case uint identifier: return new ExpandedNodeId(identifier, NamespaceUri);
+                    case int identifier when identifier >= 0: return new ExpandedNodeId((uint)identifier, NamespaceUri);
                     case Guid identifier: return new ExpandedNodeId(identifier, NamespaceUri);
                     case Uuid identifier: return new ExpandedNodeId((Guid)identifier, NamespaceUri);
                     case null: return null;

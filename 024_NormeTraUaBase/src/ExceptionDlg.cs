@@ -59,7 +59,7 @@ namespace NormeTra.UaBase
             }
 
             m_exception = e;
-            Show(false);
+            ShowText(false);
             ShowDialog();
         }
         #endregion
@@ -68,7 +68,7 @@ namespace NormeTra.UaBase
         /// <summary>
         /// Writes the exception and its inner exceptions into the text box.
         /// </summary>
-        private void Show(bool showStackTraces)
+        private void ShowText(bool showStackTraces)
         {
             StringBuilder buffer = new StringBuilder();
 
@@ -104,7 +104,7 @@ namespace NormeTra.UaBase
         #region Event Handlers
         private void ShowStackTracesCK_CheckedChanged(object sender, EventArgs e)
         {
-            Show(ShowStackTracesCK.Checked);
+            ShowText(ShowStackTracesCK.Checked);
         }
         #endregion
 

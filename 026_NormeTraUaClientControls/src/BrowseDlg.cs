@@ -19,6 +19,7 @@ namespace NormeTra.UaClient.Controls
         private Panel BottomPN;
         private Button OkBTN;
         private Button CancelBTN;
+        private List<ReferenceDescription> m_selection;
         #endregion
 
         #region Constructors
@@ -66,6 +67,7 @@ namespace NormeTra.UaClient.Controls
         public List<ReferenceDescription> ShowDialog(Session session, NodeId rootId, NodeId referenceTypeId, uint nodeClassMask, IList<ReferenceDescription> selection)
         {
             OkBTN.Visible = true;
+            m_selection = null;
 
             Initialize(session, rootId, referenceTypeId, nodeClassMask, selection);
 
@@ -74,7 +76,7 @@ namespace NormeTra.UaClient.Controls
                 return null;
             }
 
-            return new List<ReferenceDescription>(BrowseCTRL.GetSelectedHierarchy(true));
+            return m_selection;
         }
 
         /// <summary>
@@ -116,6 +118,9 @@ namespace NormeTra.UaClient.Controls
                     return;
                 }
 
+                // The hierarchy is taken while the tree still shows the selection (a closed
+                // dialog's tree may have lost it).
+                m_selection = new List<ReferenceDescription>(BrowseCTRL.GetSelectedHierarchy(true));
                 DialogResult = DialogResult.OK;
             }
             catch (Exception exception)

@@ -30,6 +30,7 @@ namespace NormeTra.UaClient.Controls
         private bool m_readOnly;
         private TypeInfo m_expectedType;
         private object m_value;
+        private string m_name;
         private Stack<Level> m_levels = new Stack<Level>();
         #endregion
 
@@ -60,14 +61,14 @@ namespace NormeTra.UaClient.Controls
         }
 
         /// <summary>
-        /// Whether the type of the value may be changed: only for an editable top-level value
-        /// whose type is not fixed by the caller.
+        /// Whether the type of the value may be changed: only for an editable simple top-level
+        /// value whose type is not fixed by the caller.
         /// </summary>
         public bool CanChangeType
         {
             get
             {
-                if (m_readOnly || m_levels.Count != 1)
+                if (m_readOnly || m_levels.Count != 1 || (m_value != null && !IsSimple(m_value.GetType())))
                 {
                     return false;
                 }
@@ -103,9 +104,10 @@ namespace NormeTra.UaClient.Controls
             m_readOnly = readOnly;
             m_expectedType = expectedType;
             m_value = value;
+            m_name = name ?? String.Empty;
 
             m_levels.Clear();
-            m_levels.Push(new Level(name ?? String.Empty, value, v => m_value = v));
+            m_levels.Push(new Level(m_name, value, v => m_value = v));
 
             ShowLevel();
         }
@@ -121,10 +123,12 @@ namespace NormeTra.UaClient.Controls
         {
             if (handle == null) throw new ArgumentNullException(nameof(handle));
 
-            // The node is named when the caller gives no name.
+            // The node is named when the caller gives no name: by its display name when a
+            // session can tell it, else by its id.
             if (String.IsNullOrEmpty(name) && !NodeId.IsNull(nodeId))
             {
-                name = nodeId.ToString();
+                LocalizedText displayName = (m_session != null) ? m_session.Cache.GetAttribute<LocalizedText>(nodeId, Attributes.DisplayName, null) : null;
+                name = (displayName != null && !String.IsNullOrEmpty(displayName.Text)) ? displayName.Text : nodeId.ToString();
             }
 
             ShowValue(name, handle.Instance, null, readOnly);
@@ -212,7 +216,7 @@ namespace NormeTra.UaClient.Controls
 
             m_value = value;
             m_levels.Clear();
-            m_levels.Push(new Level(NavigationLB.Tag as string ?? String.Empty, value, v => m_value = v));
+            m_levels.Push(new Level(m_name, value, v => m_value = v));
 
             ShowLevel();
         }
@@ -237,7 +241,6 @@ namespace NormeTra.UaClient.Controls
             }
 
             NavigationLB.Text = String.Join(" / ", names.ToArray());
-            NavigationLB.Tag = names[0];
 
             foreach (Field field in GetFields(level))
             {
@@ -283,7 +286,7 @@ namespace NormeTra.UaClient.Controls
                 {
                     int index = ii;
                     object element = list[ii];
-                    Action<object> setter = list.IsReadOnly && !(value is Array) ? null : new Action<object>(v => list[index] = v);
+                    Action<object> setter = list.IsReadOnly ? null : new Action<object>(v => list[index] = v);
                     fields.Add(new Field(String.Format("[{0}]", ii), element, element != null ? element.GetType() : elementType, setter));
                 }
 

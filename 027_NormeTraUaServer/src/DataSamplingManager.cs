@@ -427,7 +427,7 @@ namespace NormeTra.UaServer
                     0,
                     TimestampsToReturn.Both,
                     TransactionType.Read,
-                    OnReadCompleteEventHandler,
+                    new ReadCompleteEventHandler(OnReadCompleteEventHandler),
                     group,
                     out var transaction);
 

@@ -107,7 +107,7 @@ namespace NormeTra.UaServer
                         (uint)request.NodesToRead.Count,
                         transactionType,
                         (ReadEventDetails)details,
-                        OnHistoryReadEventComplete,
+                        new HistoryReadEventCompleteEventHandler(OnHistoryReadEventComplete),
                         data,
                         out transaction);
 
@@ -612,7 +612,7 @@ namespace NormeTra.UaServer
                         context,
                         (uint)request.HistoryUpdateDetails.Count,
                         transactionType,
-                        OnHistoryUpdateDataComplete,
+                        new HistoryUpdateDataCompleteEventHandler(OnHistoryUpdateDataComplete),
                         data,
                         out transaction);
 

@@ -12,7 +12,8 @@ namespace NormeTra.UaServer
     {
         #region Constructors
         /// <summary>
-        /// Creates a context for a request that has no session yet (CreateSession).
+        /// Creates a context for a request that has no session yet (CreateSession). It is bound to the
+        /// server, which creates the new session's nodes on its own behalf.
         /// </summary>
         public RequestContext(ServerManager server, RequestHeader requestHeader, ServiceType requestType, SecureChannelContext channelContext)
         {
@@ -22,6 +23,7 @@ namespace NormeTra.UaServer
             m_requestType = requestType;
             m_channelContext = channelContext;
             m_preferredLocales = Array.Empty<string>();
+            m_isDefaultServerContext = true;
             Initialize(requestHeader);
         }
 

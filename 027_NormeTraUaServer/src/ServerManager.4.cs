@@ -768,7 +768,7 @@ namespace NormeTra.UaServer
                         // Each node goes to the node manager that owns its browse handle.
                         // Callbacks may run on other threads, so data is locked before it is
                         // touched.
-                        error = continuationPoint.NodeManager.BeginBrowse(context, operation, continuationPoint, false, OnBrowseComplete, data);
+                        error = continuationPoint.NodeManager.BeginBrowse(context, operation, continuationPoint, false, new BrowseCompletedEventHandler(OnBrowseComplete), data);
 
                         // check for error in the begin call.
                         if (StatusCode.IsBad(error))

@@ -204,7 +204,7 @@ namespace NormeTra.UaServer
                             lOperationHandle,
                             lContinuationPoint,
                             lRequest.ReleaseContinuationPoints,
-                            OnBrowseNextComplete,
+                            new BrowseCompletedEventHandler(OnBrowseNextComplete),
                             lData);
 
                         // check for errors.
@@ -535,7 +535,7 @@ namespace NormeTra.UaServer
                             lOperationHandle,
                             lRequest.BrowsePaths[lOperationHandle.Index].RelativePath,
                             0,
-                            OnTranslateComplete,
+                            new TranslateCompletedEventHandler(OnTranslateComplete),
                             lData);
 
                         // check for errors.

@@ -284,7 +284,7 @@ namespace NormeTra.UaServer
 							request.MaxAge,
 							request.TimestampsToReturn,
 							TransactionType.Read,
-							OnReadComplete,
+							new ReadCompleteEventHandler(OnReadComplete),
 							requestData,
 							out transactionHandle);
 
@@ -552,7 +552,7 @@ namespace NormeTra.UaServer
 							0,
 							TimestampsToReturn.Neither,
 							TransactionType.Write,
-							OnWriteComplete,
+							new WriteCompleteEventHandler(OnWriteComplete),
 							requestData,
 							out transactionHandle);
 

@@ -116,7 +116,7 @@ namespace NormeTra.UaServer
                         context,
                         (uint)request.HistoryUpdateDetails.Count,
                         transactionType,
-                        OnHistoryUpdateEventComplete,
+                        new HistoryUpdateEventCompleteEventHandler(OnHistoryUpdateEventComplete),
                         callbackData,
                         out transactionHandle);
 

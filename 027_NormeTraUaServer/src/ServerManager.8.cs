@@ -260,7 +260,7 @@ namespace NormeTra.UaServer
                             // The capacity is the whole request size, an upper bound for the items
                             // this one manager may receive.
                             error = nodeHandle.IOManager.BeginDataTransaction(context, (uint)request.ItemsToCreate.Count,
-                                0, request.TimestampsToReturn, TransactionType.CreateMonitoredItems, OnCreateDataMonitoredItemComplete,
+                                0, request.TimestampsToReturn, TransactionType.CreateMonitoredItems, new StartDataMonitoringCompleteEventHandler(OnCreateDataMonitoredItemComplete),
                                 asyncRequestData, out dataTransaction);
 
                             // On failure nothing is stored in dataTransactions, so a later item
@@ -319,7 +319,7 @@ namespace NormeTra.UaServer
                             // Same rules as for data items: the capacity is the request size, and
                             // a failed start is retried by the next item of this manager.
                             error = notifierHandle.EventManager.BeginEventTransaction(context, (uint)request.ItemsToCreate.Count,
-                                TransactionType.CreateMonitoredItems, OnCreateEventMonitoredItemComplete,
+                                TransactionType.CreateMonitoredItems, new StartEventMonitoringCompleteEventHandler(OnCreateEventMonitoredItemComplete),
                                 asyncRequestData, out eventTransaction);
 
                             if (StatusCode.IsBad(error))

@@ -151,7 +151,7 @@ namespace NormeTra.UaServer
                                 0,
                                 request.TimestampsToReturn,
                                 TransactionType.ModifyMonitoredItems,
-                                OnModifyDataMonitoredItemComplete,
+                                new ModifyDataMonitoringCompleteEventHandler(OnModifyDataMonitoredItemComplete),
                                 data,
                                 out transaction);
 
@@ -191,7 +191,7 @@ namespace NormeTra.UaServer
                                 context,
                                 (uint)request.ItemsToModify.Count,
                                 TransactionType.ModifyMonitoredItems,
-                                OnModifyEventMonitoredItemComplete,
+                                new ModifyEventMonitoringCompleteEventHandler(OnModifyEventMonitoredItemComplete),
                                 data,
                                 out transaction);
 
@@ -647,7 +647,7 @@ namespace NormeTra.UaServer
                                 0,
                                 TimestampsToReturn.Neither,
                                 TransactionType.SetMonitoringMode,
-                                OnSetMonitoringModeComplete,
+                                new SetMonitoringModeCompleteEventHandler(OnSetMonitoringModeComplete),
                                 data,
                                 out transaction);
 
@@ -682,7 +682,7 @@ namespace NormeTra.UaServer
                                 context,
                                 (uint)request.MonitoredItemIds.Count,
                                 TransactionType.SetMonitoringMode,
-                                OnSetMonitoringModeComplete,
+                                new SetMonitoringModeCompleteEventHandler(OnSetMonitoringModeComplete),
                                 data,
                                 out transaction);
 

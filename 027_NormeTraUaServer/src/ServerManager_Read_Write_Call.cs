@@ -188,7 +188,7 @@ namespace NormeTra.UaServer
                         // The transaction is sized with the count of the whole request, not the
                         // count this manager owns. OnCallComplete receives data back as its
                         // userData.
-                        error = handle.MethodManager.BeginCallTransaction(context, (uint)request.MethodsToCall.Count, OnCallComplete, data, out transaction);
+                        error = handle.MethodManager.BeginCallTransaction(context, (uint)request.MethodsToCall.Count, new CallCompleteEventHandler(OnCallComplete), data, out transaction);
 
                         // A failed BeginCallTransaction fails only this operation. The manager is
                         // not added to the dictionary, so the next operation for the same manager
@@ -629,7 +629,7 @@ namespace NormeTra.UaServer
                 {
                     // Timestamps, transaction type and details are fixed per transaction and
                     // shared by all of that manager's nodes.
-                    error = handle.ReadManager.BeginHistoryReadDataTransaction(context, (uint)request.NodesToRead.Count, request.TimestampsToReturn, transactionType, details, OnHistoryReadDataComplete, data, out transaction);
+                    error = handle.ReadManager.BeginHistoryReadDataTransaction(context, (uint)request.NodesToRead.Count, request.TimestampsToReturn, transactionType, details, new HistoryReadDataCompleteEventHandler(OnHistoryReadDataComplete), data, out transaction);
 
                     // As for calls, a failed transaction fails only this node, and the next node
                     // for the same manager tries again.

@@ -359,7 +359,7 @@ namespace NormeTra.UaServer
                                 0,
                                 TimestampsToReturn.Neither,
                                 TransactionType.DeleteMonitoredItems,
-                                OnDeleteMonitoredItemsComplete,
+                                new StopMonitoringCompleteEventHandler(OnDeleteMonitoredItemsComplete),
                                 null,
                                 out transaction)))
                             {
@@ -387,7 +387,7 @@ namespace NormeTra.UaServer
                                 context,
                                 (uint)monitoredItems.Count,
                                 TransactionType.DeleteMonitoredItems,
-                                OnDeleteMonitoredItemsComplete,
+                                new StopMonitoringCompleteEventHandler(OnDeleteMonitoredItemsComplete),
                                 null,
                                 out transaction)))
                             {

@@ -14,7 +14,7 @@ namespace NormeTra.UaClient.Controls.Examples
         [STAThread]
         private static void Main(string[] args)
         {
-            string url = (args.Length > 0) ? args[0] : "opc.tcp://127.0.0.1:48030";
+            string url = (args.Length > 0) ? args[0] : "opc.tcp://127.0.0.1:4840";
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

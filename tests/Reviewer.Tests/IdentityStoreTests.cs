@@ -1,5 +1,6 @@
 using AspNetCore.Identity.ElasticSearch;
 using Evritor.Reviewer.Common.EsMigration;
+using Microsoft.AspNetCore.Identity;
 using Elasticsearch.Net;
 using Nest;
 using Xunit;
@@ -34,6 +35,22 @@ public class IdentityStoreTests
         Assert.Equal(user.Id, (await store.FindByIdAsync(user.Id)).Id);
         Assert.Equal(user.Id, (await store.FindByEmailAsync("OPERATOR.ONE@EXAMPLE.COM")).Id);
         Assert.Null(await store.FindByNameAsync("OPERATOR.TWO"));
+    }
+
+    [Fact]
+    public async Task IdentitySettingsAreStoredOnceAndFoundAgain()
+    {
+        var (client, options) = NewIndex();
+        var store = new ElasticIdentityOptionsStore<ElasticUser, ElasticRole>(client, options, new IdentityOptions());
+
+        // The first read stores the defaults; later reads find that same document by its kind.
+        var first = await store.GetAsync();
+        var second = await store.GetAsync();
+
+        Assert.False(string.IsNullOrEmpty(first.Id));
+        Assert.Equal(first.Id, second.Id);
+        Assert.Equal(12, second.Password.RequiredLength);
+        Assert.Equal(1, (await client.CountAsync<ElasticIdentityOptions>(c => c.Index(options.Index))).Count);
     }
 
     [Fact]

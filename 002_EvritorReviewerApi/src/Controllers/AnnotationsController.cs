@@ -65,7 +65,7 @@ namespace Evritor.Reviewer.Api.Controllers
             var refinedAnnotationSigned = AppendSignatures(annotationSigned);
             var annotationRequest = refinedAnnotationSigned.AnnotationRequest;
 
-            if (annotationRequest.AnnotationType != AnnotationType.Approve)
+            if (annotationRequest.AnnotationType != AnnotationType.Approved)
             {
                 throw new Exception("Invalid request");
             }
@@ -81,7 +81,7 @@ namespace Evritor.Reviewer.Api.Controllers
         {
             var refinedAnnotationSigned = AppendSignatures(annotationSigned);
             var annotationRequest = refinedAnnotationSigned.AnnotationRequest;
-            if (annotationRequest.AnnotationType != AnnotationType.Release)
+            if (annotationRequest.AnnotationType != AnnotationType.Released)
             {
                 throw new Exception("Invalid request");
             }
@@ -96,7 +96,7 @@ namespace Evritor.Reviewer.Api.Controllers
         {
             var refinedAnnotationSigned = AppendSignatures(annotationSigned);
             var annotationRequest = refinedAnnotationSigned.AnnotationRequest;
-            if (annotationRequest.AnnotationType != AnnotationType.Review)
+            if (annotationRequest.AnnotationType != AnnotationType.Reviewed)
             {
                 throw new Exception("Invalid request");
             }

@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -437,8 +437,8 @@ namespace Evritor.Reviewer.Api.Controllers
                                             NormalMode = normalMode, 
                                             AlternativeMode = alternativeMode,
                                             Active = channelDescription.Active,
-                                            ChannelType = channelDescription.ChannelType,
-                                            ChannelSubType = channelDescription.ChannelSubType,
+                                            ChannelType = (Nordemex.Bridge.Reviewer.ChannelType)channelDescription.ChannelType,
+                                            ChannelSubType = (Nordemex.Bridge.Reviewer.ChannelSubType)channelDescription.ChannelSubType,
                                             ActiveText = channelDescription.ActiveText,
                                             InactiveText = channelDescription.InactiveText,
                                             UseScientificNotation = segment.NormalModes[channelDescription.ChannelUniqueId].UseScientificNotation,
@@ -619,7 +619,7 @@ namespace Evritor.Reviewer.Api.Controllers
                     {
                         foreach (var Type in messageQuery.MessageTypes)
                         {
-                            groupSampleQuery.IncludedMessageTypeIds.Add(Type);
+                            groupSampleQuery.IncludedMessageTypeIds.Add((MessageType)Type);
                         }
                     }
                   
@@ -633,7 +633,7 @@ namespace Evritor.Reviewer.Api.Controllers
                             {
                                 Content = message.Content,
                                 Created = message.Created,
-                                MessageType = message.MessageType,
+                                MessageType = (Nordemex.Bridge.Reviewer.MessageType)message.MessageType,
                                 IsAnnotation = message.IsAnnotation
                             };
                             messageData.messages.Add(message1);

@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Nest;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using System;
 using System.Collections.Generic;
 using System.Linq;

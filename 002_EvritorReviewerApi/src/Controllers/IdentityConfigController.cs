@@ -19,6 +19,7 @@ using Evritor.Reviewer.Services.Hubs;
 using Evritor.Reviewer.Services.Interfaces;
 using Newtonsoft.Json;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using Quartz;
 using System;
 using System.Collections.Generic;

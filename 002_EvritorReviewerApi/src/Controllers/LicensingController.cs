@@ -46,7 +46,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 }
             }
 
-            AlerterHub.CheckStatus(_indexing.GetElasticSizeStats(skipGreenCheck: true));
+            AlerterHub.CheckStatus(_indexing.GetElasticSizeStats(true));
             return Ok(new LicensingFeaturesModel(result));
 
         }

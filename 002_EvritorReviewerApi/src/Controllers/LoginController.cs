@@ -26,6 +26,7 @@ using Evritor.Reviewer.Api.Controllers.Request;
 using Evritor.Reviewer.Services.Interfaces;
 using Evritor.Reviewer.Common;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Services.Enumerations;
@@ -222,7 +223,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 var config = await _elasticIdentityOptionsStore.GetAsync().ConfigureAwait(false);
                 var securityAddonConfig = await _securityAddonService.GetConfigAsync().ConfigureAwait(false);
                 
-                var signOrAuth = signature.CheckRole == "canauthorise" ? LoginService.LoginType.Authorize : LoginService.LoginType.Sign;
+                var signOrAuth = signature.CheckRole == "canauthorise" ? LoginService.LoginType.Authorization : LoginService.LoginType.Signature;
 
                 ReviewerUser signingUser;
                 if (model.ProviderKey == "LDAP")

@@ -45,7 +45,7 @@ namespace Evritor.Reviewer.Api.Controllers
         [Route("api/OpcUaConfig/GetOpcUaConfig")]
         [Authorize(Roles = "canmanageopcua")]
         [HttpGet]
-        public async Task<ActionResult> GetOpcUaConfig()
+        public async Task<IActionResult> GetOpcUaConfig()
         {
             return Ok(await _opcUaConfigData.GetOpcUaConfig().ConfigureAwait(false));
         }

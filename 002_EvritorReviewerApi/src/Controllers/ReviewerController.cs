@@ -51,6 +51,18 @@ namespace Evritor.Reviewer.Api.Controllers
         {
             return new BadRequestObjectResult(model);
         }
+        protected IActionResult NotOk()
+        {
+            return new BadRequestResult();
+        }
+        protected IActionResult BadRequest()
+        {
+            return new BadRequestResult();
+        }
+        protected IActionResult NotFound()
+        {
+            return new NotFoundResult();
+        }
         
 
         private ValidationFailedResult ReturnError(ValidatedModel validatedModel)

@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using OpenSSL.Net;
 using Serilog;
 using System;
@@ -202,7 +203,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
             byte[] data = certificate.Export(X509ContentType.Pfx);
-            File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + CertificateTools.SanitizeFileName(CertificateTools.GetFileNameFromSubject(certificate.Subject)) + ".pfx", data);
+            System.IO.File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + CertificateTools.SanitizeFileName(CertificateTools.GetFileNameFromSubject(certificate.Subject)) + ".pfx", data);
 
             store.Add(certificate);
             store.Close();
@@ -255,7 +256,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
                 byte[] data = replacementCertificate.Export(X509ContentType.Pfx);
-                File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + CertificateTools.SanitizeFileName(CertificateTools.GetFileNameFromSubject(replacementCertificate.Subject)) + ".pfx", data);
+                System.IO.File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + CertificateTools.SanitizeFileName(CertificateTools.GetFileNameFromSubject(replacementCertificate.Subject)) + ".pfx", data);
 
                 store.Add(replacementCertificate);
                 store.Close();
@@ -337,7 +338,7 @@ namespace Evritor.Reviewer.Api.Controllers
         [MustFeature("canmanageserverconfiguration", AspNetCore.Identity.ElasticSearch.ElasticUserHistoryType.SSLConfiguration, "Update server configuration", true, false)]
         public IActionResult RestartWithServerConfig([FromBody] SSLConfigObject SSLConfigObject)
         {
-            _webHostEvent.OnWebHostEvent(new WebHostEventArgs { Type = WebHostEventEnum.RestartWithConfig });
+            _webHostEvent.OnWebHostEvent(new WebHostEventArgs { Type = WebHostEventEnum.RestartWithServerConfig });
             return Ok();
         }
 

@@ -23,6 +23,7 @@ using ReviewerServices.Data.Models;
 using ReviewerServices.Data.Models.ViewModels;
 using ServiceUser = Evritor.Reviewer.Data.ElasticSearch.DataModels.ServiceUser;
 using DatasourceSite = ReviewerServices.Data.Models.DatasourceSite;
+using GlobalOptions = Evritor.Reviewer.Data.GlobalOptions;
 using System.ServiceProcess;
 
 namespace Evritor.Reviewer.Api.Controllers

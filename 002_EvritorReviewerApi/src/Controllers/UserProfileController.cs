@@ -5,6 +5,7 @@ using Evritor.Reviewer.Api.Hosting.Authentication;
 using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Data;
 using ReviewerMode = NextGen.LicenseManager.Api.Services.Brick.ReviewerMode;
+using UserProfile = Evritor.Reviewer.Domain.UserProfile;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Services.Interfaces;

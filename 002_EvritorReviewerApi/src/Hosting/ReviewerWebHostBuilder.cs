@@ -21,6 +21,7 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using NextGen.LicenseManager.Api.Models;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using Nordemex.Bridge.Reviewer;
 using OpenSSL.Net;
 using Serilog;
@@ -266,14 +267,14 @@ namespace Evritor.Reviewer.Api.Hosting
       {
         switch (eventArgs.Type)
         {
-          case WebHostEventEnum.restart:
+          case WebHostEventEnum.Restart:
             await Restart().ConfigureAwait(false);
             break;
           case WebHostEventEnum.EventUpdate:
             // Starts the current host again without rebuilding it.
             await _host.StartAsync().ConfigureAwait(false);
             break;
-          case WebHostEventEnum.ConfigChanged:
+          case WebHostEventEnum.RestartWithServerConfig:
             await RestartWithServerConfig().ConfigureAwait(false);
             break;
           // Any other event type disposes the host without stopping it or building a new one.

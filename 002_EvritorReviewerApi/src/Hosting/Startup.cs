@@ -25,6 +25,7 @@ using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Configuration;
@@ -38,6 +39,7 @@ using NextGen.LicenseManager.Api.Extensions;
 using Quartz;
 using Quartz.Impl;
 using Serilog;
+using JwtConstants = AspNetCore.Identity.ElasticSearch.Token.JwtConstants;
 
 namespace Evritor.Reviewer.Api.Hosting
 {
@@ -54,11 +56,12 @@ namespace Evritor.Reviewer.Api.Hosting
     public static bool Abort;
 
     /// <summary>
-    /// Paths of the hubs; the browser connects to /AlerterHub and the data-collection service to
-    /// /PrintHub. A hub connection carries its token in the access_token query value.
+    /// Paths of the hubs: the browser's at /AlerterHub, the data-collection service's at
+    /// AppConstants.HUB_NAME (/PrintHub). A browser's hub connection carries its token in the
+    /// access_token query value.
     /// </summary>
     public const string AlerterHubPath = "/AlerterHub";
-    public const string PrintHubPath = "/PrintHub";
+    public const string PrintHubPath = AppConstants.HUB_NAME;
 
     private readonly IConfigurationRoot _configuration;
 
@@ -132,7 +135,7 @@ namespace Evritor.Reviewer.Api.Hosting
 
       app.UseMiddleware<ErrorHandlingMiddleware>();
       app.UseLicenseManagerStaticFiles();
-      app.UseReviewerStaticFiles(app.ApplicationServices.GetRequiredService<IDataConfiguration>().RootFolder);
+      app.UseReviewerStaticFiles(app.ApplicationServices.GetRequiredService<Services.Interfaces.IConfiguration>().RootFolder);
       app.UseRouting();
       app.UseAuthentication();
       app.UseAuthorization();

@@ -61,8 +61,9 @@ public class UserSignatureRequest
                 {
                     TextDiff = TextDiffMode.Simple,
                     MinEfficientTextDiffLength = int.MaxValue,
-                    ArrayDiff = ArrayDiffMode.Efficient
-                }, "descriptionForAudit");
+                    ArrayDiff = ArrayDiffMode.Efficient,
+                    ExcludePaths = new System.Collections.Generic.List<string> { "descriptionForAudit" }
+                });
 
             var originalDescription = JToken.Parse(ReasonOrigin);
             var newDescription = JToken.Parse(Reason);

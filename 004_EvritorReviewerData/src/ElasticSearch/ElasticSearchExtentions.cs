@@ -257,8 +257,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         /// </summary>
         private static void LowAuth(IElasticClient elastic, HttpClient client)
         {
-            var user = elastic.ConnectionSettings.BasicAuthenticationCredentials.Username;
-            var pass = elastic.ConnectionSettings.BasicAuthenticationCredentials.Password.CreateString();
+            var user = elastic.ConnectionSettings.BasicAuthenticationCredentials?.Username;
+            var pass = elastic.ConnectionSettings.BasicAuthenticationCredentials?.Password?.CreateString();
 
             if (!string.IsNullOrEmpty(user)) client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(string.Format("{0}:{1}", user, pass))));
 

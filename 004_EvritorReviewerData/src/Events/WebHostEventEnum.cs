@@ -8,5 +8,7 @@ public enum WebHostEventEnum
     Restart,
     Start,
     Stop,
-    RestartWithServerConfig
+    RestartWithServerConfig,
+    EventUpdate,
+    ServiceRestart
 }

@@ -75,5 +75,16 @@ namespace Evritor.Reviewer.Domain.Channels
         public double ScaleMin { get; set; }
 
         public double ScaleMax { get; set; }
+
+        /// <summary>
+        /// Hard limits, resolution and saved channel properties that the group filter passes on.
+        /// </summary>
+        public int ResolutionMode { get; set; }
+
+        public double HardMin { get; set; }
+
+        public double HardMax { get; set; }
+
+        public GroupChannelProperty GroupChannelPropertyInfo { get; set; }
     }
 }

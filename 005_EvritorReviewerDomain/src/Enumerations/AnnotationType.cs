@@ -28,5 +28,11 @@ public enum AnnotationType
     BatchAbort = 13,
     BatchComplete = 14,
     EventAddEdit = 15,
-    EventDelete = 16
+    EventDelete = 16,
+
+    /// <summary>
+    /// Names the Reviewer's annotation reports use.
+    /// </summary>
+    Note = Annotate,
+    Failed = Fail
 }

@@ -12,5 +12,6 @@ public enum BatchScope
     /// Names the Reviewer data layer uses.
     /// </summary>
     BATCH = 2,
-    Overlapping = 3
+    Overlapping = 3,
+    CurrentBatch = BATCH
 }

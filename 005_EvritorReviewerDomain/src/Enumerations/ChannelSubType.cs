@@ -11,5 +11,8 @@ public enum ChannelSubType
     NetworkDigitalIn = 3,
     AnalogueOut = 4,
     DigitalOut = 5,
+    Boolean = 6,
+    Mono = 7,
+    BooleanFloat = 8,
     Unknown = int.MaxValue
 }

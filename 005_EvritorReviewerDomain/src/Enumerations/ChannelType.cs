@@ -8,5 +8,11 @@ public enum ChannelType
     RealChannel,
     DerivedChannel,
     TotaliserChannel,
-    CounterChannel
+    CounterChannel,
+
+    /// <summary>
+    /// Other names for the four kinds: the export tables' and the Modbus channels' (suffixes r, d, t, c).
+    /// </summary>
+    Real = RealChannel, Derived = DerivedChannel, Totaliser = TotaliserChannel, Counter = CounterChannel,
+    Reading = RealChannel, Digital = DerivedChannel, Text = TotaliserChannel, Computed = CounterChannel
 }

@@ -65,5 +65,34 @@ public enum MessageType
     EventStartup = 52,
     EventSystem = 53,
     TrendNoteAnnotation = 54,
-    TrendNoteAnnotation_v2 = 55
+    TrendNoteAnnotation_v2 = 55,
+
+    /// <summary>
+    /// Names the Reviewer's chart exports use.
+    /// </summary>
+    ProcessStartException = 56,
+    GeneralException = 57,
+    LowDisplayCalibrationError = 58,
+    HighDisplayCalibrationError = 59,
+    ChannelHasGone = 60,
+    ChannelHasFailed = 61,
+    NetworkFailure = 62,
+    AlarmAcknowledged = 63,
+    Snag = 64,
+    TripPointCrossed = 65,
+    ManualEvent = 66,
+    ProcessEnd = 67,
+    ProcessStart = 68,
+    AlarmCleared = 69,
+    InputsRestored = 70,
+    InputsFailed = 71,
+    OutputsFailed = 72,
+    ClockFailed = 73,
+    PowerFailed = 74,
+    ConfigurationModeChanged = 75,
+    ConfigurationModeEntered = 76,
+    CommentAdded = 77,
+    CommentDeleted = 78,
+    CommentModified = 79,
+    ArchiveRetrievalProgrammeError = 80
 }

@@ -9,5 +9,7 @@ public enum PaperSize
     A3,
     Letter = 2,
     Tabloid = 3,
-    Ledger = 4
+    Ledger = 4,
+    A4Landscape = 5,
+    LetterLandscape = 6
 }

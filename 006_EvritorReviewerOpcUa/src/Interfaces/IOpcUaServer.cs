@@ -30,7 +30,8 @@ namespace Evritor.Reviewer.OpcUa.Interfaces
         void UpdateScopes();
         void UpdateUsersScopes();
         void DeleteObjectNode(NodeId nodeId, NodeId parentId);
-        void UpdateNodeTree(NodeId nodeId, ModelChangeStructureVerbMask verb, bool withEvent);
+        void UpdateNodeTree(NodeId nodeId, ModelChangeStructureVerbMask verb, bool withEvent = true);
+        MessageContext MessageContext { get; }
         uint GetScopeId(string scopeName);
         System.Collections.Generic.List<Session> GetSessions();
         void CloseSession(NodeId sessionId);

@@ -165,10 +165,10 @@ namespace Evritor.Reviewer.Services
                     ApplicationName = "Evritor Data Reviewer",
                     Facility = SyslogNet.Client.Facility.LocalUse0,
                     Formatter = Data.ElasticSearch.DataModels.SyslogFormat.RFC5424,
-                    FramingType = Data.ElasticSearch.DataModels.FramingType.IetfFraming,
+                    FramingType = Data.ElasticSearch.DataModels.FramingType.OCTET_COUNTING,
                     Protocol = Data.ElasticSearch.DataModels.SyslogProtocols.Udp,
                     Port = 514, // In Syslog, 514 is the standard UDP port and 6514 is the standard TCP port. 
-                    Encoding = Data.ElasticSearch.DataModels.SyslogEncoding.Unicode,
+                    Encoding = Data.ElasticSearch.DataModels.SyslogEncoding.UTF8,
                     SmtpSettingIsOk = currentConfig.Smtp != null && currentConfig.Smtp.Enable && currentConfig.Smtp.ConfigIsValid
                 };
             }

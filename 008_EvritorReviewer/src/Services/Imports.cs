@@ -25,6 +25,8 @@ using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using NormeTra.UaBase;
+using Annotation = Evritor.Reviewer.Domain.Annotation;
+using IConfiguration = Evritor.Reviewer.Services.Interfaces.IConfiguration;
 
 namespace Evritor.Reviewer.Services
 {
@@ -206,7 +208,7 @@ namespace Evritor.Reviewer.Services
                     await reportProgress(500, fileName, x.Message, string.Empty, false).ConfigureAwait(false);
                 }
             }
-            else if(elasticSizeStats.DiskStatus == ElasticStatStatusEnum.DiskFull)
+            else if(elasticSizeStats.DiskStatus == ElasticStatStatusEnum.ErrorDiskFull)
             {
                 await reportProgress(500, fileName, Enum.GetName(typeof(ImportStatusMessage), ImportStatusMessage.DiskFull), string.Empty, false).ConfigureAwait(false);
                 Log.Logger.Error(fileName + " import cancelled. Disk is full");

@@ -4,6 +4,7 @@ using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.OpcUa.Models;
+using OpcUaConfig = Evritor.Reviewer.OpcUa.Models.OpcUaConfig;
 using Evritor.Reviewer.Services.Hubs;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Http;

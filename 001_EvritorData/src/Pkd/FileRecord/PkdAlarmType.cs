@@ -18,7 +18,7 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		Disable = 7,
+		Disable = 256,
 		InsideDeviation = DeviationIn,
 		OutsideDeviation = DeviationOut
 	}

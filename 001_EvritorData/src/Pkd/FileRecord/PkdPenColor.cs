@@ -10,24 +10,24 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		BrightBlue = 16,
-		BrightGreen = 17,
-		BrightRed = 18,
-		BrightTurquoise = 19,
-		BrightYellow = 20,
-		Fuchsia = 21,
-		Grey = 22,
-		Invalid = 23,
-		LightGrey = 24,
-		LightTurquoise = 25,
-		MagentaPurple = 26,
-		Maroon = 27,
-		NavyBlue = 28,
-		Olive = 29,
-		ScadaBlueControlStation = 30,
-		Turquoise = 31,
-		White = 32,
-		Yellow = 33 
+		BrightBlue = 256,
+		BrightGreen = 257,
+		BrightRed = 258,
+		BrightTurquoise = 259,
+		BrightYellow = 260,
+		Fuchsia = 261,
+		Grey = 262,
+		Invalid = 263,
+		LightGrey = 264,
+		LightTurquoise = 265,
+		MagentaPurple = 266,
+		Maroon = 267,
+		NavyBlue = 268,
+		Olive = 269,
+		ScadaBlueControlStation = 270,
+		Turquoise = 271,
+		White = 272,
+		Yellow = 273 
 	};
 
 }

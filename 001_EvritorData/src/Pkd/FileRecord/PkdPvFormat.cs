@@ -40,7 +40,7 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// The formats as the PKD import names them: fixed decimal places, significant figures (also
 		/// with SI prefixes), scientific, and elapsed-time layouts.
 		/// </summary>
-		Integer, OneDp, TwoDp, ThreeDp, FourDp,
+		Integer = 256, OneDp, TwoDp, ThreeDp, FourDp,
 		SevenSigFigs, SixSigFigs, FiveSigFigs, FourSigFigs, ThreeSigFigs, TwoSigFigs, ScientificSixSigFigs,
 		SevenSigFigsSi, SixSigFigsSi, FiveSigFigsSi, FourSigFigsSi, ThreeSigFigsSi, TwoSigFigsSi, OneSigFigsSi,
 		ScientificSevenSigFigs,

@@ -13,9 +13,9 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		Area = 4,
-		Dot = 5,
-		Line = 6,
-		NoPoint = 7 
+		Area = 256,
+		Dot = 257,
+		Line = 258,
+		NoPoint = 259 
 	}
 }

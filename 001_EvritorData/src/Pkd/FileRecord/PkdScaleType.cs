@@ -10,9 +10,9 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		A = 3,
-		Ab = 4,
-		B = 5,
-		NotUsed = 6 
+		A = 256,
+		Ab = 257,
+		B = 258,
+		NotUsed = 259 
 	}
 }

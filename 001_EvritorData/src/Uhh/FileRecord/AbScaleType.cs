@@ -15,6 +15,6 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// <summary>
 		/// A linear scale, and the PKD scale choices: scale A, scale B, both (Ab), or none.
 		/// </summary>
-		Linear = 5, A, B, Ab, NotUsed
+		Linear = 256, A, B, Ab, NotUsed
 	}
 }

@@ -14,6 +14,6 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// <summary>
 		/// No chart grid, and the 24-hour grid drawn without a frame.
 		/// </summary>
-		Off = 4, Over24HoursNoFrame
+		Off = 256, Over24HoursNoFrame
 	}
 }

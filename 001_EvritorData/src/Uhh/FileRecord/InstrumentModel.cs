@@ -35,8 +35,8 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		PKD = 63,
-		SoftwarePacket = 64
+		PKD = 256,
+		SoftwarePacket = 257
 	}
 
 }

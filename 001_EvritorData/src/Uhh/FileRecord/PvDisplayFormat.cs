@@ -16,6 +16,6 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// The time layouts of PKD channels: days-hours-minutes, hours-minutes-seconds,
 		/// minutes-seconds-tenths, and hours-minutes-seconds in units of 1 and 10.
 		/// </summary>
-		TimeDdHhMm = 6, TimeHhMmSs, TimeMmSsTt, TimeHhMmSs1, TimeHhMmSs10
+		TimeDdHhMm = 256, TimeHhMmSs, TimeMmSsTt, TimeHhMmSs1, TimeHhMmSs10
 	}
 }

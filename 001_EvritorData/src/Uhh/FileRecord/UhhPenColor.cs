@@ -67,20 +67,20 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		AlarmBlink = 56,
-		BrightBlue = 57,
-		BrightGreen = 58,
-		BrightRed = 59,
-		BrightTurquoise = 60,
-		BrightYellow = 61,
-		Fuchsia = 62,
+		AlarmBlink = 256,
+		BrightBlue = 257,
+		BrightGreen = 258,
+		BrightRed = 259,
+		BrightTurquoise = 260,
+		BrightYellow = 261,
+		Fuchsia = 262,
 		Grey = Gray,
 		LightGrey = LightGray,
-		LightTurquoise = 63,
-		MagentaPurple = 64,
-		Maroon = 65,
-		NavyBlue = 66,
-		Olive = 67,
-		ScadaBlueControlStation = 68
+		LightTurquoise = 263,
+		MagentaPurple = 264,
+		Maroon = 265,
+		NavyBlue = 266,
+		Olive = 267,
+		ScadaBlueControlStation = 268
 	}
 }

@@ -15,6 +15,7 @@ using Microsoft.AspNetCore.Mvc.Filters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -46,9 +46,8 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
             };
 
             var response = await _nestClient.SearchAsync<SecurityAddonConfig>(r =>
-              r.Type(Common.EsMigration.ESExtensions.GetDocType<SecurityAddonConfig>())
-              .Index(Common.SecurityAddonOptions.Index)
-              .Type(Common.SecurityAddonOptions.ConfigType)
+              r.Index(Common.SecurityAddonOptions.Index)
+              .Query(q => q.Term(t => t.DocType, Common.EsMigration.ESExtensions.GetDocType<SecurityAddonConfig>()))
               .Take(1)).ConfigureAwait(false);
 
             if (response.IsValid && response.Hits.Count > 0)

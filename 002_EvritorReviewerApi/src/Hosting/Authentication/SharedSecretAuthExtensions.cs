@@ -92,7 +92,13 @@ namespace Evritor.Reviewer.Api.Hosting.Authentication
         return Task.FromResult(AuthenticateResult.Fail("Invalid shared secret"));
       }
 
-      var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, SharedSecretAuthExtensions.ServiceUserName) }, Scheme.Name);
+      // The service pushes the files it collects to api/imports/single, which asks for the import
+      // permission.
+      var identity = new ClaimsIdentity(new[]
+      {
+        new Claim(ClaimTypes.Name, SharedSecretAuthExtensions.ServiceUserName),
+        new Claim(ClaimTypes.Role, BuiltInPermissions.CanManualImport)
+      }, Scheme.Name);
       return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Scheme.Name)));
     }
   }

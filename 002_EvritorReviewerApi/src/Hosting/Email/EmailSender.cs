@@ -5,6 +5,7 @@ using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Domain.Exports;
 using Evritor.Reviewer.Services.Interfaces;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using System.Net.Mail;
 
 namespace Evritor.Reviewer.Api.Hosting.Email;
@@ -97,7 +98,7 @@ public class EmailSender : IReviewerMailSender, IEmailSender
             catch (SmtpException ex)
             {
                 var canLog = Brick.Features?.Any(x => x.Code == ReviewerFeatures.AuditorAddon) == true;
-                await _syslogService.AddUserLog(null, null, ElasticUserHistoryType.Diagnostics, "ERROR", $"Email to {email}: {ex.Message}", canLog: canLog);
+                await _syslogService.AddUserLog(null, null, ElasticUserHistoryType.Diagnostics, "ERROR", $"Email to {email}: {ex.Message}", auditorAddonEnabled: canLog);
 
                 throw new Exception(ex.Message);
             }
@@ -153,7 +154,7 @@ public class EmailSender : IReviewerMailSender, IEmailSender
                 catch (SmtpException ex)
                 {
                     var canLog = Brick.Features?.Any(x => x.Code == ReviewerFeatures.AuditorAddon) == true;
-                    await _syslogService.AddUserLog(null, null, ElasticUserHistoryType.Diagnostics, "ERROR", $"Email to {recipientEmail}: {ex.Message}", canLog: canLog);
+                    await _syslogService.AddUserLog(null, null, ElasticUserHistoryType.Diagnostics, "ERROR", $"Email to {recipientEmail}: {ex.Message}", auditorAddonEnabled: canLog);
 
                     throw new Exception(ex.Message);
                 }

@@ -21,6 +21,7 @@ using Variant = NormeTra.UaBase.Variant;
 using OpcUaOffset = Evritor.Reviewer.OpcUa.Interfaces.OpcUaOffset;
 using ChannelHeader = Evritor.Reviewer.Data.ElasticSearch.DataModels.ChannelHeader;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using Microsoft.AspNetCore.Identity;
 using Reviewer.Modbus.Templates;
 using ReviewerServices.Data.Models.ViewModels;
@@ -433,7 +434,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                         var lrpObject = _nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, settings);
                         // Batch fields -------
                         browsePath[0] = new QualifiedName("BatchFields", InstanceNamespaceIndex);
-                        var batchesFolder = this._nodeManager.FindInMemoryNode(lrpObject.NodeId, ReferenceTypeIds.HasComponent, false, browsePath);
+                        var batchesFolder = _nodeManager.FindInMemoryNode(lrpObject.NodeId, ReferenceTypeIds.HasComponent, false, browsePath);
 
                         var inputs = new List<Argument>();
                         var batchChannels = new UInt32Collection();
@@ -453,7 +454,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                 BrowseName = new QualifiedName(grpDataValueId, InstanceNamespaceIndex),
                                 DisplayName = new LocalizedText($"Batch {batchField.FieldNo}: {batchField.Description}"),
                                 AccessLevel = AccessLevels.CurrentReadOrWrite,
-                                DataType = DataTypeIds.String,
+                                DataType = NormeTra.UaBase.DataTypeIds.String,
                                 TypeDefinitionId = VariableTypeIds.BaseDataVariableType,
                                 ParentAsOwner = true,
                             };
@@ -461,7 +462,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                             // input.
                             try
                             {
-                                this._nodeManager.CreateVariable(_nodeManager.Server.DefaultRequestContext, request);
+                                _nodeManager.CreateVariable(_nodeManager.Server.DefaultRequestContext, request);
                                 // is this a web batch? if so, don't add channel to inpu list (all web batch field 1 values are the same)
                                 AssignNodeToVariable(grpNode, batchesFolder.NodeId, grpDataValueId, true, true);
                                 grpNode.LiveInstrumentGroupNodeUpdate(grpDataValueId, true);
@@ -473,7 +474,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                 {
                                     inputs.Add(new Argument()
                                     {
-                                        DataType = DataTypeIds.String,
+                                        DataType = NormeTra.UaBase.DataTypeIds.String,
                                         Description = $"Batch input for {batchField.Description}",
                                         Name = batchField.Description,
                                         Value = new Variant(string.Empty),
@@ -525,7 +526,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
 
                         // channels....
                         browsePath[0] = new QualifiedName("Channels", InstanceNamespaceIndex);
-                        var channelsFolder = this._nodeManager.FindInMemoryNode(new NodeId(lrpObject.NodeId), ReferenceTypeIds.HasComponent, false, browsePath);
+                        var channelsFolder = _nodeManager.FindInMemoryNode(new NodeId(lrpObject.NodeId), ReferenceTypeIds.HasComponent, false, browsePath);
 
                         // add enabled channels
                         foreach (var channel in grp.ModbusChannels)
@@ -645,7 +646,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                 ParentAsOwner = true,
                             };
 
-                            this._nodeManager.CreateVariable(_nodeManager.Server.DefaultRequestContext, request);
+                            _nodeManager.CreateVariable(_nodeManager.Server.DefaultRequestContext, request);
                             AssignNodeToVariable(iNode, opcDv.NodeId, dsvDataValueId, dataSourceValue.WithHistory, true);
                             iNode.LiveInstrumentNodeUpdate(dsvDataValueId, dataSourceValue.WithHistory);
                         }
@@ -692,7 +693,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                         ParentAsOwner = true,
                     };
 
-                    this._nodeManager.CreateVariable(_nodeManager.Server.DefaultRequestContext, request);
+                    _nodeManager.CreateVariable(_nodeManager.Server.DefaultRequestContext, request);
 
                     AssignNodeToVariable(liveNode, gDS.NodeId, dataValueId, dataSourceValue.WithHistory, true);
                     liveNode.LiveNodeUpdate(dataValueId, dataSourceValue.WithHistory);
@@ -716,27 +717,27 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                         // exposed as a scaled Float.
                         if (digitalPrecision == 0)
                         {
-                            nodeDataType = DataTypeIds.Int16;
+                            nodeDataType = NormeTra.UaBase.DataTypeIds.Int16;
                         }
                         else
                         {
-                            nodeDataType = DataTypeIds.Float;
+                            nodeDataType = NormeTra.UaBase.DataTypeIds.Float;
                         }
                         break;
                     }
                 case ModbusDataSourceValueType.Long:
                     {
-                        nodeDataType = DataTypeIds.Int32;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.Int32;
                         break;
                     }
                 case ModbusDataSourceValueType.ULong:
                     {
-                        nodeDataType = DataTypeIds.UInt32;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.UInt32;
                         break;
                     }
                 case ModbusDataSourceValueType.ReadDiscreteInputs:
                     {
-                        nodeDataType = DataTypeIds.Boolean;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.Boolean;
                         break;
                     }
 
@@ -744,11 +745,11 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     {
                         if (digitalPrecision == 0)
                         {
-                            nodeDataType = DataTypeIds.Int16;
+                            nodeDataType = NormeTra.UaBase.DataTypeIds.Int16;
                         }
                         else
                         {
-                            nodeDataType = DataTypeIds.Float;
+                            nodeDataType = NormeTra.UaBase.DataTypeIds.Float;
                         }
                         break;
                     }
@@ -756,12 +757,12 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                 case ModbusDataSourceValueType.SIngleFloat:
                 case ModbusDataSourceValueType.Real4:
                     {
-                        nodeDataType = DataTypeIds.Float;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.Float;
                         break;
                     }
                 case ModbusDataSourceValueType.Real8:
                     {
-                        nodeDataType = DataTypeIds.Double;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.Double;
                         break;
                     }
                 case ModbusDataSourceValueType.PTBTime:
@@ -769,14 +770,14 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                 case ModbusDataSourceValueType.NTPTime:
                 case ModbusDataSourceValueType.Time:
                     {
-                        nodeDataType = DataTypeIds.DateTime;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.DateTime;
                         break;
                     }
                 // Unknown value types fall back to String.
                 case ModbusDataSourceValueType.String:
                 default:
                     {
-                        nodeDataType = DataTypeIds.String;
+                        nodeDataType = NormeTra.UaBase.DataTypeIds.String;
                         break;
                     }
             }
@@ -819,7 +820,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
             {
 
                 // test code
-                var ctt = CreateFolder("Evritor Data Reviewer CTT", ObjectIds.ObjectsFolder);
+                var ctt = CreateFolder("Evritor Data Reviewer CTT", NormeTra.UaBase.ObjectIds.ObjectsFolder);
                 var cttVarRoot = CreateCttVariables(ctt.NodeId, false);
                 QualifiedName[] browsePath = { new QualifiedName("CurrentReadAdmin", InstanceNamespaceIndex) };
                 var v1 = _nodeManager.FindInMemoryNode(cttVarRoot, ReferenceTypeIds.HasComponent, false, browsePath);
@@ -946,7 +947,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
 
                 // The static root nodes survive between instances. BuildLiveTree and UpdateOpcTree
                 // use _reviewerRootNode, so this method must run first.
-                _reviewerRootNode = this.CreateFolder("Evritor Data Reviewer", ObjectIds.ObjectsFolder);
+                _reviewerRootNode = this.CreateFolder("Evritor Data Reviewer", NormeTra.UaBase.ObjectIds.ObjectsFolder);
                 CreateStringProperty(_reviewerRootNode.NodeId, "NodeVersion", "0");
 
                 _reviewerStatusNode = this.CreateFolder("Status", _reviewerRootNode.NodeId);
@@ -1185,7 +1186,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     RequestedNodeId = new NodeId("Data_access", InstanceNamespaceIndex),
                     BrowseName = new QualifiedName("Data_access", InstanceNamespaceIndex),
                     DisplayName = new LocalizedText($"Data Access"),
-                    TypeDefinitionId = ObjectTypeIds.FolderType,
+                    TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.FolderType,
                     ParentAsOwner = true
                 };
             }
@@ -1198,7 +1199,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     RequestedNodeId = new NodeId(tree.Id, InstanceNamespaceIndex),
                     BrowseName = new QualifiedName(tree.Title, InstanceNamespaceIndex),
                     DisplayName = new LocalizedText(tree.Title),
-                    TypeDefinitionId = ObjectTypeIds.FolderType,
+                    TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.FolderType,
                     ParentAsOwner = false
                 };
             }
@@ -1241,14 +1242,14 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                 // An existing in-memory node is only renamed. Its variables and segment children
                 // are left as they are, so changed segments under an existing group are not
                 // rebuilt here.
-                dataAccessNode = this._nodeManager.FindInMemoryNode(request.RequestedNodeId) as ObjectNode;
+                dataAccessNode = _nodeManager.FindInMemoryNode(request.RequestedNodeId) as ObjectNode;
                 if (dataAccessNode != null)
                 {
                     dataAccessNode.DisplayName = request.DisplayName;
                 }
                 else
                 {
-                    dataAccessNode = this._nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request);
+                    dataAccessNode = _nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request);
 
                     var opcUaNode = GetDataAccessNode(tree);
                     if (opcUaNode == null)
@@ -1292,7 +1293,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                             if (firstSegment != null)
                             {
                                 QualifiedName[] browsePath = { new QualifiedName("Channels", InstanceNamespaceIndex) };
-                                var segmentChannelsFolder = this._nodeManager.FindInMemoryNode(dataAccessNode.NodeId, ReferenceTypeIds.HasComponent, false, browsePath) as ObjectNode;
+                                var segmentChannelsFolder = _nodeManager.FindInMemoryNode(dataAccessNode.NodeId, ReferenceTypeIds.HasComponent, false, browsePath) as ObjectNode;
 
                                 var opcUaNodeSegment = GetNodes().FirstOrDefault(x => x is SegmentNode && x.UId == "Channels-" + tree.Id);
                                 if (opcUaNodeSegment == null)
@@ -1310,7 +1311,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                         }
 
                         QualifiedName[] browsePath2 = { new QualifiedName("Segments", InstanceNamespaceIndex) };
-                        var SegmentsFolder = this._nodeManager.FindInMemoryNode(dataAccessNode.NodeId, ReferenceTypeIds.HasComponent, false, browsePath2);
+                        var SegmentsFolder = _nodeManager.FindInMemoryNode(dataAccessNode.NodeId, ReferenceTypeIds.HasComponent, false, browsePath2);
 
                         if (tree.Segments != null)
                         {
@@ -1319,7 +1320,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                 // The segment node id is the group id, an underscore and StartTime
                                 // as text. Two segments with the same StartTime share one node,
                                 // and the second one only updates the display name.
-                                var aSegment = this._nodeManager.FindInMemoryNode(new NodeId(tree.Id + "_" + segment.StartTime.ToString(), InstanceNamespaceIndex)) as ObjectNode;
+                                var aSegment = _nodeManager.FindInMemoryNode(new NodeId(tree.Id + "_" + segment.StartTime.ToString(), InstanceNamespaceIndex)) as ObjectNode;
                                 if (aSegment == null)
                                 {
                                     var settings = new CreateObjectSettings
@@ -1333,7 +1334,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                         ParentAsOwner = true,
                                     };
 
-                                    aSegment = this._nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, settings);
+                                    aSegment = _nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, settings);
 
                                     var opcUaNodeSegment = GetNodes().FirstOrDefault(x => x is SegmentNode && x.UId == segment.Id);
                                     if (opcUaNodeSegment == null)
@@ -1349,7 +1350,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                     AssignNodeToVariable(opcUaNodeSegment, aSegment.NodeId, "End", false, false);
                                     AssignNodeToVariable(opcUaNodeSegment, aSegment.NodeId, "Config", false, false);
                                     QualifiedName[] browsePath = { new QualifiedName("Channels", InstanceNamespaceIndex) };
-                                    var segmentChannelsFolder = this._nodeManager.FindInMemoryNode(aSegment.NodeId, ReferenceTypeIds.HasComponent, false, browsePath);
+                                    var segmentChannelsFolder = _nodeManager.FindInMemoryNode(aSegment.NodeId, ReferenceTypeIds.HasComponent, false, browsePath);
                                     AddChannels(segment, tree, segmentChannelsFolder, true);
                                 }
                                 else
@@ -1373,7 +1374,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                         {
                             QualifiedName[] browsePath2 = { new QualifiedName("Groups", InstanceNamespaceIndex) };
 
-                            var objGroups = this._nodeManager.FindInMemoryNode(dataAccessNode.NodeId, ReferenceTypeIds.HasComponent, false, browsePath2);
+                            var objGroups = _nodeManager.FindInMemoryNode(dataAccessNode.NodeId, ReferenceTypeIds.HasComponent, false, browsePath2);
                             CreateDataAccess(child, (ObjectNode)objGroups);
                         }
                         else
@@ -1424,7 +1425,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                             ParentAsOwner = true
                         };
 
-                        aChannel = this._nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, settings);
+                        aChannel = _nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, settings);
 
                         var opcUaNodeChannel = GetNodes().FirstOrDefault(x => x is ChannelNode && x.UId == uId);
 
@@ -1608,7 +1609,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                 ReferenceTypeId = ReferenceTypeIds.HasHistoricalConfiguration,
                 RequestedNodeId = haSetId,
                 BrowseName = "HA Configuration",
-                TypeDefinitionId = ObjectTypeIds.HistoricalDataConfigurationType,
+                TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.HistoricalDataConfigurationType,
                 ParentAsOwner = true,
                 OptionalBrowsePaths = new List<string> { "StartOfArchive", "StartOfOnlineArchive" },
             };
@@ -1706,7 +1707,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     RequestedNodeId = new NodeId("Reports", InstanceNamespaceIndex),
                     BrowseName = new QualifiedName("Reports", InstanceNamespaceIndex),
                     DisplayName = new LocalizedText($"Reports"),
-                    TypeDefinitionId = ObjectTypeIds.FolderType,
+                    TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.FolderType,
                     ParentAsOwner = true
                 };
             }
@@ -1719,7 +1720,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     RequestedNodeId = new NodeId("Report_" + tree.Id + "_" + tree.Title, InstanceNamespaceIndex),
                     BrowseName = new QualifiedName(tree.Title, InstanceNamespaceIndex),
                     DisplayName = new LocalizedText(tree.Title),
-                    TypeDefinitionId = ObjectTypeIds.FolderType,
+                    TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.FolderType,
                     ParentAsOwner = false
                 };
             }
@@ -1732,7 +1733,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     RequestedNodeId = new NodeId("Report_" + tree.Id + "_" + tree.Title, InstanceNamespaceIndex),
                     BrowseName = new QualifiedName(tree.Title, InstanceNamespaceIndex),
                     DisplayName = new LocalizedText(tree.Title),
-                    TypeDefinitionId = ObjectTypeIds.BaseObjectType,
+                    TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.BaseObjectType,
                     ParentAsOwner = false
                 };
             }
@@ -1745,7 +1746,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     RequestedNodeId = new NodeId("Report_" + tree.Id + "_" + tree.Title, InstanceNamespaceIndex),
                     BrowseName = new QualifiedName(tree.Title, InstanceNamespaceIndex),
                     DisplayName = new LocalizedText(tree.Title),
-                    TypeDefinitionId = ObjectTypeIds.BaseObjectType,
+                    TypeDefinitionId = NormeTra.UaBase.ObjectTypeIds.BaseObjectType,
                     ParentAsOwner = false
                 };
             }
@@ -1761,7 +1762,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                 var opcUaNode = GetNodes().FirstOrDefault(x => x is ReportNode && x.UId == tree.Id);
                 if (opcUaNode == null)
                 {
-                    dataAccessNode = this._nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request);
+                    dataAccessNode = _nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request);
                     var reportNode = new ReportNode(dataAccessNode, tree.Id, request.ParentNodeId, _scheduledReportsService, this._schedulerService, this._userManager);
                     this.AddNode(reportNode);
                 }
@@ -1775,7 +1776,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                     }
                     else
                     {
-                        dataAccessNode = this._nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request);
+                        dataAccessNode = _nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request);
                     }
 
                 }
@@ -1815,7 +1816,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                     ParentAsOwner = false
                                 };
 
-                                var rNodeNew = new ReportNode(this._nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request2), report.Id, dataAccessNode.NodeId, _scheduledReportsService, this._schedulerService, this._userManager);
+                                var rNodeNew = new ReportNode(_nodeManager.CreateObject(_nodeManager.Server.DefaultRequestContext, request2), report.Id, dataAccessNode.NodeId, _scheduledReportsService, this._schedulerService, this._userManager);
                                 this.AddNode(rNodeNew);
                                 // The Run, RunWithDates and RunWithEndDate method children from
                                 // type 1013 are sent to the new ReportNode through
@@ -1850,7 +1851,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
 
         public void OnRootNodeManagerStarted()
         {
-            var discoveryUrl = this._nodeManager.Server.Settings.DiscoveryServerUrl.AbsoluteUri;
+            var discoveryUrl = _nodeManager.Server.Settings.DiscoveryServerUrl.AbsoluteUri;
         }
 
         string MacToDecimal(string macAddress)

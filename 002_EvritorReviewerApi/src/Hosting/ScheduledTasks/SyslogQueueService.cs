@@ -4,6 +4,7 @@ using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Services.Interfaces;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 using System;
 using System.Linq;
 using System.Text;

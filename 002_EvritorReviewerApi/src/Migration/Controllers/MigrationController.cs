@@ -21,6 +21,7 @@ using Evritor.Reviewer.Api.Migration.Data;
 using Evritor.Reviewer.Api.Migration.Tools;
 using Evritor.Reviewer.Api.Hosting;
 using NextGen.LicenseManager.Api.Services;
+using Brick = NextGen.LicenseManager.Api.Services.Brick;
 
 namespace Evritor.Reviewer.Api.Migration.Controllers
 {

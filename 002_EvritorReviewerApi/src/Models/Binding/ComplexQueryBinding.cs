@@ -28,7 +28,7 @@ namespace Evritor.Reviewer.Api.Models.Binding
                 if (bindingContext.ModelType.IsClass)
                 {
                     // Repeated keys are joined with commas, so a=1&a=2 becomes "1,2".
-                    var queryDictionary = bindingContext.ActionContext.HttpContext.Request.Query.ToDictionary(x=> x.Key , y => String.Join(",",y.Value));  
+                    var queryDictionary = bindingContext.ActionContext.HttpContext.Request.Query.ToDictionary(x=> x.Key , y => String.Join(",",y.Value.ToArray()));  
 
                     // The values are round-tripped through JSON so Newtonsoft maps them onto the
                     // model type, converting them as it goes.

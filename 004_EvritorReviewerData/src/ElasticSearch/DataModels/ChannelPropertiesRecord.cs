@@ -125,5 +125,35 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
 
         [Boolean]
         public bool PointPropsIsLogarithmic { get; set; }
+
+        [Date]
+        public DateTime StartChannelDate { get; set; }
+
+        [Date]
+        public DateTime EndChannelDate { get; set; }
+
+        [Number(NumberType.Double)]
+        public double LowerDisplayScale { get; set; }
+
+        [Number(NumberType.Double)]
+        public double UpperDisplayScale { get; set; }
+
+        [Number(NumberType.Double)]
+        public double HardMin { get; set; }
+
+        [Number(NumberType.Double)]
+        public double HardMax { get; set; }
+
+        [Keyword]
+        public string Units { get; set; }
+
+        [Number(NumberType.Integer)]
+        public int ResolutionMode { get; set; }
+
+        [Number(NumberType.Integer)]
+        public int EquationStatus { get; set; }
+
+        [Boolean]
+        public bool IsRealtime { get; set; }
     }
 }

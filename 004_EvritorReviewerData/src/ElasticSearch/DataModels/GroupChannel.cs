@@ -51,6 +51,15 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
         public bool PointPropsIsLogarithmicDefault { get; set; }
 
         /// <summary>
+        /// Display scale, hard limits and resolution of the channel as the group filter returns them.
+        /// </summary>
+        public double UpperDisplayScale { get; set; }
+        public double LowerDisplayScale { get; set; }
+        public double HardMin { get; set; }
+        public double HardMax { get; set; }
+        public int ResolutionMode { get; set; }
+
+        /// <summary>
         /// The channel's saved point properties, looked up when the group is read; not stored.
         /// </summary>
         [Ignore]

@@ -69,6 +69,97 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
         public int EstimatedRawDataSampleInterval { get; set; }
 
         /// <summary>
+        /// Card fields the group filter (GetGroupsWithFilters) passes on; the importers leave them
+        /// as the data gives them.
+        /// </summary>
+        [Keyword]
+        public string OriginalName { get; set; }
+
+        [Keyword]
+        public string OriginalUsername { get; set; }
+
+        [Keyword]
+        public string Username { get; set; }
+
+        [Keyword]
+        public string Title { get; set; }
+
+        [Keyword]
+        public string UploadedBy { get; set; }
+
+        [Text]
+        public string Description { get; set; }
+
+        [Boolean]
+        public bool EcgExists { get; set; }
+
+        public string EcgThumbnail { get; set; }
+
+        [Boolean]
+        public bool EndTimeDefined { get; set; }
+
+        [Text]
+        public string EquationDescription { get; set; }
+
+        [Number(NumberType.Integer)]
+        public int? EventsConfigId { get; set; }
+
+        [Boolean]
+        public bool EventsExist { get; set; }
+
+        [Keyword]
+        public string ExternalIdentifier { get; set; }
+
+        [Keyword]
+        public string ExternalReference { get; set; }
+
+        [Boolean]
+        public bool GroupHasAlarms { get; set; }
+
+        [Boolean]
+        public bool IsRealtime { get; set; }
+
+        [Date]
+        public DateTime? LiveEndTime { get; set; }
+
+        [Text]
+        public string Notes { get; set; }
+
+        [Boolean]
+        public bool OpCompleteEvents { get; set; }
+
+        [Boolean]
+        public bool OpCompleteRecipes { get; set; }
+
+        [Boolean]
+        public bool OpCompleteCustomEvents { get; set; }
+
+        [Boolean]
+        public bool OpCompleteTotalizers { get; set; }
+
+        [Boolean]
+        public bool OpCompleteAlarms { get; set; }
+
+        [Keyword]
+        public string DateFormat { get; set; }
+
+        [Boolean]
+        public bool RawExists { get; set; }
+
+        public string Thumbnail { get; set; }
+
+        [Number(NumberType.Integer)]
+        public int TimeMode { get; set; }
+
+        [Number(NumberType.Integer)]
+        public int NumberOfPages { get; set; }
+
+        [Keyword]
+        public string ReviewerGroupType { get; set; }
+
+        public string ChannelViewData { get; set; }
+
+        /// <summary>
         /// The text a group is known by, from which DocumentId is made.
         /// </summary>
         protected virtual string Stringified()

@@ -13,6 +13,7 @@ using Evritor.Reviewer.Services.Interfaces;
 using NormeTra.UaBase;
 using NormeTra.UaServer;
 using StatusType = Evritor.Data.StatusType;
+using ChannelHeader = Evritor.Reviewer.Data.ElasticSearch.DataModels.ChannelHeader;
 
 #endregion
 

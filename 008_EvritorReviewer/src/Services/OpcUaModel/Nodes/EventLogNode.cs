@@ -37,7 +37,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 List<string> earlyEventFilter = new List<string> { logType };
                 // Only entries from the last year count, so a type with no entry in that window
                 // gets no initial value.
-                var response = _elasticUserHistoryStore.GetLogsAsync(1, 1, loggedInUser: null, DateTime.UtcNow.AddYears(-1), DateTime.UtcNow, earlyEventFilter, string.Empty).GetAwaiter().GetResult();
+                var response = _elasticUserHistoryStore.GetLogsAsync(1, 1, user: null, DateTime.UtcNow.AddYears(-1), DateTime.UtcNow, earlyEventFilter, string.Empty).GetAwaiter().GetResult();
                 if (response != null && response.Logs != null && response.Logs.Any())
                 {
                     ReviewerEvent evnt = new ReviewerEvent(response.Logs.First());

@@ -119,7 +119,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 {
                     var vObj = this._lastValues["Status"].WrappedValue;
                     
-                    var alarm = Variant.ToExtensionObject(vObj.Value).GetObject<ReviewerModbusAlarmResponse>();
+                    var alarm = ExtensionObject.GetObject<ReviewerModbusAlarmResponse>(vObj.ToExtensionObject());
                     if(alarm!= null)
                     {
                         Task<uint> task =this._instrumentConfigService.AckAlarm(this._datasource, alarm);
@@ -212,13 +212,13 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
             // ExtensionObject is not one of the scalar types.
             if(value is ExtensionObject)
             {
-                var config = (value as ExtensionObject).GetObject<ReviewerModbusAlarmConfig>();
+                var config = ExtensionObject.GetObject<ReviewerModbusAlarmConfig>(value as ExtensionObject);
                 if (config != null)
                 {
                     this._lastValues[offset] = new DataValue(new Variant(config), sourceTimeStamp);
                 }
                 
-                var alarm = (value as ExtensionObject).GetObject<ReviewerModbusAlarmResponse>();
+                var alarm = ExtensionObject.GetObject<ReviewerModbusAlarmResponse>(value as ExtensionObject);
                 if (alarm != null)
                 {
                     this.UpdateAlarm(alarm, sourceTimeStamp);

@@ -76,6 +76,11 @@ namespace Evritor.Reviewer.Services.Scheduler.Data
             GroupView,
             Instrument,
             Group,
-            AllBatch
+            AllBatch,
+            /// <summary>
+            /// The names the OPC UA data-access tree gives the same levels: the "All" root and a group view (service).
+            /// </summary>
+            Root = AllData,
+            Service = GroupView
         }
 }

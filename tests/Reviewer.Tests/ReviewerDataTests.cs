@@ -1,0 +1,96 @@
+using Evritor.Data.Uhh;
+using Evritor.Reviewer.Data.ElasticSearch;
+using Evritor.Reviewer.Data.ElasticSearch.DataConsumers;
+using Evritor.Reviewer.Data.Interfaces;
+using Evritor.Reviewer.UhhLogger;
+using Nest;
+using Xunit;
+
+namespace Reviewer.Tests;
+
+public class ReviewerDataTests
+{
+    // The Elasticsearch stand-in that .ci/run starts; REVIEWER_ES_URL points elsewhere for a local run.
+    private static readonly string EsUrl = Environment.GetEnvironmentVariable("REVIEWER_ES_URL") ?? "http://127.0.0.1:9200";
+
+    private sealed class DataConfiguration : IDataConfiguration
+    {
+        // A new organisation per test, so its indices are its own.
+        public int OrganisationId { get; } = Random.Shared.Next(100000, 999999);
+        public int MaxElasticResults => 10000;
+        public int NumberOfReplicas => 0;
+        public int NumberOfShards => 1;
+        public string ESLocation => EsUrl;
+        public string DataPath => Path.GetTempPath();
+    }
+
+    private sealed class Store
+    {
+        public readonly DataConfiguration Config = new();
+        public readonly ElasticClient Client;
+        public readonly ElasticIndexing Indexing;
+        public readonly ElasticGroupData Groups;
+        public readonly ElasticImportData Imports;
+        public readonly ElasticMessageData Messages;
+
+        public Store()
+        {
+            Client = new ElasticClient(new ConnectionSettings(new Uri(EsUrl)));
+            Indexing = new ElasticIndexing(Client, Config);
+            Groups = new ElasticGroupData(Client, Indexing, Config, null);
+            Imports = new ElasticImportData(Client, Indexing, Config);
+            Messages = new ElasticMessageData(Client, Indexing, Config, new ElasticBatchData(Client, Indexing, Config));
+        }
+
+        public void Import(string file)
+        {
+            var consumer = new UhhElasticConsumer(Groups, Imports, new ElasticBatchData(Client, Indexing, Config), Messages,
+                new ElasticGroupSampleData(Client, Indexing, Config))
+            {
+                FileId = Path.GetFileName(file),
+                FileName = Path.GetFileName(file)
+            };
+            using var reader = new BinaryReader(File.OpenRead(file));
+            new UhhFileImporter().ReadUhhFile(reader, Path.GetFileName(file), consumer);
+        }
+    }
+
+    private static string WriteUhh(string dir, DateTime first, DateTime second)
+    {
+        using (var logger = new UhhLogger(dir))
+        {
+            Assert.True(logger.LogMessage("Audit", "admin logged in", 0, first));
+            Assert.True(logger.LogMessage("Audit", "admin printed", 0, second));
+        }
+        return Assert.Single(Directory.GetFiles(dir, "*.uhh"));
+    }
+
+    [Fact]
+    public async Task UhhFileGoesThroughTheConsumerIntoGroupRecordsAndBackOut()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "uhh004-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var first = DateTime.UtcNow.AddMinutes(-2);
+            string file = WriteUhh(dir, first, first.AddMinutes(1));
+            var store = new Store();
+            Assert.True(await store.Indexing.DatabaseInit());
+
+            store.Import(file);
+
+            var group = Assert.Single(await store.Groups.GetGroups());
+            Assert.Equal("Audit", group.GroupName);
+            Assert.Equal(group.Id, (await store.Groups.GetGroup(group.Id)).Id);
+            Assert.InRange(first, group.StartTime.AddSeconds(-1), group.EndTime.AddSeconds(1));
+            Assert.Single(await store.Groups.GetGroupsWithDataInRange(first.AddHours(-1), first.AddHours(1)));
+            Assert.Empty(await store.Groups.GetGroupsWithDataInRange(first.AddHours(-3), first.AddHours(-2)));
+
+            var messages = await store.Messages.GetAllMessages(group.Id, first.AddHours(-1), first.AddHours(1), 100);
+            Assert.Equal(new[] { "admin logged in", "admin printed" }, messages.Select(m => m.Message).OrderBy(m => m));
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
+}
