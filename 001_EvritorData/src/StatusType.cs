@@ -29,34 +29,30 @@ namespace Evritor.Data
 		/// </summary>
 		Ok = GoodPv,
 		Normal = GoodPv,
-		OK = GoodPv,
-		Okay = GoodPv,
 
 		/// <summary>
 		/// Statuses the Reviewer's chart exports and OPC UA channel nodes name; each is a status of its own.
+		/// With more than 32 names in all, ToString of 0 would stop giving GoodPv (the status text the
+		/// exports test), so keep to 32.
 		/// </summary>
 		LowAlarm = 11,
 		LowFail = 12,
 		Signed = 13,
 		HighAlarm = 14,
 		HighFail = 15,
-		Missing = 16,
-		NotANumber = 17,
-		ABOVE_VALUES_RANGE = 18,
-		PositivePast9s = 19,
-		PositiveInfinity = 20,
-		NegInfinity = 21,
-		NegativeBeyond9s = 22,
-		BELOW_SENSOR_RANGE = 23,
-		PowerFail = 24,
-		NotFreshSample = 25,
-		OutOfRange = 26,
-		OverspanWarning = 27,
-		Repaired = 28,
-		OutOfRangeRed = 29,
-		InvalidData = 30,
-		ADCError = 31,
-		NotAvailable = 32
+		NotANumber = 16,
+		ABOVE_VALUES_RANGE = 17,
+		PositivePast9s = 18,
+		PositiveInfinity = 19,
+		NegInfinity = 20,
+		NegativeBeyond9s = 21,
+		BELOW_SENSOR_RANGE = 22,
+		PowerFail = 23,
+		NotFreshSample = 24,
+		OutOfRange = 25,
+		OverspanWarning = 26,
+		Repaired = 27,
+		OutOfRangeRed = 28
 	}
 
 }

@@ -3,4 +3,4 @@ namespace Evritor.Reviewer.Domain;
 /// <summary>
 /// Values are implicit, so reordering changes their integers.
 /// </summary>
-public enum ReportType { EndOfBatch, ScheduledReport }
+public enum ReportType { EndOfBatch, ScheduledReport, SavedReport }

@@ -27,7 +27,6 @@ namespace Evritor.Reviewer.Domain
             {StatusType.Signed, "Signed"},
             {StatusType.HighAlarm, "High alarm"},
             {StatusType.HighFail, "High fail"},
-            {StatusType.Missing, "Missing"},
             {StatusType.NotANumber, "NaN"},
             {StatusType.ABOVE_VALUES_RANGE, "Above range"},
             {StatusType.PositivePast9s, "Above 9s"},

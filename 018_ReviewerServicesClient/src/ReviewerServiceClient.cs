@@ -21,6 +21,9 @@ using ReviewerServices.Client.Notifications;
 using ReviewerServices.FtpServices;
 using ReviewerServices.Client.InstrumentConfig;
 using ReviewerServices.Client.CollectData;
+using ReviewerServices.Client.ModbusMaster;
+using ReviewerServices.Data.Models;
+using Evritor.Reviewer;
 
 namespace ReviewerServices.Client
 {
@@ -59,6 +62,7 @@ namespace ReviewerServices.Client
         private readonly IInstrumentConfigService _instrumentConfigService;
         private readonly IFileStorageService _fileStorageService;
         private readonly IAuditLogService _auditLogService;
+        private readonly IModbusMasterService _modbusMasterService;
 
         /// <summary>
         /// Set by Disconnect so the reconnect timer and Closed handler stop trying.
@@ -90,6 +94,32 @@ namespace ReviewerServices.Client
         private IDisposable _eventStopServer;
         private IDisposable _eventStartServer;
         private IDisposable _eventUpdateInstrumentName;
+        private IDisposable _eventGetAllCards;
+        private IDisposable _eventSetSiteDatasources;
+        private IDisposable _eventUpdateModbusOpcua;
+        private IDisposable _eventGetModbusServices;
+        private IDisposable _eventGetLiveViewTree;
+        private IDisposable _eventSaveModbusService;
+        private IDisposable _eventTestModbusService;
+        private IDisposable _eventDelModbusService;
+        private IDisposable _eventUpdateModbusService;
+        private IDisposable _eventTestModbusDataSource;
+        private IDisposable _eventTestModbusValue;
+        private IDisposable _eventTestEvritorModbusValue;
+        private IDisposable _eventTestEvritorModbusValues;
+        private IDisposable _eventSaveModbusDataSource;
+        private IDisposable _eventDelModbusDataSource;
+        private IDisposable _eventStartModbusDataSource;
+        private IDisposable _eventStopModbusDataSource;
+        private IDisposable _eventAckAlarm;
+        private IDisposable _eventStartBatch;
+        private IDisposable _eventStopBatch;
+        private IDisposable _eventGetModbusDevices;
+        private IDisposable _eventGetModbusDll;
+        private IDisposable _eventValidModbusDll;
+        private IDisposable _eventDeleteModbusDll;
+        private IDisposable _eventSetSiteModbusDatasources;
+        private IDisposable _eventDelSite;
 
         #region Properties
 
@@ -115,7 +145,8 @@ namespace ReviewerServices.Client
             IInstrumentConfigService instrumentConfigService,
             IFtpPullGroups ftpPullGroups,
             IFileStorageService fileStorageService,
-            IAuditLogService auditLogService)
+            IAuditLogService auditLogService,
+            IModbusMasterService modbusMasterService)
         {
             _instrumentService = instrumentService;
             _logger = Log.Logger;
@@ -135,6 +166,7 @@ namespace ReviewerServices.Client
             _ftpPullGroups = ftpPullGroups;
             _fileStorageService = fileStorageService;
             _auditLogService = auditLogService;
+            _modbusMasterService = modbusMasterService;
             _apiUrl = string.Format("{0}://{1}:{2}/", _pushOptionsLocal.Protocol, _pushOptionsLocal.Domain, _pushOptionsLocal.Port);
             _printingService.InitializePaperSizeMap();
             Log.Logger.Information("ConnectorService Initialized.");
@@ -334,6 +366,61 @@ namespace ReviewerServices.Client
                     await _instrumentConfigService.UpdateInstrumentName(signalrId, servicesId, userName);
                 });
 
+                DisposeIfNotNull(_eventGetAllCards);
+                _eventGetAllCards = hubConnection.On<string>("GetAllCardList", queryId => _instrumentConfigService.GetAllCards(queryId));
+                DisposeIfNotNull(_eventSetSiteDatasources);
+                _eventSetSiteDatasources = hubConnection.On<string, string, SiteModel>("SetSiteDatasources", (queryId, userName, model) => _instrumentConfigService.SetSiteDatasources(queryId, userName, model));
+
+                // Modbus and live-view requests go to the Modbus master service.
+                DisposeIfNotNull(_eventUpdateModbusOpcua);
+                _eventUpdateModbusOpcua = hubConnection.On<string, string>("UpdateModbusOpcua", (queryId, reviewerUrl) => _modbusMasterService.UpdateModbusOpcua(queryId, reviewerUrl));
+                DisposeIfNotNull(_eventGetModbusServices);
+                _eventGetModbusServices = hubConnection.On<string, string>("GetModbusServices", (queryId, reviewerUrl) => _modbusMasterService.GetServices(queryId, reviewerUrl));
+                DisposeIfNotNull(_eventGetLiveViewTree);
+                _eventGetLiveViewTree = hubConnection.On<string>("GetLiveViewTree", queryId => _modbusMasterService.GetLiveTree(queryId));
+                DisposeIfNotNull(_eventSaveModbusService);
+                _eventSaveModbusService = hubConnection.On<string, string, ModbusServiceModel>("SaveModbusService", (queryId, userName, service) => _modbusMasterService.SaveService(queryId, userName, service));
+                DisposeIfNotNull(_eventTestModbusService);
+                _eventTestModbusService = hubConnection.On<string, string, int>("TestModbusService", (queryId, userName, serviceId) => _modbusMasterService.TestOpcUa(queryId, userName, serviceId));
+                DisposeIfNotNull(_eventDelModbusService);
+                _eventDelModbusService = hubConnection.On<string, string, int>("DelModbusService", (queryId, userName, serviceId) => _modbusMasterService.DeleteService(queryId, userName, serviceId));
+                DisposeIfNotNull(_eventUpdateModbusService);
+                _eventUpdateModbusService = hubConnection.On<string, string, ModbusServiceModel>("UpdateModbusService", (queryId, userName, service) => _modbusMasterService.UpdateService(queryId, userName, service));
+                DisposeIfNotNull(_eventTestModbusDataSource);
+                _eventTestModbusDataSource = hubConnection.On<string, string, ModbusDataSourceModel>("TestModbusDataSource", (queryId, userName, dataSource) => _modbusMasterService.TestModbusDataSources(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventTestModbusValue);
+                _eventTestModbusValue = hubConnection.On<string, string, ModbusDataSourceModel>("TestModbusValue", (queryId, userName, dataSource) => _modbusMasterService.TestModbusValue(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventTestEvritorModbusValue);
+                _eventTestEvritorModbusValue = hubConnection.On<string, string, ModbusInstrumentInfo>("TestEvritorModbusValue", (queryId, userName, dataSource) => _modbusMasterService.TestEvritorModbusValue(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventTestEvritorModbusValues);
+                _eventTestEvritorModbusValues = hubConnection.On<string, string, ModbusInstrumentInfo>("TestEvritorModbusValues", (queryId, userName, dataSource) => _modbusMasterService.TestEvritorModbusValues(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventSaveModbusDataSource);
+                _eventSaveModbusDataSource = hubConnection.On<string, string, ModbusDataSourceModel>("SaveModbusDataSource", (queryId, userName, dataSource) => _modbusMasterService.AddDataSource(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventDelModbusDataSource);
+                _eventDelModbusDataSource = hubConnection.On<string, string, ModbusDataSourceModel>("DelModbusDataSource", (queryId, userName, dataSource) => _modbusMasterService.DelDataSource(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventStartModbusDataSource);
+                _eventStartModbusDataSource = hubConnection.On<string, string, ModbusDataSourceModel>("StartModbusDataSource", (queryId, userName, dataSource) => _modbusMasterService.StartDataSource(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventStopModbusDataSource);
+                _eventStopModbusDataSource = hubConnection.On<string, string, ModbusDataSourceModel>("StopModbusDataSource", (queryId, userName, dataSource) => _modbusMasterService.StopDataSource(queryId, userName, dataSource));
+                DisposeIfNotNull(_eventAckAlarm);
+                _eventAckAlarm = hubConnection.On<string, string, ModbusInstrumentInfo, ReviewerModbusAlarmResponse>("AckAlarm", (queryId, userName, dataSource, alarm) => _modbusMasterService.AckAlarm(queryId, userName, dataSource, alarm));
+                DisposeIfNotNull(_eventStartBatch);
+                _eventStartBatch = hubConnection.On<string, string, ModbusInstrumentInfo, int, string[]>("StartBatch", (queryId, userName, dataSource, groupNo, texts) => _modbusMasterService.StartBatch(queryId, userName, dataSource, groupNo, texts));
+                DisposeIfNotNull(_eventStopBatch);
+                _eventStopBatch = hubConnection.On<string, string, ModbusInstrumentInfo, int, string[]>("StopBatch", (queryId, userName, dataSource, groupNo, texts) => _modbusMasterService.StopBatch(queryId, userName, dataSource, groupNo, texts));
+                DisposeIfNotNull(_eventGetModbusDevices);
+                _eventGetModbusDevices = hubConnection.On<string, string>("GetModbusDevices", (queryId, userName) => _modbusMasterService.GetModbusDevices(queryId, userName));
+                DisposeIfNotNull(_eventGetModbusDll);
+                _eventGetModbusDll = hubConnection.On<string, string>("GetModbusDll", (queryId, userName) => _modbusMasterService.GetModbusDll(queryId, userName));
+                DisposeIfNotNull(_eventValidModbusDll);
+                _eventValidModbusDll = hubConnection.On<string, string, string>("ValidModbusDll", (queryId, userName, name) => _modbusMasterService.ValidModbusDll(queryId, userName, name));
+                DisposeIfNotNull(_eventDeleteModbusDll);
+                _eventDeleteModbusDll = hubConnection.On<string, string, string>("DeleteModbusDll", (queryId, userName, name) => _modbusMasterService.DeleteModbusDll(queryId, userName, name));
+                DisposeIfNotNull(_eventSetSiteModbusDatasources);
+                _eventSetSiteModbusDatasources = hubConnection.On<string, string, SiteModel>("SetSiteModbusDatasources", (queryId, userName, model) => _modbusMasterService.SetSiteModbusDatasources(queryId, userName, model));
+                DisposeIfNotNull(_eventDelSite);
+                _eventDelSite = hubConnection.On<string, string, string>("DelSite", (queryId, userName, siteId) => _modbusMasterService.DelSite(queryId, userName, siteId));
+
                 // reconnect if the connection is lost
                 hubConnection.Closed += ConnectionClosed;
                 try
@@ -348,6 +435,7 @@ namespace ReviewerServices.Client
                     _instrumentConfigService.SetConnection(connection);
                     _ftpPullGroups.SetConnection(connection);
                     _auditLogService.SetConnection(connection);
+                    _modbusMasterService.SetConnection(connection);
                     _logger.Information("Hub connected. Attempting client connection...");
                     try
                     {

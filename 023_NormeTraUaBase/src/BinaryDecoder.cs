@@ -233,13 +233,13 @@ namespace NormeTra.UaBase
         /// <inheritdoc/>
         public float ReadFloat(string fieldName)
         {
-            return BinaryPrimitives.ReadSingleLittleEndian(ReadBytes(4));
+            return BitConverter.ToSingle(BitConverter.GetBytes(BinaryPrimitives.ReadInt32LittleEndian(ReadBytes(4))), 0);
         }
 
         /// <inheritdoc/>
         public double ReadDouble(string fieldName)
         {
-            return BinaryPrimitives.ReadDoubleLittleEndian(ReadBytes(8));
+            return BitConverter.Int64BitsToDouble(BinaryPrimitives.ReadInt64LittleEndian(ReadBytes(8)));
         }
 
         /// <summary>

@@ -302,14 +302,14 @@ namespace NormeTra.UaBase
         /// <inheritdoc/>
         public void WriteFloat(string fieldName, float value)
         {
-            BinaryPrimitives.WriteSingleLittleEndian(m_scratch, value);
+            BinaryPrimitives.WriteInt32LittleEndian(m_scratch, BitConverter.ToInt32(BitConverter.GetBytes(value), 0));
             m_ostrm.Write(m_scratch, 0, 4);
         }
 
         /// <inheritdoc/>
         public void WriteDouble(string fieldName, double value)
         {
-            BinaryPrimitives.WriteDoubleLittleEndian(m_scratch, value);
+            BinaryPrimitives.WriteInt64LittleEndian(m_scratch, BitConverter.DoubleToInt64Bits(value));
             m_ostrm.Write(m_scratch, 0, 8);
         }
 

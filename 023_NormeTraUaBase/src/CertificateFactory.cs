@@ -18,7 +18,9 @@ namespace NormeTra.UaBase
     /// <summary>
     /// Certificate Factory class.
     /// </summary>
+#if NET
     [SupportedOSPlatform("windows")]
+#endif
     public class CertificateFactory
     {
         public ISecurityProvider SecurityProvider { get; private set; }

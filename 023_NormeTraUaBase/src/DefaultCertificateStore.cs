@@ -17,6 +17,10 @@ namespace NormeTra.UaBase {
         /// </summary>
         private readonly List<ICertificateRevocationList> m_crls = new List<ICertificateRevocationList>();
 
+        public StatusCode IsRevoked(ICertificate issuer, ICertificate certificate) => StatusCodes.BadNotSupported;
+
+        public string GetPrivateKeyFilePath(string thumbprint) => null;
+
         /// <summary>
         ///     A map of passwords by thumprint.
         /// </summary>

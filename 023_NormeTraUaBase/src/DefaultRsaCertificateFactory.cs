@@ -73,7 +73,7 @@ namespace NormeTra.UaBase
 
                 if (settings.Issuer != null && settings.Issuer.Certificate != null && settings.Issuer.Certificate.HasPrivateKey)
                 {
-                    var serialNumber = RandomNumberGenerator.GetBytes(16);
+                    var serialNumber = SecurityUtils.GetNonce(16);
                     serialNumber[0] &= 0x7F;
 
                     using (var signed = request.Create(settings.Issuer.Certificate.InternalCertificate, notBefore, notAfter, serialNumber))
@@ -195,7 +195,7 @@ namespace NormeTra.UaBase
                 return false;
             }
 
-            var serialNumber = new BigInteger(certificate.InternalCertificate.SerialNumberBytes.Span, isUnsigned: false, isBigEndian: true);
+            var serialNumber = new BigInteger(certificate.InternalCertificate.GetSerialNumber());
             return m_revokedSerialNumbers.Contains(serialNumber);
         }
 

@@ -202,7 +202,7 @@ namespace NormeTra.UaBase
         /// <inheritdoc/>
         public void GetRandomBytes(byte[] buffer, int offset, int count)
         {
-            System.Security.Cryptography.RandomNumberGenerator.Fill(new Span<byte>(buffer, offset, count));
+            using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create()) rng.GetBytes(buffer, offset, count);
         }
 
         /// <inheritdoc/>

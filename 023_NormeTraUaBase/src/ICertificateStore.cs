@@ -42,11 +42,11 @@ namespace NormeTra.UaBase
         /// Checks the CRLs of an issuer for a certificate; BadNotSupported when the store keeps no
         /// revocation lists it can check.
         /// </summary>
-        StatusCode IsRevoked(ICertificate issuer, ICertificate certificate) => StatusCodes.BadNotSupported;
+        StatusCode IsRevoked(ICertificate issuer, ICertificate certificate);
 
         /// <summary>
         /// Returns the file of the private key of a certificate; null when the store keeps no files.
         /// </summary>
-        string GetPrivateKeyFilePath(string thumbprint) => null;
+        string GetPrivateKeyFilePath(string thumbprint);
     }
 }

@@ -154,6 +154,19 @@ namespace NormeTra.UaBase
         }
 
         /// <summary>
+        /// Initializes a copy of another node id.
+        /// </summary>
+        /// <param name="value">The node id to copy.</param>
+        public NodeId(NodeId value)
+        {
+            NamespaceIndex = value.NamespaceIndex;
+            IdType = value.IdType;
+            Identifier = value.Identifier;
+
+            UpdateCache();
+        }
+
+        /// <summary>
         /// Converts an id an identifier type to an identifier.
         /// </summary>
         /// <param name="idType">Type of the ID.</param>

@@ -83,7 +83,7 @@ namespace NormeTra.UaBase
                 return assembly.Location;
             }
 
-            return Environment.ProcessPath;
+            return System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
         }
 
         /// <summary>

@@ -447,7 +447,9 @@ namespace NormeTra.UaBase
         /// </summary>
         public static byte[] GetNonce(uint length)
         {
-            return RandomNumberGenerator.GetBytes((int)length);
+            var nonce = new byte[length];
+            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(nonce);
+            return nonce;
         }
 
         /// <summary>

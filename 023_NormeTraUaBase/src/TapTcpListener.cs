@@ -240,7 +240,7 @@ namespace NormeTra.UaBase
         private async Task<Socket> ConnectAsync(IPAddress address, int port, CancellationToken token)
         {
             var socket = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-            await socket.ConnectAsync(address, port, token).ConfigureAwait(false);
+            await socket.ConnectAsync(address, port).ConfigureAwait(false);
             return socket;
         }
 

@@ -69,7 +69,7 @@ namespace NormeTra.UaBase
                     entries.Add(new TraceEntry
                     {
                         Timestamp = DateTime.UtcNow,
-                        ProcessId = Environment.ProcessId,
+                        ProcessId = global::System.Diagnostics.Process.GetCurrentProcess().Id,
                         ThreadId = Thread.CurrentThread.ManagedThreadId,
                         ModuleId = module.Id,
                         Level = TraceLevel.None,
@@ -294,7 +294,7 @@ namespace NormeTra.UaBase
         private static void Output(TraceEntry entry)
         {
             entry.Timestamp = DateTime.UtcNow;
-            entry.ProcessId = Environment.ProcessId;
+            entry.ProcessId = global::System.Diagnostics.Process.GetCurrentProcess().Id;
             entry.ThreadId = Thread.CurrentThread.ManagedThreadId;
 
             // Without arguments the message is written literally, so braces are not read as format

@@ -43,12 +43,12 @@ namespace NormeTra.UaBase
 
                 if (tag.TagClass == TagClass.ContextSpecific && tag.TagValue == 0)
                 {
-                    KeyId = Convert.ToHexString(sequence.ReadOctetString(tag));
+                    KeyId = BitConverter.ToString(sequence.ReadOctetString(tag)).Replace("-", "");
                 }
                 else if (tag.TagClass == TagClass.ContextSpecific && tag.TagValue == 2)
                 {
                     // The serial number is the big endian integer, as X509Certificate2.SerialNumber shows it.
-                    SerialNumber = Convert.ToHexString(sequence.ReadIntegerBytes(tag).ToArray());
+                    SerialNumber = BitConverter.ToString(sequence.ReadIntegerBytes(tag).ToArray()).Replace("-", "");
                 }
                 else
                 {

@@ -121,7 +121,17 @@ namespace NormeTra.UaClient
         /// <summary>
         /// The server has sent an expiry date of the license. This license was exceeded.
         /// </summary>
-        LicenseExpired = 8
+        LicenseExpired = 8,
+
+        /// <summary>
+        /// The connect failed and the session waits before it tries again.
+        /// </summary>
+        WaitingForRetry = 9,
+
+        /// <summary>
+        /// The session to this server is suspended: it is kept but does not communicate.
+        /// </summary>
+        Suspended = 10
     }
 
     /// <summary>
@@ -181,7 +191,12 @@ namespace NormeTra.UaClient
         /// <summary>
         /// The session cannot communicate with the subscribed server address space.
         /// </summary>
-        Error = 4
+        Error = 4,
+
+        /// <summary>
+        /// The subscription is not yet created on the server.
+        /// </summary>
+        NotCreated = 5
     }
 
     /// <summary>

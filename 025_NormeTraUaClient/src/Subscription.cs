@@ -326,6 +326,7 @@ namespace NormeTra.UaClient
             m_session = session;
             m_monitoredItemsByClientHandle = new Dictionary<uint, MonitoredItem>();
             m_monitoredItems = new MonitoredItem[0];
+            ConnectionStatus = SubscriptionConnectionStatus.NotCreated;
 
             PublishingEnabled = true;
             PublishingInterval = 500;

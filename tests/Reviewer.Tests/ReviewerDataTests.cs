@@ -93,4 +93,30 @@ public class ReviewerDataTests
             Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public async Task ReimportingTheSameFileKeepsOneGroupAndAddsNoMessageTwice()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "uhh004-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var first = DateTime.UtcNow.AddMinutes(-2);
+            string file = WriteUhh(dir, first, first.AddMinutes(1));
+            var store = new Store();
+            Assert.True(await store.Indexing.DatabaseInit());
+
+            store.Import(file);
+            store.Import(file);
+
+            // The group's id comes from its identifying settings, and the second import starts
+            // where the first one ended.
+            var group = Assert.Single(await store.Groups.GetGroups());
+            var messages = await store.Messages.GetAllMessages(group.Id, first.AddHours(-1), first.AddHours(1), 100);
+            Assert.Equal(2, messages.Count);
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
 }

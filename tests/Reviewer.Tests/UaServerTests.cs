@@ -1,10 +1,6 @@
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
 using NormeTra.UaBase;
-using NormeTra.UaSchema;
-using NormeTra.UaServer;
 using Xunit;
 
 namespace Reviewer.Tests;
@@ -15,15 +11,6 @@ namespace Reviewer.Tests;
 /// </summary>
 public class UaServerTests
 {
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
     private static (int ExitCode, string Output, string Error) RunClient(string endpointUrl)
     {
         string peer = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "opcua-peer"));
@@ -56,66 +43,27 @@ public class UaServerTests
         Assert.Throws<ApplicationLicenseException>(() =>
             ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(UaServerTests)), "License.lic"));
 
-        int port = FreePort();
-        string dataFolder = Path.Combine(Path.GetTempPath(), "reviewer-uaserver-test-" + Guid.NewGuid().ToString("N"));
+        using var server = new UaTestServer("ReviewerUaServerTest");
 
-        // The configuration as 006's OpcUaSetServerSettings builds it, on one opc.tcp endpoint
-        // without security.
-        var configuration = new ConfigurationInMemory
-        {
-            ApplicationName = "ReviewerUaServerTest",
-            ApplicationUri = "urn:127.0.0.1:ReviewerUaServerTest",
-            ApplicationType = NormeTra.UaSchema.ApplicationType.Server_0,
-            ProductName = "Reviewer OPC UA Server Test",
-            SessionSettings = new SessionSettings { MaxHistoryDataValuesPerRead = 1000 },
-        };
-        configuration.SetSecurity(PlatformUtils.CombinePath(dataFolder, "pki"), "ReviewerUaServerTest");
-        configuration.BaseAddresses = new ListOfBaseAddresses { $"opc.tcp://127.0.0.1:{port}" };
-        configuration.SecurityProfiles = new ListOfSecurityProfiles
-        {
-            new SecurityProfile { ProfileUri = "http://opcfoundation.org/UA/SecurityPolicy#None", Enabled = true },
-        };
-        configuration.ServerSettings = new NormeTra.UaSchema.ServerSettings { ProductName = "Reviewer OPC UA Server Test" };
+        Assert.True(server.Server.IsRunning);
 
-        var application = new ApplicationInstanceBase();
-        application.SetApplicationSettings(configuration);
-        application.AutoCreateCertificate = true;
+        DateTime before = DateTime.UtcNow.AddSeconds(-1);
+        var (exitCode, output, error) = RunClient(server.EndpointUrl);
+        Assert.True(exitCode == 0, "client failed: " + error + output);
 
-        var server = new ServerManager();
+        using JsonDocument result = JsonDocument.Parse(output.Trim().Split('\n').Last());
+        JsonElement currentTime = result.RootElement.GetProperty("currentTime");
+        Assert.Equal("Good", currentTime.GetProperty("statusCode").GetString());
+        DateTime time = DateTime.Parse(currentTime.GetProperty("value").GetString(), null, System.Globalization.DateTimeStyles.AdjustToUniversal);
+        Assert.InRange(time, before, DateTime.UtcNow.AddSeconds(1));
 
-        try
-        {
-            application.Start(server, null, server);
-            Assert.True(server.IsRunning);
+        // a node the address space does not hold is refused, not answered with a value.
+        Assert.Equal("BadNodeIdUnknown", result.RootElement.GetProperty("unknownNode").GetProperty("statusCode").GetString());
 
-            DateTime before = DateTime.UtcNow.AddSeconds(-1);
-            var (exitCode, output, error) = RunClient($"opc.tcp://127.0.0.1:{port}");
-            Assert.True(exitCode == 0, "client failed: " + error + output);
-
-            using JsonDocument result = JsonDocument.Parse(output.Trim().Split('\n').Last());
-            JsonElement currentTime = result.RootElement.GetProperty("currentTime");
-            Assert.Equal("Good", currentTime.GetProperty("statusCode").GetString());
-            DateTime time = DateTime.Parse(currentTime.GetProperty("value").GetString(), null, System.Globalization.DateTimeStyles.AdjustToUniversal);
-            Assert.InRange(time, before, DateTime.UtcNow.AddSeconds(1));
-
-            // a node the address space does not hold is refused, not answered with a value.
-            Assert.Equal("BadNodeIdUnknown", result.RootElement.GetProperty("unknownNode").GetProperty("statusCode").GetString());
-
-            JsonElement browse = result.RootElement.GetProperty("browse");
-            Assert.Equal("Good", browse.GetProperty("statusCode").GetString());
-            List<string> names = browse.GetProperty("references").EnumerateArray().Select(r => r.GetProperty("browseName").GetString()).ToList();
-            Assert.Contains("Server", names);
-            Assert.DoesNotContain("Aliases", names);
-        }
-        finally
-        {
-            server.Stop();
-            server.Dispose();
-
-            if (Directory.Exists(dataFolder))
-            {
-                Directory.Delete(dataFolder, true);
-            }
-        }
+        JsonElement browse = result.RootElement.GetProperty("browse");
+        Assert.Equal("Good", browse.GetProperty("statusCode").GetString());
+        List<string> names = browse.GetProperty("references").EnumerateArray().Select(r => r.GetProperty("browseName").GetString()).ToList();
+        Assert.Contains("Server", names);
+        Assert.DoesNotContain("Aliases", names);
     }
 }

@@ -28,11 +28,5 @@ public enum AnnotationType
     BatchAbort = 13,
     BatchComplete = 14,
     EventAddEdit = 15,
-    EventDelete = 16,
-
-    /// <summary>
-    /// Names the Reviewer's annotation reports use.
-    /// </summary>
-    Note = Annotate,
-    Failed = Fail
+    EventDelete = 16
 }

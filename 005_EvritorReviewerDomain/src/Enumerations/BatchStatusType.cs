@@ -20,5 +20,16 @@ public enum BatchStatusType
     Open = 8,
     Raised = 9,
     RejectOpen = 10,
-    Review = 11
+    Review = 11,
+
+    /// <summary>
+    /// Names the web service's report queries use.
+    /// </summary>
+    Completed = 12,
+    Stopped = 13,
+    OutOfOrder = 14,
+    DataOutOfOrder = 15,
+    DataAborted = 16,
+    Aborted = 17,
+    Null = 18
 }

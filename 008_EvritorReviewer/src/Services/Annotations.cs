@@ -162,7 +162,7 @@ namespace Evritor.Reviewer.Services
                         var sStatus = string.Empty;
                         switch (_annotation.AnnotationType)
                         {
-                            case AnnotationType.Note:
+                            case AnnotationType.Annotate:
                                 sStatus = "Note:";
                                 break;
                             case AnnotationType.Reviewed:
@@ -174,7 +174,7 @@ namespace Evritor.Reviewer.Services
                             case AnnotationType.Released:
                                 sStatus = "Released:";
                                 break;
-                            case AnnotationType.Failed:
+                            case AnnotationType.Fail:
                                 sStatus = "Fail:";
                                 break;
                         }

@@ -101,6 +101,11 @@ namespace NormeTra.UaBase
 			get { return m_description; }
 			set { m_description = value; }
 		}
+
+		/// <summary>
+		/// The value given with the argument (kept with the object; not part of the encoded structure).
+		/// </summary>
+		public Variant Value { get; set; }
 		#endregion
 
 		#region IEncodeable Members

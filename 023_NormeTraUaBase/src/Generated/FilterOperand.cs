@@ -40,6 +40,48 @@ namespace NormeTra.UaBase
 		#region Public Properties
 		#endregion
 
+		#region Public Methods
+		/// <summary>
+		/// Returns the number of operands the filter operator takes (OPC UA Part 4, FilterOperator
+		/// table); -1 when the count is variable (InList: two or more), 0 for an unknown operator.
+		/// </summary>
+		public static int GetOperandCount(FilterOperator filterOperator)
+		{
+			switch (filterOperator)
+			{
+				case FilterOperator.IsNull:
+				case FilterOperator.Not:
+				case FilterOperator.InView:
+				case FilterOperator.OfType:
+					return 1;
+
+				case FilterOperator.Equals:
+				case FilterOperator.GreaterThan:
+				case FilterOperator.LessThan:
+				case FilterOperator.GreaterThanOrEqual:
+				case FilterOperator.LessThanOrEqual:
+				case FilterOperator.Like:
+				case FilterOperator.And:
+				case FilterOperator.Or:
+				case FilterOperator.Cast:
+				case FilterOperator.BitwiseAnd:
+				case FilterOperator.BitwiseOr:
+					return 2;
+
+				case FilterOperator.Between:
+					return 3;
+
+				case FilterOperator.RelatedTo:
+					return 6;
+
+				case FilterOperator.InList:
+					return -1;
+			}
+
+			return 0;
+		}
+		#endregion
+
 		#region IEncodeable Members
 		/// <summary>
 		/// The DataType Id for FilterOperand.

@@ -14,8 +14,7 @@ namespace Evritor.Data.Uhh.FileRecord
 		Pv = RealChannel, Recorder = RealChannel,
 		Digital = DerivedChannel,
 		Totaliser = TotaliserChannel, Transition = TotaliserChannel, Text = TotaliserChannel,
-		Counter = CounterChannel, Chart = CounterChannel, Calendar = CounterChannel,
-		UHH_NORMAL_INPUT = RealChannel, UHH_DIGITAL = DerivedChannel, UHH_TOTALISER = TotaliserChannel, UHH_CALCULATED = CounterChannel
+		Counter = CounterChannel, Chart = CounterChannel, Calendar = CounterChannel
 	}
 
 }

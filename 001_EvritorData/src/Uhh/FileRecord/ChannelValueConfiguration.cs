@@ -17,7 +17,12 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// <summary>
 		/// Names the Reviewer data layer uses.
 		/// </summary>
-		MinMax = MinMaxChannel
+		MinMax = MinMaxChannel,
+
+		/// <summary>
+		/// The name the web service's OPC UA model uses for a channel holding min and max values (its node takes the ReviewerChannelMinMax type).
+		/// </summary>
+		Discrete = MinMaxChannel
 	}
 
 }

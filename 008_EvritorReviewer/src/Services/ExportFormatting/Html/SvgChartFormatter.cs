@@ -1251,7 +1251,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
         {
             bool IsBadStatus(string status)
             {
-                return status != null && !status.Equals(StatusTypeNameMap.Map[StatusType.OK]);
+                return status != null && !status.Equals(StatusTypeNameMap.Map[StatusType.Ok]);
             }
             // The following problems are caused by the split method
 

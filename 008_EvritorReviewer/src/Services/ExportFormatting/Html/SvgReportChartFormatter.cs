@@ -1021,7 +1021,7 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
     private string RenderChannel(StringBuilder chartBuilder, Channel channel, DateTime start, 
         double pageMillisecondsPerMillimeter, int axisWidthY, string color, double startY, double totalContentHeight)
     {
-        Func<string, bool> isNotMissingData = status => status != null && !status.Equals(StatusTypeNameMap.Map[StatusType.Missing]);
+        Func<string, bool> isNotMissingData = status => status != null && !status.Equals(StatusTypeNameMap.Map[StatusType.NoData]);
         string status = string.Empty;
         if (channel.DataPoints.Count == 0)
         {

@@ -336,8 +336,8 @@ public class ChannelNode : IOpcUaNode
             channelSample.PVData = sampleResult.First().Value;
 
             // Attach quality status
-            channelSample.Status = (int)StatusType.Okay;
-            channelSample.StatusText = StatusType.Okay.ToString();
+            channelSample.Status = (int)StatusType.Ok;
+            channelSample.StatusText = StatusType.Ok.ToString();
 
             // Queries statuses over a zero-length range at the sample's own time. The first record
             // returned wins.
@@ -458,8 +458,8 @@ public class ChannelNode : IOpcUaNode
                 channelSample.PVData = sampleResult.Value;
 
                 // Attach quality status
-                channelSample.Status = (int)StatusType.Okay;
-                channelSample.StatusText = StatusType.Okay.ToString();
+                channelSample.Status = (int)StatusType.Ok;
+                channelSample.StatusText = StatusType.Ok.ToString();
 
                 if (null != statusResults && statusResults.Any())
                 {
@@ -496,7 +496,7 @@ public class ChannelNode : IOpcUaNode
         // statuses count as Good.
         switch ((StatusType)statusVamue)
         {
-            case StatusType.Okay:
+            case StatusType.Ok:
                 return StatusCodes.Good;
 
             case StatusType.PowerFail:
@@ -509,9 +509,9 @@ public class ChannelNode : IOpcUaNode
                 return 2151415808;
 
             case StatusType.OutOfRangeRed:
-            case StatusType.InvalidData:
-            case StatusType.ADCError:
-            case StatusType.NotAvailable:
+            case StatusType.BadPv:
+            case StatusType.HwError:
+            case StatusType.ChannelOff:
             case StatusType.NoData:
             case StatusType.Unknown:
                 return StatusCodes.Bad;
@@ -525,13 +525,13 @@ public class ChannelNode : IOpcUaNode
         {
             switch (channelHeaderType)
             {
-                case ChannelHeaderType.UHH_NORMAL_INPUT:
+                case ChannelHeaderType.RealChannel:
                     return "_r";
-                case ChannelHeaderType.UHH_DIGITAL:
+                case ChannelHeaderType.DerivedChannel:
                     return "_d";
-                case ChannelHeaderType.UHH_TOTALISER:
+                case ChannelHeaderType.TotaliserChannel:
                     return "_t";
-                case ChannelHeaderType.UHH_CALCULATED:
+                case ChannelHeaderType.CounterChannel:
                     return "_c";
                 default:
                     // Unknown header types get no suffix, so the name is just "ch_NNN".

@@ -1,0 +1,91 @@
+using NormeTra.UaBase;
+using NormeTra.UaClient;
+using NormeTra.UaServer;
+using MonitoredItem = NormeTra.UaClient.MonitoredItem;
+using Session = NormeTra.UaClient.Session;
+using Subscription = NormeTra.UaClient.Subscription;
+using UserIdentity = NormeTra.UaClient.UserIdentity;
+using Xunit;
+
+namespace Reviewer.Tests;
+
+/// <summary>
+/// The SDK client (025) with a Session on the SDK server (027) at opc.tcp://127.0.0.1 without
+/// security, as the data-collection service's OpcUaClient writes live values into the web service.
+/// </summary>
+public class UaClientTests
+{
+    [Fact]
+    public void Session_reads_writes_and_subscribes_to_a_variable_on_the_server()
+    {
+        // The application's own licence call (019 WindowService) finds no License.lic: none is
+        // made, so client and server run in the SDK's trial time.
+        Assert.Throws<ApplicationLicenseException>(() =>
+            ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(UaClientTests)), "License.lic"));
+
+        using var server = new UaTestServer("ReviewerUaClientTest");
+
+        // A writable live value, created as 002's OpcUaServerConfigService creates them.
+        var nodeManager = new BaseNodeManager(server.Server, new string[] { });
+        nodeManager.Startup();
+        var nodeId = new NodeId("live_s1_d1_dv1", nodeManager.AddNamespaceUri("http://evritor.com/reviewer/"));
+        nodeManager.CreateVariable(server.Server.DefaultRequestContext, new CreateVariableSettings
+        {
+            ParentNodeId = ObjectIds.ObjectsFolder,
+            ReferenceTypeId = ReferenceTypeIds.Organizes,
+            RequestedNodeId = nodeId,
+            BrowseName = new QualifiedName(nodeId.Identifier.ToString(), nodeId.NamespaceIndex),
+            DisplayName = new LocalizedText("Live value"),
+            AccessLevel = AccessLevels.CurrentReadOrWrite,
+            DataType = DataTypeIds.Double,
+            TypeDefinitionId = VariableTypeIds.BaseDataVariableType,
+            ParentAsOwner = true,
+        });
+
+        // The client application as 019's ReviewerOPCUAApplication builds it.
+        ApplicationInstanceBase application = ApplicationInstanceBase.Default;
+        application.AutoCreateCertificate = true;
+        application.SecurityProvider = new BouncyCastleSecurityProvider();
+        application.UntrustedCertificate += (sender, e) => { e.Accept = false; e.Persist = false; };
+        application.Start();
+
+        var session = new Session(application) { UserIdentity = new UserIdentity { IdentityType = UserIdentityType.Anonymous } };
+        session.Connect(server.EndpointUrl, SecuritySelection.None);
+        try
+        {
+            Assert.Equal(ServerConnectionStatus.Connected, session.ConnectionStatus);
+
+            var read = new ReadValueIdCollection { new ReadValueId { NodeId = nodeId, AttributeId = Attributes.Value } };
+            Assert.True(StatusCode.IsGood(session.Read(read)[0].StatusCode));
+
+            // A plain variable takes no timestamps (its AccessLevel lacks the timestamp-write bit).
+            List<StatusCode> written = session.Write(new List<WriteValue>
+            {
+                new WriteValue { NodeId = nodeId, AttributeId = Attributes.Value, Value = new DataValue { WrappedValue = new Variant(42.5) } },
+            });
+            Assert.True(StatusCode.IsGood(written[0]), written[0].ToString());
+            Assert.Equal(42.5, session.Read(read)[0].Value);
+
+            var changes = new System.Collections.Concurrent.BlockingCollection<DataValue>();
+            var subscription = new Subscription(session) { PublishingInterval = 100 };
+            subscription.DataChanged += (s, e) => e.DataChanges.ForEach(c => changes.Add(c.Value));
+            subscription.Create();
+            List<StatusCode> created = subscription.CreateMonitoredItems(new List<MonitoredItem> { new DataMonitoredItem(nodeId) { SamplingInterval = 100 } });
+            Assert.True(StatusCode.IsGood(created[0]), created[0].ToString());
+
+            // The first notification carries the current value, the next one the second write.
+            Assert.True(changes.TryTake(out DataValue initial, 10000), "no initial data change");
+            Assert.Equal(42.5, initial.Value);
+            session.Write(new List<WriteValue>
+            {
+                new WriteValue { NodeId = nodeId, AttributeId = Attributes.Value, Value = new DataValue { WrappedValue = new Variant(7.25) } },
+            });
+            Assert.True(changes.TryTake(out DataValue changed, 10000), "no data change after the write");
+            Assert.Equal(7.25, changed.Value);
+        }
+        finally
+        {
+            session.Disconnect();
+        }
+    }
+}
