@@ -218,9 +218,10 @@ namespace Evritor.Reviewer.Api.Hosting
     }
 
     /// <summary>
-    /// The identity index is created with the mappings of its documents, so their kind (DocType) is
-    /// a keyword that the stores' term queries match. Without Elasticsearch the service still
-    /// starts, and the stores report the failure when they are used.
+    /// The identity index is created with the mappings of its documents; their kind (DocType) is
+    /// text with the "keyword" sub-field that the stores' term queries name (docType.keyword).
+    /// Without Elasticsearch the service still starts, and the stores report the failure when they
+    /// are used.
     /// </summary>
     private static void CreateIdentityIndex(IServiceProvider provider)
     {
@@ -230,7 +231,8 @@ namespace Evritor.Reviewer.Api.Hosting
       {
         if (!client.Indices.Exists(index).Exists)
         {
-          var response = client.Indices.Create(index, c => c.Map<ReviewerUser>(m => m.AutoMap()));
+          var response = client.Indices.Create(index, c => c.Map<ReviewerUser>(m => m.AutoMap()
+            .Properties(p => p.Text(t => t.Name(n => n.DocType).Fields(f => f.Keyword(k => k.Name("keyword")))))));
           if (!response.IsValid)
           {
             Log.Logger.Error("Unable to create the index {Index}: {Error}", index, response.ServerError?.ToString() ?? response.OriginalException?.Message);
