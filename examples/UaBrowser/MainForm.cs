@@ -38,7 +38,7 @@ namespace NormeTra.UaClient.Controls.Examples
             SessionStatusCTRL = new SessionStatusCtrl { Dock = DockStyle.Bottom, Height = 24 };
             BrowseCTRL.NodeSelected += BrowseCTRL_NodeSelected;
 
-            MainSC = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 300 };
+            MainSC = new SplitContainer { Dock = DockStyle.Fill };
             MainSC.Panel1.Controls.Add(BrowseCTRL);
             MainSC.Panel2.Controls.Add(AttributesCTRL);
 
@@ -48,6 +48,7 @@ namespace NormeTra.UaClient.Controls.Examples
 
             Text = "UA Browser";
             ClientSize = new Size(800, 560);
+            MainSC.SplitterDistance = 300;
 
             m_controls.RegisterControl(BrowseCTRL);
             m_controls.RegisterControl(AttributesCTRL);

@@ -266,6 +266,17 @@ namespace NormeTra.UaBase
 		}
 		#endregion
 
+		#region Overridden Methods
+		/// <summary>
+		/// Returns the URL of the endpoint with its security mode and the name of its security policy.
+		/// </summary>
+		public override string ToString()
+		{
+			string policy = m_securityPolicyUri ?? String.Empty;
+			return String.Format("{0} [{1}:{2}]", m_endpointUrl, m_securityMode, policy.Substring(policy.LastIndexOf('#') + 1));
+		}
+		#endregion
+
 		#region Private Fields
 		private string m_endpointUrl;
 		private ApplicationDescription m_server;

@@ -217,6 +217,26 @@ namespace NormeTra.UaBase
 		}
 		#endregion
 
+		#region Overridden Methods
+		/// <summary>
+		/// Returns the display name of the target node; its browse name or node id when it has none.
+		/// </summary>
+		public override string ToString()
+		{
+			if (m_displayName != null && !String.IsNullOrEmpty(m_displayName.Text))
+			{
+				return m_displayName.Text;
+			}
+
+			if (!QualifiedName.IsNull(m_browseName))
+			{
+				return m_browseName.Name;
+			}
+
+			return (m_nodeId != null) ? m_nodeId.ToString() : String.Empty;
+		}
+		#endregion
+
 		#region Private Fields
 		private NodeId m_referenceTypeId;
 		private bool m_isForward;
