@@ -544,7 +544,10 @@ namespace NormeTra.UaServer
                             CacheAfterValidation = false,
                             DefaultCheckSettings = settings?.Default,
                             PerCertificateCheckSettings = settings?.PerCertificateSettings
-                        });
+                        },
+
+                        // a validator for user certificates, which need not be application certificates.
+                        isUserCertificateValidator: true);
 
                     // Untrusted or invalid user certificates are passed on to the hosting
                     // application through this handler.

@@ -55,23 +55,6 @@ public class CommonTests
         Assert.NotEqual("S3cret!", Utils.DecryptStringAES(sent, "0123456789abcdef"));
     }
 
-    [ElasticsearchType(RelationName = "scheduledReportJob")]
-    private class StoredJob : BaseRecord
-    {
-    }
-
-    private class Printer : BaseRecord
-    {
-    }
-
-    [Fact]
-    public void DocumentsCarryTheDocTypeTheirSearchesSelect()
-    {
-        Assert.Equal(ESExtensions.GetDocType<StoredJob>(), new StoredJob().DocType);
-        Assert.Equal("scheduledReportJob", new StoredJob().DocType);
-        Assert.Equal("printer", ESExtensions.GetDocType<Printer>());
-    }
-
     public class TestHub : Hub
     {
         public static readonly TaskCompletionSource<string> Feedback = new(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -21,8 +21,8 @@ namespace Evritor.Reviewer.Api.Controllers
     using Evritor.Reviewer.OpcUa.Interfaces;
     using Evritor.Reviewer.Api.Models;
     using Evritor.Reviewer.Data;
-        using Evritor.Reviewer.Services.Interfaces;
-        
+    using Evritor.Reviewer.Services.Interfaces;
+
     [Authorize]
     public class OpcUaConfigController : ReviewerController
     {

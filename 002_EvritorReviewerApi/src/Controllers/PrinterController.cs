@@ -21,7 +21,7 @@ namespace Evritor.Reviewer.Api.Controllers
     using Domain = Evritor.Reviewer.Domain;
     using Microsoft.AspNetCore.WebUtilities;
     using System.Net.Http.Headers;
-        using Evritor.Data;
+    using Evritor.Data;
     using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 
     /// <summary>

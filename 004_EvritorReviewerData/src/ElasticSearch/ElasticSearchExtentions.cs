@@ -30,7 +30,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 throw new ArgumentNullException("Missing argument");
             }
 
-            // Returns at most one document (MatchAll with Take(1)). The collection is empty when
+            // Returns at most one document of its type (Take(1)). The collection is empty when
             // the index holds none.
             return (await elastic.SearchAsync<T>(s => s.Index(index).Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>())).Take(1)).ConfigureAwait(false)).Documents;
         }

@@ -17,7 +17,7 @@ namespace Evritor.Data.Uhh.FileRecord
 		, Audit = 128 //DATA_MSG_AUDIT		128	
 		, Report = 256 //DATA_MSG_REPORT	256	
 		, Ams2750D = 512 //DATA_MSG_AMS2750D	512	
-		, Annotation = 0x8000 //DATA_MSG_ANNOTATION	0x8000
+		, Annotation = 0x8000 //DATA_MSG_ANNOTATION	0x8000	
 
 		/// <summary>
 		/// Names the Reviewer data layer uses.
