@@ -72,9 +72,18 @@ namespace NormeTra.UaBase
             // ClearProcessLicenses cannot swap it mid-check.
             lock (s_lock)
             {
-                // Parsing the key runs inside the lock and before the null check on s_license, so
-                // a malformed key throws even when no licence is loaded.
-                LicensedProduct product = new LicensedProduct(productKey);
+                // Parsing the key runs inside the lock and before the null check on s_license. A key
+                // that does not parse (such as a placeholder) names no product, so no licence is found.
+                LicensedProduct product;
+                try
+                {
+                    product = new LicensedProduct(productKey);
+                }
+                catch (Exception e) when (e is FormatException || e is System.Security.Cryptography.CryptographicException)
+                {
+                    TraceBase<TraceStackModuleInfo>.Error("FindLicense Failed: ProductKey does not parse.");
+                    return null;
+                }
 
                 // Null means AddProcessLicenses never completed successfully or
                 // ClearProcessLicenses ran since.
@@ -411,17 +420,7 @@ namespace NormeTra.UaBase
                 {
                     // Client and ClientAndServer applications compare against the client product
                     // URI; a missing licence or an empty URI in the licence skips the check.
-                    ApplicationLicense license = null;
-
-                    // A built-in product key that does not parse means that no licence can be found.
-                    try
-                    {
-                        license = FindLicense("MIIEgjCCA+ugAwIBAgIEALs7njANBgkqhkiG9w0BAQUFADCBlDELMAkGA1UEBhMCREUxDzANBgNVBNhCJiDgtCIeoiJLRPQUI0YIRsvDC8Bvz1PiSUQyDAArWdCWGSPAYSvWkifpjFOuIAX7tP5fTJEdj25sZ49mKMFRBMcPJ8VZQgeNC5BqSBNaBwYnPbEJTFQDKYVnU6PhHcI3GlAfCZafCSVnR6YvMRWbJQ2tFLEatI8ChY5molowTxjOLyBjKlU7YQR6VZA1IltAVlBgCaJ2CLR6WWQ8JoPZeZCKMSmLW7WFFyJBZIEvFdQXMiHBWKrTObLyaHXfonPYUPLSC7GBRxmGO3Iay3OvDAXfAEOcYgLRDLBSDQjZjfgfeDYlGNJ0rT3kAUSxr66aV63pBIVVTWpOR8ZYLkoJP9McEXQuFiBiWpSCYTLRSOPlI4OhKwK6PmJeZCkoLVIeR2FhMLNdHF7pWFTidU5XaX6vfddjlL7pLEZUCpTNhuoZQLULFOGGqJ4RPDXDKdQTODymF6WTJIOCsAxPXkID7rh74Jke/ucoH9MvW7tgF6WAWBgIERRMl6CZn31jsB0u8/m1kGeR5RhnjabEriVhXHThOYOiMa9q4H0Mc2hOrjnv1m9KuIn9ZvmHcvfOunT2njt4QeRQl+brH2la6MnBvLvWar0KfimoiV48bc2FhI2yIqRDGXLbouCjIRHS0MATZeNACRZWQc2WJCMTKMF/EnUCOTITPJMGJWCD+JNUTXBBUxOuJ5UiBTVowCOgSFruvVveJU6aLktvJGRKlEIipIO3dG9hOUDVQZZor0UqBGgfboNnmWK5i4qaJnCGgONkF9UTBtZuDpZSFA1KMjSGUl6Vz+d3uXOfvnqd9AESt7hEF8grvdOXL4QqEfOCoSOGcORNLx2Dm+v2pICdohcz6NHIe1uUI1dbqFeqeKsecURySlWPEnUZIOBGCuCXLQ1rRNTKWQROOFHKWLunrv9oZuGIOpGNLKcXKDCiwAegHyNbrGIeJZ0VV4KOPtaGJI4xLayaKOTXqEHgqXS1pM9vBYqrVthvViFXZqWDOPdCENOyiKCbAR2fGISUQTOSLGWFVIBoj55jeRC7gkUnGIT9KzD1Je51ImRoMZ6PbYstRelnCUH6mqCGlnlgII2VH1WaCpJJ/hNUUwTI6UXzKsBUHMDQEs7CWfMBInxgMgJWEVmFIERCYyPNDOYVHzEvVAFIEH4FUXMlCJFus1s7NxZslQZgWEQzoTUsvPH7jZ6dPvWpoO1kTZtftc65WKBpwAHIw1DnMNHskZMXDPF1mDTxmePXhQ5fRkiuBRW2nU6rILOxb43eE20oNR2RHZbFFFx8RGVHRTEMD2DTNDbW0dAG4Qn03xGR9MsMQxW2wv2RF3V/0epx4oX0P1LMwHX8JL6O/d9PELVdzCFQ3dt2KjPmJX32gGOW1miUbFH3KsV30ApiIfuQF8+qlV6jGlOXqJ/WNMjB8hy7KoHb11Tf0G8nDxC4YUcKBTPsX7ts/+vBC/Uf0lHF/3hRc+h8");
-                    }
-                    catch (Exception e) when (e is FormatException || e is System.Security.Cryptography.CryptographicException)
-                    {
-                        license = null;
-                    }
+                    ApplicationLicense license = FindLicense("MIIEgjCCA+ugAwIBAgIEALs7njANBgkqhkiG9w0BAQUFADCBlDELMAkGA1UEBhMCREUxDzANBgNVBNhCJiDgtCIeoiJLRPQUI0YIRsvDC8Bvz1PiSUQyDAArWdCWGSPAYSvWkifpjFOuIAX7tP5fTJEdj25sZ49mKMFRBMcPJ8VZQgeNC5BqSBNaBwYnPbEJTFQDKYVnU6PhHcI3GlAfCZafCSVnR6YvMRWbJQ2tFLEatI8ChY5molowTxjOLyBjKlU7YQR6VZA1IltAVlBgCaJ2CLR6WWQ8JoPZeZCKMSmLW7WFFyJBZIEvFdQXMiHBWKrTObLyaHXfonPYUPLSC7GBRxmGO3Iay3OvDAXfAEOcYgLRDLBSDQjZjfgfeDYlGNJ0rT3kAUSxr66aV63pBIVVTWpOR8ZYLkoJP9McEXQuFiBiWpSCYTLRSOPlI4OhKwK6PmJeZCkoLVIeR2FhMLNdHF7pWFTidU5XaX6vfddjlL7pLEZUCpTNhuoZQLULFOGGqJ4RPDXDKdQTODymF6WTJIOCsAxPXkID7rh74Jke/ucoH9MvW7tgF6WAWBgIERRMl6CZn31jsB0u8/m1kGeR5RhnjabEriVhXHThOYOiMa9q4H0Mc2hOrjnv1m9KuIn9ZvmHcvfOunT2njt4QeRQl+brH2la6MnBvLvWar0KfimoiV48bc2FhI2yIqRDGXLbouCjIRHS0MATZeNACRZWQc2WJCMTKMF/EnUCOTITPJMGJWCD+JNUTXBBUxOuJ5UiBTVowCOgSFruvVveJU6aLktvJGRKlEIipIO3dG9hOUDVQZZor0UqBGgfboNnmWK5i4qaJnCGgONkF9UTBtZuDpZSFA1KMjSGUl6Vz+d3uXOfvnqd9AESt7hEF8grvdOXL4QqEfOCoSOGcORNLx2Dm+v2pICdohcz6NHIe1uUI1dbqFeqeKsecURySlWPEnUZIOBGCuCXLQ1rRNTKWQROOFHKWLunrv9oZuGIOpGNLKcXKDCiwAegHyNbrGIeJZ0VV4KOPtaGJI4xLayaKOTXqEHgqXS1pM9vBYqrVthvViFXZqWDOPdCENOyiKCbAR2fGISUQTOSLGWFVIBoj55jeRC7gkUnGIT9KzD1Je51ImRoMZ6PbYstRelnCUH6mqCGlnlgII2VH1WaCpJJ/hNUUwTI6UXzKsBUHMDQEs7CWfMBInxgMgJWEVmFIERCYyPNDOYVHzEvVAFIEH4FUXMlCJFus1s7NxZslQZgWEQzoTUsvPH7jZ6dPvWpoO1kTZtftc65WKBpwAHIw1DnMNHskZMXDPF1mDTxmePXhQ5fRkiuBRW2nU6rILOxb43eE20oNR2RHZbFFFx8RGVHRTEMD2DTNDbW0dAG4Qn03xGR9MsMQxW2wv2RF3V/0epx4oX0P1LMwHX8JL6O/d9PELVdzCFQ3dt2KjPmJX32gGOW1miUbFH3KsV30ApiIfuQF8+qlV6jGlOXqJ/WNMjB8hy7KoHb11Tf0G8nDxC4YUcKBTPsX7ts/+vBC/Uf0lHF/3hRc+h8");
 
                     // FindLicense returns null on any failure, so this check never rejects an
                     // application merely because no licence is loaded.
@@ -438,17 +437,7 @@ namespace NormeTra.UaBase
                 // match both URIs when both are set.
                 if (application.ApplicationType == ApplicationType.Server || application.ApplicationType == ApplicationType.ClientAndServer)
                 {
-                    ApplicationLicense license = null;
-
-                    // A built-in product key that does not parse means that no licence can be found.
-                    try
-                    {
-                        license = FindLicense("MIIEgjCCA+ugAwIBAgIEALs7njANBgkqhkiG9w0BAQUFADCBlDELMAkGA1UEBhMCREUxDzANBgNVBNhCJiDgtCIeoiJLRPQUI0YIRsvDC8Bvz1PiSUQyDAArWdCWGSPAYSvWkifpjFOuIAX7tP5fTJEdj25sZ49mKMFRBMcPJ8VZQgeNC5BqSBNaBwYnPbEJTFQDKYVnU6PhHcI3GlAfCZafCSVnR6YvMRWbJQ2tFLEatI8ChY5molowTxjOLyBjKlU7YQR6VZA1IltAVlBgCaJ2CLR6WWQ8JoPZeZCKMSmLW7WFFyJBZIEvFdQXMiHBWKrTObLyaHXfonPYUPLSC7GBRxmGO3Iay3OvDAXfAEOcYgLRDLBSDQjZjfgfeDYlGNJ0rT3kAUSxr66aV63pBIVVTWpOR8ZYLkoJP9McEXQuFiBiWpSCYTLRSOPlI4OhKwK6PmJeZCkoLVIeR2FhMLNdHF7pWFTidU5XaX6vfddjlL7pLEZUCpTNhuoZQLULFOGGqJ4RPDXDKdQTODymF6WTJIOCsAxPXkID7rh74Jke/ucoH9MvW7tgF6WAWBgIERRMl6CZn31jsB0u8/m1kGeR5RhnjabEriVhXHThOYOiMa9q4H0Mc2hOrjnv1m9KuIn9ZvmHcvfOunT2njt4QeRQl+brH2la6MnBvLvWar0KfimoiV48bc2FhI2yIqRDGXLbouCjIRHS0MATZeNACRZWQc2WJCMTKMF/EnUCOTITPJMGJWCD+JNUTXBBUxOuJ5UiBTVowCOgSFruvVveJU6aLktvJGRKlEIipIO3dG9hOUDVQZZor0UqBGgfboNnmWK5i4qaJnCGgONkF9UTBtZuDpZSFA1KMjSGUl6Vz+d3uXOfvnqd9AESt7hEF8grvdOXL4QqEfOCoSOGcORNLx2Dm+v2pICdohcz6NHIe1uUI1dbqFeqeKsecURySlWPEnUZIOBGCuCXLQ1rRNTKWQROOFHKWLunrv9oZuGIOpGNLKcXKDCiwAegHyNbrGIeJZ0VV4KOPtaGJI4xLayaKOTXqEHgqXS1pM9vBYqrVthvViFXZqWDOPdCENOyiKCbAR2fGISUQTOSLGWFVIBoj55jeRC7gkUnGIT9KzD1Je51ImRoMZ6PbYstRelnCUH6mqCGlnlgII2VH1WaCpJJ/hNUUwTI6UXzKsBUHMDQEs7CWfMBInxgMgJWEVmFIERCYyPNDOYVHzEvVAFIEH4FUXMlCJFus1s7NxZslQZgWEQzoTUsvPH7jZ6dPvWpoO1kTZtftc65WKBpwAHIw1DnMNHskZMXDPF1mDTxmePXhQ5fRkiuBRW2nU6rILOxb43eE20oNR2RHZbFFFx8RGVHRTEMD2DTNDbW0dAG4Qn03xGR9MsMQxW2wv2RF3V/0epx4oX0P1LMwHX8JL6O/d9PELVdzCFQ3dt2KjPmJX32gGOW1miUbFH3KsV30ApiIfuQF8+qlV6jGlOXqJ/WNMjB8hy7KoHb11Tf0G8nDxC4YUcKBTPsX7ts/+vBC/Uf0lHF/3hRc+h8");
-                    }
-                    catch (Exception e) when (e is FormatException || e is System.Security.Cryptography.CryptographicException)
-                    {
-                        license = null;
-                    }
+                    ApplicationLicense license = FindLicense("MIIEgjCCA+ugAwIBAgIEALs7njANBgkqhkiG9w0BAQUFADCBlDELMAkGA1UEBhMCREUxDzANBgNVBNhCJiDgtCIeoiJLRPQUI0YIRsvDC8Bvz1PiSUQyDAArWdCWGSPAYSvWkifpjFOuIAX7tP5fTJEdj25sZ49mKMFRBMcPJ8VZQgeNC5BqSBNaBwYnPbEJTFQDKYVnU6PhHcI3GlAfCZafCSVnR6YvMRWbJQ2tFLEatI8ChY5molowTxjOLyBjKlU7YQR6VZA1IltAVlBgCaJ2CLR6WWQ8JoPZeZCKMSmLW7WFFyJBZIEvFdQXMiHBWKrTObLyaHXfonPYUPLSC7GBRxmGO3Iay3OvDAXfAEOcYgLRDLBSDQjZjfgfeDYlGNJ0rT3kAUSxr66aV63pBIVVTWpOR8ZYLkoJP9McEXQuFiBiWpSCYTLRSOPlI4OhKwK6PmJeZCkoLVIeR2FhMLNdHF7pWFTidU5XaX6vfddjlL7pLEZUCpTNhuoZQLULFOGGqJ4RPDXDKdQTODymF6WTJIOCsAxPXkID7rh74Jke/ucoH9MvW7tgF6WAWBgIERRMl6CZn31jsB0u8/m1kGeR5RhnjabEriVhXHThOYOiMa9q4H0Mc2hOrjnv1m9KuIn9ZvmHcvfOunT2njt4QeRQl+brH2la6MnBvLvWar0KfimoiV48bc2FhI2yIqRDGXLbouCjIRHS0MATZeNACRZWQc2WJCMTKMF/EnUCOTITPJMGJWCD+JNUTXBBUxOuJ5UiBTVowCOgSFruvVveJU6aLktvJGRKlEIipIO3dG9hOUDVQZZor0UqBGgfboNnmWK5i4qaJnCGgONkF9UTBtZuDpZSFA1KMjSGUl6Vz+d3uXOfvnqd9AESt7hEF8grvdOXL4QqEfOCoSOGcORNLx2Dm+v2pICdohcz6NHIe1uUI1dbqFeqeKsecURySlWPEnUZIOBGCuCXLQ1rRNTKWQROOFHKWLunrv9oZuGIOpGNLKcXKDCiwAegHyNbrGIeJZ0VV4KOPtaGJI4xLayaKOTXqEHgqXS1pM9vBYqrVthvViFXZqWDOPdCENOyiKCbAR2fGISUQTOSLGWFVIBoj55jeRC7gkUnGIT9KzD1Je51ImRoMZ6PbYstRelnCUH6mqCGlnlgII2VH1WaCpJJ/hNUUwTI6UXzKsBUHMDQEs7CWfMBInxgMgJWEVmFIERCYyPNDOYVHzEvVAFIEH4FUXMlCJFus1s7NxZslQZgWEQzoTUsvPH7jZ6dPvWpoO1kTZtftc65WKBpwAHIw1DnMNHskZMXDPF1mDTxmePXhQ5fRkiuBRW2nU6rILOxb43eE20oNR2RHZbFFFx8RGVHRTEMD2DTNDbW0dAG4Qn03xGR9MsMQxW2wv2RF3V/0epx4oX0P1LMwHX8JL6O/d9PELVdzCFQ3dt2KjPmJX32gGOW1miUbFH3KsV30ApiIfuQF8+qlV6jGlOXqJ/WNMjB8hy7KoHb11Tf0G8nDxC4YUcKBTPsX7ts/+vBC/Uf0lHF/3hRc+h8");
 
                     if (license != null && !String.IsNullOrEmpty(license.ProductUriServer))
                     {

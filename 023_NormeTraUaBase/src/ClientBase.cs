@@ -310,16 +310,7 @@ namespace NormeTra.UaBase
 
         private void FindSdkLicense()
         {
-            try
-            {
-                m_license = ApplicationLicenseManager.FindLicense("<SDK_LICENSE_CERTIFICATE>");
-            }
-            catch (FormatException)
-            {
-                // The product key is a placeholder that does not parse: there is no licence, so the
-                // client runs in the trial time that UpdateRequestHeader gives it.
-                m_license = null;
-            }
+            m_license = ApplicationLicenseManager.FindLicense("<SDK_LICENSE_CERTIFICATE>");
             // A null licence is allowed here and is handled by the trial check in
             // UpdateRequestHeader. Only a licence that exists but lacks the client SDK flag throws
             // here.

@@ -173,15 +173,7 @@ namespace NormeTra.UaBase
         {
             // Looks up the same license identifier that FindSdkLicense uses, but without its
             // server-SDK and product-URI checks.
-            try
-            {
-                return ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
-            }
-            catch (FormatException)
-            {
-                // The product key is a placeholder that does not parse: there is no licence.
-                return null;
-            }
+            return ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
         }
 
         /// <summary>
@@ -1092,16 +1084,7 @@ namespace NormeTra.UaBase
 
         internal virtual void FindSdkLicense()
         {
-            try
-            {
-                m_license = ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
-            }
-            catch (FormatException)
-            {
-                // The product key is a placeholder that does not parse: there is no licence, so the
-                // server runs in the evaluation time that ScheduleIncomingRequest gives it.
-                m_license = null;
-            }
+            m_license = ApplicationLicenseManager.FindLicense("<LICENSE_ID>");
 
             // A license that does not enable the server SDK is rejected outright rather than given
             // the 60-minute grace period.
