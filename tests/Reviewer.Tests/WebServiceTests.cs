@@ -1,20 +1,43 @@
 using System.Net;
+using System.Net.Http.Headers;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using Evritor.Reviewer.Api.Hosting;
+using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Services;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Reviewer.Tests;
 
-public class WebServiceTests
+/// <summary>
+/// The web-service tests share ReviewerWebHostBuilder's static state and the ServerConfig file
+/// beside the test assembly, so they never run side by side.
+/// </summary>
+[CollectionDefinition("web service")]
+public class WebServiceCollection
+{
+}
+
+/// <summary>
+/// The web service as the program builds it (ReviewerWebHostBuilder.BuildWebHost), on its own
+/// port and data folder, with its settings in the content root.
+/// </summary>
+public sealed class WebService : IAsyncDisposable
 {
     // The Elasticsearch stand-in that .ci/run starts; REVIEWER_ES_URL points elsewhere for a local run.
-    private static readonly string EsUrl = Environment.GetEnvironmentVariable("REVIEWER_ES_URL") ?? "http://127.0.0.1:9200";
+    public static readonly string EsUrl = Environment.GetEnvironmentVariable("REVIEWER_ES_URL") ?? "http://127.0.0.1:9200";
 
-    private static int FreePort()
+    public IWebHost Host { get; private set; }
+    public HttpClient Http { get; private set; }
+    public int Port { get; private set; }
+    public string DataPath { get; private set; }
+
+    public static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -23,20 +46,19 @@ public class WebServiceTests
         return port;
     }
 
-    [Fact]
-    public async Task WebHostAnswersPingAndRefusesAnUnknownUser()
+    public static async Task<WebService> StartAsync()
     {
+        var web = new WebService { Port = FreePort() };
         var root = Directory.CreateTempSubdirectory("reviewer-web-").FullName;
-        var port = FreePort();
-        var data = root.Replace("\\", "/");
+        var data = web.DataPath = root.Replace("\\", "/");
 
         // The settings ApiConfiguration reads, from the content root; the web server's bindings from
         // the ServerConfig file beside the program (SSLConfig), here the test's own folder.
         File.WriteAllText(Path.Combine(root, "appsettings.json"), $$"""
             {
-              "Data": { "ESLocation": "{{EsUrl}}", "DataPath": "{{data}}", "OrganisationId": "1", "MaxElasticResults": "10000", "NumberOfReplicas": "0", "NumberOfShards": "1" },
-              "Import": { "ArchivePath": "{{data}}/Archive", "RejectPath": "{{data}}/Rejects" },
-              "ConnectionSettings": { "EnterpriseHttpPort": "{{port}}" },
+              "Data": { "ESLocation": "{{EsUrl}}", "DataPath": "{{data}}", "OrganisationId": "{{Random.Shared.Next(100000, 999999)}}", "MaxElasticResults": "10000", "NumberOfReplicas": "0", "NumberOfShards": "1" },
+              "Import": { "ArchivePath": "Archive", "RejectPath": "Rejects" },
+              "ConnectionSettings": { "EnterpriseHttpPort": "{{web.Port}}" },
               "GroupSample": { "MaxPoints": "2000" },
               "UserInterface": { "Version": "1.0", "Debug": "false", "RootFolder": "/", "ApiRootPath": "api" },
               "SSL": { "CertificatesPath": "Certificates" },
@@ -44,28 +66,103 @@ public class WebServiceTests
             }
             """);
         File.WriteAllText(Path.Combine(AppContext.BaseDirectory, SSLConfig.ConfigFileName + ".json"), $$"""
-            { "UseHttp": true, "HttpBindings": [ { "Protocol": "Http", "IpBinding": "127.0.0.1", "Port": {{port}}, "IsReviewerServiceDefault": true } ], "UseHttps": false, "HttpsBindings": [] }
+            { "UseHttp": true, "HttpBindings": [ { "Protocol": "Http", "IpBinding": "127.0.0.1", "Port": {{web.Port}}, "IsReviewerServiceDefault": true } ], "UseHttps": false, "HttpsBindings": [] }
             """);
 
-        IWebHost host = ReviewerWebHostBuilder.BuildWebHost(root, null);
-        await host.StartAsync();
-        try
-        {
-            using var http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
+        web.Host = ReviewerWebHostBuilder.BuildWebHost(root, null);
+        await web.Host.StartAsync();
+        web.Http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{web.Port}/") };
+        return web;
+    }
 
-            Assert.Equal("true", await http.GetStringAsync("api/ping"));
-
-            // A name that no user holds is refused as bad credentials (no token, no session).
-            var response = await http.PostAsync("api/login",
-                new StringContent("""{ "login": "nobody.here", "password": "not-a-password", "uuid": "web-test" }""", Encoding.UTF8, "application/json"));
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Equal("InvalidCredentials", (string)JObject.Parse(await response.Content.ReadAsStringAsync())["error"]);
-            Assert.Empty(ReviewerWebHostBuilder.Sessions);
-        }
-        finally
+    /// <summary>
+    /// A user with a password, put in place through the program's own UserManager, as the licensed
+    /// first run or an administrator would; in the named built-in group where one is given.
+    /// </summary>
+    public async Task<ReviewerUser> AddUserAsync(string userName, string password, string group = null)
+    {
+        using var scope = Host.Services.CreateScope();
+        var users = scope.ServiceProvider.GetRequiredService<UserManager<ReviewerUser>>();
+        var user = new ReviewerUser { Id = Guid.NewGuid().ToString(), UserName = userName, IsSuperAdmin = group == "Admin" };
+        if (group != null)
         {
-            await host.StopAsync();
-            host.Dispose();
+            var groups = scope.ServiceProvider.GetRequiredService<AspNetCore.Identity.ElasticSearch.ElasticRoleGroupStore<ReviewerUser, ReviewerRole>>();
+            user.Groups = new() { groups.Groups.First(x => x.Name == group) };
         }
+        var result = await users.CreateAsync(user, password);
+        Assert.True(result.Succeeded, string.Join("; ", result.Errors.Select(e => e.Description)));
+        return user;
+    }
+
+    /// <summary>
+    /// Logs in through api/login as the browser does, the password AES-encrypted with the nonce from
+    /// api/login/getNonce; the answer (a token or an error) is returned as it came.
+    /// </summary>
+    public async Task<JObject> LogInAsync(string userName, string password)
+    {
+        var uuid = Guid.NewGuid().ToString();
+        var nonce = await PostAsync("api/login/getNonce", new { uuid });
+        var response = await PostAsync("api/login", new { login = userName, password = Encrypt(password, (string)nonce), uuid });
+        var token = (string)response["access_token"];
+        if (token != null)
+        {
+            Http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+        }
+        return (JObject)response;
+    }
+
+    public static string Encrypt(string text, string nonce)
+    {
+        using var aes = Aes.Create();
+        aes.Key = Encoding.UTF8.GetBytes(nonce);
+        return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.Key, PaddingMode.PKCS7));
+    }
+
+    public async Task<JToken> PostAsync(string route, object body)
+    {
+        var response = await Http.PostAsync(route, new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json"));
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var text = await response.Content.ReadAsStringAsync();
+        return response.Content.Headers.ContentType?.MediaType == "application/json" ? JToken.Parse(text) : new JValue(text);
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        Http?.Dispose();
+        await Host.StopAsync();
+        Host.Dispose();
+    }
+}
+
+[Collection("web service")]
+public class WebServiceTests
+{
+    [Fact]
+    public async Task WebHostAnswersPingAndRefusesAnUnknownUser()
+    {
+        await using var web = await WebService.StartAsync();
+
+        Assert.Equal("true", await web.Http.GetStringAsync("api/ping"));
+
+        // A name that no user holds is refused as bad credentials (no token, no session).
+        var response = await web.PostAsync("api/login", new { login = "nobody.here", password = "not-a-password", uuid = "web-test" });
+        Assert.Equal("InvalidCredentials", (string)response["error"]);
+        Assert.Empty(ReviewerWebHostBuilder.Sessions);
+    }
+
+    [Fact]
+    public async Task AUserLogsInAndUsesTheToken()
+    {
+        await using var web = await WebService.StartAsync();
+        var name = "user" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(name, "Passw0rd!Reviewer");
+
+        // A wrong password is refused; the next good log-in reports that one failed attempt.
+        Assert.Equal("InvalidCredentials", (string)(await web.LogInAsync(name, "Wrong-passw0rd"))["error"]);
+        var token = await web.LogInAsync(name, "Passw0rd!Reviewer");
+        Assert.NotNull((string)token["access_token"]);
+        Assert.Equal(1, (int)token["lastFailedAttempts"]);
+
+        Assert.Equal(name, await web.Http.GetStringAsync("api/login/whoAmI"));
     }
 }

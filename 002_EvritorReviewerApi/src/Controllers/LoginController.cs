@@ -113,7 +113,7 @@ namespace Evritor.Reviewer.Api.Controllers
 
             var r = await _loginService.LoginAsync(model);
 
-            if (r.AuthenticationError != null && r.AuthenticationError.Error != AuthenticationErrorType.None)
+            if (r.AuthenticationError != null && r.AuthenticationError.Error != AuthenticationErrorType.NoError)
             {
                 return new OkObjectResult(r.AuthenticationError);
             }
@@ -129,7 +129,7 @@ namespace Evritor.Reviewer.Api.Controllers
             var user = _userManager.Users.FirstOrDefault(x => x.IsAutologin);
             model.Login = user.UserName;
             var r = await _loginService.LoginAsync(model);
-            if (r.AuthenticationError != null && r.AuthenticationError.Error != AuthenticationErrorType.None)
+            if (r.AuthenticationError != null && r.AuthenticationError.Error != AuthenticationErrorType.NoError)
             {
                 return new OkObjectResult(r.AuthenticationError);
             }
@@ -271,7 +271,7 @@ namespace Evritor.Reviewer.Api.Controllers
                         await AddUserLog(user, ElasticUserHistoryType.CheckPassword, AuthenticationErrorType.ActiveDirectory_unavailable.ToString(), _translations.Translate(TranslationKey.Log_ActiveDirectory_unavailable)).ConfigureAwait(false);
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
                     }
-                    else if (x.Error != AuthenticationErrorType.None)
+                    else if (x.Error != AuthenticationErrorType.NoError)
                     {
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
                     }
@@ -308,7 +308,7 @@ namespace Evritor.Reviewer.Api.Controllers
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
                     }
 
-                    if (error.Error != AuthenticationErrorType.None || adResponse.Token.ChangePassword)
+                    if (error.Error != AuthenticationErrorType.NoError || adResponse.Token.ChangePassword)
                     {
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
                     }
@@ -364,7 +364,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 var code = await _userManager.GeneratePasswordResetTokenAsync(user).ConfigureAwait(false);
                 model.Code = code;
 
-                await AddUserLog(user, ElasticUserHistoryType.ConfirmEmail, AuthenticationErrorType.None.ToString(), _translations.Translate(TranslationKey.Log_Email_Confirmed)).ConfigureAwait(false);
+                await AddUserLog(user, ElasticUserHistoryType.ConfirmEmail, AuthenticationErrorType.NoError.ToString(), _translations.Translate(TranslationKey.Log_Email_Confirmed)).ConfigureAwait(false);
 
                 return await ResetPassword(model).ConfigureAwait(false);
             }
@@ -398,7 +398,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 var result = await _userManager.ResetPasswordAsync(user, model.Code, decryptedPassword).ConfigureAwait(false);
                 if (result.Succeeded)
                 {
-                    await AddUserLog(user, ElasticUserHistoryType.ResetPwd, AuthenticationErrorType.None.ToString(), _translations.Translate(TranslationKey.Log_PwdReset)).ConfigureAwait(false);
+                    await AddUserLog(user, ElasticUserHistoryType.ResetPwd, AuthenticationErrorType.NoError.ToString(), _translations.Translate(TranslationKey.Log_PwdReset)).ConfigureAwait(false);
 
                     user.SetPasswordDate = DateTime.Now;
                     await _userManager.ConfirmEmailAsync(user, await _userManager.GenerateEmailConfirmationTokenAsync(user).ConfigureAwait(false)).ConfigureAwait(false);
@@ -463,7 +463,7 @@ namespace Evritor.Reviewer.Api.Controllers
 
                 if (result.Succeeded)
                 {
-                    await AddUserLog(user, ElasticUserHistoryType.UpdatePwd, AuthenticationErrorType.None.ToString(), _translations.Translate(TranslationKey.Log_UpdatePwd)).ConfigureAwait(false);
+                    await AddUserLog(user, ElasticUserHistoryType.UpdatePwd, AuthenticationErrorType.NoError.ToString(), _translations.Translate(TranslationKey.Log_UpdatePwd)).ConfigureAwait(false);
                     user.SetPasswordDate = DateTime.Now;
 
                     if (user.Email != null && !string.IsNullOrEmpty(user.Email.Value))
@@ -561,7 +561,7 @@ namespace Evritor.Reviewer.Api.Controllers
                         config.Emails.ResetPassword.Title,
                         config.Emails.ResetPassword.Message.Replace("#callbackUrl#", finalCallbackUrl)).ConfigureAwait(false);
 
-                    await AddUserLog(user, ElasticUserHistoryType.PwdRequest, AuthenticationErrorType.None.ToString(), _translations.Translate(TranslationKey.Log_Request_pwd)).ConfigureAwait(false);
+                    await AddUserLog(user, ElasticUserHistoryType.PwdRequest, AuthenticationErrorType.NoError.ToString(), _translations.Translate(TranslationKey.Log_Request_pwd)).ConfigureAwait(false);
                 }
             }
             return new OkObjectResult(new { Ok = _translations.Translate(TranslationKey.reset_email_sent) });

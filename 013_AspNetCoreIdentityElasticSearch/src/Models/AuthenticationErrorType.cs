@@ -44,7 +44,6 @@ namespace AspNetCore.Identity.ElasticSearch.Models
         MultipleUserSessionSignInNotAllowed,
         NoError,
         No_permission,
-        None,
         NotApplicable,
         OK,
         PasswordExpired,

@@ -170,7 +170,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
             var loginResult = task.Result;
             // A result with no AuthenticationError counts as success, and User is then read
             // without a null check.
-            if (loginResult.AuthenticationError != null && loginResult.AuthenticationError.Error != AuthenticationErrorType.None)
+            if (loginResult.AuthenticationError != null && loginResult.AuthenticationError.Error != AuthenticationErrorType.NoError)
             {
                 return false;
             }
