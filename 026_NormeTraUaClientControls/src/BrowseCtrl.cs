@@ -387,7 +387,7 @@ namespace NormeTra.UaClient.Controls
             // Selecting on mouse down makes the context menu act on the node under the pointer.
             TreeNode node = BrowseTV.GetNodeAt(e.Location);
 
-            if (node != null)
+            if (node != null && e.Button == MouseButtons.Right)
             {
                 BrowseTV.SelectedNode = node;
             }
