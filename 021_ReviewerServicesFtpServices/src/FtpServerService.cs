@@ -222,14 +222,15 @@ namespace ReviewerServices.FtpServices
                 // Recurses into directories only below depth 5 and only when they do not match
                 // this machine's Windows, Program Files, Program Files (x86) or ProgramData
                 // folder. The match drops the three-character drive prefix and ignores case, e.g.
-                // "C:\Windows" becomes "/WINDOWS". Directories that are skipped or too deep fall
-                // to the else branch and are dropped.
+                // "C:\Windows" becomes "/WINDOWS"; a folder this machine has no path for is not
+                // compared. Directories that are skipped or too deep fall to the else branch and
+                // are dropped.
                 if ((!(false
-                    || ("/" + Environment.GetFolderPath(Environment.SpecialFolder.Windows).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.Windows).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() ||
+                    || Environment.GetFolderPath(Environment.SpecialFolder.Windows).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.Windows).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.Windows).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() ||
                         // this is outside the node structure that we need, it is also slow to walk
-                        ("/" + Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() ||       // this is outside the node structure that we need, it is also slow to walk
-                        ("/" + Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() || // this is outside the node structure that we need, it is also slow to walk
-                        ("/" + Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant()))    // this is outside the node structure that we need, it is also slow to walk
+                        Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() ||       // this is outside the node structure that we need, it is also slow to walk
+                        Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() || // this is outside the node structure that we need, it is also slow to walk
+                        Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant()))    // this is outside the node structure that we need, it is also slow to walk
                     && (node.NodeType == FtpNodeType.Directory) && depth < 5)
                 {
                     await GetFileTreeListAsync(client, list, nextDirectory, depth + 1, hubConnection, server, queryId).ConfigureAwait(false);

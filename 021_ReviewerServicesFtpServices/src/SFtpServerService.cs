@@ -311,16 +311,17 @@ namespace ReviewerServices.FtpServices
                     var dir = name + (node.Name.StartsWith("/") ? node.Name : "/" + node.Name);
 
                     // Skip Windows folders or program files for performance reasons on windows instruments
-                    if ((dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows).Length - 3).ToUpperInvariant()) &&
-                        (dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Length - 3).ToUpperInvariant()) &&
-                        (dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Length - 3).ToUpperInvariant()) &&
-                        (dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Length - 3).ToUpperInvariant()) &&
+                    if ((System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows).Length - 3).ToUpperInvariant()) &&
+                        (System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Length - 3).ToUpperInvariant()) &&
+                        (System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Length - 3).ToUpperInvariant()) &&
+                        (System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Length - 3).ToUpperInvariant()) &&
                         node.IsDirectory && depth < 5)
                     {
                         // The excluded names come from this host's special folders minus the first
                         // three characters. For example, "C:\Windows" becomes "/WINDOWS", which is
-                        // matched case-insensitively against the full remote path. An excluded or
-                        // too-deep folder fails the next test as well, so it is dropped.
+                        // matched case-insensitively against the full remote path; a folder this host
+                        // has no path for is not compared. An excluded or too-deep folder fails the
+                        // next test as well, so it is dropped.
                         await GetFileTreeListAsync(client, list, dir, depth + 1, hubConnection, server, queryId).ConfigureAwait(false);
                     }
                     else if (node.IsRegularFile && node.Name.EndsWith(".uhh", StringComparison.OrdinalIgnoreCase) && node.Attributes.Size > 0L)
