@@ -636,6 +636,7 @@ namespace ReviewerServices.Client.ModbusMaster
                 // Stops the thread if it's live   
                 await thread.StopAsync();                
             }
+            bool saved = false;
             await AppConstants.serviceEFLock.WaitAsync();
             try
             {
@@ -743,7 +744,7 @@ namespace ReviewerServices.Client.ModbusMaster
                         }
                     }
                     await _hubConnection.InvokeAsync("SaveModbusDataSource", queryId, "OK");
-                    await UpdateOpcLiveTree();
+                    saved = true;
                 }
                 else
                 {
@@ -760,6 +761,11 @@ namespace ReviewerServices.Client.ModbusMaster
             finally
             {
                 AppConstants.serviceEFLock.Release();
+            }
+            // GetLiveTree takes serviceEFLock itself, so the tree is sent after the release above.
+            if (saved)
+            {
+                await UpdateOpcLiveTree();
             }
         }
 
