@@ -1,7 +1,9 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Common.ClientToApiService;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
@@ -16,6 +18,7 @@ using ReviewerServices.Client.Notifications;
 using ReviewerServices.Client.Printing;
 using ReviewerServices.Client.Push;
 using ReviewerServices.Data;
+using ReviewerServices.Data.Models;
 using ReviewerServices.Data.Models.ViewModels;
 using ReviewerServices.FtpServices;
 using ReviewerServices.PushServices;
@@ -109,6 +112,145 @@ public class DataCollectionServiceTests : IDisposable
             await modbus.TestModbusValue("q2", "me", dataSource);
 
             Assert.Equal(new[] { "TestModbusValue(q1, 123.4)", "TestModbusValue(q2, Error)" }, hub.Calls);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public async Task AScheduledPullFetchesTheFtpFilesRecordsAWrongPasswordAndSkipsAnEmptyHost()
+    {
+        // Debian's pure-ftpd (installed by .ci/run) on a free port, one virtual user "inst".
+        string ftpFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "reviewer-ftp-" + Guid.NewGuid().ToString("N"))).FullName;
+        Directory.CreateDirectory(Path.Combine(ftpFolder, "home", "data", "unit1"));
+        var files = new Dictionary<string, byte[]> { ["Line1~0a1b2c0101000001.uhh"] = new byte[5000], ["Line1~0a1b2c0101000002.uhh"] = new byte[7000] };
+        foreach (var file in files)
+        {
+            Random.Shared.NextBytes(file.Value);
+            File.WriteAllBytes(Path.Combine(ftpFolder, "home", "data", "unit1", file.Key), file.Value);
+        }
+        using var passwd = Process.Start(new ProcessStartInfo("/usr/bin/pure-pw", $"useradd inst -u 65534 -g 65534 -d {ftpFolder}/home -f {ftpFolder}/passwd -m -F {ftpFolder}/ftp.pdb") { RedirectStandardInput = true });
+        passwd.StandardInput.Write("secret\nsecret\n");
+        passwd.StandardInput.Close();
+        passwd.WaitForExit();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        using var ftpServer = Process.Start("/usr/sbin/pure-ftpd", $"-S 127.0.0.1,{port} -l puredb:{ftpFolder}/ftp.pdb -E -H");
+        try
+        {
+            var services = ConfigureServices();
+            var context = services.GetRequiredService<ServicesDbContext>();
+            FtpServerGroup Group(string name, string host, string password) => new FtpServerGroup
+            {
+                Name = name,
+                FtpPullInterval = TimeSpan.FromMinutes(10),
+                // The wait outlasts pure-ftpd's delay before it refuses a log-in.
+                FtpServers = new List<FtpServer> { new FtpServer { NetAddress = host, NetPort = port, FtpUser = "inst", Password = password, Timeout = 10000 } },
+                Instruments = new List<Instrument> { new Instrument { Name = name, InstrumentId = 0x0a1b2c, Directory = "/data/unit1" } },
+            };
+            var reachable = new[] { Group("good", "127.0.0.1", "secret"), Group("wrong password", "127.0.0.1", "wrong") };
+            context.FtpServerGroup.AddRange(reachable.Append(Group("no host", "", "secret")));
+            context.SaveChanges();
+            var started = DateTime.UtcNow;
+
+            // The scheduler as OnStart starts it; its two timers' first ticks are run at once: the
+            // server status round, which marks the servers online, then the collect round.
+            var scheduler = (CollectDataScheduler)services.GetRequiredService<ICollectDataScheduler>();
+            scheduler.Start(CollectDataScheduler.TimerPeriod, CollectDataScheduler.TimerPeriod);
+            void Tick(string timer) => typeof(CollectDataScheduler).GetMethod(timer, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(scheduler, new[] { typeof(CollectDataScheduler).GetField("ftpPullState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scheduler) });
+            Tick("OnServerStatusTimer");
+            for (int i = 0; i < 100 && !reachable.All(g => g.FtpServers[0].IsOnline); i++)
+            {
+                await Task.Delay(100);
+            }
+            Tick("OnTimer");
+            // The collect threads share the context under the collector's lock.
+            async Task<T> Read<T>(Func<T> query)
+            {
+                await AppConstants.serviceEFLock.WaitAsync();
+                try { return query(); }
+                finally { AppConstants.serviceEFLock.Release(); }
+            }
+            for (int i = 0; i < 600 && !await Read(() => context.FtpServerGroup.AsNoTracking().Any(g => g.Name == "good" && g.FtpLastSuccessPullTime >= started)
+                && context.ErrorNotification.Any(e => e.Message.Contains("Login authentication failed"))); i++)
+            {
+                await Task.Delay(100);
+            }
+            scheduler.Stop();
+
+            foreach (var file in files)
+            {
+                string pulled = Assert.Single(Directory.GetFiles(Path.Combine(_folder, "Evritor", "Reviewer"), file.Key, SearchOption.AllDirectories));
+                Assert.Equal(file.Value, File.ReadAllBytes(pulled));
+            }
+            Assert.Equal(files.Select(f => $"{f.Key} {f.Value.Length}").Order(),
+                context.UhhFile.AsNoTracking().Where(f => f.LastFtpPull >= started).AsEnumerable().Select(f => $"{f.Name} {f.LastFtpPullSize}").Order());
+            var groups = context.FtpServerGroup.AsNoTracking().ToDictionary(g => g.Name);
+            Assert.True(groups["good"].FtpLastSuccessPullTime >= started);
+            Assert.Contains(context.ErrorNotification.AsNoTracking().ToList(), e => e.Message.Contains("Login authentication failed"));
+            Assert.Equal(DateTime.MinValue, groups["no host"].FtpLastPullTime);
+        }
+        finally
+        {
+            ftpServer.Kill(true);
+            Directory.Delete(ftpFolder, true);
+        }
+    }
+
+    [Fact]
+    public async Task AddDataSourceReturnsAndItsLiveThreadReadsTheDevice()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var registers = new ushort[10];
+        registers[5] = 1234;
+        _ = ServeHoldingRegisters(listener, registers);
+        // The OPC UA server the live values are written to: a 027 server, as the web service's own
+        // does not start without a licence.
+        using var opcUaServer = new UaTestServer("ReviewerLiveView");
+        try
+        {
+            var services = ConfigureServices();
+            var context = services.GetRequiredService<ServicesDbContext>();
+            var opcUaUrl = new Uri(opcUaServer.EndpointUrl);
+            var opcUa = new ModbusService { Name = "live", NetAddress = "opc.tcp://127.0.0.1", NetPort = opcUaUrl.Port, DataSources = new List<ModbusDataSource>() };
+            context.ModbusService.Add(opcUa);
+            context.SaveChanges();
+            // Live view is off (AppConstants.LiveViewEnabled), so the service is made from the container.
+            var modbus = ActivatorUtilities.CreateInstance<ModbusMasterService>(services);
+            var hub = new RecordingConnection();
+            modbus.SetConnection(hub);
+
+            var add = modbus.AddDataSource("q1", "me", new ModbusDataSourceModel
+            {
+                Name = "press",
+                ServiceId = opcUa.Id,
+                NetAddress = "127.0.0.1",
+                NetPort = ((IPEndPoint)listener.LocalEndpoint).Port,
+                ModbusSlaveAddr = 1,
+                SampleRate = 1000,
+                Enable = true,
+                DataSourceValues = new List<ModbusDataSourceValueModel>
+                {
+                    new ModbusDataSourceValueModel { Address = 5, DataSourceValueType = ModbusDataSourceValueType.Int16, DigitalPrecision = 1 }
+                }
+            });
+            Assert.Same(add, await Task.WhenAny(add, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Equal("SaveModbusDataSource(q1, OK)", hub.Calls[0]);
+            Assert.Contains(hub.Calls, c => c.StartsWith("UpdateOpcTree("));
+
+            var thread = Assert.Single((List<LiveThread>)typeof(ModbusMasterService).GetField("_liveThreads", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(modbus));
+            for (int i = 0; i < 100 && thread.LastResponse.Count == 0; i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Equal("123.4", thread.LastResponse.Values.Single().ToString());
+            await thread.StopAsync();
         }
         finally
         {
