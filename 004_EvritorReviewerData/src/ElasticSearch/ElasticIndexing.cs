@@ -60,9 +60,17 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
         #region Names
 
+        /// <summary>
+        /// The organisation's metadata index, created with its mapping on first use.
+        /// </summary>
         public string GetMetadataIndex(int organizationId)
         {
-            return FormattableString.Invariant($"{organizationId}_{MetadataSuffix}");
+            var index = FormattableString.Invariant($"{organizationId}_{MetadataSuffix}");
+            if (!InitializedIndices.ContainsKey(index))
+            {
+                InitializeIndex(index);
+            }
+            return index;
         }
 
         public string GetTimeSeriesReadIndex(int organizationId)
