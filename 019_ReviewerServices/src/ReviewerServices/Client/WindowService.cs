@@ -174,6 +174,7 @@ namespace ReviewerServices.Client
             if (!fromEPM)
             {
                 var options = new PushOptions();
+                Configuration.GetSection(nameof(PushOptions)).Bind(options);
                 options.UpdateConfig();
 
                 string _apiUrl = $"{options.Protocol}://{options.Domain}:{options.Port}/";
@@ -201,6 +202,8 @@ namespace ReviewerServices.Client
             services.AddSingleton<IConnectorService, ReviewerServiceClient>();
             services.AddSingleton<IPrintingService, PrintingService>();
             services.Configure<AppConfiguration>(Configuration.GetSection(nameof(AppConfiguration)));
+            // The web service's port and protocol where the registry holds none.
+            services.Configure<PushOptions>(Configuration.GetSection(nameof(PushOptions)));
             services.AddSingleton<IAuditLogService, AuditLogService>();
 
             services.AddTransient<ICommonServerService, CommonServerService>();
