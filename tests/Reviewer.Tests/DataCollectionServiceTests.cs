@@ -1,12 +1,17 @@
 using System.Net;
+using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Evritor.Reviewer.Common.ClientToApiService;
+using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Reviewer.Modbus.Templates;
 using ReviewerServices.Client;
 using ReviewerServices.Client.CollectData;
@@ -28,8 +33,9 @@ namespace Reviewer.Tests;
 /// License.lic), and ConfigureServices is private and only called from there, so the tests begin
 /// behind that check: they run the program's own ConfigureServices on an instance whose
 /// constructor has not run, with appsettings.json (read beside the program) pointing DataPath at
-/// a temporary folder.
+/// a temporary folder (and, where the test runs the web service too, PushOptions at its port).
 /// </summary>
+[Collection("web service")]
 public class DataCollectionServiceTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("reviewer-service-").FullName;
@@ -37,25 +43,38 @@ public class DataCollectionServiceTests : IDisposable
     private readonly string _originalSettings;
     private readonly Func<JsonSerializerSettings> _originalJsonDefaults = JsonConvert.DefaultSettings;
     private IServiceProvider _services;
+    private WindowService _service;
+    private bool _started;
 
     public DataCollectionServiceTests()
     {
         _originalSettings = File.Exists(_settingsFile) ? File.ReadAllText(_settingsFile) : null;
     }
 
-    private IServiceProvider ConfigureServices()
+    /// <summary>The service's settings name the web service's port (none: the default applies).</summary>
+    private IServiceProvider ConfigureServices(int webPort = 0)
     {
         File.WriteAllText(_settingsFile, JsonConvert.SerializeObject(new
         {
             AppConfiguration = new { DataPath = _folder, Version = "1.0.0" },
+            PushOptions = new { Protocol = "http", Port = webPort },
             SQLite = new { SubFolder = "Evritor/Reviewer", Filename = "ReviewerServices.db" }
         }));
-        var service = (WindowService)RuntimeHelpers.GetUninitializedObject(typeof(WindowService));
+        _service = (WindowService)RuntimeHelpers.GetUninitializedObject(typeof(WindowService));
         typeof(WindowService).GetMethod("ConfigureServices", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(service, new object[] { false, null });
+            .Invoke(_service, new object[] { false, null });
         _services = (IServiceProvider)typeof(WindowService).GetProperty("ServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(service);
+            .GetValue(_service);
         return _services;
+    }
+
+    /// <summary>The service started (OnStart) against the web service.</summary>
+    private async Task<IServiceProvider> StartAsync(WebService web)
+    {
+        var services = ConfigureServices(web.Port);
+        await ((IHostedService)_service).StartAsync(default);
+        _started = true;
+        return services;
     }
 
     [Fact]
@@ -162,8 +181,71 @@ public class DataCollectionServiceTests : IDisposable
         }
     }
 
+    [Fact]
+    public async Task TheWebServiceCommandsTheServiceOverPrintHubAndItsNotificationsReachTheBrowser()
+    {
+        await using var web = await WebService.StartAsync();
+        var services = await StartAsync(web);
+        var connector = services.GetRequiredService<IConnectorService>();
+        for (int i = 0; i < 100 && !connector.Connected; i++)
+        {
+            await Task.Delay(200);
+        }
+        Assert.True(connector.Connected);
+        // A token that no service user holds is refused.
+        web.Http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedSecret", "not-a-token");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await web.Http.GetAsync("api/service/users")).StatusCode);
+        var name = "operator" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(name, "Passw0rd!Reviewer");
+        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        var token = web.Http.DefaultRequestHeaders.Authorization.Parameter;
+        var uId = (string)JArray.Parse(await web.Http.GetStringAsync("api/service/users")).Single()["uId"];
+
+        Assert.Equal("0", await web.Http.GetStringAsync("api/service/cardCount?uId=" + uId));
+        var check = await web.PostAsync("api/service/cardCheck", new { uid = uId, protocol = "FTP", netAddress = "127.0.0.1", netPort = WebService.FreePort(), login = "u", password = "p" });
+        Assert.StartsWith("Unable to connect to instrument at ftp address 127.0.0.1", (string)check["message"]);
+
+        await using var browser = new HubConnectionBuilder()
+            .WithUrl($"http://127.0.0.1:{web.Port}/AlerterHub", options => options.AccessTokenProvider = () => Task.FromResult(token))
+            .Build();
+        var pushed = new TaskCompletionSource<string>();
+        browser.On<bool, string, string, object>("notification", (acknowledged, message, serviceUId, error) => pushed.TrySetResult(message));
+        await browser.StartAsync();
+        await services.GetRequiredService<INotificationService>().AddNotification("Line 4", "instrument offline");
+
+        Assert.Equal("Line 4 : instrument offline", await pushed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        var list = await web.PostAsync("api/service/notificationsList", new { uId, currentPage = 1, pageSize = 10 });
+        Assert.Equal("instrument offline", (string)list["data"][0]["lastNotification"]["message"]);
+    }
+
+    [Fact]
+    public async Task AFileInTheInBoxIsPushedToTheWebServiceAndImported()
+    {
+        await using var web = await WebService.StartAsync();
+        var services = await StartAsync(web);
+        string loggerPath = Path.Combine(_folder, "Logger");
+        using (var logger = new Evritor.Reviewer.UhhLogger.UhhLogger(loggerPath))
+        {
+            Assert.True(logger.LogMessage("Pushed", "collected", 0, DateTime.UtcNow.AddMinutes(-2)));
+        }
+        string file = Assert.Single(Directory.GetFiles(loggerPath, "*.uhh"));
+        var inBox = services.GetRequiredService<IFileStorageService>().InboxPath;
+        File.Copy(file, Path.Combine(inBox, Path.GetFileName(file)));
+
+        for (int i = 0; i < 100 && Directory.EnumerateFiles(inBox).Any(); i++)
+        {
+            await Task.Delay(200);
+        }
+        Assert.Empty(Directory.GetFiles(inBox));
+        Assert.Equal("Pushed", Assert.Single(await web.Host.Services.GetRequiredService<IElasticGroupData>().GetGroups()).GroupName);
+    }
+
     public void Dispose()
     {
+        if (_started)
+        {
+            ((IHostedService)_service).StopAsync(default).Wait();
+        }
         (_services as IDisposable)?.Dispose();
         Serilog.Log.CloseAndFlush();
         JsonConvert.DefaultSettings = _originalJsonDefaults;

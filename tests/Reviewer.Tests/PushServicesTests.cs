@@ -17,6 +17,11 @@ using Xunit;
 
 namespace Reviewer.Tests;
 
+/// <summary>
+/// The uploads log in first and keep the token for the process, as the web-service tests' service
+/// does, so they run in that collection.
+/// </summary>
+[Collection("web service")]
 public class PushServicesTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("reviewer-push-").FullName;
@@ -29,6 +34,7 @@ public class PushServicesTests : IDisposable
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         await using var app = builder.Build();
+        app.MapGet("/api/service/login", () => new { token = "collector-token" });
         app.MapPost("/api/imports/single", async (HttpRequest request) =>
         {
             var form = await request.ReadFormAsync();
@@ -54,7 +60,7 @@ public class PushServicesTests : IDisposable
         Assert.Empty(Directory.GetFiles(storage.InboxPath));
         Assert.True(File.Exists(Path.Combine(storage.RejectsPath, "bad.uhh")));
         Assert.Equal(Convert.ToHexString(MD5.HashData(good)).ToLowerInvariant(), received["good.uhh"].Checksum);
-        Assert.StartsWith("SharedSecret ", received["good.uhh"].Authorization);
+        Assert.Equal("SharedSecret collector-token", received["good.uhh"].Authorization);
         Assert.True(push.ApiSpaServiceIsLocal());
         await app.StopAsync();
     }

@@ -1,11 +1,11 @@
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Security;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using Evritor.Reviewer.Common;
-using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Serilog;
 
 namespace ReviewerServices.Data.HttpHandler
@@ -13,7 +13,8 @@ namespace ReviewerServices.Data.HttpHandler
     /// <summary>
     /// Message handler for the calls the data-collection service makes to the web service: it
     /// accepts the web service's own (self-signed) certificate when the web service runs on this
-    /// machine, and signs each request with the machine's shared secret unless noAuth is set.
+    /// machine, and sends each request, unless noAuth is set, with the token that api/service/login
+    /// hands the service, under the SharedSecret scheme.
     /// </summary>
     public class ReviewerHttpHandler : HttpClientHandler
     {
@@ -23,7 +24,7 @@ namespace ReviewerServices.Data.HttpHandler
 
         /// <summary>
         /// errorExpected lowers a failed request to a debug entry (connection attempts while the
-        /// web service is down); noAuth sends the requests without the shared secret.
+        /// web service is down); noAuth sends the requests without the token.
         /// </summary>
         public ReviewerHttpHandler(Uri baseUri, bool errorExpected, bool noAuth)
             : this(baseUri, errorExpected, noAuth, true)
@@ -42,21 +43,28 @@ namespace ReviewerServices.Data.HttpHandler
         }
 
         /// <summary>
-        /// The secret both services on one machine know: the SHA-256 of the machine id (the
-        /// Windows MachineGuid, elsewhere /etc/machine-id), in lower-case hex.
+        /// The token of the last log-in and the web service that handed it out, one for the
+        /// process. A request the web service refuses drops it, so the next one logs in again.
         /// </summary>
-        public static string SharedSecret { get; } = ComputeSharedSecret();
+        private static string _token;
+        private static Uri _tokenUri;
+        private static readonly SemaphoreSlim _logInLock = new SemaphoreSlim(1, 1);
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             if (!_noAuth)
             {
-                request.Headers.Authorization = new AuthenticationHeaderValue(AppConstants.AUTHENTICATION_TYPE, SharedSecret);
+                request.Headers.Authorization = new AuthenticationHeaderValue(AppConstants.AUTHENTICATION_TYPE, await LogInAsync(cancellationToken).ConfigureAwait(false));
             }
 
             try
             {
-                return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                if (!_noAuth && response.StatusCode == HttpStatusCode.Unauthorized)
+                {
+                    _token = null;
+                }
+                return response;
             }
             catch (HttpRequestException e)
             {
@@ -89,35 +97,31 @@ namespace ReviewerServices.Data.HttpHandler
                 && (target.IsLoopback || string.Equals(target.Host, Environment.MachineName, StringComparison.OrdinalIgnoreCase));
         }
 
-        private static string ComputeSharedSecret()
+        /// <summary>
+        /// Logs the service in through api/service/login while no token of this web service is held,
+        /// under the service id stored in the registry or, where there is none, the machine's name.
+        /// </summary>
+        private async Task<string> LogInAsync(CancellationToken cancellationToken)
         {
-            string machineId = null;
+            await _logInLock.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                if (OperatingSystem.IsWindows())
+                if (_token == null || _tokenUri != _baseUri)
                 {
-                    using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(@"SOFTWARE\Microsoft\Cryptography"))
+                    var login = JsonConvert.SerializeObject(new { UId = Evritor.Reviewer.Common.Utils.GetReviewerServiceClientIdFromRegistery() ?? Environment.MachineName });
+                    using (var client = new HttpClient(new ReviewerHttpHandler(_baseUri, _errorExpected, true, ServerCertificateCustomValidationCallback != null)))
                     {
-                        machineId = key?.GetValue("MachineGuid") as string;
+                        var answer = await client.GetStringAsync(new Uri(_baseUri, "api/service/login?login=" + Uri.EscapeDataString(login)), cancellationToken).ConfigureAwait(false);
+                        _token = JObject.Parse(answer).Value<string>("token");
+                        _tokenUri = _baseUri;
                     }
                 }
-                else if (File.Exists("/etc/machine-id"))
-                {
-                    machineId = File.ReadAllText("/etc/machine-id").Trim();
-                }
+                return _token;
             }
-            catch (Exception e)
+            finally
             {
-                Log.Logger.Warning("Unable to read the machine id: " + e.Message);
+                _logInLock.Release();
             }
-
-            // Without a machine id the machine name stands in, on both sides alike.
-            if (string.IsNullOrEmpty(machineId))
-            {
-                machineId = Environment.MachineName;
-            }
-
-            return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(machineId))).ToLowerInvariant();
         }
     }
 }

@@ -1,12 +1,10 @@
 using System;
 using System.IO;
 using System.Security.Claims;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Encodings.Web;
 using System.Threading.Tasks;
-using Evritor.Reviewer.Api.Extensions;
 using Evritor.Reviewer.Common;
+using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -16,9 +14,8 @@ using Serilog;
 namespace Evritor.Reviewer.Api.Hosting.Authentication
 {
   /// <summary>
-  /// The "SharedSecret" scheme: the data-collection service on the same machine sends
-  /// "Authorization: SharedSecret &lt;hex&gt;", the lower-case hex SHA-256 of the machine id that both
-  /// services read alike.
+  /// The "SharedSecret" scheme: the data-collection service sends "Authorization: SharedSecret
+  /// &lt;token&gt;", the token api/service/login handed it.
   /// </summary>
   public static class SharedSecretAuthExtensions
   {
@@ -67,39 +64,43 @@ namespace Evritor.Reviewer.Api.Hosting.Authentication
   }
 
   /// <summary>
-  /// Accepts a request whose Authorization header carries the shared secret; without the header
-  /// the scheme gives no result, so the Bearer scheme can still authenticate the request.
+  /// Accepts a request whose Authorization header carries the token of an authorised service
+  /// user; without the header the scheme gives no result, so the Bearer scheme can still
+  /// authenticate the request.
   /// </summary>
   public class SharedSecretAuthHandler : AuthenticationHandler<AuthenticationSchemeOptions>
   {
-    public SharedSecretAuthHandler(IOptionsMonitor<AuthenticationSchemeOptions> options, ILoggerFactory logger, UrlEncoder encoder)
+    private readonly IServiceUser _serviceUser;
+
+    public SharedSecretAuthHandler(IOptionsMonitor<AuthenticationSchemeOptions> options, ILoggerFactory logger, UrlEncoder encoder, IServiceUser serviceUser)
       : base(options, logger, encoder)
     {
+      _serviceUser = serviceUser;
     }
 
-    protected override Task<AuthenticateResult> HandleAuthenticateAsync()
+    protected override async Task<AuthenticateResult> HandleAuthenticateAsync()
     {
       string header = Request.Headers["Authorization"];
       if (string.IsNullOrEmpty(header) || !header.StartsWith(SharedSecretAuthExtensions.SchemeName + " ", StringComparison.OrdinalIgnoreCase))
       {
-        return Task.FromResult(AuthenticateResult.NoResult());
+        return AuthenticateResult.NoResult();
       }
 
-      var secret = header.Substring(SharedSecretAuthExtensions.SchemeName.Length + 1).Trim();
-      var expected = CryptoExtensions.Sha256(SharedSecretAuthExtensions.UniqueId);
-      if (!CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes(secret.ToLowerInvariant()), Encoding.ASCII.GetBytes(expected)))
+      var serviceUser = await _serviceUser.GetServiceUserByToken(header.Substring(SharedSecretAuthExtensions.SchemeName.Length + 1).Trim()).ConfigureAwait(false);
+      if (serviceUser == null || !serviceUser.Authorized)
       {
-        return Task.FromResult(AuthenticateResult.Fail("Invalid shared secret"));
+        return AuthenticateResult.Fail("Invalid service token");
       }
 
-      // The service pushes the files it collects to api/imports/single, which asks for the import
-      // permission.
+      // The hubs and Printing know the service by its UId; it pushes the files it collects to
+      // api/imports/single, which asks for the import permission.
       var identity = new ClaimsIdentity(new[]
       {
+        new Claim(ClaimTypes.NameIdentifier, serviceUser.UId),
         new Claim(ClaimTypes.Name, SharedSecretAuthExtensions.ServiceUserName),
         new Claim(ClaimTypes.Role, BuiltInPermissions.CanManualImport)
       }, Scheme.Name);
-      return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Scheme.Name)));
+      return AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Scheme.Name));
     }
   }
 }
