@@ -75,7 +75,7 @@ namespace OpenSSL.Net
                         powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
                         // The key is DES3-encrypted with the sanitized password, and every later
                         // step must pass the same value with -passin to read it.
-                        powerShellInstance.AddScript(binPath + $"\\openssl genrsa -des3 -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.key\" -passout \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\" 2048");
+                        powerShellInstance.AddScript(binPath + $"\\openssl genrsa -des3 -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.RootName.Sanitize()}.key\" -passout \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\" 2048");
                         var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
@@ -113,7 +113,7 @@ namespace OpenSSL.Net
         public bool GenerateRootCertificat()
         {
             Log.Logger.Information("Generate root certificate " + _CSRRequest.RootName.Sanitize() + ".pem");
-            if (!File.Exists(_CSRRequest.CertPath + "\\" + _CSRRequest.RootName.Sanitize() + ".key"))
+            if (!File.Exists(_CSRRequest.CertPath + "/" + _CSRRequest.RootName.Sanitize() + ".key"))
             {
                 Log.Logger.Error("Unable to find root key");
                 return false;
@@ -144,10 +144,10 @@ namespace OpenSSL.Net
                             command.Append(" -addext basicConstraints=critical,CA:TRUE,pathlen:0"); // not working on windows before 10 LTSB 1607
                         }
                         command.Append($" -subj \"{_CSRRequest.RootSubject}\"");
-                        command.Append($" -key \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.key\"");
+                        command.Append($" -key \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.RootName.Sanitize()}.key\"");
                         command.Append(" -sha256");
                         command.Append($" -days {days}");
-                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.pem\"");
+                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.RootName.Sanitize()}.pem\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
                         powerShellInstance.AddScript(command.ToString());
                         var results = powerShellInstance.Invoke();
@@ -190,13 +190,13 @@ namespace OpenSSL.Net
 
         public DateTime GetCertificateExpiration()
         {
-            return DateTime.Parse(X509Certificate.CreateFromCertFile(_CSRRequest.CertPath + "\\" + _CSRRequest.RootName.Sanitize() + ".pem").GetExpirationDateString());
+            return DateTime.Parse(X509Certificate.CreateFromCertFile(_CSRRequest.CertPath + "/" + _CSRRequest.RootName.Sanitize() + ".pem").GetExpirationDateString());
         }
 
         public bool InstallRootCertificat()
         {
             Log.Logger.Information("Installing root CA " + _CSRRequest.RootName.Sanitize() + ".pem as a trusted authority");
-            return CertificateTools.InstallCert(_CSRRequest.CertPath + "\\" + _CSRRequest.RootName.Sanitize() + ".pem");
+            return CertificateTools.InstallCert(_CSRRequest.CertPath + "/" + _CSRRequest.RootName.Sanitize() + ".pem");
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace OpenSSL.Net
                     {
                         powerShellInstance.AddScript("cd \"" + EscapeScriptString(_CSRRequest.AppPath) + "\"").Invoke();
                         powerShellInstance.AddScript("$env:OPENSSL_CONF = \"" + OpenSslConf(binPath) + "\"").Invoke();
-                        powerShellInstance.AddScript(binPath + $"\\openssl genrsa -des3 -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.key\" -passout \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\" 2048");
+                        powerShellInstance.AddScript(binPath + $"\\openssl genrsa -des3 -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.key\" -passout \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\" 2048");
                         var results = powerShellInstance.Invoke();
 
                         // dump powershell returns
@@ -268,8 +268,8 @@ namespace OpenSSL.Net
                         command.Append(binPath + "\\openssl");
                         command.Append(" req -new ");
                         command.Append($" -subj \"{_CSRRequest.Subject}\"");
-                        command.Append($" -key \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.key\"");
-                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.csr\"");
+                        command.Append($" -key \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.key\"");
+                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.csr\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
                         powerShellInstance.AddScript(command.ToString());
                         var results = powerShellInstance.Invoke();
@@ -330,12 +330,12 @@ namespace OpenSSL.Net
                         StringBuilder command = new StringBuilder();
                         command.Append(binPath + "\\openssl");
                         command.Append(" x509 -req");
-                        command.Append($" -in \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.csr\"");
-                        command.Append($" -CA \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.pem\"");
-                        command.Append($" -CAkey \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.RootName.Sanitize()}.key\"");
+                        command.Append($" -in \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.csr\"");
+                        command.Append($" -CA \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.RootName.Sanitize()}.pem\"");
+                        command.Append($" -CAkey \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.RootName.Sanitize()}.key\"");
                         // Creates the serial file beside the root on first use.
                         command.Append(" -CAcreateserial");
-                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.crt\"");
+                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.crt\"");
                         command.Append($" -days {days}");
                         command.Append(" -sha256");
                         command.Append($" -extfile \"{EscapeScriptString(extFilePath)}\"");
@@ -381,11 +381,11 @@ namespace OpenSSL.Net
                             Log.Logger.Information("Downgrading pfx export crypto algorithm, OS is Windows " + ver);
                             command.Append(" -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -nomac");
                         }
-                        command.Append($" -inkey \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.key\"");
-                        command.Append($" -in \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.crt\"");
+                        command.Append($" -inkey \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.key\"");
+                        command.Append($" -in \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.crt\"");
                         command.Append(" -export");
                         command.Append($" -name \"{_CSRRequest.CommonName.Sanitize()}\"");
-                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}\\{_CSRRequest.CommonName.Sanitize()}.pfx\"");
+                        command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.pfx\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
                         // An empty export password, so the PFX can be imported without one.
                         command.Append(" -passout pass:");

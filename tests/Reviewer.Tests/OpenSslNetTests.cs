@@ -26,7 +26,7 @@ public class OpenSslNetTests : IDisposable
         Assert.True(root.GenerateCertificate());
 
         // Read back the way the web service's SSL controller reads it.
-        using var certificate = X509CertificateLoader.LoadPkcs12FromFile(model.CertPath + "\\" + "reviewer.test.pfx", "");
+        using var certificate = X509CertificateLoader.LoadPkcs12FromFile(Path.Combine(model.CertPath, "reviewer.test.pfx"), "");
         Assert.True(certificate.HasPrivateKey);
         Assert.Equal("reviewer.test", certificate.Subject.GetCNFromSubject());
         Assert.Equal("ReviewerRootCA", certificate.Issuer.GetCNFromSubject());

@@ -187,8 +187,9 @@ namespace Evritor.Reviewer.Api.Controllers
             string path = Path.Combine(appPath, "Certificates");
 
             root.GenerateRootKeyAndCertificat();
-            X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
-            store.Open(OpenFlags.ReadWrite);
+            // Only Windows has this store; elsewhere the .pfx written beside the program serves.
+            X509Store store = OperatingSystem.IsWindows() ? new X509Store(StoreName.My, StoreLocation.LocalMachine) : null;
+            store?.Open(OpenFlags.ReadWrite);
 
 
             root.InstallRootCertificat();
@@ -198,15 +199,15 @@ namespace Evritor.Reviewer.Api.Controllers
             root.GenerateCertificate();
 
             X509Certificate2 certificate = new X509Certificate2(
-                path + "\\" + certificateSigned.CertificateName + ".pfx",
+                Path.Combine(path, certificateSigned.CertificateName + ".pfx"),
                 "",
                 X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
             byte[] data = certificate.Export(X509ContentType.Pfx);
             System.IO.File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + CertificateTools.SanitizeFileName(CertificateTools.GetFileNameFromSubject(certificate.Subject)) + ".pfx", data);
 
-            store.Add(certificate);
-            store.Close();
+            store?.Add(certificate);
+            store?.Close();
 
             return Ok(certificate.Thumbprint);
         }
@@ -220,9 +221,9 @@ namespace Evritor.Reviewer.Api.Controllers
         {
             try
             {
-                X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
-                store.Open(OpenFlags.ReadWrite);
-                var existingCertificateCollection = store.Certificates.Find(X509FindType.FindBySubjectName, certificateSigned.CertificateName, false);
+                X509Store store = OperatingSystem.IsWindows() ? new X509Store(StoreName.My, StoreLocation.LocalMachine) : null;
+                store?.Open(OpenFlags.ReadWrite);
+                var existingCertificateCollection = store?.Certificates.Find(X509FindType.FindBySubjectName, certificateSigned.CertificateName, false);
                 var existingCertificateThumbprint = String.Empty;
                 if (existingCertificateCollection != null && existingCertificateCollection.Count > 0)
                 {
@@ -251,15 +252,15 @@ namespace Evritor.Reviewer.Api.Controllers
                 }
 
                 X509Certificate2 replacementCertificate = new X509Certificate2(
-                path + "\\" + certificateSigned.CertificateName + ".pfx",
+                Path.Combine(path, certificateSigned.CertificateName + ".pfx"),
                 "",
                 X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
                 byte[] data = replacementCertificate.Export(X509ContentType.Pfx);
                 System.IO.File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + CertificateTools.SanitizeFileName(CertificateTools.GetFileNameFromSubject(replacementCertificate.Subject)) + ".pfx", data);
 
-                store.Add(replacementCertificate);
-                store.Close();
+                store?.Add(replacementCertificate);
+                store?.Close();
                 var serverConfig = SSLConfig.GetServerConfig(false);
                 if (serverConfig.UseHttps &&
                     serverConfig.HttpsBindings != null &&
@@ -592,7 +593,7 @@ namespace Evritor.Reviewer.Api.Controllers
             string appPath = AppDomain.CurrentDomain.BaseDirectory;
             string path = Path.Combine(appPath, "Certificates");
             string basePath = Path.TrimEndingDirectorySeparator(Path.GetFullPath(path)) + Path.DirectorySeparatorChar;
-            string filePath = Path.GetFullPath(path + "\\" + certname + ".pem");
+            string filePath = Path.GetFullPath(Path.Combine(path, certname + ".pem"));
             if(filePath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) && System.IO.File.Exists(filePath))
             {
                 return new FileContentResult(System.IO.File.ReadAllBytes(filePath), "application/x-x509-ca-cert") { FileDownloadName = certname + ".pem" };
