@@ -132,6 +132,7 @@ namespace Evritor.Reviewer.Api.Hosting
       lifetime.ApplicationStopping.Register(() => Abort = true);
 
       CreateIdentityIndex(app.ApplicationServices);
+      PrepareStore(app.ApplicationServices);
 
       app.UseMiddleware<ErrorHandlingMiddleware>();
       app.UseLicenseManagerStaticFiles();
@@ -215,6 +216,25 @@ namespace Evritor.Reviewer.Api.Hosting
         })
         .AddSharedSecret();
       services.AddAuthorization();
+    }
+
+    /// <summary>
+    /// What the first start puts in place: the "Default" print options, which groups without
+    /// options of their own use.
+    /// </summary>
+    private static void PrepareStore(IServiceProvider provider)
+    {
+      try
+      {
+        using (var scope = provider.CreateScope())
+        {
+          scope.ServiceProvider.GetRequiredService<IPrinting>().CreateOrUpdateExistingDefaultPrintOptionsIfOutOfDate().GetAwaiter().GetResult();
+        }
+      }
+      catch (Exception e)
+      {
+        Log.Logger.Error(e, "Unable to prepare the store");
+      }
     }
 
     /// <summary>

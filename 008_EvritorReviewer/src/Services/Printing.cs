@@ -107,7 +107,9 @@ namespace Evritor.Reviewer.Services
                 throw new ArgumentNullException("Missing argument");
             }
 
-            var printOptions = await _printingData.GetPrintingOptions(query.GroupId).ConfigureAwait(false);
+            // A group without options of its own starts from the "Default" ones.
+            var printOptions = await _printingData.GetPrintingOptions(query.GroupId).ConfigureAwait(false)
+                ?? await _printingData.GetPrintingOptions("Default").ConfigureAwait(false);
 
             // A specific group takes its message types from the "Default" options. If no "Default"
             // options exist, every known message type is used. An empty or "Default" group id
