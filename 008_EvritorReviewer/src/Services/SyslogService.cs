@@ -25,9 +25,9 @@ namespace Evritor.Reviewer.Services
     /// Writes the user audit trail, hands its entries to the syslog server through a queue kept on
     /// disk, sends syslog messages and sends e-mail through the SMTP settings of the identity
     /// options. It is a singleton: the disk queue locks its folder while open, so the one queue this
-    /// service opens is the one every caller gets from GetQueue.
+    /// service opens is the one every caller gets from GetQueue, and it is closed with the host.
     /// </summary>
-    public class SyslogService : ISyslogService
+    public class SyslogService : ISyslogService, IDisposable
     {
         private readonly IGlobalOptionsService _globalOptionsService;
         private readonly ElasticUserHistoryStore<ReviewerUser, ReviewerRole> _elasticUserHistoryStore;
@@ -239,6 +239,15 @@ namespace Evritor.Reviewer.Services
                 }
 
                 return _queue;
+            }
+        }
+
+        public void Dispose()
+        {
+            lock (_queueLock)
+            {
+                _queue?.Dispose();
+                _queue = null;
             }
         }
 
