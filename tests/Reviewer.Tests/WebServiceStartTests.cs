@@ -1,8 +1,10 @@
 using System.Reflection;
 using Evritor.Reviewer.Api.Hosting;
+using Evritor.Reviewer.Data.Interfaces;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Nest;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -15,13 +17,16 @@ namespace Reviewer.Tests;
 public class WebServiceStartTests
 {
     [Fact]
-    public async Task PrintOptionsStartFromTheDefaultOnes()
+    public async Task StartPutsTheBuiltInsInPlace()
     {
         await using var web = await WebService.StartAsync();
+
+        // The auto-login account with its default password: the unlicensed first run's set-up.
+        Assert.Equal("foundationSetup", await web.Http.GetStringAsync("api/setup/initAdmin"));
+
         var name = "user" + Guid.NewGuid().ToString("N")[..8];
         await web.AddUserAsync(name, "Passw0rd!Reviewer");
         await web.LogInAsync(name, "Passw0rd!Reviewer");
-
         var defaults = JObject.Parse(await web.Http.GetStringAsync("api/printoptions?groupId=Default"));
         Assert.True((bool)defaults["defaultOption"]);
         Assert.NotEmpty(defaults["messageTypes"]);
@@ -30,6 +35,33 @@ public class WebServiceStartTests
         var group = JObject.Parse(await web.Http.GetStringAsync("api/printoptions?groupId=NewGroup1"));
         Assert.Equal("NewGroup1", (string)group["groupId"]);
         Assert.Equal(defaults["messageTypes"], group["messageTypes"]);
+    }
+
+    [Fact]
+    public async Task GlobalOptionsAreReadBackAsSet()
+    {
+        await using var web = await WebService.StartAsync();
+        var name = "admin" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
+        await web.LogInAsync(name, "Passw0rd!Reviewer");
+
+        Assert.Equal("true", await web.Http.GetStringAsync("api/setup/setLanguage?language=de"));
+        await web.PostAsync("api/setup/viewsSettings", new { usersCantSeeUnassignedViews = true });
+        await web.PostAsync("api/setup/batchSettings", new { disableAllBatches = true });
+        var options = JObject.Parse(await web.Http.GetStringAsync("api/setup/getGlobalOptions"));
+        Assert.Equal("de", (string)options["outputLanguage"]);
+        Assert.Equal("true", await web.Http.GetStringAsync("api/setup/viewsSettings"));
+        Assert.Equal("true", await web.Http.GetStringAsync("api/setup/batchSettings"));
+
+        Assert.Equal(true, (bool)await web.PostAsync("api/setup/setGlobalOptions", new { countryCode = "GB", outputLanguage = "fr", numSpreadsheetRows = 12 }));
+        await web.PostAsync("api/setup/batchSettings", new { disableAllBatches = false });
+        options = JObject.Parse(await web.Http.GetStringAsync("api/setup/getGlobalOptions"));
+        Assert.Equal(("GB", "fr", 12, true, false), ((string)options["countryCode"], (string)options["outputLanguage"], (int)options["numSpreadsheetRows"], (bool)options["usersCantSeeUnassignedViews"], (bool)options["disableAllBatches"]));
+
+        // Every set wrote over the one document.
+        var organisation = web.Host.Services.GetRequiredService<IDataConfiguration>().OrganisationId;
+        var count = await web.Host.Services.GetRequiredService<IElasticClient>().CountAsync<object>(c => c.Index(organisation + "_metadata").Query(q => q.Term("docType", "globalOptions")));
+        Assert.Equal(1, count.Count);
     }
 
     [Fact]

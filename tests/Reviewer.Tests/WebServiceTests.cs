@@ -155,7 +155,7 @@ public class WebServiceTests
     {
         await using var web = await WebService.StartAsync();
         var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer");
+        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
 
         // A wrong password is refused; the next good log-in reports that one failed attempt.
         Assert.Equal("InvalidCredentials", (string)(await web.LogInAsync(name, "Wrong-passw0rd"))["error"]);
@@ -164,5 +164,11 @@ public class WebServiceTests
         Assert.Equal(1, (int)token["lastFailedAttempts"]);
 
         Assert.Equal(name, await web.Http.GetStringAsync("api/login/whoAmI"));
+
+        // Signing asks for the password again and a role of the user's group (Admin holds them all).
+        var uuid = Guid.NewGuid().ToString();
+        var nonce = (string)await web.PostAsync("api/login/getNonce", new { uuid });
+        var signed = await web.PostAsync("api/login/checkPassword", new { uuid, password = WebService.Encrypt("Passw0rd!Reviewer", nonce), checkRole = "cansign" });
+        Assert.Equal(name, (string)signed["signedBy"]);
     }
 }

@@ -132,7 +132,7 @@ namespace Evritor.Reviewer.Api.Hosting
       lifetime.ApplicationStopping.Register(() => Abort = true);
 
       CreateIdentityIndex(app.ApplicationServices);
-      PrepareStore(app.ApplicationServices);
+      PrepareStore(app.ApplicationServices).GetAwaiter().GetResult();
 
       app.UseMiddleware<ErrorHandlingMiddleware>();
       app.UseLicenseManagerStaticFiles();
@@ -219,16 +219,49 @@ namespace Evritor.Reviewer.Api.Hosting
     }
 
     /// <summary>
-    /// What the first start puts in place: the "Default" print options, which groups without
-    /// options of their own use.
+    /// What the first start puts in place where it is missing: a role per built-in permission, the
+    /// built-in groups with their default policy, the auto-login account (in the Admin group, with
+    /// the default hash SetupController looks for) and the "Default" print options, which groups
+    /// without options of their own use.
     /// </summary>
-    private static void PrepareStore(IServiceProvider provider)
+    private static async Task PrepareStore(IServiceProvider provider)
     {
       try
       {
         using (var scope = provider.CreateScope())
         {
-          scope.ServiceProvider.GetRequiredService<IPrinting>().CreateOrUpdateExistingDefaultPrintOptionsIfOutOfDate().GetAwaiter().GetResult();
+          var roleManager = scope.ServiceProvider.GetRequiredService<RoleManager<ReviewerRole>>();
+          var roles = roleManager.Roles.ToList();
+          foreach (var permission in DefaultSecurityPolicy.DefaultBuiltInPermissions.Select(x => x.ToLowerInvariant()).Where(x => !roles.Any(r => r.Name == x)))
+          {
+            var role = new ReviewerRole { Name = permission };
+            await roleManager.CreateAsync(role).ConfigureAwait(false);
+            roles.Add(role);
+          }
+
+          var groupStore = scope.ServiceProvider.GetRequiredService<ElasticRoleGroupStore<ReviewerUser, ReviewerRole>>();
+          var groups = groupStore.Groups.ToList();
+          foreach (var name in DefaultSecurityPolicy.DefaultBuiltInUserTypes.Where(x => !groups.Any(g => g.Name == x)))
+          {
+            var policy = DefaultSecurityPolicy.DefaultBuiltInPolicy(name);
+            var group = new ElasticUserRoleGroup(name) { BuiltIn = true, Roles = roles.Where(r => policy.Contains(r.Name)).ToList<ElasticRole>() };
+            await groupStore.SetAsync(group).ConfigureAwait(false);
+            groups.Add(group);
+          }
+
+          var userManager = scope.ServiceProvider.GetRequiredService<UserManager<ReviewerUser>>();
+          if (!userManager.Users.Any(x => x.IsAutologin))
+          {
+            await userManager.CreateAsync(new ReviewerUser
+            {
+              UserName = AppConstants.BUILTIN_AUTOLOGIN_ACCOUNT,
+              IsAutologin = true,
+              PasswordHash = "AQAAALFSHZiYEGXSIA+CSHfEWmU1E7RqqJTMhXlF56hS5FizbUnGBO61AFTQEMzkvFInEc2+Arl/QTxpnx==",
+              Groups = groups.Where(x => x.Name == BuiltInUserTypes.Admin).ToList()
+            }).ConfigureAwait(false);
+          }
+
+          await scope.ServiceProvider.GetRequiredService<IPrinting>().CreateOrUpdateExistingDefaultPrintOptionsIfOutOfDate().ConfigureAwait(false);
         }
       }
       catch (Exception e)
