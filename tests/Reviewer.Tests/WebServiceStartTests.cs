@@ -92,4 +92,18 @@ public class WebServiceStartTests
         restarted.Dispose();
         Assert.True(answered);
     }
+
+    [Fact]
+    public async Task UserDataObjectsRoundTrip()
+    {
+        await using var web = await WebService.StartAsync();
+        var name = "user" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(name, "Passw0rd!Reviewer");
+        await web.LogInAsync(name, "Passw0rd!Reviewer");
+
+        var data = JObject.Parse("""{ "layout": "grid", "cols": 3, "panes": [ { "id": "a" } ] }""");
+        await web.PostAsync("api/login/userData", new { key = "view", data });
+        var stored = JToken.Parse(await web.Http.GetStringAsync("api/login/userData?key=view"));
+        Assert.True(JToken.DeepEquals(data, stored), stored.ToString());
+    }
 }

@@ -8,6 +8,7 @@ using Evritor.Reviewer.Domain;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.AspNetCore.Identity;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Evritor.Reviewer.Services
 {
@@ -123,8 +124,23 @@ namespace Evritor.Reviewer.Services
             }
 
             user.UserData ??= new Dictionary<string, object>();
-            user.UserData[key] = data;
+            user.UserData[key] = ToStored(data);
             await _userManager.UpdateAsync(user).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// JSON from a request (JObject, JArray, JValue) as the dictionaries, lists and values the
+        /// store writes as JSON; the store's serializer does not know the JSON.NET types.
+        /// </summary>
+        private static object ToStored(object data)
+        {
+            return data switch
+            {
+                JObject o => o.Properties().ToDictionary(p => p.Name, p => ToStored(p.Value)),
+                JArray a => a.Select(ToStored).ToList(),
+                JValue v => v.Value,
+                _ => data
+            };
         }
     }
 }
