@@ -428,10 +428,9 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers
             {
                 for (int channelIndex = 0; channelIndex < _channelsStatuses.Length; ++channelIndex)
                 {
-                    // For min/max channels, and for others whose second value is Ok, the first
-                    // value's status is kept; otherwise the second (min) status wins. Values[1] is
-                    // read even when the channel has a single value.
-                    if (_segmentRecord.ChannelHeaders[channelIndex].PvRepresentation.ChannelDataValue ==
+                    // For single-value channels, and for min/max channels whose second value is Ok,
+                    // the first value's status is kept; otherwise the second (min) status wins.
+                    if (_segmentRecord.ChannelHeaders[channelIndex].PvRepresentation.ChannelDataValue !=
                         ChannelValueConfiguration.MinMax ||
                         data.SampleData[channelIndex].Values[1].Status == StatusType.Ok)
                     {
