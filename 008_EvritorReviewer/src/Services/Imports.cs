@@ -572,6 +572,7 @@ namespace Evritor.Reviewer.Services
             // Rewind so the PKD reader starts at the beginning of the extracted entry.
             sampleFileStream.BaseStream.Position = 0;
             pkdImporter.ReadPkdFile(sampleFileStream, fileName, pkdConsumer);
+            pkdConsumer.Response.Success = true;
             return pkdConsumer.Response;
         }
 

@@ -8,14 +8,6 @@ namespace Evritor.Data.Pkd.FileRecord
 		RealChannel,
 		MathChannel,
 		TotaliserChannel,
-		CounterChannel,
-
-		/// <summary>
-		/// Names the Reviewer data layer uses.
-		/// </summary>
-		Area = 256,
-		Dot = 257,
-		Line = 258,
-		NoPoint = 259 
+		CounterChannel 
 	}
 }

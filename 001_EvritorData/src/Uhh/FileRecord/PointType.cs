@@ -5,14 +5,6 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// <summary>
 		/// Values follow declaration order from 0.
 		/// </summary>
-		RealChannel, Derived, Totaliser, Counter,
-
-		/// <summary>
-		/// Names the Reviewer data layer uses.
-		/// </summary>
-		Area = 4,
-		Dot = 5,
-		Line = 6,
-		NoPoint = 7
+		RealChannel, Derived, Totaliser, Counter
 	}
 }

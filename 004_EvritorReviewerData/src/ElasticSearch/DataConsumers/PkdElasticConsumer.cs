@@ -172,10 +172,10 @@ public class PkdElasticConsumer : ElasticConsumer, IPkdDataConsumer
 
     private readonly Dictionary<PkdPvType, PointType> _pointTypes = new()
     {
-        { PkdPvType.NoPoint, PointType.NoPoint },
-        { PkdPvType.Line, PointType.Line },
-        { PkdPvType.Dot, PointType.Dot },
-        { PkdPvType.Area, PointType.Area }
+        { PkdPvType.RealChannel, PointType.RealChannel },
+        { PkdPvType.MathChannel, PointType.Derived },
+        { PkdPvType.TotaliserChannel, PointType.Totaliser },
+        { PkdPvType.CounterChannel, PointType.Counter }
     };
 
     /// <summary>
