@@ -32,7 +32,7 @@ namespace Evritor.Reviewer.Data
         }
 
         /// <summary>
-        /// With a sample interval (in seconds) the values are gathered per interval; otherwise the
+        /// With a sample interval (in milliseconds) the values are gathered per interval; otherwise the
         /// recorded values are given as they are while they number no more than requestedPoints,
         /// and gathered into requestedPoints sub-intervals beyond that. Print tables always use the
         /// recorded values when no interval is given.
@@ -148,7 +148,7 @@ namespace Evritor.Reviewer.Data
             var end = segmentScope.End;
             var points = Math.Max(requestedPoints > 0 ? requestedPoints : predictedPoints, 1);
             var subInterval = sampleInterval > 0
-                ? sampleInterval * 1000.0
+                ? sampleInterval
                 : Math.Max((end - start).TotalMilliseconds / points, 1);
 
             var result = new ChannelDataPointCollectionWithSubInterval
@@ -165,7 +165,7 @@ namespace Evritor.Reviewer.Data
 
                 if (raw)
                 {
-                    var values = await _groupSampleData.GetRawDataPoints(groupId, list, start, end, Math.Max(points, predictedPoints) + 1).ConfigureAwait(false);
+                    var values = await _groupSampleData.GetRawDataPoints(groupId, list, start, end, (int)Math.Min(Math.Max(points, predictedPoints) + 1L, int.MaxValue)).ConfigureAwait(false);
                     foreach (var channel in list)
                     {
                         var collection = NewCollection(channel, defaultModes, statuses);

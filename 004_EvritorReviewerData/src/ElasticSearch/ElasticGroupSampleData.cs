@@ -284,13 +284,13 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
         /// <summary>
         /// Per channel, the recorded values from start to end in time order, at most fetchSize
-        /// samples: the time, the value (null where the sample holds none for the channel) and
-        /// the status name where the value was not good.
+        /// samples and no more than the store's result limit: the time, the value (null where the
+        /// sample holds none for the channel) and the status name where the value was not good.
         /// </summary>
         public async Task<Dictionary<ChannelDescription, List<Tuple<DateTime, double?, string>>>> GetRawDataPoints(
             string groupId, List<ChannelDescription> channels, DateTime start, DateTime end, int fetchSize)
         {
-            var samples = await Samples(groupId, start, end, fetchSize).ConfigureAwait(false);
+            var samples = await Samples(groupId, start, end, Math.Min(fetchSize, _maxElasticResults)).ConfigureAwait(false);
             var result = new Dictionary<ChannelDescription, List<Tuple<DateTime, double?, string>>>();
             foreach (var channel in channels ?? new List<ChannelDescription>())
             {
