@@ -24,7 +24,9 @@ namespace Evritor.Reviewer.Common.ApiToClientService
 
         public Task SendAsync(string methodName, params object[] args)
         {
-            return _hubContext.Clients.Client(_connectionId).SendCoreAsync(methodName, args);
+            // Before any data-collection service has connected there is no client to send to: the
+            // send completes as one to a service that is no longer connected.
+            return _connectionId == null ? Task.CompletedTask : _hubContext.Clients.Client(_connectionId).SendCoreAsync(methodName, args);
         }
     }
 }
