@@ -90,35 +90,51 @@ public class EvritorDataTests
     }
 
     /// <summary>
-    /// Start, history, segment, one real channel, reference value 20, one sample 21.5 a second
-    /// later, an alarm message at 3 s and the end record at 5 s (UHH 1.5, 1 tick per second).
+    /// Start, history, segment, one real channel, reference value 20, one sample a second from
+    /// 1 s (21.5 unless given; a min/max channel takes min, max pairs), an alarm message at 3 s and
+    /// the end record at 5 s (UHH sequence 35, 1 tick per second).
     /// </summary>
-    private static byte[] BuildUhh(bool corruptEndChecksum)
+    internal static byte[] BuildUhh(bool corruptEndChecksum, string group = "Line 4", bool minMax = false, params float[] samples)
     {
+        int count = minMax ? 2 : 1;
+        samples = samples.Length > 0 ? samples : new[] { 21.5f };
         const string key = "alarmIdKey";
         string[] tokens = { "Channel", "3", "1" };
         int pairLength = 4 + 2 * (key.Length + 1) + tokens.Sum(t => 2 + 2 * (t.Length + 1));
 
         var w = new UhhWriter();
-        w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 34).VarUInt(3600).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1).Checksum();
+        w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 35).VarUInt(3600).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1, 0).Checksum();
         w.Record(258).Str("2.0").VarUInt(60).Bytes(0, 0x1A, 0x2B, 0x3C, 0x4D, 0xFE).Bytes(1).U16(2020).Bytes(1).Checksum();
-        w.Record(259).Str("1.0").Bytes(0).Str("Oven").Str("Line 4").Str("").U16(1).Bytes(0).VarUInt(1).VarUInt(1).Bytes(0)
+        w.Record(259).Str("1.0").Bytes(0).Str("Oven").Str(group).Str("").U16(1).Bytes(0).VarUInt(1).VarUInt(1).Bytes(0)
             .Str("en").Str("GB").Str("UTC").Bytes(0, 0, 0, 0).Str("").Str("").Bytes(0).Checksum();
         w.Record(260).U16(2).Bytes(0);
         for (int i = 0; i < 2; i++)
         {
             w.Bytes(0).F64(0).F64(100).F32(0).F32(100).Bytes(0, 5);
         }
-        w.Bytes(0x04).F64(0).Bytes(0, 1).Str("Temp").Str("C").Str("").Str("").Bytes(0).Checksum();
-        w.Record(274).VarUInt(0).VarUInt(0).VarUInt(1).VarUInt(0).F32(20f).Bytes(0).Bytes(0).Checksum();
-        w.Record(508).Bytes(0x04).Bytes(Xor(20f, 21.5f)).Checksum();
+        byte pvRep = (byte)(minMax ? 0x44 : 0x04);
+        w.Bytes(pvRep).F64(0).Bytes(0, 1).Str("Temp").Str("C").Str("").Str("").Bytes(0).Checksum();
+        w.Record(274).VarUInt(0).VarUInt(0).VarUInt(1).VarUInt(0);
+        float[] previous = Enumerable.Repeat(20f, count).ToArray();
+        Array.ForEach(previous, v => w.F32(v));
+        w.Bytes(0).Bytes(new byte[count]).Checksum();
+        for (int i = 0; i < samples.Length; i += count)
+        {
+            w.Record(508).Bytes(pvRep);
+            for (int j = 0; j < count; j++)
+            {
+                w.Bytes(Xor(previous[j], samples[i + j]));
+                previous[j] = samples[i + j];
+            }
+            w.Checksum();
+        }
         w.Record(280).VarUInt(3).VarUInt((ulong)pairLength).U16(3).U16(tokens.Length).Str(key);
         foreach (string token in tokens)
         {
             w.U16(4).Str(token);
         }
-        w.Checksum();
-        w.Record(257).VarUInt(0).VarUInt(3605).VarUInt(0).VarUInt(1).Checksum(corruptEndChecksum);
+        w.VarUInt(0).VarUInt(2).Checksum();
+        w.Record(257).VarUInt(0).VarUInt(3605).VarUInt(0).VarUInt(1).Bytes(0).Checksum(corruptEndChecksum);
         return w.ToArray();
     }
 
@@ -129,10 +145,10 @@ public class EvritorDataTests
     }
 
     /// <summary>
-    /// File header (one lossless real channel, 4 ticks per second) and one data record 4 ticks
-    /// later whose value is 21.5.
+    /// File header (one lossless real channel, 4 ticks per second), one data record 4 ticks
+    /// later whose value is 21.5 and a text record "Door opened" at its time.
     /// </summary>
-    private static byte[] BuildPkd(bool corruptData)
+    internal static byte[] BuildPkd(bool corruptData)
     {
         var bytes = new List<byte>();
         int sum = 0;
@@ -155,13 +171,16 @@ public class EvritorDataTests
         Put(0x04);
         Put(BitConverter.GetBytes(21.5f).Reverse().ToArray());
         Check(corruptData);
+        Id(6);
+        Str("Door opened");
+        Check(false);
         return bytes.ToArray();
     }
 
     /// <summary>
     /// Writes UHH records: 0xFE/0xFF data bytes escaped, checksum seeded from the record id.
     /// </summary>
-    private sealed class UhhWriter
+    internal sealed class UhhWriter
     {
         private readonly MemoryStream m_Out = new();
         private int m_Sum;

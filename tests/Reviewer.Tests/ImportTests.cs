@@ -1,0 +1,169 @@
+using System.IO.Compression;
+using System.Net;
+using System.Text;
+using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
+using Evritor.Reviewer.Services.Interfaces;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Reviewer.Tests;
+
+/// <summary>
+/// UHH and PKD files through the web service's import route and InBox, and the sample queries,
+/// exports and annotations that run on the groups they store.
+/// </summary>
+[Collection("web service")]
+public class ImportTests
+{
+    // The start of the test files (EvritorDataTests.BuildUhh): samples from 1 s, the alarm message at 3 s.
+    private static readonly DateTime FileStart = new(2020, 1, 1, 1, 0, 0, DateTimeKind.Utc);
+
+    private static async Task<WebService> StartAsAdminAsync()
+    {
+        var web = await WebService.StartAsync();
+        var name = "admin" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
+        Assert.NotNull((string)(await web.LogInAsync(name, "Passw0rd!Reviewer"))["access_token"]);
+        return web;
+    }
+
+    private static async Task ImportAsync(WebService web, string fileName, byte[] content)
+    {
+        using var form = new MultipartFormDataContent { { new ByteArrayContent(content), "file", fileName } };
+        Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/imports/single", form)).StatusCode);
+    }
+
+    private static async Task<string> GroupIdAsync(WebService web, string groupName)
+    {
+        var groups = await web.Host.Services.GetRequiredService<IElasticGroupData>().GetGroups();
+        return groups.Single(x => x.GroupName == groupName).Id;
+    }
+
+    /// <summary>A .pkdz: the PKD file and an empty list of annotations.</summary>
+    private static byte[] Pkdz()
+    {
+        var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+        {
+            using (var entry = archive.CreateEntry("trend.pkd").Open())
+            {
+                entry.Write(EvritorDataTests.BuildPkd(corruptData: false));
+            }
+            using var annotations = new StreamWriter(archive.CreateEntry("annotations.json").Open());
+            annotations.Write("[]");
+        }
+        return zip.ToArray();
+    }
+
+    private static object SampleQuery(string groupId, int sampleInterval) => new
+    {
+        groupId, start = FileStart, end = FileStart.AddSeconds(10), numberOfPoints = 100, sampleInterval,
+        includeValues = true, includeChart = true, includeMessages = true, messageTypes = new string[0]
+    };
+
+    [Fact]
+    public async Task UhhAndPkdzFilesAreImportedThroughTheRouteAndTheInBox()
+    {
+        await using var web = await StartAsAdminAsync();
+
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, 21.5f, 23f));
+        await ImportAsync(web, "trend.pkdz", Pkdz());
+        // The InBox takes a min/max file and one whose first record is not the start record.
+        string inBox = Path.Combine(web.DataPath, "Evritor", "Reviewer", "InBox");
+        File.WriteAllBytes(Path.Combine(inBox, "kiln.uhh"), EvritorDataTests.BuildUhh(false, "Kiln", true, 21f, 23f));
+        File.WriteAllBytes(Path.Combine(inBox, "bad.uhh"), new EvritorDataTests.UhhWriter().Record(258).Str("2.0").Checksum().ToArray());
+        var inBoxService = web.Host.Services.GetRequiredService<IInBoxService>();
+        for (int i = 0; i < 100 && inBoxService.GetFileCount() + inBoxService.GetWorkFileCount() > 0; i++)
+        {
+            await Task.Delay(200);
+        }
+
+        var archived = Directory.GetFiles(Path.Combine(web.DataPath, "Archive"), "*", SearchOption.AllDirectories).Select(Path.GetFileName);
+        Assert.Equal(new[] { "kiln.uhh", "oven.uhh", "trend.pkdz" }, archived.OrderBy(x => x));
+        Assert.Equal("bad.uhh", Path.GetFileName(Assert.Single(Directory.GetFiles(Path.Combine(web.DataPath, "Rejects")))));
+
+        var services = web.Host.Services;
+        string oven = await GroupIdAsync(web, "Oven"), kiln = await GroupIdAsync(web, "Kiln"), pkd = await GroupIdAsync(web, "Group 1");
+        var samples = services.GetRequiredService<IElasticGroupSampleData>();
+        Assert.Equal(new[] { 21.5, 23 }, (await samples.GetAllRawDataPoints(oven, FileStart, FileStart.AddSeconds(10), "ch_003_r")).Select(x => x.PointValue));
+        var minMax = await samples.GetAllRawDataPoints(kiln, FileStart, FileStart.AddSeconds(10), "ch_003_r");
+        Assert.Equal((21.0, 23.0), (Assert.Single(minMax).Min, minMax[0].Max));
+        var batches = services.GetRequiredService<IElasticBatchData>();
+        Assert.Equal("oven", Assert.Single(await batches.GetBatches(oven, FileStart, FileStart.AddSeconds(10))).BatchName);
+        var messages = services.GetRequiredService<IElasticMessageData>();
+        Assert.Equal("Alarm 1 on Channel 3", Assert.Single(await messages.GetAllMessages(kiln, FileStart, FileStart.AddSeconds(10), 10)).Message);
+        Assert.Equal("Door opened", Assert.Single(await messages.GetAllMessages(pkd, FileStart, FileStart.AddSeconds(10), 10)).Message);
+    }
+
+    [Fact]
+    public async Task GroupSamplesAnswerPointsAndStatisticsAndExportToCsvAndPdf()
+    {
+        await using var web = await StartAsAdminAsync();
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, 21.5f, 23f, 22f, 25f));
+        string oven = await GroupIdAsync(web, "Oven");
+
+        // Interval 0 gives the recorded values; 2000 ms gives a mean for each interval that starts in the channel's time.
+        var raw = await web.PostAsync("api/groupsamples", SampleQuery(oven, 0));
+        Assert.Equal(new[] { "21.5", "23", "22", "25" }, raw["groupSample"]["channels"][0]["dataPoints"].Select(x => ((string)x).Split(',')[2]));
+        var twoSeconds = await web.PostAsync("api/groupsamples", SampleQuery(oven, 2000));
+        Assert.Equal(new[] { "22.5", "25" }, twoSeconds["groupSample"]["channels"][0]["dataPoints"].Select(x => ((string)x).Split(',')[2]));
+        Assert.Equal(2000.0, (double)twoSeconds["groupSample"]["sampleIntervalOutput"]);
+        var range = $"groupId={Uri.EscapeDataString(oven)}&start=2020-01-01T01:00:00Z&end=2020-01-01T01:00:10Z";
+        var statistics = JObject.Parse(await web.Http.GetStringAsync("api/groupsamples/statistics?" + range))["statistics"][0];
+        Assert.Equal((21.5, 25.0, 21.5, 25.0, 22.875), ((double)statistics["first"], (double)statistics["last"], (double)statistics["min"], (double)statistics["max"], (double)statistics["mean"]));
+
+        var csv = await web.Http.PostAsync("api/groupsamples/export", Json(new
+        {
+            groupSampleExportQuery = new { groupId = oven, start = FileStart, end = FileStart.AddSeconds(10), includeValues = true, includeHeaders = true, language = "en" }
+        }));
+        Assert.Equal(new[] { "21.5", "23.0", "22.0", "25.0" }, (await csv.Content.ReadAsStringAsync()).Split('\n').Skip(1).Select(x => x.Split(',').Last().Trim()).Where(x => x != ""));
+
+        // The print dialog starts from the group's options (the Default ones set no grid lines) and
+        // prints at the chart's interval, its table of values at the same.
+        var options = JObject.Parse(await web.Http.GetStringAsync("api/printoptions?groupId=" + Uri.EscapeDataString(oven)));
+        options["numMajorGridLines"] = 10;
+        options["numMinorGridLines"] = 5;
+        options["groupNameInTitle"] = true;
+        options["valuesTableSampleInterval"] = 1000;
+        var print = new JObject
+        {
+            ["groupId"] = oven, ["start"] = FileStart, ["end"] = FileStart.AddSeconds(10), ["sampleInterval"] = 1000,
+            ["language"] = "en", ["chartType"] = "linear", ["verticalEnd"] = 100, ["options"] = options
+        };
+        var pdf = await web.Http.PostAsync("api/groupsamples/downloadpdf", Json(new { groupSamplePrintQuery = print }));
+        Assert.Equal(HttpStatusCode.OK, pdf.StatusCode);
+        var text = Encoding.Latin1.GetString(await pdf.Content.ReadAsByteArrayAsync());
+        Assert.StartsWith("%PDF", text);
+        Assert.Contains("/Count 1 ", text);
+        Assert.Contains("(Group: Oven)", text);
+        Assert.Contains("Alarm 1 on Channel 3", text);
+
+        // A named printer with no data-collection service connected: the print is sent nowhere, as to a service that has gone.
+        options["printerName"] = "Office";
+        Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/groupsamples/print", Json(new { groupSamplePrintQuery = print }))).StatusCode);
+    }
+
+    [Fact]
+    public async Task AnAnnotationAndAnApprovalOfAnImportedBatchReadBackAsMessages()
+    {
+        await using var web = await StartAsAdminAsync();
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven"));
+        string oven = await GroupIdAsync(web, "Oven");
+
+        foreach (var (route, type) in new[] { ("annotate", "Annotate"), ("approve", "Approved") })
+        {
+            await web.PostAsync("api/annotations/" + route, new
+            {
+                annotationRequest = new { groupIds = new[] { oven }, created = FileStart.AddSeconds(1), createdBy = "admin", content = route + " by test", annotationType = type },
+                signatures = new { signature = new { } }
+            });
+        }
+
+        var messages = (await web.PostAsync("api/groupsamples", SampleQuery(oven, 0)))["groupSample"]["messages"].Select(x => (string)x["content"]).ToList();
+        Assert.Contains(messages, x => x.Contains("Batch: oven") && x.EndsWith("Annotation: annotate by test"));
+        Assert.Contains(messages, x => x.Contains("Batch: oven") && x.EndsWith("Annotation: approve by test"));
+    }
+
+    private static StringContent Json(object body) => new(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
+}
