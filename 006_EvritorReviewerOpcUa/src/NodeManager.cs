@@ -260,12 +260,9 @@ namespace Evritor.Reviewer.OpcUa
         {
             _serverManager = (IOpcUaServerManager)server;
             _serviceProvider = serviceProvider;
-            // The config service is resolved from a scope that is disposed right away, and the
-            // instance is kept for the manager's whole life.
-            using (var scope = _serviceProvider.CreateScope())
-            {
-                _opcServerConfigService = scope.ServiceProvider.GetService<IOpcUaServerConfigService>();
-            }
+            // The config service is kept for the manager's whole life, so the scope it is resolved
+            // from stays open: the user manager it uses is disposed with the scope.
+            _opcServerConfigService = _serviceProvider.CreateScope().ServiceProvider.GetService<IOpcUaServerConfigService>();
         }
 
         /// <summary>

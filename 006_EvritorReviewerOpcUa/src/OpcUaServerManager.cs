@@ -92,12 +92,9 @@ namespace Evritor.Reviewer.OpcUa
 
         protected override void OnRootNodeManagerStarted(RootNodeManager nodeManager)
         {
-            // The config service is kept in a field after the scope is disposed; it must not
-            // depend on services that the scope disposes.
-            using (var scope = _serviceProvider.CreateScope())
-            {                
-                _opcServerConfigService = scope.ServiceProvider.GetService<IOpcUaServerConfigService>();                
-            }
+            // The config service is kept in a field, so the scope it is resolved from stays open:
+            // the user manager it uses for the session checks is disposed with the scope.
+            _opcServerConfigService = _serviceProvider.CreateScope().ServiceProvider.GetService<IOpcUaServerConfigService>();
 
             //Locate the scope configuration for this opc server instance
             UpdateScopes();            
