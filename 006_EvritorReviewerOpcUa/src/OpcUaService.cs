@@ -337,8 +337,9 @@ public class OpcUaService : IDisposable, IOpcUaService, IHostedService
         List<OpcUaCertificate> certificates = new List<OpcUaCertificate>();
 
         // Only files in the certs subfolder are listed. Each file is expected to parse as a
-        // certificate, and a file that does not parse throws out of the whole listing.
-        DirectoryInfo rejectedDir = new DirectoryInfo(PlatformUtils.CombinePath(_settings.ProgramDataFolder, "pkiuser", "rejected", "certs"));
+        // certificate, and a file that does not parse throws out of the whole listing. A store
+        // folder not made yet (a fresh install) is made here, and lists no certificate.
+        DirectoryInfo rejectedDir = Directory.CreateDirectory(PlatformUtils.CombinePath(_settings.ProgramDataFolder, "pkiuser", "rejected", "certs"));
         foreach (FileInfo fi in rejectedDir.GetFiles())
         {
             var crt = new X509Certificate2(File.ReadAllBytes(fi.FullName));
@@ -358,7 +359,7 @@ public class OpcUaService : IDisposable, IOpcUaService, IHostedService
     {
         List<OpcUaCertificate> certificates = new List<OpcUaCertificate>();
 
-        DirectoryInfo trustedDir = new DirectoryInfo(PlatformUtils.CombinePath(_settings.ProgramDataFolder, "pkiuser", "trusted", "certs"));
+        DirectoryInfo trustedDir = Directory.CreateDirectory(PlatformUtils.CombinePath(_settings.ProgramDataFolder, "pkiuser", "trusted", "certs"));
         foreach (FileInfo fi in trustedDir.GetFiles())
         {
             var crt = new X509Certificate2(File.ReadAllBytes(fi.FullName));
