@@ -4,6 +4,7 @@ using Evritor.Reviewer.OpcUa;
 using Evritor.Reviewer.OpcUa.Interfaces;
 using Evritor.Reviewer.OpcUa.Models;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
@@ -14,6 +15,7 @@ namespace Reviewer.Tests;
 /// <summary>
 /// The web service's OPC UA server (006 OpcUaService) starts behind the application's licence call.
 /// </summary>
+[Collection("web service")]
 public class OpcUaServiceTests
 {
     private sealed class CollectingSink : ILogEventSink
@@ -114,5 +116,35 @@ public class OpcUaServiceTests
 
         using var client = new TcpClient();
         Assert.ThrowsAny<SocketException>(() => client.Connect(IPAddress.Loopback, port));
+    }
+
+    private static async Task<WebService> StartAsAdminAsync()
+    {
+        var web = await WebService.StartAsync();
+        var admin = "admin" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(admin, "Passw0rd!Reviewer", "Admin");
+        await web.LogInAsync(admin, "Passw0rd!Reviewer");
+        return web;
+    }
+
+    [Fact]
+    public async Task The_configuration_routes_read_back_the_stored_settings_and_list_the_user_certificates()
+    {
+        await using var web = await StartAsAdminAsync();
+        int port = FreePort();
+
+        await web.PostAsync("api/OpcUaConfig/SetOpcUaConfig", new { config = new { enable = true, port, securityPolicy_Basic256Sha256 = true, messageSecurityMode = 1 } });
+        var config = JObject.Parse(await web.Http.GetStringAsync("api/OpcUaConfig/GetOpcUaConfig"));
+        Assert.Equal(port, (int)config["port"]);
+        Assert.True((bool)config["enable"] && (bool)config["securityPolicy_Basic256Sha256"] && !(bool)config["securityPolicy_None"]);
+        Assert.Equal(1, (int)config["messageSecurityMode"]);
+        // Without a licence the stored settings start no server.
+        using (var client = new TcpClient())
+        {
+            Assert.ThrowsAny<SocketException>(() => client.Connect(IPAddress.Loopback, port));
+        }
+
+        // A fresh install has no user certificates yet.
+        Assert.Equal("[]", await web.Http.GetStringAsync("api/OpcUaConfig/GetOpcUaUserCertificates"));
     }
 }

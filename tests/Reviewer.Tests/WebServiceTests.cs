@@ -62,7 +62,7 @@ public sealed class WebService : IAsyncDisposable
               "GroupSample": { "MaxPoints": "2000" },
               "UserInterface": { "Version": "1.0", "Debug": "false", "RootFolder": "/", "ApiRootPath": "api" },
               "SSL": { "CertificatesPath": "Certificates" },
-              "OpcUaServer": { "ProgramDataFolder": "{{data}}/OpcUa", "BaseAddresses": "opc.tcp://127.0.0.1:{{FreePort()}}" }
+              "OpcUaServer": { "ProgramDataFolder": "{{data}}/OpcUa", "BaseAddresses": "opc.tcp://127.0.0.1:" }
             }
             """);
         File.WriteAllText(Path.Combine(AppContext.BaseDirectory, SSLConfig.ConfigFileName + ".json"), $$"""
