@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text.Json;
 using Evritor.Reviewer.OpcUa;
 using Evritor.Reviewer.OpcUa.Interfaces;
 using Evritor.Reviewer.OpcUa.Models;
@@ -118,6 +120,18 @@ public class OpcUaServiceTests
         Assert.ThrowsAny<SocketException>(() => client.Connect(IPAddress.Loopback, port));
     }
 
+    /// <summary>
+    /// The web service's own config service but for ServerCanStart, the licence check that
+    /// refuses here: it answers as a licensed install would.
+    /// </summary>
+    public class LicensedStart : DispatchProxy
+    {
+        public object Target;
+
+        protected override object Invoke(MethodInfo method, object[] args) =>
+            method.Name == nameof(IOpcUaServerConfigService.ServerCanStart) ? true : method.Invoke(Target, args);
+    }
+
     private static async Task<WebService> StartAsAdminAsync()
     {
         var web = await WebService.StartAsync();
@@ -125,6 +139,47 @@ public class OpcUaServiceTests
         await web.AddUserAsync(admin, "Passw0rd!Reviewer", "Admin");
         await web.LogInAsync(admin, "Passw0rd!Reviewer");
         return web;
+    }
+
+    [Fact]
+    public async Task Behind_the_licence_a_user_opens_a_session_browses_the_imported_group_and_reads_a_channel()
+    {
+        await using var web = await StartAsAdminAsync();
+        using (var form = new MultipartFormDataContent { { new ByteArrayContent(EvritorDataTests.BuildUhh(false)), "file", "line4.uhh" } })
+        {
+            Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/imports/single", form)).StatusCode);
+        }
+        int port = FreePort();
+        await web.PostAsync("api/OpcUaConfig/SetOpcUaConfig", new { config = new { enable = true, port, securityPolicy_None = true } });
+        var user = "opcua" + Guid.NewGuid().ToString("N")[..8];
+        await web.AddUserAsync(user, "Passw0rd!Reviewer", "Admin");
+
+        // The licence call refused at the host's start (License.lic is absent); behind it
+        // StartAsync makes the server manager on the web service's services and calls Start.
+        var service = web.Host.Services.GetRequiredService<OpcUaService>();
+        FieldInfo Field(string name) => typeof(OpcUaService).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        var configService = DispatchProxy.Create<IOpcUaServerConfigService, LicensedStart>();
+        ((LicensedStart)(object)configService).Target = Field("_opcServerConfigService").GetValue(service);
+        Field("_opcServerConfigService").SetValue(service, configService);
+        Field("_server").SetValue(service, Activator.CreateInstance(typeof(OpcUaService).Assembly.GetType("Evritor.Reviewer.OpcUa.OpcUaServerManager"), web.Host.Services));
+        try
+        {
+            service.Start();
+
+            var (exitCode, output, error) = UaServerTests.RunClient($"opc.tcp://127.0.0.1:{port} {user} Passw0rd!Reviewer");
+            Assert.True(exitCode == 0, "client failed: " + error + output);
+            using JsonDocument result = JsonDocument.Parse(output.Trim().Split('\n').Last());
+            Assert.Equal("BadNodeIdUnknown", result.RootElement.GetProperty("unknownNode").GetProperty("statusCode").GetString());
+            var tree = result.RootElement.GetProperty("tree").EnumerateArray().ToDictionary(n => n.GetProperty("path").GetString());
+            const string group = "/Evritor Data Reviewer/Data Access/Oven (3952126)/Groups/Line 4 (Oven)";
+            Assert.Equal("Line 4", tree[group + "/GroupName"].GetProperty("value").GetString());
+            Assert.Equal("21.5", tree[group + "/Channels/Temp/Values"].GetProperty("value").GetString());
+        }
+        finally
+        {
+            // The application instance is static; the next server of the tests starts without it.
+            typeof(OpcUaService).GetField("_application", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
     }
 
     [Fact]

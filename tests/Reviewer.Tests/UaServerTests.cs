@@ -11,11 +11,11 @@ namespace Reviewer.Tests;
 /// </summary>
 public class UaServerTests
 {
-    private static (int ExitCode, string Output, string Error) RunClient(string endpointUrl)
+    internal static (int ExitCode, string Output, string Error) RunClient(string arguments)
     {
         string peer = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "opcua-peer"));
 
-        using var client = Process.Start(new ProcessStartInfo("node", $"client.js {endpointUrl}")
+        using var client = Process.Start(new ProcessStartInfo("node", $"client.js {arguments}")
         {
             WorkingDirectory = peer,
             RedirectStandardOutput = true,
