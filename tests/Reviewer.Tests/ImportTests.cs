@@ -120,7 +120,7 @@ public class ImportTests
         Assert.Equal(new[] { "21.5", "23.0", "22.0", "25.0" }, (await csv.Content.ReadAsStringAsync()).Split('\n').Skip(1).Select(x => x.Split(',').Last().Trim()).Where(x => x != ""));
 
         // The print dialog starts from the group's options (the Default ones set no grid lines) and
-        // prints at the chart's interval, its table of values at the same.
+        // prints the recorded values, its table of values at 1 s.
         var options = JObject.Parse(await web.Http.GetStringAsync("api/printoptions?groupId=" + Uri.EscapeDataString(oven)));
         options["numMajorGridLines"] = 10;
         options["numMinorGridLines"] = 5;
@@ -128,7 +128,7 @@ public class ImportTests
         options["valuesTableSampleInterval"] = 1000;
         var print = new JObject
         {
-            ["groupId"] = oven, ["start"] = FileStart, ["end"] = FileStart.AddSeconds(10), ["sampleInterval"] = 1000,
+            ["groupId"] = oven, ["start"] = FileStart, ["end"] = FileStart.AddSeconds(10), ["sampleInterval"] = 0,
             ["language"] = "en", ["chartType"] = "linear", ["verticalEnd"] = 100, ["options"] = options
         };
         var pdf = await web.Http.PostAsync("api/groupsamples/downloadpdf", Json(new { groupSamplePrintQuery = print }));

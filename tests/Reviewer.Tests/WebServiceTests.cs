@@ -59,7 +59,7 @@ public sealed class WebService : IAsyncDisposable
               "Data": { "ESLocation": "{{EsUrl}}", "DataPath": "{{data}}", "OrganisationId": "{{Random.Shared.Next(100000, 999999)}}", "MaxElasticResults": "10000", "NumberOfReplicas": "0", "NumberOfShards": "1" },
               "Import": { "ArchivePath": "Archive", "RejectPath": "Rejects" },
               "ConnectionSettings": { "EnterpriseHttpPort": "{{web.Port}}" },
-              "GroupSample": { "MaxPoints": "2000" },
+              "GroupSample": { "MaxPoints": "10000" },
               "UserInterface": { "Version": "1.0", "Debug": "false", "RootFolder": "/", "ApiRootPath": "api" },
               "SSL": { "CertificatesPath": "Certificates" },
               "OpcUaServer": { "ProgramDataFolder": "{{data}}/OpcUa", "BaseAddresses": "opc.tcp://127.0.0.1:" }
