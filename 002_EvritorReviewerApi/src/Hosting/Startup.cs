@@ -22,6 +22,7 @@ using Evritor.Reviewer.OpcUa.Interfaces;
 using Evritor.Reviewer.Services;
 using Evritor.Reviewer.Services.Hubs;
 using Evritor.Reviewer.Services.Interfaces;
+using Evritor.Reviewer.Services.Scheduler.Jobs;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -38,6 +39,7 @@ using NextGen.LicenseManager.Api.Controllers;
 using NextGen.LicenseManager.Api.Extensions;
 using Quartz;
 using Quartz.Impl;
+using Quartz.Simpl;
 using Serilog;
 using JwtConstants = AspNetCore.Identity.ElasticSearch.Token.JwtConstants;
 
@@ -146,6 +148,14 @@ namespace Evritor.Reviewer.Api.Hosting
         endpoints.MapHub<AlerterHub>(AlerterHubPath);
         endpoints.MapHub<PrintHub>(PrintHubPath);
       });
+
+      // The scheduler runs with the host: its jobs are built with their constructor services, and
+      // the Initialize job schedules the stored ones.
+      var scheduler = app.ApplicationServices.GetRequiredService<ISchedulerFactory>().GetScheduler().GetAwaiter().GetResult();
+      scheduler.JobFactory = new MicrosoftDependencyInjectionJobFactory(app.ApplicationServices, Microsoft.Extensions.Options.Options.Create(new QuartzOptions()));
+      scheduler.ScheduleJob(JobBuilder.Create<Initialize>().Build(), TriggerBuilder.Create().StartNow().Build()).GetAwaiter().GetResult();
+      scheduler.Start().GetAwaiter().GetResult();
+      lifetime.ApplicationStopping.Register(() => scheduler.Shutdown().GetAwaiter().GetResult());
 
       // Files dropped into the import folder are picked up from now on.
       app.ApplicationServices.GetRequiredService<IInBoxService>().Start();
