@@ -85,7 +85,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 group.GroupNo,
                 group.InstrType,
                 group.InstrumentAddress,
-                group.UhhVersion
+                group.UhhVersion,
+                group.MisfiredReports
             }).ConfigureAwait(false);
         }
 
