@@ -172,9 +172,9 @@ namespace Evritor.Reviewer.Services.Scheduler.Jobs
 							foreach (string grp in groupList)
 							{
 								// Each selected group id is OR-ed into one clause, so samples
-								// whose groupId is in none of the selected groups (such as device
-								// setup samples) are left untouched.
-								queryGroupId = queryGroupId | new TermQuery { Field = "groupId", Value = grp };
+								// (GroupId) and other records (groupId) of none of the selected
+								// groups (such as device setup samples) are left untouched.
+								queryGroupId = queryGroupId | new TermQuery { Field = "GroupId", Value = grp } | new TermQuery { Field = "groupId", Value = grp };
 							}
 
 							// The date bound and the group filter are AND-ed. For AllBatch the
