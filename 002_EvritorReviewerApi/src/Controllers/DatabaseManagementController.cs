@@ -427,7 +427,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 try
                 {
                     var directoryFullPath = new DirectoryInfo(userFolderSigned.Folder).FullName;
-                    if (directoryFullPath.ToUpper().Contains(Environment.GetEnvironmentVariable("SystemRoot")?.ToUpper()))
+                    if (Environment.GetEnvironmentVariable("SystemRoot") is string systemRoot && directoryFullPath.ToUpper().Contains(systemRoot.ToUpper()))
                     {
                         return NotOk(_translation.Translate(TranslationKey.AddingFolderError, "none"));
                     }
