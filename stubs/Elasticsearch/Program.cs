@@ -177,6 +177,8 @@ static class Server
 					return Ok(Bulk(null, body, args));
 				case "_mget":
 					return Ok(MultiGet(null, Parse(body), args));
+				case "_search" when s.Length > 1 && s[1] == "scroll":
+					return Ok(Search.Scroll(method, Parse(body), args));
 				case "_search":
 					return Ok(Search.Run(null, Parse(body), args));
 				case "_count":

@@ -1,4 +1,4 @@
-// Stand-in for an Elasticsearch 7.17 server, for runs and tests: _search and _count, sorting and _source filtering.
+// Stand-in for an Elasticsearch 7.17 server, for runs and tests: _search and _count, scrolls, sorting and _source filtering.
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -113,11 +113,43 @@ static class Search
 		};
 		var page = matched.Skip(from).Take(size).ToList();
 		result["hits"] = HitsObject(matched, page, body, args, sort, scored);
+		if (args["scroll"] != null)
+		{
+			// a scroll context keeps the rest of the sorted hits for _search/scroll, a page at a time
+			var id = Store.NewId(22);
+			var rest = matched.Skip(from + size).ToList();
+			s_scrolls[id] = () =>
+			{
+				var next = rest.Take(size).ToList();
+				rest.RemoveRange(0, next.Count);
+				return new JsonObject { ["_scroll_id"] = id, ["took"] = 1, ["timed_out"] = false, ["_shards"] = Shards(indices.Count), ["hits"] = HitsObject(matched, next, body, args, sort, scored) };
+			};
+			result["_scroll_id"] = id;
+		}
 		if (aggregations != null)
 		{
 			result["aggregations"] = aggregations;
 		}
 		return result;
+	}
+
+	/// <summary>Open scroll contexts by id: each call answers the next page, then empty pages.</summary>
+	static readonly Dictionary<string, Func<JsonObject>> s_scrolls = new Dictionary<string, Func<JsonObject>>();
+
+	/// <summary>_search/scroll: the next page of the scroll_id's search; DELETE clears the contexts named.</summary>
+	public static JsonObject Scroll(string method, JsonObject body, NameValueCollection args)
+	{
+		var ids = body?["scroll_id"] is JsonArray list ? list.Select(x => (string)x).ToList() : new List<string> { (string)body?["scroll_id"] ?? args["scroll_id"] };
+		if (method == "DELETE")
+		{
+			var freed = ids.Count(id => id != null && s_scrolls.Remove(id));
+			return new JsonObject { ["succeeded"] = true, ["num_freed"] = freed };
+		}
+		if (ids[0] == null || !s_scrolls.TryGetValue(ids[0], out var next))
+		{
+			throw new EsError(404, "search_context_missing_exception", $"No search context found for id [{ids[0]}]");
+		}
+		return next();
 	}
 
 	public static JsonObject Shards(int total, List<JsonObject> failures = null)
