@@ -53,7 +53,7 @@ public class WebServiceStartTests
         Assert.Equal("true", await web.Http.GetStringAsync("api/setup/viewsSettings"));
         Assert.Equal("true", await web.Http.GetStringAsync("api/setup/batchSettings"));
 
-        Assert.Equal(true, (bool)await web.PostAsync("api/setup/setGlobalOptions", new { countryCode = "GB", outputLanguage = "fr", numSpreadsheetRows = 12 }));
+        Assert.True((bool)await web.PostAsync("api/setup/setGlobalOptions", new { countryCode = "GB", outputLanguage = "fr", numSpreadsheetRows = 12 }));
         await web.PostAsync("api/setup/batchSettings", new { disableAllBatches = false });
         options = JObject.Parse(await web.Http.GetStringAsync("api/setup/getGlobalOptions"));
         Assert.Equal(("GB", "fr", 12, true, false), ((string)options["countryCode"], (string)options["outputLanguage"], (int)options["numSpreadsheetRows"], (bool)options["usersCantSeeUnassignedViews"], (bool)options["disableAllBatches"]));
