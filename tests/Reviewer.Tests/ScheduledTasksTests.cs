@@ -7,9 +7,9 @@ using AspNetCore.Identity.ElasticSearch;
 using Evritor.Reviewer.Api.Controllers;
 using Evritor.Reviewer.Api.Models;
 using Evritor.Reviewer.Data;
+using Evritor.Reviewer.Data.ElasticSearch.DataModels;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Data.Interfaces;
-using Evritor.Reviewer.Services.Interfaces;
 using Evritor.Reviewer.Services.Scheduler.Data;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
@@ -23,7 +23,7 @@ namespace Reviewer.Tests;
 
 /// <summary>
 /// The web service's scheduled work (Quartz jobs started with the host): scheduled reports, the
-/// database clean-up and the index backup, on a group imported through the inbox.
+/// database clean-up and the index backup.
 /// </summary>
 [Collection("web service")]
 public class ScheduledTasksTests
@@ -32,7 +32,7 @@ public class ScheduledTasksTests
     public async Task AReportScheduledEveryMinuteRunsAndIsMailed()
     {
         await using var web = await WebService.StartAsync();
-        var (groupId, groupName) = await ImportGroupAsync(web);
+        var (groupId, groupName) = await AddGroupAsync(web);
         var name = "admin" + Guid.NewGuid().ToString("N")[..8];
         var user = await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
         using var smtp = new SmtpSink();
@@ -65,13 +65,11 @@ public class ScheduledTasksTests
             Assert.Contains("RCPT TO:<" + name + "@example.com>", mail);
             Assert.Contains("JVBERi0", mail); // the attachment: "%PDF-" in base64
 
-            // The missed runs as the report list counts them, cleared as api/reports/clearMissedReports
-            // does (its answer needs a group with channels; this audit-log group has none).
-            var scheduler = web.Host.Services.GetRequiredService<ISchedulerService>();
-            Assert.True((await scheduler.GetScheduledReportsByGroupId(groupId)).Single().NumberOfMissedReports > 0);
-            using var scope = web.Host.Services.CreateScope();
-            await scope.ServiceProvider.GetRequiredService<IScheduledReportsService>().ResolveMisfiredReports(groupId, reportId, false);
-            Assert.Equal(0, (await scheduler.GetScheduledReportsByGroupId(groupId)).Single().NumberOfMissedReports);
+            var query = "groupId=" + groupId;
+            int Missed() => (int)JArray.Parse(web.Http.GetStringAsync("api/reports/getScheduledReportsByGroupId?" + query).Result)[0]["reports"][0]["numberOfMissedReports"];
+            Assert.True(Missed() > 0);
+            await web.Http.GetStringAsync($"api/reports/clearMissedReports?{query}&reportId={reportId}");
+            Assert.Equal(0, Missed());
         }
         finally
         {
@@ -84,7 +82,7 @@ public class ScheduledTasksTests
     public async Task ACleanUpStartedThroughTheControllerDeletesTheOlderSamples()
     {
         await using var web = await WebService.StartAsync();
-        var (groupId, _) = await ImportGroupAsync(web);
+        var (groupId, _) = await AddGroupAsync(web);
         var name = "admin" + Guid.NewGuid().ToString("N")[..8];
         await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
         await AddSampleAsync(web, groupId, DateTime.UtcNow.AddMonths(-2));
@@ -135,26 +133,17 @@ public class ScheduledTasksTests
     }
 
     /// <summary>
-    /// A group made by the running host's inbox import of an audit-log file; its id and name.
+    /// A group with one channel and three months of data, as an import stores it; its id and name.
     /// </summary>
-    private static async Task<(string, string)> ImportGroupAsync(WebService web)
+    private static async Task<(string, string)> AddGroupAsync(WebService web)
     {
-        var logger = Directory.CreateTempSubdirectory("reviewer-uhh-").FullName;
-        using (var uhh = new Evritor.Reviewer.UhhLogger.UhhLogger(logger))
+        var group = new GroupRecord
         {
-            Assert.True(uhh.LogMessage("Audit", "admin logged in", 0, DateTime.UtcNow.AddMinutes(-2)));
-        }
-        var inbox = Directory.CreateDirectory(Path.Combine(web.DataPath, "Evritor", "Reviewer", "InBox")).FullName;
-        foreach (var file in Directory.GetFiles(logger))
-        {
-            File.Copy(file, Path.Combine(inbox, Path.GetFileName(file)));
-        }
-        var groups = web.Host.Services.GetRequiredService<IElasticGroupData>();
-        for (var i = 0; i < 150 && !(await groups.GetGroups()).Any(); i++)
-        {
-            await Task.Delay(200);
-        }
-        var group = Assert.Single(await groups.GetGroups());
+            Id = Guid.NewGuid().ToString("N"), GroupName = "Line 4", InstrumentName = "Oven", MacAddr = "001A2B3C4DFE",
+            StartTime = DateTime.UtcNow.AddMonths(-3), EndTime = DateTime.UtcNow,
+            Channels = new() { new GroupChannel { ChanNo = 1, Descriptor = "Temp", Units = "C", Active = true } }
+        };
+        await web.Host.Services.GetRequiredService<IElasticGroupData>().AddGroup(group);
         return (group.Id, group.GroupName);
     }
 
