@@ -24,6 +24,7 @@ using Xunit;
 
 namespace Reviewer.Tests;
 
+[Collection("web service")]
 public class Evritor008Tests
 {
     // The Elasticsearch stand-in that .ci/run starts; REVIEWER_ES_URL points elsewhere for a local run.
@@ -106,6 +107,7 @@ public class Evritor008Tests
     public void TranslationsFollowTheLanguagePrefixThenTheBrowserLanguageAndMarkWhatTheyLack()
     {
         var translations = new Translations();
+        BrowserLanguage.CurrentBrowserLanguage = null;
         try
         {
             Assert.Equal("Mitteilungen", translations.Translate(TranslationKey.CsvHeaderMessages, "de-CH"));

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Reviewer.Tests;
 
+[Collection("web service")]
 public class ReviewerDataTests
 {
     // The Elasticsearch stand-in that .ci/run starts; REVIEWER_ES_URL points elsewhere for a local run.

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Reviewer.Tests;
 
+[Collection("web service")]
 public class UhhLoggerTests
 {
     [Fact]

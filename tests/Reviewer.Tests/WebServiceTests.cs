@@ -15,8 +15,8 @@ using Xunit;
 namespace Reviewer.Tests;
 
 /// <summary>
-/// The web-service tests share ReviewerWebHostBuilder's static state and the ServerConfig file
-/// beside the test assembly, so they never run side by side.
+/// The tests that share process-wide state (ReviewerWebHostBuilder's statics, the ServerConfig
+/// file beside the test assembly, the UHH logger's files) never run side by side.
 /// </summary>
 [CollectionDefinition("web service")]
 public class WebServiceCollection
