@@ -337,9 +337,7 @@ public class DataCollectionServiceTests : IDisposable
         // A token that no service user holds is refused.
         web.Http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedSecret", "not-a-token");
         Assert.Equal(HttpStatusCode.Unauthorized, (await web.Http.GetAsync("api/service/users")).StatusCode);
-        var name = "operator" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer");
-        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        await web.LogInNewUserAsync();
         var token = web.Http.DefaultRequestHeaders.Authorization.Parameter;
         var uId = (string)JArray.Parse(await web.Http.GetStringAsync("api/service/users")).Single()["uId"];
 

@@ -19,15 +19,6 @@ public class ImportTests
     // The start of the test files (EvritorDataTests.BuildUhh): samples from 1 s, the alarm message at 3 s.
     private static readonly DateTime FileStart = new(2020, 1, 1, 1, 0, 0, DateTimeKind.Utc);
 
-    private static async Task<WebService> StartAsAdminAsync()
-    {
-        var web = await WebService.StartAsync();
-        var name = "admin" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
-        Assert.NotNull((string)(await web.LogInAsync(name, "Passw0rd!Reviewer"))["access_token"]);
-        return web;
-    }
-
     private static async Task ImportAsync(WebService web, string fileName, byte[] content)
     {
         using var form = new MultipartFormDataContent { { new ByteArrayContent(content), "file", fileName } };
@@ -65,7 +56,7 @@ public class ImportTests
     [Fact]
     public async Task UhhAndPkdzFilesAreImportedThroughTheRouteAndTheInBox()
     {
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
 
         await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, 21.5f, 23f));
         await ImportAsync(web, "trend.pkdz", Pkdz());
@@ -99,7 +90,7 @@ public class ImportTests
     [Fact]
     public async Task GroupSamplesAnswerPointsAndStatisticsAndExportToCsvAndPdf()
     {
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
         await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, 21.5f, 23f, 22f, 25f));
         string oven = await GroupIdAsync(web, "Oven");
 
@@ -147,7 +138,7 @@ public class ImportTests
     [Fact]
     public async Task AnAnnotationAndAnApprovalOfAnImportedBatchReadBackAsMessages()
     {
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
         await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven"));
         string oven = await GroupIdAsync(web, "Oven");
 

@@ -132,19 +132,10 @@ public class OpcUaServiceTests
             method.Name == nameof(IOpcUaServerConfigService.ServerCanStart) ? true : method.Invoke(Target, args);
     }
 
-    private static async Task<WebService> StartAsAdminAsync()
-    {
-        var web = await WebService.StartAsync();
-        var admin = "admin" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(admin, "Passw0rd!Reviewer", "Admin");
-        await web.LogInAsync(admin, "Passw0rd!Reviewer");
-        return web;
-    }
-
     [Fact]
     public async Task Behind_the_licence_a_user_opens_a_session_browses_the_imported_group_and_reads_a_channel()
     {
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
         using (var form = new MultipartFormDataContent { { new ByteArrayContent(EvritorDataTests.BuildUhh(false)), "file", "line4.uhh" } })
         {
             Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/imports/single", form)).StatusCode);
@@ -185,7 +176,7 @@ public class OpcUaServiceTests
     [Fact]
     public async Task The_configuration_routes_read_back_the_stored_settings_and_list_the_user_certificates()
     {
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
         int port = FreePort();
 
         await web.PostAsync("api/OpcUaConfig/SetOpcUaConfig", new { config = new { enable = true, port, securityPolicy_Basic256Sha256 = true, messageSecurityMode = 1 } });

@@ -116,9 +116,7 @@ public class ScheduledTasksTests
     public async Task BackingUpAnIndexWritesItsDocuments()
     {
         await using var web = await WebService.StartAsync();
-        var name = "admin" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
-        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        await web.LogInNewUserAsync("Admin");
         for (var i = 0; i < 3; i++)
         {
             await AddSampleAsync(web, "backup-group", DateTime.UtcNow);

@@ -11,15 +11,6 @@ namespace Reviewer.Tests;
 [Collection("web service")]
 public class SslConfigTests
 {
-    private static async Task<WebService> StartAsAdminAsync()
-    {
-        var web = await WebService.StartAsync();
-        var name = "admin" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
-        await web.LogInAsync(name, "Passw0rd!Reviewer");
-        return web;
-    }
-
     [Fact]
     public async Task CertificatesAreGeneratedAndRenewedAndTheRootDownloadsAsPem()
     {
@@ -29,7 +20,7 @@ public class SslConfigTests
         {
             Directory.Delete(folder, true);
         }
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
         var request = new { certificateName = "reviewer.test", rootPassword = "root pw", certRootValidity = 2, certValidity = 1 };
 
         var thumbprint = (string)await web.PostAsync("api/ssl/generate", request);
@@ -45,7 +36,7 @@ public class SslConfigTests
     {
         // Each host built before subscribed its restart handler; one restart, as in the program.
         typeof(WebHostEvent).GetField(nameof(WebHostEvent.Event), BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, null);
-        await using var web = await StartAsAdminAsync();
+        await using var web = await WebService.StartAsAdminAsync();
         var config = JObject.Parse(await web.Http.GetStringAsync("api/ssl/serverConfig"));
         var port = WebService.FreePort();
         config["httpBindings"]![0]!["port"] = port;

@@ -24,9 +24,7 @@ public class WebServiceStartTests
         // The auto-login account with its default password: the unlicensed first run's set-up.
         Assert.Equal("foundationSetup", await web.Http.GetStringAsync("api/setup/initAdmin"));
 
-        var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer");
-        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        await web.LogInNewUserAsync();
         var defaults = JObject.Parse(await web.Http.GetStringAsync("api/printoptions?groupId=Default"));
         Assert.True((bool)defaults["defaultOption"]);
         Assert.NotEmpty(defaults["messageTypes"]);
@@ -41,9 +39,7 @@ public class WebServiceStartTests
     public async Task GlobalOptionsAreReadBackAsSet()
     {
         await using var web = await WebService.StartAsync();
-        var name = "admin" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin");
-        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        await web.LogInNewUserAsync("Admin");
 
         Assert.Equal("true", await web.Http.GetStringAsync("api/setup/setLanguage?language=de"));
         await web.PostAsync("api/setup/viewsSettings", new { usersCantSeeUnassignedViews = true });
@@ -97,9 +93,7 @@ public class WebServiceStartTests
     public async Task UserDataObjectsRoundTrip()
     {
         await using var web = await WebService.StartAsync();
-        var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        await web.AddUserAsync(name, "Passw0rd!Reviewer");
-        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        await web.LogInNewUserAsync();
 
         var data = JObject.Parse("""{ "layout": "grid", "cols": 3, "panes": [ { "id": "a" } ] }""");
         await web.PostAsync("api/login/userData", new { key = "view", data });

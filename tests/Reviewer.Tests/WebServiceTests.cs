@@ -95,6 +95,26 @@ public sealed class WebService : IAsyncDisposable
     }
 
     /// <summary>
+    /// A new user with its own name (in the named built-in group where one is given), logged in
+    /// through api/login; the name is returned.
+    /// </summary>
+    public async Task<string> LogInNewUserAsync(string group = null)
+    {
+        var name = (group ?? "user").ToLowerInvariant() + Guid.NewGuid().ToString("N")[..8];
+        await AddUserAsync(name, "Passw0rd!Reviewer", group);
+        Assert.NotNull((string)(await LogInAsync(name, "Passw0rd!Reviewer"))["access_token"]);
+        return name;
+    }
+
+    /// <summary>The web service with an administrator of the built-in Admin group logged in.</summary>
+    public static async Task<WebService> StartAsAdminAsync()
+    {
+        var web = await StartAsync();
+        await web.LogInNewUserAsync("Admin");
+        return web;
+    }
+
+    /// <summary>
     /// Logs in through api/login as the browser does, the password AES-encrypted with the nonce from
     /// api/login/getNonce; the answer (a token or an error) is returned as it came.
     /// </summary>
