@@ -154,7 +154,8 @@ namespace Evritor.Reviewer.Api.Controllers
                         Start = valueQuery.Start,
                         End = valueQuery.End,
                         IncludeValues = true,
-                        SampleInterval = valueQuery.SampleInterval
+                        SampleInterval = valueQuery.SampleInterval,
+                        ApplyPointProperties = true
                     };
                     GroupSample groupSample = await _groupSamples.GetGroupSample(groupSampleQuery).ConfigureAwait(false);
                     var channel = groupSample?.Channels?.FirstOrDefault(x => !string.IsNullOrEmpty(valueQuery.ChannelNumber)
