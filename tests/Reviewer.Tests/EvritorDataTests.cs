@@ -145,10 +145,13 @@ public class EvritorDataTests
     }
 
     /// <summary>
-    /// File header (one lossless real channel, 4 ticks per second), one data record 4 ticks
-    /// later whose value is 21.5 and a text record "Door opened" at its time.
+    /// File header (one lossless real channel, 4 ticks per second), data records 4 ticks apart
+    /// (one of 21.5 unless values are given) and a text record "Door opened" at the last one's
+    /// time. Given values, a real channel header comes first: channel 0, blue and dark red, span
+    /// and zone 0 to 100 (B span to 200), scale A auto and B off, one decimal place, alarms
+    /// absolute low and high.
     /// </summary>
-    internal static byte[] BuildPkd(bool corruptData)
+    internal static byte[] BuildPkd(bool corruptData, params float[] values)
     {
         var bytes = new List<byte>();
         int sum = 0;
@@ -156,6 +159,7 @@ public class EvritorDataTests
         void Put(params byte[] data) { foreach (byte b in data) { bytes.Add(b); sum += b; } }
         void Str(string s) { Put(s.Select(c => (byte)c).Append((byte)0).ToArray()); }
         void Check(bool corrupt) { bytes.Add((byte)(sum + (corrupt ? 1 : 0))); }
+        void F32(params float[] f) { foreach (float v in f) { Put(BitConverter.GetBytes(v).Reverse().ToArray()); } }
 
         uint ticks = (uint)ArchiveStream.CalculateTicks(FileStart, 2020, 4);
         Id(0);
@@ -167,10 +171,27 @@ public class EvritorDataTests
         Str("Group 1");
         Put(0, 1, 0);
         Check(false);
-        Id(0x45);
-        Put(0x04);
-        Put(BitConverter.GetBytes(21.5f).Reverse().ToArray());
-        Check(corruptData);
+        if (values.Length > 0)
+        {
+            Id(1);
+            Put(0, 0, (byte)ChannelType.AnalogueIn, (byte)PkdPenColor.Blue, (byte)PkdPenColor.DarkRed);
+            F32(0, 100, 0, 100);
+            Put((byte)PkdScaleType.ScaleAuto, 0, 0);
+            F32(0, 200, 0, 100);
+            Put((byte)PkdScaleType.ScaleOff, 0, 0, (byte)PkdPvFormat.Format51);
+            Str("Temp");
+            Str("T1");
+            Str("C");
+            Put(0, 0, 0x10, 0x10);
+            Check(false);
+        }
+        foreach (float value in values.Length > 0 ? values : new[] { 21.5f })
+        {
+            Id(0x45);
+            Put(0x04);
+            F32(value);
+            Check(corruptData);
+        }
         Id(6);
         Str("Door opened");
         Check(false);

@@ -31,15 +31,15 @@ public class ImportTests
         return groups.Single(x => x.GroupName == groupName).Id;
     }
 
-    /// <summary>A .pkdz: the PKD file and an empty list of annotations.</summary>
-    private static byte[] Pkdz()
+    /// <summary>A .pkdz: the PKD file (EvritorDataTests.BuildPkd) and an empty list of annotations.</summary>
+    private static byte[] Pkdz(params float[] values)
     {
         var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
         {
             using (var entry = archive.CreateEntry("trend.pkd").Open())
             {
-                entry.Write(EvritorDataTests.BuildPkd(corruptData: false));
+                entry.Write(EvritorDataTests.BuildPkd(false, values));
             }
             using var annotations = new StreamWriter(archive.CreateEntry("annotations.json").Open());
             annotations.Write("[]");
@@ -85,6 +85,16 @@ public class ImportTests
         var messages = services.GetRequiredService<IElasticMessageData>();
         Assert.Equal("Alarm 1 on Channel 3", Assert.Single(await messages.GetAllMessages(kiln, FileStart, FileStart.AddSeconds(10), 10)).Message);
         Assert.Equal("Door opened", Assert.Single(await messages.GetAllMessages(pkd, FileStart, FileStart.AddSeconds(10), 10)).Message);
+    }
+
+    [Fact]
+    public async Task APkdzWithARealChannelIsImportedAndGroupSamplesReadItsValues()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        await ImportAsync(web, "trend.pkdz", Pkdz(21.5f, 23f, 22.25f));
+
+        var raw = await web.PostAsync("api/groupsamples", SampleQuery(await GroupIdAsync(web, "Group 1"), 0));
+        Assert.Equal(new[] { "21.5", "23", "22.25" }, raw["groupSample"]["channels"][0]["dataPoints"].Select(x => ((string)x).Split(',')[2]));
     }
 
     [Fact]

@@ -34,17 +34,7 @@ namespace Evritor.Data.Pkd.FileRecord
 		/// <summary>
 		/// Marks an unknown or invalid format.
 		/// </summary>
-		FormatUnknown,//unknown/invalid
-
-		/// <summary>
-		/// The formats as the PKD import names them: fixed decimal places, significant figures (also
-		/// with SI prefixes), scientific, and elapsed-time layouts.
-		/// </summary>
-		Integer = 256, OneDp, TwoDp, ThreeDp, FourDp,
-		SevenSigFigs, SixSigFigs, FiveSigFigs, FourSigFigs, ThreeSigFigs, TwoSigFigs, ScientificSixSigFigs,
-		SevenSigFigsSi, SixSigFigsSi, FiveSigFigsSi, FourSigFigsSi, ThreeSigFigsSi, TwoSigFigsSi, OneSigFigsSi,
-		ScientificSevenSigFigs,
-		TimeDDHHMM, TimeHHMMSS, TimeMMSSTT, Time1HHMMSS, Time10HHMMSS
+		FormatUnknown//unknown/invalid
 	}
 
 }

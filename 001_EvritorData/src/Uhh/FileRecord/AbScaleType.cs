@@ -13,8 +13,8 @@ namespace Evritor.Data.Uhh.FileRecord
 		Unknown = int.MaxValue,
 
 		/// <summary>
-		/// A linear scale, and the PKD scale choices: scale A, scale B, both (Ab), or none.
+		/// A linear scale (the Reviewer data layer's default, and a PKD channel's custom scale).
 		/// </summary>
-		Linear = 256, A, B, Ab, NotUsed
+		Linear = 256
 	}
 }

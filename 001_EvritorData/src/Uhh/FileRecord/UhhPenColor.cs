@@ -65,22 +65,8 @@ namespace Evritor.Data.Uhh.FileRecord
 		Unknown = int.MaxValue,
 
 		/// <summary>
-		/// Names the Reviewer data layer uses.
+		/// The colour the Reviewer data layer gives an invalid PKD pen colour.
 		/// </summary>
-		AlarmBlink = 256,
-		BrightBlue = 257,
-		BrightGreen = 258,
-		BrightRed = 259,
-		BrightTurquoise = 260,
-		BrightYellow = 261,
-		Fuchsia = 262,
-		Grey = Gray,
-		LightGrey = LightGray,
-		LightTurquoise = 263,
-		MagentaPurple = 264,
-		Maroon = 265,
-		NavyBlue = 266,
-		Olive = 267,
-		ScadaBlueControlStation = 268
+		AlarmBlink = 256
 	}
 }
