@@ -155,11 +155,11 @@ public class PkdElasticConsumer : ElasticConsumer, IPkdDataConsumer
         { PkdPvFormat.Format86, PvDisplayFormat.Standard },
         { PkdPvFormat.Format87, PvDisplayFormat.Standard },
         { PkdPvFormat.Format90, PvDisplayFormat.Standard },
-        { PkdPvFormat.FormatSci, PvDisplayFormat.TimeDdHhMm },
-        { PkdPvFormat.FormatTime, PvDisplayFormat.TimeHhMmSs },
-        { PkdPvFormat.FormatDate, PvDisplayFormat.TimeMmSsTt },
-        { PkdPvFormat.FormatElap, PvDisplayFormat.TimeHhMmSs1 },
-        { PkdPvFormat.FormatStr, PvDisplayFormat.TimeHhMmSs10 }
+        { PkdPvFormat.FormatSci, PvDisplayFormat.Scientific },
+        { PkdPvFormat.FormatTime, PvDisplayFormat.Time },
+        { PkdPvFormat.FormatDate, PvDisplayFormat.Date },
+        { PkdPvFormat.FormatElap, PvDisplayFormat.ElapsedTime },
+        { PkdPvFormat.FormatStr, PvDisplayFormat.Digital }
     };
 
     private readonly Dictionary<PkdScaleType, AbScaleType> _scaleType = new()
