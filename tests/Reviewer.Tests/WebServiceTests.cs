@@ -191,4 +191,21 @@ public class WebServiceTests
         var signed = await web.PostAsync("api/login/checkPassword", new { uuid, password = WebService.Encrypt("Passw0rd!Reviewer", nonce), checkRole = "cansign" });
         Assert.Equal(name, (string)signed["signedBy"]);
     }
+
+    [Fact]
+    public async Task LoggingOutOrClosingTheTabEndsTheSessionSoTheUserLogsInAgain()
+    {
+        await using var web = await WebService.StartAsync();
+        var name = await web.LogInNewUserAsync();
+
+        // The identity settings the service creates allow one session a user: a second log-in is
+        // refused while the first is open, and accepted once the browser has given its token up.
+        foreach (var route in new[] { "api/logout", "api/quitBeacon" })
+        {
+            Assert.True((bool)(await web.LogInAsync(name, "Passw0rd!Reviewer"))["sessionExists"]);
+            var body = new JObject { ["token"] = web.Http.DefaultRequestHeaders.Authorization.Parameter, ["timeout"] = false };
+            Assert.True((await web.Http.PostAsync(route, new StringContent(body.ToString(), Encoding.UTF8, "application/json"))).IsSuccessStatusCode);
+            Assert.NotNull((string)(await web.LogInAsync(name, "Passw0rd!Reviewer"))["access_token"]);
+        }
+    }
 }

@@ -162,6 +162,7 @@ namespace Evritor.Reviewer.Api.Controllers
                         Token = token,
                         Date = DateTime.UtcNow
                     });
+                    ReviewerWebHostBuilder.Sessions.RemoveAll(x => x.Token.Access_token == tokenStr);
                 }
             }
             return new StatusCodeResult(204);
@@ -176,6 +177,7 @@ namespace Evritor.Reviewer.Api.Controllers
 
             if (currentUser != null && model != null)
             {
+                ReviewerWebHostBuilder.Sessions.RemoveAll(x => x.Token.Access_token == model.Token);
                 if(model.Timeout)
                 {
                     await AddUserLog(currentUser, ElasticUserHistoryType.Logout, "Ok", _translations.Translate(TranslationKey.Log_Login) + " " + _translations.Translate(TranslationKey.Log_Timeout)).ConfigureAwait(false);
