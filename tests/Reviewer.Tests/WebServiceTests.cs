@@ -208,4 +208,35 @@ public class WebServiceTests
             Assert.NotNull((string)(await web.LogInAsync(name, "Passw0rd!Reviewer"))["access_token"]);
         }
     }
+
+    [Fact]
+    public async Task TheFoundationPasswordIsSetOnTheFirstRun()
+    {
+        await using var web = await WebService.StartAsync();
+        Assert.Equal("foundationSetup", await web.Http.GetStringAsync("api/setup/initAdmin"));
+
+        // Every start shares the identity index: the auto-login account's default hash is put back.
+        using var scope = web.Host.Services.CreateScope();
+        var users = scope.ServiceProvider.GetRequiredService<UserManager<ReviewerUser>>();
+        var defaultHash = users.Users.First(x => x.IsAutologin).PasswordHash;
+        try
+        {
+            async Task<JToken> SetPasswordAsync(string confirmation)
+            {
+                var nonce = (string)await web.PostAsync("api/login/getNonce", new { uuid = "autologin" });
+                return await web.PostAsync("api/login/changeFundationPassword", new { password = WebService.Encrypt("Foundation-Passw0rd", nonce), confirmPassword = WebService.Encrypt(confirmation, nonce) });
+            }
+            Assert.Equal("Change_password_error", (string)(await SetPasswordAsync("Other-Passw0rd"))["error"]);
+            Assert.True((bool)await SetPasswordAsync("Foundation-Passw0rd"));
+
+            // The first run is over: the foundation (no password asked) hands out the auto-login's token.
+            Assert.NotNull((string)JObject.Parse(await web.Http.GetStringAsync("api/setup/initAdmin"))["access_token"]);
+        }
+        finally
+        {
+            var autologin = users.Users.First(x => x.IsAutologin);
+            autologin.PasswordHash = defaultHash;
+            await users.UpdateAsync(autologin);
+        }
+    }
 }

@@ -293,7 +293,7 @@ namespace Evritor.Reviewer.Api.Controllers
                         {
                             ReviewerUser autoLogin = _userManager.Users.FirstOrDefault(x => x.IsAutologin);
 
-                            if (autoLogin != null && autoLogin.PasswordHash == "AQAAALFSHZiYEGXSIA+CSHfEWmU1E7RqqJTMhXlF56hS5FizbUnGBO61AFTQEMzkvFInEc2+Arl/QTxpnx==")
+                            if (autoLogin != null && autoLogin.PasswordHash == "AQAAAAIAAYagAAAAENThNqHT1WCJQWlo1Qd3XomFdUVK5APurnMypt/nar6iy3HClf9kcgWWFgMdX28LJQ==")
                             {
                                 return new OkObjectResult("foundationSetup");
                             }
@@ -342,7 +342,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 {
                     ReviewerUser autoLogin = _userManager.Users.FirstOrDefault(x => x.IsAutologin);
 
-                    if (autoLogin != null && autoLogin.PasswordHash == "AQAAALFSHZiYEGXSIA+CSHfEWmU1E7RqqJTMhXlF56hS5FizbUnGBO61AFTQEMzkvFInEc2+Arl/QTxpnx==")
+                    if (autoLogin != null && autoLogin.PasswordHash == "AQAAAAIAAYagAAAAENThNqHT1WCJQWlo1Qd3XomFdUVK5APurnMypt/nar6iy3HClf9kcgWWFgMdX28LJQ==")
                     {
                         return new OkObjectResult("foundationSetup");
                     }

@@ -266,7 +266,7 @@ namespace Evritor.Reviewer.Api.Hosting
             {
               UserName = AppConstants.BUILTIN_AUTOLOGIN_ACCOUNT,
               IsAutologin = true,
-              PasswordHash = "AQAAALFSHZiYEGXSIA+CSHfEWmU1E7RqqJTMhXlF56hS5FizbUnGBO61AFTQEMzkvFInEc2+Arl/QTxpnx==",
+              PasswordHash = "AQAAAAIAAYagAAAAENThNqHT1WCJQWlo1Qd3XomFdUVK5APurnMypt/nar6iy3HClf9kcgWWFgMdX28LJQ==",
               Groups = groups.Where(x => x.Name == BuiltInUserTypes.Admin).ToList()
             }).ConfigureAwait(false);
           }
