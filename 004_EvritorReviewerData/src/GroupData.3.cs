@@ -110,8 +110,12 @@ namespace Evritor.Reviewer.Data
                 }
             }
 
-            // Generate instrument list from all retrieved groups
-            List<InstrumentResponse> instrumentList = allGroups
+            // Generate instrument list from all retrieved groups; with GetInstrumentsWithChannels
+            // (the report bridge) it is the list GetGroupsForCGList builds, by instrument name and
+            // MAC address with each group converted.
+            List<InstrumentResponse> instrumentList = query.GetInstrumentsWithChannels
+                ? (await GetGroupsForCGList(user, query, usersCantSeeUnassignedViews).ConfigureAwait(false)).Instruments
+                : allGroups
                 .GroupBy(group => new
                 {
                     RecordedBy = group.InstrumentName ?? group.UploadedBy,

@@ -92,9 +92,10 @@ public class EvritorDataTests
     /// <summary>
     /// Start, history, segment, one real channel, reference value 20, one sample a second from
     /// 1 s (21.5 unless given; a min/max channel takes min, max pairs), an alarm message at 3 s and
-    /// the end record at 5 s (UHH sequence 35, 1 tick per second).
+    /// the end record at 5 s (UHH sequence 35, 1 tick per second), from the instrument of that name
+    /// whose MAC address ends in macEnd.
     /// </summary>
-    internal static byte[] BuildUhh(bool corruptEndChecksum, string group = "Line 4", bool minMax = false, params float[] samples)
+    internal static byte[] BuildUhh(bool corruptEndChecksum, string group = "Line 4", bool minMax = false, string instrument = "Oven", byte macEnd = 0xFE, params float[] samples)
     {
         int count = minMax ? 2 : 1;
         samples = samples.Length > 0 ? samples : new[] { 21.5f };
@@ -104,8 +105,8 @@ public class EvritorDataTests
 
         var w = new UhhWriter();
         w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 35).VarUInt(3600).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1, 0).Checksum();
-        w.Record(258).Str("2.0").VarUInt(60).Bytes(0, 0x1A, 0x2B, 0x3C, 0x4D, 0xFE).Bytes(1).U16(2020).Bytes(1).Checksum();
-        w.Record(259).Str("1.0").Bytes(0).Str("Oven").Str(group).Str("").U16(1).Bytes(0).VarUInt(1).VarUInt(1).Bytes(0)
+        w.Record(258).Str("2.0").VarUInt(60).Bytes(0, 0x1A, 0x2B, 0x3C, 0x4D, macEnd).Bytes(1).U16(2020).Bytes(1).Checksum();
+        w.Record(259).Str("1.0").Bytes(0).Str(instrument).Str(group).Str("").U16(1).Bytes(0).VarUInt(1).VarUInt(1).Bytes(0)
             .Str("en").Str("GB").Str("UTC").Bytes(0, 0, 0, 0).Str("").Str("").Bytes(0).Checksum();
         w.Record(260).U16(2).Bytes(0);
         for (int i = 0; i < 2; i++)

@@ -1,6 +1,7 @@
 using System.IO.Compression;
 using System.Net;
 using System.Text;
+using Evritor.Reviewer.Api.Controllers;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
@@ -58,11 +59,11 @@ public class ImportTests
     {
         await using var web = await WebService.StartAsAdminAsync();
 
-        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, 21.5f, 23f));
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, "Oven", 0xFE, 21.5f, 23f));
         await ImportAsync(web, "trend.pkdz", Pkdz());
         // The InBox takes a min/max file and one whose first record is not the start record.
         string inBox = Path.Combine(web.DataPath, "Evritor", "Reviewer", "InBox");
-        File.WriteAllBytes(Path.Combine(inBox, "kiln.uhh"), EvritorDataTests.BuildUhh(false, "Kiln", true, 21f, 23f));
+        File.WriteAllBytes(Path.Combine(inBox, "kiln.uhh"), EvritorDataTests.BuildUhh(false, "Kiln", true, "Oven", 0xFE, 21f, 23f));
         File.WriteAllBytes(Path.Combine(inBox, "bad.uhh"), new EvritorDataTests.UhhWriter().Record(258).Str("2.0").Checksum().ToArray());
         var inBoxService = web.Host.Services.GetRequiredService<IInBoxService>();
         for (int i = 0; i < 100 && inBoxService.GetFileCount() + inBoxService.GetWorkFileCount() > 0; i++)
@@ -91,7 +92,7 @@ public class ImportTests
     public async Task GroupSamplesAnswerPointsAndStatisticsAndExportToCsvAndPdf()
     {
         await using var web = await WebService.StartAsAdminAsync();
-        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, 21.5f, 23f, 22f, 25f));
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
         string oven = await GroupIdAsync(web, "Oven");
 
         // Interval 0 gives the recorded values; 2000 ms gives a mean for each interval that starts in the channel's time.
@@ -154,6 +155,33 @@ public class ImportTests
         var messages = (await web.PostAsync("api/groupsamples", SampleQuery(oven, 0)))["groupSample"]["messages"].Select(x => (string)x["content"]).ToList();
         Assert.Contains(messages, x => x.Contains("Batch: oven") && x.EndsWith("Annotation: annotate by test"));
         Assert.Contains(messages, x => x.Contains("Batch: oven") && x.EndsWith("Annotation: approve by test"));
+    }
+
+    [Fact]
+    public async Task TheReportBridgeListsTheImportedInstrumentsWithTheirGroupsChannelsAndValues()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f));
+        await ImportAsync(web, "kiln.uhh", EvritorDataTests.BuildUhh(false, "Kiln", false, "Kiln", 0xFD));
+        var window = new { start = FileStart.AddHours(-1), end = FileStart.AddHours(1) };
+
+        // Each instrument by name and MAC address, with its group from its first sample to its end.
+        var instruments = await web.PostAsync("api/dreamreports/instruments", window);
+        Assert.Equal(new[] { "Kiln 001A2B3C4DFD Kiln", "Oven 001A2B3C4DFE Oven" }, instruments.Select(x => $"{x["name"]} {x["macAddr"]} {x["groups"].Single()["name"]}").Order());
+        Assert.All(instruments, x => Assert.Equal((FileStart.AddSeconds(1), FileStart.AddSeconds(5)), ((DateTime)x["groups"][0]["start"], (DateTime)x["groups"][0]["end"])));
+        var page = await web.PostAsync("api/dreamreports/instruments1", new { window.start, window.end, startIndex = 0, fetchSize = 1 });
+        Assert.Equal((1, (int)DreamReportsController.Status.ResultCode.MoreDataAvailable), (page["instruments"].Count(), (int)page["result"]));
+
+        var oven = new { instrumentName = "Oven", macAddr = "001A2B3C4DFE", groupName = "Oven", window.start, window.end };
+        var channel = (await web.PostAsync("api/dreamreports/segments", oven)).Single()["channels"].Single();
+        Assert.Equal(("ch_003_r", "Temp"), ((string)channel["channelNumber"], (string)channel["channelName"]));
+        var values = new { oven.instrumentName, oven.macAddr, oven.groupName, channelNumber = "ch_003_r", window.start, window.end, sampleInterval = 1000, fetchSize = 2 };
+        Assert.Equal(new[] { 21.5, 23, 22 }, (await web.PostAsync("api/dreamreports/values", values)).Where(x => (bool)x["hasValue"]).Select(x => (double)x["pointValue"]));
+        var values1 = await web.PostAsync("api/dreamreports/values1", values);
+        Assert.Equal(new[] { 21.5, 23 }, values1["values"].Select(x => (double)x["pointValue"]));
+        Assert.Equal((int)DreamReportsController.Status.ResultCode.MoreDataAvailable, (int)values1["result"]);
+        // Two hours at 1 ms would be more than 500000 samples.
+        Assert.Equal(HttpStatusCode.RequestEntityTooLarge, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { sampleInterval = 1 }))).StatusCode);
     }
 
     private static StringContent Json(object body) => new(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
