@@ -175,8 +175,9 @@ public class ImportTests
         var oven = new { instrumentName = "Oven", macAddr = "001A2B3C4DFE", groupName = "Oven", window.start, window.end };
         var channel = (await web.PostAsync("api/dreamreports/segments", oven)).Single()["channels"].Single();
         Assert.Equal(("ch_003_r", "Temp"), ((string)channel["channelNumber"], (string)channel["channelName"]));
+        // The channel's values a second apart; values1 pages them (values has no FetchSize).
         var values = new { oven.instrumentName, oven.macAddr, oven.groupName, channelNumber = "ch_003_r", window.start, window.end, sampleInterval = 1000, fetchSize = 2 };
-        Assert.Equal(new[] { 21.5, 23, 22 }, (await web.PostAsync("api/dreamreports/values", values)).Where(x => (bool)x["hasValue"]).Select(x => (double)x["pointValue"]));
+        Assert.Equal(new[] { 21.5, 23, 22 }, (await web.PostAsync("api/dreamreports/values", values)).Select(x => (double)x["pointValue"]));
         var values1 = await web.PostAsync("api/dreamreports/values1", values);
         Assert.Equal(new[] { 21.5, 23 }, values1["values"].Select(x => (double)x["pointValue"]));
         Assert.Equal((int)DreamReportsController.Status.ResultCode.MoreDataAvailable, (int)values1["result"]);
