@@ -114,7 +114,7 @@ namespace Evritor.Reviewer.Data
             // (the report bridge) it is the list GetGroupsForCGList builds, by instrument name and
             // MAC address with each group converted.
             List<InstrumentResponse> instrumentList = query.GetInstrumentsWithChannels
-                ? (await GetGroupsForCGList(user, query, usersCantSeeUnassignedViews).ConfigureAwait(false)).Instruments
+                ? InstrumentsWithGroups(allGroups)
                 : allGroups
                 .GroupBy(group => new
                 {

@@ -230,16 +230,7 @@ namespace Evritor.Reviewer.Data
             // The instrument summary is built from all filtered records, not just the current
             // page, so every instrument and its groups are listed whatever page is requested.
             // Instruments are keyed by name plus MAC address.
-            instruments = recordsFilteredByDate.GroupBy(gr => new { gr.InstrumentName, gr.MacAddr }).Select(g => new InstrumentResponse()
-            {
-                Name = g.Key.InstrumentName,
-                MacAddr = g.Key.MacAddr,
-                Groups = g.Select(x => new GroupResponse()
-                {
-                    GroupName = x.GroupName,
-                }).ToList(),
-                GroupsWithChannels = g.Select(x => ConvertGroup(x)).ToList()
-            }).ToList();
+            instruments = InstrumentsWithGroups(recordsFilteredByDate);
 
             // CurrentPage is 1-based. For example, PageSize 20 and CurrentPage 3 skip 40 records
             // and take records 41–60. A CurrentPage of 0 or less gives a negative Skip, which LINQ
@@ -255,6 +246,20 @@ namespace Evritor.Reviewer.Data
             };
 
             return filterResponse;
+        }
+
+        private List<InstrumentResponse> InstrumentsWithGroups(IEnumerable<GroupRecord> recordsFilteredByDate)
+        {
+            return recordsFilteredByDate.GroupBy(gr => new { gr.InstrumentName, gr.MacAddr }).Select(g => new InstrumentResponse()
+            {
+                Name = g.Key.InstrumentName,
+                MacAddr = g.Key.MacAddr,
+                Groups = g.Select(x => new GroupResponse()
+                {
+                    GroupName = x.GroupName,
+                }).ToList(),
+                GroupsWithChannels = g.Select(x => ConvertGroup(x)).ToList()
+            }).ToList();
         }
     }
 }
