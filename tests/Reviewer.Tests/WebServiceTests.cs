@@ -131,6 +131,17 @@ public sealed class WebService : IAsyncDisposable
         return (JObject)response;
     }
 
+    /// <summary>
+    /// Gives the password again to sign (api/login/checkPassword, role cansign), encrypted as
+    /// LogInAsync does; the answer is returned as it came.
+    /// </summary>
+    public async Task<JToken> CheckPasswordAsync(string password)
+    {
+        var uuid = Guid.NewGuid().ToString();
+        var nonce = (string)await PostAsync("api/login/getNonce", new { uuid });
+        return await PostAsync("api/login/checkPassword", new { uuid, password = Encrypt(password, nonce), checkRole = "cansign" });
+    }
+
     public static string Encrypt(string text, string nonce)
     {
         using var aes = Aes.Create();
@@ -186,10 +197,31 @@ public class WebServiceTests
         Assert.Equal(name, await web.Http.GetStringAsync("api/login/whoAmI"));
 
         // Signing asks for the password again and a role of the user's group (Admin holds them all).
-        var uuid = Guid.NewGuid().ToString();
-        var nonce = (string)await web.PostAsync("api/login/getNonce", new { uuid });
-        var signed = await web.PostAsync("api/login/checkPassword", new { uuid, password = WebService.Encrypt("Passw0rd!Reviewer", nonce), checkRole = "cansign" });
-        Assert.Equal(name, (string)signed["signedBy"]);
+        Assert.Equal(name, (string)(await web.CheckPasswordAsync("Passw0rd!Reviewer"))["signedBy"]);
+    }
+
+    [Fact]
+    public async Task AWrongSigningPasswordIsCountedAndLocksTheAccount()
+    {
+        await using var web = await WebService.StartAsync();
+        var name = "user" + Guid.NewGuid().ToString("N")[..8];
+        var id = (await web.AddUserAsync(name, "Passw0rd!Reviewer", "Admin")).Id;
+        await web.LogInAsync(name, "Passw0rd!Reviewer");
+        Assert.Equal(name, (string)(await web.CheckPasswordAsync("Passw0rd!Reviewer"))["signedBy"]);
+
+        // The shipped identity settings lock an account at the fifth failure; each failure is
+        // counted (the count starts again at the lock) and written to the user's history.
+        var logs = new { uId = name, currentPage = 1, pageSize = 100, start = DateTime.Today, selectedLogTypes = new[] { "CheckPassword" } };
+        for (var failures = 1; failures <= 5; failures++)
+        {
+            Assert.Equal("Login_not_exists", (string)(await web.CheckPasswordAsync("Wrong-passw0rd"))["error"]);
+            Assert.Equal(failures % 5, (int)JObject.Parse(await web.Http.GetStringAsync($"api/identityConfig/user/{id}"))["accessFailedCount"]);
+            Assert.Equal(failures, (int)(await web.PostAsync("api/identityConfig/user/userLogs", logs))["totalCount"]);
+        }
+
+        // Locked: the right password is refused too, and the refusal is written as the lock.
+        Assert.Equal("Login_not_exists", (string)(await web.CheckPasswordAsync("Passw0rd!Reviewer"))["error"]);
+        Assert.Contains("IsLocked", (await web.PostAsync("api/identityConfig/user/userLogs", logs))["logs"].Select(x => (string)x["result"]));
     }
 
     [Fact]

@@ -248,12 +248,12 @@ namespace Evritor.Reviewer.Api.Controllers
 
                     var user = adResponse.User;
                     var x = adResponse.AuthenticationError;
-                    if (x.Error == AuthenticationErrorType.Login_not_exists)
+                    if (x.Error == AuthenticationErrorType.LDAPWrongPassword)
                     {
                         await _loginService.LoginFailed(user, config, ElasticUserHistoryType.CheckPassword).ConfigureAwait(false);
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
                     }
-                    else if (x.Error == AuthenticationErrorType.Account_locked)
+                    else if (x.Error == AuthenticationErrorType.IsLocked)
                     {
                         await _loginService.UserIsLocked(user, config, ElasticUserHistoryType.CheckPassword).ConfigureAwait(false);
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
@@ -299,12 +299,12 @@ namespace Evritor.Reviewer.Api.Controllers
                     var user = adResponse.User;
 
                     var error = adResponse.AuthenticationError;
-                    if (error.Error == AuthenticationErrorType.Login_not_exists)
+                    if (error.Error == AuthenticationErrorType.InvalidCredentials)
                     {
                         await _loginService.LoginFailed(user, config, ElasticUserHistoryType.CheckPassword).ConfigureAwait(false);
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });
                     }
-                    else if (error.Error == AuthenticationErrorType.Account_locked)
+                    else if (error.Error == AuthenticationErrorType.IsLocked)
                     {
                         await _loginService.UserIsLocked(user, config, ElasticUserHistoryType.CheckPassword).ConfigureAwait(false);
                         return new OkObjectResult(new AuthenticationError() { Error = AuthenticationErrorType.Login_not_exists });

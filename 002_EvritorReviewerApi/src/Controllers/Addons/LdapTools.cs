@@ -81,7 +81,7 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
                 {
                     IsAccountLockedOut = res != null
                      && res.AuthenticationError != null
-                     && res.AuthenticationError.Error == AuthenticationErrorType.AccountLockedOut;
+                     && res.AuthenticationError.Error == AuthenticationErrorType.UserLockedOut;
                 }
 
                 EmailAddress = attributes.GetStringAttribute("mail");

@@ -124,7 +124,7 @@ namespace Evritor.Reviewer.Api.Hosting.Authentication
                 }
 
 
-                if (adAuthenticationResponse.AuthenticationError.Error == AuthenticationErrorType.NoError)
+                if (adAuthenticationResponse.AuthenticationError.Error == AuthenticationErrorType.UnknownError)
                 {
                     int lastFailedAttempts = user.AccessFailedCount;
 
