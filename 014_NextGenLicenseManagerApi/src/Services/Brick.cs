@@ -24,17 +24,17 @@ namespace NextGen.LicenseManager.Api.Services
             Enterprise = 1,
             Trial = 2,
             Disabled = 3,
-            Reviewer = 4,
-            LicenseError = 5,
-            Simple = 6,
+            Reviewer = Enterprise,
+            LicenseError = Disabled,
+            Simple = Enterprise,
             CDA = 7,
             Kiosk = 8,
             OperatorLedGroupSelection = 9,
             BASE = 10,
-            Advanced = 11,
+            Advanced = Enterprise,
             STANDALONE_FULL = 12,
-            DemoMode = 13,
-            ReviewerOptimized = 14,
+            DemoMode = Trial,
+            ReviewerOptimized = Enterprise,
         }
 
         private static LicenseService?_licenseService;
