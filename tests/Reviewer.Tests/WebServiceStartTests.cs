@@ -19,9 +19,9 @@ public class WebServiceStartTests
     [Fact]
     public async Task StartPutsTheBuiltInsInPlace()
     {
-        await using var web = await WebService.StartAsync();
+        await using var web = await WebService.StartAsync(new TestLicense(NextGen.LicenseManager.Api.Services.Brick.ReviewerMode.Foundation));
 
-        // The auto-login account with its default password: the unlicensed first run's set-up.
+        // The auto-login account with its default password: the foundation's first-run set-up.
         Assert.Equal("foundationSetup", await web.Http.GetStringAsync("api/setup/initAdmin"));
 
         await web.LogInNewUserAsync();

@@ -5,12 +5,18 @@ using System.Security.Cryptography;
 using System.Text;
 using Evritor.Reviewer.Api.Hosting;
 using Evritor.Reviewer.Data;
+using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Services;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using NextGen.LicenseManager.Api.Models;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using ReviewerMode = NextGen.LicenseManager.Api.Services.Brick.ReviewerMode;
+
+[assembly: HostingStartup(typeof(Reviewer.Tests.TestLicense.Startup))]
 
 namespace Reviewer.Tests;
 
@@ -46,7 +52,11 @@ public sealed class WebService : IAsyncDisposable
         return port;
     }
 
-    public static async Task<WebService> StartAsync()
+    /// <summary>
+    /// With a licence, the host is built behind the licence check: the test's own ILicense in the
+    /// program's place (TestLicense.Startup), in this host only.
+    /// </summary>
+    public static async Task<WebService> StartAsync(ILicense license = null)
     {
         var web = new WebService { Port = FreePort() };
         var root = Directory.CreateTempSubdirectory("reviewer-web-").FullName;
@@ -69,7 +79,17 @@ public sealed class WebService : IAsyncDisposable
             { "UseHttp": true, "HttpBindings": [ { "Protocol": "Http", "IpBinding": "127.0.0.1", "Port": {{web.Port}}, "IsReviewerServiceDefault": true } ], "UseHttps": false, "HttpsBindings": [] }
             """);
 
-        web.Host = ReviewerWebHostBuilder.BuildWebHost(root, null);
+        TestLicense.Building = license;
+        Environment.SetEnvironmentVariable("ASPNETCORE_HOSTINGSTARTUPASSEMBLIES", license == null ? null : typeof(TestLicense).Assembly.GetName().Name);
+        try
+        {
+            web.Host = ReviewerWebHostBuilder.BuildWebHost(root, null);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("ASPNETCORE_HOSTINGSTARTUPASSEMBLIES", null);
+            TestLicense.Building = null;
+        }
         await web.Host.StartAsync();
         web.Http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{web.Port}/") };
         return web;
@@ -154,6 +174,26 @@ public sealed class WebService : IAsyncDisposable
     }
 }
 
+/// <summary>A licence answering one mode, for a test's own host (WebService.StartAsync).</summary>
+public sealed class TestLicense(ReviewerMode mode) : ILicense
+{
+    internal static ILicense Building;
+
+    public Task<ReviewerMode> GetMode() => Task.FromResult(mode);
+
+    public List<FeatureModel> Features() => new();
+
+    /// <summary>Puts the licence StartAsync is building with in place of the one Startup registers.</summary>
+    public sealed class Startup : IHostingStartup
+    {
+        public void Configure(IWebHostBuilder builder)
+        {
+            var license = Building;
+            builder.ConfigureTestServices(services => services.AddSingleton(license));
+        }
+    }
+}
+
 [Collection("web service")]
 public class WebServiceTests
 {
@@ -212,7 +252,7 @@ public class WebServiceTests
     [Fact]
     public async Task TheFoundationPasswordIsSetOnTheFirstRun()
     {
-        await using var web = await WebService.StartAsync();
+        await using var web = await WebService.StartAsync(new TestLicense(ReviewerMode.Foundation));
         Assert.Equal("foundationSetup", await web.Http.GetStringAsync("api/setup/initAdmin"));
 
         // Every start shares the identity index: the auto-login account's default hash is put back.
@@ -238,5 +278,19 @@ public class WebServiceTests
             autologin.PasswordHash = defaultHash;
             await users.UpdateAsync(autologin);
         }
+    }
+
+    [Fact]
+    public async Task InitAdminSendsAnUnlicensedRunToTheLicenceManagerAndEnterpriseToTheServerConfiguration()
+    {
+        await using (var unlicensed = await WebService.StartAsync())
+        {
+            Assert.Equal("licenseManager", await unlicensed.Http.GetStringAsync("api/setup/initAdmin"));
+        }
+
+        // Before the first administrator, a local request is given the server configuration to set up.
+        await using var web = await WebService.StartAsync(new TestLicense(ReviewerMode.Enterprise));
+        var config = JObject.Parse(await web.Http.GetStringAsync("api/setup/initAdmin"));
+        Assert.Equal(web.Port, (int)config["httpBindings"][0]["port"]);
     }
 }
