@@ -147,6 +147,17 @@ public class ImportTests
     }
 
     [Fact]
+    public async Task StatisticsTakeEverySampleOfAWindowLongerThanMaxElasticResults()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        await ImportAsync(web, "long.uhh", EvritorDataTests.BuildUhh(false, "Long", false, "Oven", 0xFE, Enumerable.Range(1, 12000).Select(x => (float)x).ToArray()));
+
+        var range = $"groupId={Uri.EscapeDataString(await GroupIdAsync(web, "Long"))}&start=2020-01-01T01:00:00Z&end=2020-01-01T05:00:00Z";
+        var statistics = JObject.Parse(await web.Http.GetStringAsync("api/groupsamples/statistics?" + range))["statistics"][0];
+        Assert.Equal((1.0, 12000.0, 1.0, 12000.0, 6000.5), ((double)statistics["first"], (double)statistics["last"], (double)statistics["min"], (double)statistics["max"], (double)statistics["mean"]));
+    }
+
+    [Fact]
     public async Task AnAnnotationAndAnApprovalOfAnImportedBatchReadBackAsMessages()
     {
         await using var web = await WebService.StartAsAdminAsync();

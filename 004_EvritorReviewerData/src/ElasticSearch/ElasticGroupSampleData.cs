@@ -308,7 +308,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         /// </summary>
         public async Task<List<Value>> GetAllRawDataPoints(string groupId, DateTime start, DateTime end, string channelName)
         {
-            var samples = await Samples(groupId, start, end, _maxElasticResults).ConfigureAwait(false);
+            var samples = await Samples(groupId, start, end, _maxElasticResults, true).ConfigureAwait(false);
             var result = new List<Value>();
             foreach (var sample in samples)
             {
@@ -473,15 +473,30 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             return query.Term(t => t.Field("docType").Value(SampleDocType)) && query.Term(t => t.Field(GroupIdField).Value(groupId));
         }
 
-        private async Task<List<Dictionary<string, object>>> Samples(string groupId, DateTime start, DateTime end, int size)
+        /// <summary>
+        /// The group's samples from start to end, oldest first: at most size, or with all every one,
+        /// read by a scroll of pages of size.
+        /// </summary>
+        private async Task<List<Dictionary<string, object>>> Samples(string groupId, DateTime start, DateTime end, int size, bool all = false)
         {
             var response = await _elastic.SearchAsync<Dictionary<string, object>>(s => s
                 .Index(_timeSeriesIndex)
                 .Query(query => SampleQuery(query, groupId)
                     && query.DateRange(r => r.Field(TimestampField).GreaterThanOrEquals(start).LessThanOrEquals(end)))
                 .Sort(sort => sort.Ascending(TimestampField))
-                .Size(size)).ConfigureAwait(false);
-            return response.IsValid ? response.Documents.ToList() : new List<Dictionary<string, object>>();
+                .Size(size)
+                .Scroll(all ? "2m" : (Time)null)).ConfigureAwait(false);
+            var samples = response.IsValid ? response.Documents.ToList() : new List<Dictionary<string, object>>();
+            while (all && response.IsValid && response.Documents.Count > 0)
+            {
+                response = await _elastic.ScrollAsync<Dictionary<string, object>>("2m", response.ScrollId).ConfigureAwait(false);
+                samples.AddRange(response.Documents);
+            }
+            if (!string.IsNullOrEmpty(response.ScrollId))
+            {
+                await _elastic.ClearScrollAsync(c => c.ScrollId(response.ScrollId)).ConfigureAwait(false);
+            }
+            return samples;
         }
 
         private async Task<DateTime?> SampleTime(string groupId, Func<QueryContainerDescriptor<Dictionary<string, object>>, QueryContainer> range, bool earliest)
