@@ -233,7 +233,7 @@ namespace Evritor.Reviewer.Data
                     Units = channel.Units,
                     UseAParsColour = !x.ColourB,
                     UseAParsRange = !x.SpanZoneScaleB,
-                    Status = x.Status == Evritor.Data.StatusType.Ok ? null : x.Status.ToString()
+                    Status = x.Status == Evritor.Data.StatusType.Ok ? null : StatusTypeNameMap.Map.GetValueOrDefault(x.Status, x.Status.ToString())
                 })
                 .ToList();
 
@@ -299,6 +299,7 @@ namespace Evritor.Reviewer.Data
                     ChannelName = header.Descriptor,
                     Units = header.Units,
                     ChannelType = Enum.TryParse(header.ChannelHeaderType.ToString(), out ChannelType type) ? type : ChannelType.RealChannel,
+                    ChannelSubType = (ChannelSubType)header.ChanType,
                     NormalColor = RgbText(normal.Colour),
                     AlternativeColor = RgbText(alternative.Colour),
                     ActiveText = header.Active,

@@ -96,6 +96,10 @@ public class EvritorDataTests
     /// whose MAC address ends in macEnd.
     /// </summary>
     internal static byte[] BuildUhh(bool corruptEndChecksum, string group = "Line 4", bool minMax = false, string instrument = "Oven", byte macEnd = 0xFE, params float[] samples)
+        => BuildUhh(StatusType.GoodPv, corruptEndChecksum, group, minMax, instrument, macEnd, samples);
+
+    /// <summary>As above, the last sample recorded with lastStatus.</summary>
+    internal static byte[] BuildUhh(StatusType lastStatus, bool corruptEndChecksum, string group, bool minMax, string instrument, byte macEnd, params float[] samples)
     {
         int count = minMax ? 2 : 1;
         samples = samples.Length > 0 ? samples : new[] { 21.5f };
@@ -121,11 +125,16 @@ public class EvritorDataTests
         w.Bytes(0).Bytes(new byte[count]).Checksum();
         for (int i = 0; i < samples.Length; i += count)
         {
-            w.Record(508).Bytes(pvRep);
+            bool status = lastStatus != StatusType.GoodPv && i + count == samples.Length;
+            w.Record(508).Bytes((byte)(pvRep | (status ? 8 : 0)));
             for (int j = 0; j < count; j++)
             {
                 w.Bytes(Xor(previous[j], samples[i + j]));
                 previous[j] = samples[i + j];
+            }
+            if (status)
+            {
+                w.Bytes(8, (byte)lastStatus);
             }
             w.Checksum();
         }

@@ -102,7 +102,7 @@ public class ImportTests
     public async Task GroupSamplesAnswerPointsAndStatisticsAndExportToCsvAndPdf()
     {
         await using var web = await WebService.StartAsAdminAsync();
-        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(Evritor.Data.StatusType.OverRange, false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
         string oven = await GroupIdAsync(web, "Oven");
 
         // Interval 0 gives the recorded values; 2000 ms gives a mean for each interval that starts in the channel's time.
@@ -119,7 +119,7 @@ public class ImportTests
         {
             groupSampleExportQuery = new { groupId = oven, start = FileStart, end = FileStart.AddSeconds(10), includeValues = true, includeHeaders = true, language = "en" }
         }));
-        Assert.Equal(new[] { "21.5", "23.0", "22.0", "25.0" }, (await csv.Content.ReadAsStringAsync()).Split('\n').Skip(1).Select(x => x.Split(',').Last().Trim()).Where(x => x != ""));
+        Assert.Equal(new[] { "21.5", "23.0", "22.0", "Over range" }, (await csv.Content.ReadAsStringAsync()).Split('\n').Skip(1).Select(x => x.Split(',').Last().Trim()).Where(x => x != ""));
 
         // The print dialog starts from the group's options (the Default ones set no grid lines) and
         // prints the recorded values, its table of values at 1 s.

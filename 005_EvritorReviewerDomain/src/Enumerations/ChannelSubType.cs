@@ -11,7 +11,7 @@ public enum ChannelSubType
     NetworkDigitalIn = 3,
     AnalogueOut = 4,
     DigitalOut = 5,
-    Boolean = 6,
+    Boolean = DigitalIn,
     Mono = 7,
     BooleanFloat = 8,
     Unknown = int.MaxValue
