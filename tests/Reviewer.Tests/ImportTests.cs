@@ -202,6 +202,7 @@ public class ImportTests
         var values1 = await web.PostAsync("api/dreamreports/values1", values);
         Assert.Equal(new[] { 21.5, 23 }, values1["values"].Select(x => (double)x["pointValue"]));
         Assert.Equal((int)DreamReportsController.Status.ResultCode.MoreDataAvailable, (int)values1["result"]);
+        Assert.Equal(HttpStatusCode.BadRequest, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { channelNumber = "ch_009_r" }))).StatusCode);
         // Two hours at 1 ms would be more than 500000 samples.
         Assert.Equal(HttpStatusCode.RequestEntityTooLarge, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { sampleInterval = 1 }))).StatusCode);
     }

@@ -163,6 +163,7 @@ namespace Evritor.Reviewer.Api.Controllers
                         : x.ChannelName == valueQuery.ChannelName);
                     if (channel == null)
                     {
+                        valueData.Result = Status.ResultCode.Fail;
                         return valueData;
                     }
 
@@ -177,11 +178,11 @@ namespace Evritor.Reviewer.Api.Controllers
                             Min = point.Value?.Min ?? 0,
                             Max = point.Value?.Max ?? 0,
                             PointValue = point.Value?.PointValue ?? 0,
-                            Status = point.Mode != null && Enum.TryParse(point.Mode.Status, true, out StatusType status)
+                            Status = point.Mode != null && Enum.TryParse(Domain.StatusTypeNameMap.Map.Where(x => x.Value == point.Mode.Status).Select(x => x.Key.ToString()).FirstOrDefault() ?? point.Mode.Status, true, out StatusType status)
                                 ? status
                                 : (hasValue ? StatusType.GoodPv : StatusType.NoData),
-                            AlternativeColour = point.Mode != null && point.Mode.UseAParsColour,
-                            AlternativeSpanZoneScale = point.Mode != null && point.Mode.UseAParsRange
+                            AlternativeColour = point.Mode != null && !point.Mode.UseAParsColour,
+                            AlternativeSpanZoneScale = point.Mode != null && !point.Mode.UseAParsRange
                         });
                     }
 
