@@ -102,7 +102,7 @@ public class ImportTests
     public async Task GroupSamplesAnswerPointsAndStatisticsAndExportToCsvAndPdf()
     {
         await using var web = await WebService.StartAsAdminAsync();
-        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(Evritor.Data.StatusType.OverRange, false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
         string oven = await GroupIdAsync(web, "Oven");
 
         // Interval 0 gives the recorded values; 2000 ms gives a mean for each interval that starts in the channel's time.
@@ -119,7 +119,7 @@ public class ImportTests
         {
             groupSampleExportQuery = new { groupId = oven, start = FileStart, end = FileStart.AddSeconds(10), includeValues = true, includeHeaders = true, language = "en" }
         }));
-        Assert.Equal(new[] { "21.5", "23.0", "22.0", "25.0" }, (await csv.Content.ReadAsStringAsync()).Split('\n').Skip(1).Select(x => x.Split(',').Last().Trim()).Where(x => x != ""));
+        Assert.Equal(new[] { "21.5", "23.0", "22.0", "Over range" }, (await csv.Content.ReadAsStringAsync()).Split('\n').Skip(1).Select(x => x.Split(',').Last().Trim()).Where(x => x != ""));
 
         // The print dialog starts from the group's options (the Default ones set no grid lines) and
         // prints the recorded values, its table of values at 1 s.
@@ -144,6 +144,17 @@ public class ImportTests
         // A named printer with no data-collection service connected: the print is sent nowhere, as to a service that has gone.
         options["printerName"] = "Office";
         Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/groupsamples/print", Json(new { groupSamplePrintQuery = print }))).StatusCode);
+    }
+
+    [Fact]
+    public async Task StatisticsTakeEverySampleOfAWindowLongerThanMaxElasticResults()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        await ImportAsync(web, "long.uhh", EvritorDataTests.BuildUhh(false, "Long", false, "Oven", 0xFE, Enumerable.Range(1, 12000).Select(x => (float)x).ToArray()));
+
+        var range = $"groupId={Uri.EscapeDataString(await GroupIdAsync(web, "Long"))}&start=2020-01-01T01:00:00Z&end=2020-01-01T05:00:00Z";
+        var statistics = JObject.Parse(await web.Http.GetStringAsync("api/groupsamples/statistics?" + range))["statistics"][0];
+        Assert.Equal((1.0, 12000.0, 1.0, 12000.0, 6000.5), ((double)statistics["first"], (double)statistics["last"], (double)statistics["min"], (double)statistics["max"], (double)statistics["mean"]));
     }
 
     [Fact]
@@ -191,6 +202,7 @@ public class ImportTests
         var values1 = await web.PostAsync("api/dreamreports/values1", values);
         Assert.Equal(new[] { 21.5, 23 }, values1["values"].Select(x => (double)x["pointValue"]));
         Assert.Equal((int)DreamReportsController.Status.ResultCode.MoreDataAvailable, (int)values1["result"]);
+        Assert.Equal(HttpStatusCode.BadRequest, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { channelNumber = "ch_009_r" }))).StatusCode);
         // Two hours at 1 ms would be more than 500000 samples.
         Assert.Equal(HttpStatusCode.RequestEntityTooLarge, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { sampleInterval = 1 }))).StatusCode);
     }
