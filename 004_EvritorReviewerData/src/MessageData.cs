@@ -66,12 +66,11 @@ namespace Evritor.Reviewer.Data
             // Annotation types with no matching message type are stored as plain annotations.
             var messageType = annotation.AnnotationType switch
             {
-                AnnotationType.Annotation => MessageType.Annotation,
-                AnnotationType.BatchAbort => MessageType.BatchAbort,
-                AnnotationType.BatchComplete => MessageType.BatchComplete,
-                AnnotationType.EventAddEdit => MessageType.EventAddEdit,
-                AnnotationType.EventDelete => MessageType.EventDelete,
-                _ => MessageType.Annotation
+                AnnotationType.Approved => MessageType.AnnotationApproved,
+                AnnotationType.Reviewed => MessageType.AnnotationReviewed,
+                AnnotationType.Released => MessageType.AnnotationReleased,
+                AnnotationType.Fail => MessageType.AnnotationFail,
+                _ => MessageType.AnnotationAnnotate
             };
 
             // The leading space and trailing comma fit the batch name into the content text, for

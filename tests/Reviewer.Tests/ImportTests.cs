@@ -1,8 +1,10 @@
 using System.IO.Compression;
 using System.Net;
 using System.Text;
+using Evritor.Data.Uhh.FileRecord;
 using Evritor.Reviewer.Api.Controllers;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
+using Evritor.Reviewer.Domain.Enumerations;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
@@ -48,10 +50,10 @@ public class ImportTests
         return zip.ToArray();
     }
 
-    private static object SampleQuery(string groupId, int sampleInterval) => new
+    private static object SampleQuery(string groupId, int sampleInterval, params string[] messageTypes) => new
     {
         groupId, start = FileStart, end = FileStart.AddSeconds(10), numberOfPoints = 100, sampleInterval,
-        includeValues = true, includeChart = true, includeMessages = true, messageTypes = new string[0]
+        includeValues = true, includeChart = true, includeMessages = true, messageTypes
     };
 
     [Fact]
@@ -162,9 +164,30 @@ public class ImportTests
             });
         }
 
-        var messages = (await web.PostAsync("api/groupsamples", SampleQuery(oven, 0)))["groupSample"]["messages"].Select(x => (string)x["content"]).ToList();
-        Assert.Contains(messages, x => x.Contains("Batch: oven") && x.EndsWith("Annotation: annotate by test"));
-        Assert.Contains(messages, x => x.Contains("Batch: oven") && x.EndsWith("Annotation: approve by test"));
+        var messages = (await web.PostAsync("api/groupsamples", SampleQuery(oven, 0)))["groupSample"]["messages"].Select(x => (content: (string)x["content"], kind: (MessageType)(int)x["messageType"])).ToList();
+        Assert.Contains(messages, x => x.content.Contains("Batch: oven") && x.content.EndsWith("Annotation: annotate by test") && x.kind == MessageType.AnnotationAnnotate);
+        Assert.Contains(messages, x => x.content.Contains("Batch: oven") && x.content.EndsWith("Annotation: approve by test") && x.kind == MessageType.AnnotationApproved);
+        var approvals = (await web.PostAsync("api/groupsamples", SampleQuery(oven, 0, ((int)MessageType.AnnotationApproved).ToString())))["groupSample"]["messages"];
+        Assert.EndsWith("Annotation: approve by test", (string)Assert.Single(approvals)["content"]);
+    }
+
+    [Fact]
+    public async Task UhhMessagesReadBackAsTheKindsOfTheirCategories()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        // BuildUhh's file (its alarm at 3 s has no alarm type) with a Login and a Power message before its end record.
+        byte[] uhh = EvritorDataTests.BuildUhh(false, "Oven");
+        var records = new EvritorDataTests.UhhWriter();
+        foreach (var (seconds, text, category) in new[] { (2UL, "Logged in", MessageCategories.Login), (4UL, "Power on", MessageCategories.Power) })
+        {
+            records.Record(280).VarUInt(seconds).VarUInt((ulong)(2 + 2 * (text.Length + 1))).U16(4).Str(text).VarUInt(0).VarUInt((ulong)category).Checksum();
+        }
+        int end = uhh.AsSpan().LastIndexOf(new byte[] { 0xFE, 257 - 256 });
+        await ImportAsync(web, "oven.uhh", uhh[..end].Concat(records.ToArray()).Concat(uhh[end..]).ToArray());
+
+        var messages = (await web.PostAsync("api/groupsamples", SampleQuery(await GroupIdAsync(web, "Oven"), 0)))["groupSample"]["messages"];
+        Assert.Equal(new[] { ("Logged in", MessageType.Login), ("Alarm 1 on Channel 3", MessageType.Alarm), ("Power on", MessageType.Power) },
+            messages.Select(x => ((string)x["content"], (MessageType)(int)x["messageType"])));
     }
 
     [Fact]

@@ -352,79 +352,78 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
         private MessageType GetMessageType(MessageRecord message)
         {
-            // Annotation type wins over categories. Any annotation is classified as a comment, and
-            // unlisted annotation kinds fall back to CommentFromOperator.
+            // Annotation type wins over categories. Each annotation type gives its own annotation
+            // kind; Annotate and any unlisted kind give AnnotationAnnotate.
             if (message.AnnotationType != AnnotationType.NoType)
             {
                 switch (message.AnnotationType)
                 {
-                    case AnnotationType.Manual:
-                        return MessageType.CommentFromOperator;
-                    case AnnotationType.AutomaticError:
-                        return MessageType.CommentFromRecorder;
-                    case AnnotationType.AutomaticAudit:
-                        return MessageType.CommentAutomaticAudit;
-                    case AnnotationType.Reviewer:
-                        return MessageType.CommentFromReviewer;
-                    case AnnotationType.Deleted:
-                        return MessageType.DeletedMessage;
+                    case AnnotationType.Approved:
+                        return MessageType.AnnotationApproved;
+                    case AnnotationType.Reviewed:
+                        return MessageType.AnnotationReviewed;
+                    case AnnotationType.Released:
+                        return MessageType.AnnotationReleased;
+                    case AnnotationType.Fail:
+                        return MessageType.AnnotationFail;
                     default:
-                        return MessageType.CommentFromOperator;
+                        return MessageType.AnnotationAnnotate;
                 }
             }
 
             // Only the first category decides the message type. An alarm with an unlisted alarm
-            // type maps to AlarmInhibitOff.
+            // type maps to Alarm.
             if (message.CatList.Count > 0 && message.CatList.First() == (int) MessageCategories.Alarms)
             {
                 switch (message.AlarmType)
                 {
                     case XxxAlarmType.AbsoluteLow:
-                        return MessageType.AlarmAbsLo;
+                        return MessageType.AlarmAbsoluteLow;
                     case XxxAlarmType.AbsoluteHigh:
-                        return MessageType.AlarmAbsHi;
+                        return MessageType.AlarmAbsoluteHigh;
                     case XxxAlarmType.DeviationIn:
                         return MessageType.AlarmDeviationIn;
                     case XxxAlarmType.DeviationOut:
                         return MessageType.AlarmDeviationOut;
                     case XxxAlarmType.RateOfChangeRise:
-                        return MessageType.AlarmRate;
+                        return MessageType.AlarmRateOfChangeRise;
                     case XxxAlarmType.RateOfChangeFall:
-                        return MessageType.AlarmRateFall;
+                        return MessageType.AlarmRateOfChangeFall;
                     case XxxAlarmType.DeviationLow:
-                        return MessageType.AlarmDevLo;
+                        return MessageType.AlarmDeviationLow;
                     case XxxAlarmType.DeviationHigh:
-                        return MessageType.AlarmDevHi;
+                        return MessageType.AlarmDeviationHigh;
                     case XxxAlarmType.Digital:
                         return MessageType.AlarmDigital;
                     default:
-                        return MessageType.AlarmInhibitOff;
+                        return MessageType.Alarm;
                 }
             }
 
-            // Non-alarm first categories map to event types. Unlisted categories map to Unknown.
+            // Non-alarm first categories map to the message type of that name. Unlisted categories
+            // map to Unknown.
             if (message.CatList.Any() && message.CatList[0] != (int) MessageCategories.Alarms)
             {
                 switch ((MessageCategories)message.CatList[0])
                 {
-                    case MessageCategories.Security:
-                        return MessageType.EventSecurity;
-                    case MessageCategories.General:
-                        return MessageType.EventGeneral;
-                    case MessageCategories.Instruments:
-                        return MessageType.EventStartup;
                     case MessageCategories.System:
-                        return MessageType.EventSystem;
-                    case MessageCategories.Start:
-                        return MessageType.EventStart;
-                    case MessageCategories.Reset:
-                        return MessageType.EventReset;
-                    case MessageCategories.Relay:
-                        return MessageType.EventPlc;
-                    case MessageCategories.Print:
-                        return MessageType.EventPrint;
-                    case MessageCategories.Comms:
-                        return MessageType.EventComms;
+                        return MessageType.System;
+                    case MessageCategories.Power:
+                        return MessageType.Power;
+                    case MessageCategories.General:
+                        return MessageType.General;
+                    case MessageCategories.Batch:
+                        return MessageType.Batch;
+                    case MessageCategories.Login:
+                        return MessageType.Login;
+                    case MessageCategories.Signing:
+                        return MessageType.Signing;
+                    case MessageCategories.Audit:
+                        return MessageType.Audit;
+                    case MessageCategories.Report:
+                        return MessageType.Report;
+                    case MessageCategories.Ams2750D:
+                        return MessageType.Ams2750;
                     default:
                         return MessageType.Unknown;
                 }

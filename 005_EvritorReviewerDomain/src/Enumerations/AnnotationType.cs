@@ -12,21 +12,5 @@ public enum AnnotationType
     /// </summary>
     NoType = None,
     ManageUserActions = None,
-    UsrDefined = Annotate,
-
-    /// <summary>
-    /// Comment kinds: by an operator, by the recorder on an error, by the automatic audit, by a
-    /// reviewer, and a deleted one. They come after BatchStatusType's values, so casting one to a
-    /// batch status gives no status.
-    /// </summary>
-    Manual = 7, AutomaticError, AutomaticAudit, Reviewer, Deleted,
-
-    /// <summary>
-    /// Names the Reviewer data layer uses.
-    /// </summary>
-    Annotation = 12,
-    BatchAbort = 13,
-    BatchComplete = 14,
-    EventAddEdit = 15,
-    EventDelete = 16
+    UsrDefined = Annotate
 }

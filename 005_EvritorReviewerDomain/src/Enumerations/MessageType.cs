@@ -33,66 +33,11 @@ public enum MessageType
     AnnotationFail,
 
     /// <summary>
-    /// Names the Reviewer data layer uses.
+    /// Names the Reviewer data layer's annotation migration reads.
     /// </summary>
-    AlarmAbsHi = 25,
-    AlarmAbsLo = 26,
-    AlarmDevHi = 27,
-    AlarmDevLo = 28,
-    AlarmInhibitOff = 29,
-    AlarmRate = 30,
-    AlarmRateFall = 31,
-    Annotation = 32,
-    BatchAbort = 33,
-    BatchComplete = 34,
     BatchEnd = 35,
     BatchStart = 36,
     BatchStatusChange = 37,
-    CommentAutomaticAudit = 38,
-    CommentFromOperator = 39,
-    CommentFromRecorder = 40,
-    CommentFromReviewer = 41,
-    DeletedMessage = 42,
-    EventAddEdit = 43,
-    EventComms = 44,
-    EventDelete = 45,
-    EventGeneral = 46,
-    EventPlc = 47,
-    EventPrint = 48,
-    EventReset = 49,
-    EventSecurity = 50,
-    EventStart = 51,
-    EventStartup = 52,
-    EventSystem = 53,
     TrendNoteAnnotation = 54,
-    TrendNoteAnnotation_v2 = 55,
-
-    /// <summary>
-    /// Names the Reviewer's chart exports use.
-    /// </summary>
-    ProcessStartException = 56,
-    GeneralException = 57,
-    LowDisplayCalibrationError = 58,
-    HighDisplayCalibrationError = 59,
-    ChannelHasGone = 60,
-    ChannelHasFailed = 61,
-    NetworkFailure = 62,
-    AlarmAcknowledged = 63,
-    Snag = 64,
-    TripPointCrossed = 65,
-    ManualEvent = 66,
-    ProcessEnd = 67,
-    ProcessStart = 68,
-    AlarmCleared = 69,
-    InputsRestored = 70,
-    InputsFailed = 71,
-    OutputsFailed = 72,
-    ClockFailed = 73,
-    PowerFailed = 74,
-    ConfigurationModeChanged = 75,
-    ConfigurationModeEntered = 76,
-    CommentAdded = 77,
-    CommentDeleted = 78,
-    CommentModified = 79,
-    ArchiveRetrievalProgrammeError = 80
+    TrendNoteAnnotation_v2 = 55
 }

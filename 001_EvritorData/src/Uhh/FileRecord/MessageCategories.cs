@@ -23,12 +23,5 @@ namespace Evritor.Data.Uhh.FileRecord
 		/// Names the Reviewer data layer uses.
 		/// </summary>
 		, Alarms = Alarm
-		, Comms = 65536
-		, Instruments = 131072
-		, Print = 262144
-		, Relay = 524288
-		, Reset = 1048576
-		, Security = 2097152
-		, Start = 4194304
 	};
 }

@@ -1453,23 +1453,10 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
         }
 
         internal virtual bool IsAlarmOrFail(MessageType messageType)
-            => messageType == MessageType.ProcessStartException ||
-               messageType == MessageType.GeneralException ||
-               messageType == MessageType.LowDisplayCalibrationError ||
-               messageType == MessageType.HighDisplayCalibrationError ||
-               messageType == MessageType.ChannelHasGone ||
-               messageType == MessageType.ChannelHasFailed ||
-               messageType == MessageType.NetworkFailure ||
-               messageType == MessageType.AlarmAcknowledged ||
-               messageType == MessageType.Snag ||
-               messageType == MessageType.TripPointCrossed;
+            => new Message { MessageType = messageType }.IsAlarmOrFail;
 
         internal virtual bool IsAnnotation(MessageType messageType)
-            => messageType == MessageType.ManualEvent
-               || messageType == MessageType.Annotation
-               || messageType == MessageType.ProcessEnd
-               || messageType == MessageType.ProcessStart
-               || messageType == MessageType.TripPointCrossed;
+            => new Message { MessageType = messageType }.IsAnnotation;
 
         internal virtual void CreateMessages(StringBuilder chartBuilder, DateTime start, DateTime end, double width, double height, int axisWidthY)
         {
@@ -1534,7 +1521,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
                     var numberOfDashes = new string('*', (144 - errorMessage.Length) / 2);
                     var word = $"{numberOfDashes}{errorMessage}{numberOfDashes}";
                     // render but don't include a symbol
-                    renderMessage(new Message { MessageType = MessageType.ProcessStartException, Content = word }, offset, false);
+                    renderMessage(new Message { MessageType = MessageType.Alarm, Content = word }, offset, false);
                 }
                 else
                 {

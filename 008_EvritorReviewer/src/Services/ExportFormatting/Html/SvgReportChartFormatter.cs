@@ -1190,20 +1190,12 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
 
     internal virtual bool IsAlarm(MessageType messageType)
     {
-        return messageType == MessageType.Alarm ||
-               messageType == MessageType.AlarmCleared ||
-               messageType == MessageType.InputsRestored ||
-               messageType == MessageType.InputsFailed ||
-               messageType == MessageType.OutputsFailed ||
-               messageType == MessageType.ClockFailed ||
-               messageType == MessageType.PowerFailed ||
-               messageType == MessageType.ConfigurationModeChanged ||
-               messageType == MessageType.ConfigurationModeEntered;
+        return new Message { MessageType = messageType }.IsAlarmOrFail;
     }
 
     internal virtual bool IsAnnotation(MessageType messageType)
     {
-        return messageType == MessageType.CommentAdded || messageType == MessageType.CommentDeleted || messageType == MessageType.CommentModified || messageType == MessageType.ArchiveRetrievalProgrammeError;
+        return new Message { MessageType = messageType }.IsAnnotation;
     }
 
     internal virtual void CreateMessages(StringBuilder chartBuilder, DateTime start, DateTime end, double width, double height, int axisWidthY)
