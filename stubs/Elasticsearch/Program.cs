@@ -151,7 +151,8 @@ static class Server
 			return Ok(RootInfo());
 		}
 		var head = s[0];
-		if (head.StartsWith("_"))
+		// "_all" names every index where an index name goes
+		if (head.StartsWith("_") && head != "_all")
 		{
 			switch (head)
 			{
@@ -461,6 +462,19 @@ static class Server
 		};
 	}
 
+	static TimeSpan s_cpuBefore;
+	static DateTime s_cpuSince = Process.GetCurrentProcess().StartTime.ToUniversalTime();
+
+	/// <summary>The process's use of all processors in percent since the previous node stats request (since its start the first time).</summary>
+	static int CpuPercent(Process process)
+	{
+		var (cpu, now) = (process.TotalProcessorTime, DateTime.UtcNow);
+		var wall = (now - s_cpuSince).TotalMilliseconds * Environment.ProcessorCount;
+		var percent = wall <= 0 ? 0 : (int)Math.Round(100 * (cpu - s_cpuBefore).TotalMilliseconds / wall);
+		(s_cpuBefore, s_cpuSince) = (cpu, now);
+		return Math.Min(percent, 100);
+	}
+
 	static JsonObject NodesStats()
 	{
 		var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -512,7 +526,7 @@ static class Server
 					["process"] = new JsonObject
 					{
 						["timestamp"] = now,
-						["cpu"] = new JsonObject { ["total_in_millis"] = (long)process.TotalProcessorTime.TotalMilliseconds },
+						["cpu"] = new JsonObject { ["percent"] = CpuPercent(process), ["total_in_millis"] = (long)process.TotalProcessorTime.TotalMilliseconds },
 						["mem"] = new JsonObject { ["total_virtual_in_bytes"] = process.VirtualMemorySize64 },
 					},
 					["jvm"] = new JsonObject

@@ -93,6 +93,9 @@ public class ImportTests
     {
         await using var web = await WebService.StartAsAdminAsync();
         await ImportAsync(web, "trend.pkdz", Pkdz(21.5f, 23f, 22.25f));
+        // The database's size and status come from the server's statistics of all its indices.
+        var status = JObject.Parse(await web.Http.GetStringAsync("api/es/status"));
+        Assert.Equal((true, "Ok"), ((long)status["elasticsearchSize"] > 0, (string)status["elasticStatus"]));
 
         var raw = await web.PostAsync("api/groupsamples", SampleQuery(await GroupIdAsync(web, "Group 1"), 0));
         Assert.Equal(new[] { "21.5", "23", "22.25" }, raw["groupSample"]["channels"][0]["dataPoints"].Select(x => ((string)x).Split(',')[2]));
