@@ -1,4 +1,4 @@
-// Stand-in for an Elasticsearch 7.17 server, for runs and tests: HTTP on 127.0.0.1 (port from the command line, 9200 by default), everything kept in memory.
+// Stand-in for an Elasticsearch 7.17 server, for runs and tests: HTTP on 127.0.0.1 (port from the command line, 9200 by default), everything kept in memory; _sql through SQLite (Sql.cs).
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Net;
@@ -184,6 +184,8 @@ static class Server
 					return Ok(Search.Run(null, Parse(body), args));
 				case "_count":
 					return Ok(Search.Count(null, Parse(body), args));
+				case "_sql" when s.Length == 1:
+					return Ok(Sql.Query(Parse(body)));
 			}
 			return NoHandler(method, s);
 		}

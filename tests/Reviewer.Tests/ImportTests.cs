@@ -184,6 +184,10 @@ public class ImportTests
         Assert.All(instruments, x => Assert.Equal((FileStart.AddSeconds(1), FileStart.AddSeconds(5)), ((DateTime)x["groups"][0]["start"], (DateTime)x["groups"][0]["end"])));
         var page = await web.PostAsync("api/dreamreports/instruments1", new { window.start, window.end, startIndex = 0, fetchSize = 1 });
         Assert.Equal((1, (int)DreamReportsController.Status.ResultCode.MoreDataAvailable), (page["instruments"].Count(), (int)page["result"]));
+        // sql1 runs the statement on the stored documents: each group with its instrument.
+        var metadata = web.Host.Services.GetRequiredService<IElasticIndexing>().GetMetadataIndex(web.Host.Services.GetRequiredService<Evritor.Reviewer.Data.Interfaces.IDataConfiguration>().OrganisationId);
+        var sql = await web.PostAsync("api/dreamreports/sql1", new { sql = $"SELECT groupName, instrumentName FROM \"{metadata}\" WHERE docType = 'group'", fetchSize = 10 });
+        Assert.Equal("groupName instrumentName: Kiln Kiln, Oven Oven; Success", $"{sql["columns"][0]["name"]} {sql["columns"][1]["name"]}: {string.Join(", ", sql["columns"][0]["strings"].Zip(sql["columns"][1]["strings"], (g, i) => $"{g} {i}").Order())}; {(DreamReportsController.Status.ResultCode)(int)sql["result"]}");
 
         var oven = new { instrumentName = "Oven", macAddr = "001A2B3C4DFE", groupName = "Oven", window.start, window.end };
         var channel = (await web.PostAsync("api/dreamreports/segments", oven)).Single()["channels"].Single();
