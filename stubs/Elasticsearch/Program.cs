@@ -1,4 +1,4 @@
-// Stand-in for an Elasticsearch 7.17 server, for runs and tests: HTTP on 127.0.0.1 (port from the command line, 9200 by default), everything kept in memory; _sql through SQLite (Sql.cs).
+// Stand-in for an Elasticsearch 7.17 server, for runs and tests: HTTP on 127.0.0.1 (port from the command line, 9200 by default), everything kept in memory; _reindex also from a remote server, _sql through SQLite (Sql.cs).
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Net;
@@ -184,6 +184,8 @@ static class Server
 					return Ok(Search.Run(null, Parse(body), args));
 				case "_count":
 					return Ok(Search.Count(null, Parse(body), args));
+				case "_reindex":
+					return Ok(Reindex(Parse(body)));
 				case "_sql" when s.Length == 1:
 					return Ok(Sql.Query(Parse(body)));
 			}
@@ -931,13 +933,15 @@ static class Server
 			done++;
 		}
 		var scrollSize = args["scroll_size"] is string ss ? int.Parse(ss) : 1000;
-		return new JsonObject
+		return ByQueryAnswer(done, new JsonObject { ["deleted"] = done }, (done + scrollSize - 1) / scrollSize, failures);
+	}
+
+	/// <summary>The answer of _delete_by_query and _reindex: how many documents, what was done to them, in how many batches, the failures.</summary>
+	static JsonObject ByQueryAnswer(long total, JsonObject counts, long batches, List<JsonObject> failures)
+	{
+		return new JsonObject { ["took"] = 1, ["timed_out"] = false, ["total"] = total }.Merge(counts).Merge(new JsonObject
 		{
-			["took"] = 1,
-			["timed_out"] = false,
-			["total"] = done,
-			["deleted"] = done,
-			["batches"] = (done + scrollSize - 1) / scrollSize,
+			["batches"] = batches,
 			["version_conflicts"] = 0,
 			["noops"] = 0,
 			["retries"] = new JsonObject { ["bulk"] = 0, ["search"] = 0 },
@@ -945,6 +949,86 @@ static class Server
 			["requests_per_second"] = -1.0,
 			["throttled_until_millis"] = 0,
 			["failures"] = new JsonArray(failures.Select(f => (JsonNode)f).ToArray()),
-		};
+		});
+	}
+
+	static readonly HttpClient s_http = new HttpClient();
+
+	/// <summary>A request to another server; an error it answers is thrown as it gave it.</summary>
+	static JsonObject Remote(HttpMethod method, string url, JsonObject body)
+	{
+		using var response = s_http.Send(new HttpRequestMessage(method, url) { Content = new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json") });
+		var json = JsonNode.Parse(response.Content.ReadAsStream()) as JsonObject;
+		if (!response.IsSuccessStatusCode)
+		{
+			throw new EsError((int)response.StatusCode, Json.Text(json?["error"]?["type"]) ?? "status_exception", Json.Text(json?["error"]?["reason"] ?? json?["error"]), Json.Text(json?["error"]?["index"]));
+		}
+		return json;
+	}
+
+	/// <summary>The documents of an index of a remote server, read through its _search and scrolls, a page of size at a time.</summary>
+	static List<(string id, JsonObject source)> RemoteDocs(string host, string index, int size, JsonNode query)
+	{
+		var docs = new List<(string, JsonObject)>();
+		var page = Remote(HttpMethod.Post, $"{host}/{Uri.EscapeDataString(index)}/_search?scroll=5m", new JsonObject { ["size"] = size, ["query"] = query ?? new JsonObject { ["match_all"] = new JsonObject() } });
+		var scroll = new JsonObject { ["scroll"] = "5m", ["scroll_id"] = page["_scroll_id"]?.DeepClone() };
+		while (page["hits"]?["hits"] is JsonArray hits && hits.Count > 0)
+		{
+			docs.AddRange(hits.Select(h => (Json.Text(h["_id"]), (JsonObject)h["_source"].DeepClone())));
+			page = Remote(HttpMethod.Post, $"{host}/_search/scroll", scroll);
+		}
+		Remote(HttpMethod.Delete, $"{host}/_search/scroll", scroll);
+		return docs;
+	}
+
+	/// <summary>_reindex: the source index's documents, from source.remote.host (the lock let go while it answers) or else from this node, written under their ids into dest.index.</summary>
+	static JsonObject Reindex(JsonObject body)
+	{
+		var source = body?["source"];
+		var index = string.Join(",", Json.Flatten(source?["index"]).Where(x => x != null).Select(Json.Text));
+		var dest = Json.Text(body?["dest"]?["index"]);
+		if (index == "" || dest == null)
+		{
+			throw new EsError(400, "action_request_validation_exception", "Validation Failed: 1: index must be specified;");
+		}
+		var size = source["size"] is JsonNode sn ? (int)Json.Num(sn) : 1000;
+		List<(string id, JsonObject source)> docs;
+		if (Json.Text(source["remote"]?["host"]) is string host)
+		{
+			Monitor.Exit(Store.Lock);
+			try
+			{
+				docs = RemoteDocs(host.TrimEnd('/'), index, size, source["query"]?.DeepClone());
+			}
+			finally
+			{
+				Monitor.Enter(Store.Lock);
+			}
+		}
+		else
+		{
+			docs = Search.Match(Store.Resolve(index, includeClosed: false), source["query"], null).Select(h => (h.Doc.Id, (JsonObject)h.Doc.Source.DeepClone())).ToList();
+		}
+		long created = 0, updated = 0;
+		var failures = new List<JsonObject>();
+		foreach (var (id, doc) in docs)
+		{
+			try
+			{
+				if (Store.Put(Store.ForWrite(dest), id, doc, false).created)
+				{
+					created++;
+				}
+				else
+				{
+					updated++;
+				}
+			}
+			catch (EsError e)
+			{
+				failures.Add(new JsonObject { ["index"] = dest, ["type"] = "_doc", ["id"] = id, ["cause"] = new JsonObject { ["type"] = e.Type, ["reason"] = e.Message }, ["status"] = e.Status });
+			}
+		}
+		return ByQueryAnswer(docs.Count, new JsonObject { ["updated"] = updated, ["created"] = created, ["deleted"] = 0 }, (docs.Count + size - 1) / size, failures);
 	}
 }

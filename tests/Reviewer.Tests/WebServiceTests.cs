@@ -1,9 +1,11 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using Evritor.Reviewer.Api.Hosting;
+using Evritor.Reviewer.Api.Migration.Tools;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Services;
 using Microsoft.AspNetCore.Hosting;
@@ -237,6 +239,49 @@ public class WebServiceTests
             var autologin = users.Users.First(x => x.IsAutologin);
             autologin.PasswordHash = defaultHash;
             await users.UpdateAsync(autologin);
+        }
+    }
+
+    [Fact]
+    public async Task AManualMigrationCopiesAnIndexOfThePreviousDatabaseAndAnUnknownIndexFails()
+    {
+        // The previous database: a second Elasticsearch stand-in (as .ci/run builds it) on a free port, an index of 3 documents.
+        string stub = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Elasticsearch", "bin", "Release", "net10.0", "Elasticsearch.Stub.dll"));
+        int port = WebService.FreePort();
+        using var previous = Process.Start("dotnet", $"\"{stub}\" {port}");
+        var location = MigrationTools.ES5Location;
+        try
+        {
+            MigrationTools.ES5Location = new Uri($"http://127.0.0.1:{port}/");
+            for (int i = 0; i < 100 && !await MigrationTools.ES5Ping(); i++)
+            {
+                await Task.Delay(100);
+            }
+            string index = "olddata" + Guid.NewGuid().ToString("N")[..8];
+            using var es = new HttpClient();
+            foreach (var id in new[] { "1", "2", "3" })
+            {
+                var put = await es.PutAsync($"{MigrationTools.ES5Location}{index}/_doc/{id}?refresh=true", new StringContent($"{{\"name\": \"document {id}\"}}", Encoding.UTF8, "application/json"));
+                Assert.True(put.IsSuccessStatusCode);
+            }
+
+            await using var web = await WebService.StartAsAdminAsync();
+            foreach (var name in new[] { index, "missing" + index })
+            {
+                Assert.Equal("true", await web.Http.GetStringAsync("api/migration/manualMigration?indexName=" + name));
+            }
+            var tasks = JObject.Parse(await web.Http.GetStringAsync("api/migration/status"))["tasks"];
+            var copied = tasks.Single(x => (string)x["indice"]["index"] == index);
+            Assert.Equal((true, 3L), ((bool)copied["isValid"], (long)copied["runningTaskDocumentCount"]));
+            Assert.Equal(3, (int)JObject.Parse(await es.GetStringAsync($"{WebService.EsUrl}/{index}/_count"))["count"]);
+            var failed = tasks.Single(x => (string)x["indice"]["index"] == "missing" + index);
+            Assert.False((bool)failed["isValid"]);
+            Assert.Contains("index_not_found_exception", (string)failed["errorMessage"]);
+        }
+        finally
+        {
+            MigrationTools.ES5Location = location;
+            previous.Kill();
         }
     }
 }
