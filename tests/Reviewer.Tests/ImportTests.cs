@@ -183,6 +183,7 @@ public class ImportTests
         Assert.Equal((1, (int)DreamReportsController.Status.ResultCode.MoreDataAvailable), (page["instruments"].Count(), (int)page["result"]));
 
         var oven = new { instrumentName = "Oven", macAddr = "001A2B3C4DFE", groupName = "Oven", window.start, window.end };
+        Assert.Equal(new[] { ("oven", FileStart, FileStart.AddSeconds(5)) }, (await web.PostAsync("api/dreamreports/batches", oven)).Select(x => ((string)x["batchName"], (DateTime)x["batchStart"], (DateTime)x["batchEnd"])));
         var channel = (await web.PostAsync("api/dreamreports/segments", oven)).Single()["channels"].Single();
         Assert.Equal(("ch_003_r", "Temp"), ((string)channel["channelNumber"], (string)channel["channelName"]));
         // The channel's values a second apart; values1 pages them (values has no FetchSize).

@@ -474,7 +474,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         /// <summary>
         /// Batches of the groups that overlap start to end. A quick search must appear in the
         /// batch, instrument or group name; with statuses, the batch must hold one of them (set by
-        /// statusUser when given). With a full-text filter, the quick search is looked for in the
+        /// statusUser when given) or be in the state one names (Completed, or Null for a batch not
+        /// completed). With a full-text filter, the quick search is looked for in the
         /// batch field names and/or values as the filter says.
         /// </summary>
         public async Task<IEnumerable<Batch>> BatchQueryWithFilter(DateTime start, DateTime end, string quickSearch,
@@ -507,7 +508,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
             if (statuses != null && statuses.Count > 0)
             {
-                result = result.Where(batch => batch.BatchStatuses != null && batch.BatchStatuses.Any(status =>
+                result = result.Where(batch => statuses.Contains(batch.Completed ? BatchStatusType.Completed : BatchStatusType.Null)
+                    || batch.BatchStatuses != null && batch.BatchStatuses.Any(status =>
                     statuses.Contains(status.BatchStatusType)
                     && (string.IsNullOrEmpty(statusUser) || string.Equals(status.User, statusUser, StringComparison.OrdinalIgnoreCase))));
             }
