@@ -93,9 +93,12 @@ public class EvritorDataTests
     /// Start, history, segment, one real channel, reference value 20, one sample a second from
     /// 1 s (21.5 unless given; a min/max channel takes min, max pairs), an alarm message at 3 s and
     /// the end record at 5 s (UHH sequence 35, 1 tick per second), from the instrument of that name
-    /// whose MAC address ends in macEnd.
+    /// whose MAC address ends in macEnd; the file starts at 3600 s (01:00:00) or at start seconds.
     /// </summary>
     internal static byte[] BuildUhh(bool corruptEndChecksum, string group = "Line 4", bool minMax = false, string instrument = "Oven", byte macEnd = 0xFE, params float[] samples)
+        => BuildUhh(3600, corruptEndChecksum, group, minMax, instrument, macEnd, samples);
+
+    internal static byte[] BuildUhh(uint start, bool corruptEndChecksum, string group = "Line 4", bool minMax = false, string instrument = "Oven", byte macEnd = 0xFE, params float[] samples)
     {
         int count = minMax ? 2 : 1;
         samples = samples.Length > 0 ? samples : new[] { 21.5f };
@@ -104,7 +107,7 @@ public class EvritorDataTests
         int pairLength = 4 + 2 * (key.Length + 1) + tokens.Sum(t => 2 + 2 * (t.Length + 1));
 
         var w = new UhhWriter();
-        w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 35).VarUInt(3600).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1, 0).Checksum();
+        w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 35).VarUInt(start).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1, 0).Checksum();
         w.Record(258).Str("2.0").VarUInt(60).Bytes(0, 0x1A, 0x2B, 0x3C, 0x4D, macEnd).Bytes(1).U16(2020).Bytes(1).Checksum();
         w.Record(259).Str("1.0").Bytes(0).Str(instrument).Str(group).Str("").U16(1).Bytes(0).VarUInt(1).VarUInt(1).Bytes(0)
             .Str("en").Str("GB").Str("UTC").Bytes(0, 0, 0, 0).Str("").Str("").Bytes(0).Checksum();
@@ -135,7 +138,7 @@ public class EvritorDataTests
             w.U16(4).Str(token);
         }
         w.VarUInt(0).VarUInt(2).Checksum();
-        w.Record(257).VarUInt(0).VarUInt(3605).VarUInt(0).VarUInt(1).Bytes(0).Checksum(corruptEndChecksum);
+        w.Record(257).VarUInt(0).VarUInt(start + 5).VarUInt(0).VarUInt(1).Bytes(0).Checksum(corruptEndChecksum);
         return w.ToArray();
     }
 

@@ -3,6 +3,8 @@ using System.Net;
 using System.Text;
 using Evritor.Reviewer.Api.Controllers;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
+using Evritor.Reviewer.Domain.Enumerations;
+using Evritor.Reviewer.Domain.Queries;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
@@ -194,6 +196,28 @@ public class ImportTests
         Assert.Equal((int)DreamReportsController.Status.ResultCode.MoreDataAvailable, (int)values1["result"]);
         // Two hours at 1 ms would be more than 500000 samples.
         Assert.Equal(HttpStatusCode.RequestEntityTooLarge, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { sampleInterval = 1 }))).StatusCode);
+    }
+
+    [Fact]
+    public async Task TheGroupListIsSortedByStartTimeOrByName()
+    {
+        await using var web = await WebService.StartAsync();
+        var admin = await web.AddUserAsync("sorter" + Guid.NewGuid().ToString("N")[..8], "Passw0rd!Reviewer", "Admin");
+        await web.LogInAsync(admin.UserName, "Passw0rd!Reviewer");
+        // Imported out of name and time order: Beta from 20 s, Gamma from 0 s, Alpha from 10 s.
+        foreach (var (name, start) in new[] { ("Beta", 3620u), ("Gamma", 3600u), ("Alpha", 3610u) })
+        {
+            await ImportAsync(web, name + ".uhh", EvritorDataTests.BuildUhh(start, false, name));
+        }
+
+        // The group list behind the web pages' group cards (IGroups; no route of this version serves it).
+        using var scope = web.Host.Services.CreateScope();
+        async Task<IEnumerable<string>> Sorted(CardSortOrder order) => (await scope.ServiceProvider.GetRequiredService<IGroups>().GetGroupsWithFilters(admin, new GroupDataRangeQuery
+        {
+            Start = FileStart.AddHours(-1), End = FileStart.AddHours(1), CurrentPage = 1, PageSize = 10, CardSortOrder = order
+        }, false)).Groups.Select(x => x.GroupName);
+        Assert.Equal(new[] { "Gamma", "Alpha", "Beta" }, await Sorted(CardSortOrder.StartDateAscending));
+        Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, await Sorted(CardSortOrder.AlphanumericAscending));
     }
 
     private static StringContent Json(object body) => new(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
