@@ -5,6 +5,7 @@ using Evritor.Data.Uhh.FileRecord;
 using Evritor.Reviewer.Api.Controllers;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
 using Evritor.Reviewer.Domain.Enumerations;
+using Evritor.Reviewer.Domain.Queries;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
@@ -107,7 +108,7 @@ public class ImportTests
     public async Task GroupSamplesAnswerPointsAndStatisticsAndExportToCsvAndPdf()
     {
         await using var web = await WebService.StartAsAdminAsync();
-        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(Evritor.Data.StatusType.OverRange, false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(3600, Evritor.Data.StatusType.OverRange, false, "Oven", false, "Oven", 0xFE, 21.5f, 23f, 22f, 25f));
         string oven = await GroupIdAsync(web, "Oven");
 
         // Interval 0 gives the recorded values; 2000 ms gives a mean for each interval that starts in the channel's time.
@@ -224,6 +225,7 @@ public class ImportTests
         Assert.Equal("groupName instrumentName: Kiln Kiln, Oven Oven; Success", $"{sql["columns"][0]["name"]} {sql["columns"][1]["name"]}: {string.Join(", ", sql["columns"][0]["strings"].Zip(sql["columns"][1]["strings"], (g, i) => $"{g} {i}").Order())}; {(DreamReportsController.Status.ResultCode)(int)sql["result"]}");
 
         var oven = new { instrumentName = "Oven", macAddr = "001A2B3C4DFE", groupName = "Oven", window.start, window.end };
+        Assert.Equal(new[] { ("oven", FileStart, FileStart.AddSeconds(5)) }, (await web.PostAsync("api/dreamreports/batches", oven)).Select(x => ((string)x["batchName"], (DateTime)x["batchStart"], (DateTime)x["batchEnd"])));
         var channel = (await web.PostAsync("api/dreamreports/segments", oven)).Single()["channels"].Single();
         Assert.Equal(("ch_003_r", "Temp"), ((string)channel["channelNumber"], (string)channel["channelName"]));
         // The channel's values a second apart; values1 pages them (values has no FetchSize).
@@ -235,6 +237,28 @@ public class ImportTests
         Assert.Equal(HttpStatusCode.BadRequest, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { channelNumber = "ch_009_r" }))).StatusCode);
         // Two hours at 1 ms would be more than 500000 samples.
         Assert.Equal(HttpStatusCode.RequestEntityTooLarge, (await web.Http.PostAsync("api/dreamreports/values", Json(values with { sampleInterval = 1 }))).StatusCode);
+    }
+
+    [Fact]
+    public async Task TheGroupListIsSortedByStartTimeOrByName()
+    {
+        await using var web = await WebService.StartAsync();
+        var admin = await web.AddUserAsync("sorter" + Guid.NewGuid().ToString("N")[..8], "Passw0rd!Reviewer", "Admin");
+        await web.LogInAsync(admin.UserName, "Passw0rd!Reviewer");
+        // Imported out of name and time order: Beta from 20 s, Gamma from 0 s, Alpha from 10 s.
+        foreach (var (name, start) in new[] { ("Beta", 3620u), ("Gamma", 3600u), ("Alpha", 3610u) })
+        {
+            await ImportAsync(web, name + ".uhh", EvritorDataTests.BuildUhh(start, Evritor.Data.StatusType.GoodPv, false, name));
+        }
+
+        // The group list behind the web pages' group cards (IGroups; no route of this version serves it).
+        using var scope = web.Host.Services.CreateScope();
+        async Task<IEnumerable<string>> Sorted(CardSortOrder order) => (await scope.ServiceProvider.GetRequiredService<IGroups>().GetGroupsWithFilters(admin, new GroupDataRangeQuery
+        {
+            Start = FileStart.AddHours(-1), End = FileStart.AddHours(1), CurrentPage = 1, PageSize = 10, CardSortOrder = order
+        }, false)).Groups.Select(x => x.GroupName);
+        Assert.Equal(new[] { "Gamma", "Alpha", "Beta" }, await Sorted(CardSortOrder.StartDateAscending));
+        Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, await Sorted(CardSortOrder.AlphanumericAscending));
     }
 
     private static StringContent Json(object body) => new(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
