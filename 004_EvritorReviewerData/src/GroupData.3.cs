@@ -112,9 +112,9 @@ namespace Evritor.Reviewer.Data
 
             // Generate instrument list from all retrieved groups; with GetInstrumentsWithChannels
             // (the report bridge) it is the list GetGroupsForCGList builds, by instrument name and
-            // MAC address with each group converted.
+            // MAC address with each group converted, built below from the sorted groups.
             List<InstrumentResponse> instrumentList = query.GetInstrumentsWithChannels
-                ? InstrumentsWithGroups(allGroups)
+                ? null
                 : allGroups
                 .GroupBy(group => new
                 {
@@ -161,6 +161,7 @@ namespace Evritor.Reviewer.Data
                     groups = groups.OrderByDescending(group => group.GroupName).ToList();
                     break;
             }
+            instrumentList ??= InstrumentsWithGroups(groups);
 
             // Apply pagination
             IEnumerable<GroupRecord> paginatedGroups = groups

@@ -259,6 +259,9 @@ public class ImportTests
         }, false)).Groups.Select(x => x.GroupName);
         Assert.Equal(new[] { "Gamma", "Alpha", "Beta" }, await Sorted(CardSortOrder.StartDateAscending));
         Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, await Sorted(CardSortOrder.AlphanumericAscending));
+        // The report bridge's instrument list takes the default order, start time ascending.
+        var instrument = (await web.PostAsync("api/dreamreports/instruments", new { start = FileStart.AddHours(-1), end = FileStart.AddHours(1) })).Single();
+        Assert.Equal(new[] { "Gamma", "Alpha", "Beta" }, instrument["groups"].Select(x => (string)x["name"]));
     }
 
     private static StringContent Json(object body) => new(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");

@@ -663,6 +663,7 @@ namespace Evritor.Reviewer.Api.Controllers
             {
                 InstrumentName = batchQuery.InstrumentName,
                 MacAddr = batchQuery.MacAddr,
+                GroupName = batchQuery.GroupName,
                 Start = batchQuery.Start,
                 End = batchQuery.End,
                 FetchSize = 10000
