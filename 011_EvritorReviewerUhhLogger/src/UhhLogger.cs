@@ -364,9 +364,8 @@ namespace Evritor.Reviewer.UhhLogger
         private void PutUint8(byte b)
         {
             // 0xFE and 0xFF mark record and sample starts in the stream, so data bytes equal to
-            // them are escaped: 0xFE is written as FE FC and 0xFF as FE FD. The checksum adds each
-            // escaped value as if the two bytes were summed differently, so a reader must apply
-            // the same rule.
+            // them are escaped: 0xFE is written as FE FC and 0xFF as FE FD. The checksum adds the
+            // two bytes as written, as the reader sums them.
             if (b < 0xFE)
             {
                 AddByteToBuff(b);
@@ -377,14 +376,14 @@ namespace Evritor.Reviewer.UhhLogger
                 AddByteToBuff (0xFE);
                 AddByteToBuff (0xFC);
 
-                _ulCs += 0xFE * 2;
+                _ulCs += 0xFE + 0xFC;
             }
             else
             {
                 AddByteToBuff (0xFE);
                 AddByteToBuff (0xFD);
 
-                _ulCs += 0xFE * 2 + 1;
+                _ulCs += 0xFE + 0xFD;
             }
         }
 

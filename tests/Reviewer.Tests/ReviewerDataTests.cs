@@ -72,7 +72,10 @@ public class ReviewerDataTests
         string dir = Path.Combine(Path.GetTempPath(), "uhh004-" + Guid.NewGuid().ToString("N"));
         try
         {
-            var first = DateTime.UtcNow.AddMinutes(-2);
+            // The start record's ticks (tenths of a second since 1970, seven bits a byte) begin
+            // with 0xFF, which the file escapes.
+            long ticks = (DateTime.UtcNow.AddMinutes(-2) - DateTime.UnixEpoch).Ticks / 1000000 / 128 * 128 + 127;
+            var first = DateTime.UnixEpoch.AddTicks(ticks * 1000000);
             string file = WriteUhh(dir, first, first.AddMinutes(1));
             var store = new Store();
             Assert.True(await store.Indexing.DatabaseInit());
