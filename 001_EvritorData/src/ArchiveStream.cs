@@ -108,7 +108,7 @@ namespace Evritor.Data
             // At the end only when the base stream is exhausted and every buffered byte has been
             // consumed.
             return this.Stream.BaseStream.Position == this.Stream.BaseStream.Length 
-                && this.readBufferPosition == this.numberOfBytesInReadBuffer;
+                && this.readBufferPosition >= this.numberOfBytesInReadBuffer;
         }
 
         /// <summary>
