@@ -22,10 +22,11 @@ namespace Evritor.Data.Uhh
         private UhhLanguage lang;
         private uint recordId;
         /// <summary>
-        /// Never reset, so when an instance reads a second file, the channel lookup into
-        /// SegmentChannelTypes starts past that file's own list.
+        /// Reset for each file read, so the channel lookup into SegmentChannelTypes starts at
+        /// that file's own list.
         /// </summary>
         int channelHeaderIndex;
+        private bool langFromSegment;
         private UhhTimezoneDstInfo tzDstInfo;
         /// <summary>
         /// Set from the history record only when a consumer is given.
@@ -75,6 +76,7 @@ namespace Evritor.Data.Uhh
         internal void SetLanguage(UhhLanguage language)
         {
             lang = language;
+            langFromSegment = false;
         }
 
         /// <summary>
@@ -130,6 +132,11 @@ namespace Evritor.Data.Uhh
                 throw new ArgumentNullException("dataStream");
             }
             SetStream(dataStream);
+            channelHeaderIndex = 0;
+            if (langFromSegment)
+            {
+                lang = UhhLanguage.None;
+            }
             logger?.Debug("Begin processing Uhh file: " + fileName);
 
             UhhBatchStartRecord batchStartRecord = null;
@@ -640,6 +647,7 @@ namespace Evritor.Data.Uhh
                         SetLanguage(UhhLanguage.English);
                         break;
                 }
+                langFromSegment = true;
             }
             return record;
         }
