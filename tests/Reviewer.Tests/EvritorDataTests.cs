@@ -72,6 +72,27 @@ public class EvritorDataTests
     }
 
     [Fact]
+    public async Task MessagePairsKeepAPlaceholderWithoutTokenAndNameTheAlarmsChannel()
+    {
+        // Embedded text "Set {1}" with no tokens, then an alarm list: level 1 on analogue input
+        // channel 2 (shown as 3), between the texts "Active" and "!".
+        byte[] pairs = new UhhWriter().U16(7).U16(0).Str("Set {1}")
+            .U16(5).U16(1).U16(0x0021).U16(4).Str("Active").U16(4).Str("!").ToArray();
+        var stream = new UhhArchiveStream().SetStream(new BinaryReader(new MemoryStream(
+            new UhhWriter().VarUInt((ulong)pairs.Length).ToArray().Concat(pairs).ToArray())));
+        var alarmTypes = new Dictionary<string, Dictionary<string, List<UhhAlarmType>>>
+        {
+            ["0,2"] = new() { ["Temp"] = new() { UhhAlarmType.AbsoluteHigh } }
+        };
+        var message = new UhhMessageRecord();
+
+        await Task.Run(() => new UhhMessageParser().Parse(stream, UhhLanguage.English, null, message, alarmTypes))
+            .WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.Equal("Set {1} Active Alarm 1 on Channel 3 Temp !", message.Message);
+    }
+
+    [Fact]
     public void PkdFileIsReadAndABadChecksumIsRefused()
     {
         var consumer = new PkdRecorder();

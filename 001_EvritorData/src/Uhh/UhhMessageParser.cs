@@ -606,6 +606,10 @@ namespace Evritor.Data.Uhh
                                         translatedText = translatedText.Remove(iStart, iEnd - iStart + 1);
                                         translatedText = translatedText.Insert(iStart, tokenValue);
                                     }
+                                    else
+                                    {
+                                        iStart = iEnd;
+                                    }
                                 }
                                 else
                                 {
@@ -680,7 +684,7 @@ namespace Evritor.Data.Uhh
                 // Process: ##1 on ##2 has ##3
 
                 // 1. Replace token 1 with the alarm channel text
-                alarmHumanText = GenerateAlarmHumanText(channelNo, alarmHumanText, channelType, channelName);
+                alarmHumanText = GenerateAlarmHumanText(channelType, alarmHumanText, channelNo, channelName);
 
                 // 2. Replace token 3 with the alarm level
                 for (int i = 0; i < 4; i++)
