@@ -55,10 +55,10 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
                 {
                     // "userAccountControl" attribute is a flag used to indicate single user status about: Account disable, no password for account, password can never expires, smartcard must be use for this account
                     var userAccountControl = Convert.ToInt32(attributes["userAccountControl"][0]);
-                    // Bit 2 is the disabled flag and bit 128 is tested for PasswordExpired; if the
+                    // Bit 2 is the disabled flag and bit 0x800000 is tested for PasswordExpired; if the
                     // attribute is missing, Enabled stays null.
                     var isDisabled = Convert.ToBoolean(userAccountControl & 2);
-                    PasswordExpired = Convert.ToBoolean(userAccountControl & 128);
+                    PasswordExpired = Convert.ToBoolean(userAccountControl & 0x800000);
                     Enabled = !(isDisabled);
                 }
                 catch
