@@ -546,7 +546,7 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
             {
                 return signauthheader;
             }
-            if (string.IsNullOrEmpty(signatures.Signature.Description))
+            if (signatures.Signature == null || string.IsNullOrEmpty(signatures.Signature.Description))
             {
                 signauthheader += _auditlogMessage;
             }
