@@ -796,7 +796,7 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
                     return serverMajorVersion;
                 }
 
-                string query = "(&ObjectCategory=computer)";
+                string query = "(&(ObjectCategory=computer))";
 
                 var distinguishedName = "OU=Domain Controllers," + config.ActiveDirectoryConfig.LdapDomain;
                 var attributeRequested = new string[] { "operatingSystem", "operatingSystemVersion" };
@@ -833,7 +833,7 @@ namespace Evritor.Reviewer.Api.Controllers.Addons
 
             try
             {
-                string query = "(&ObjectCategory=computer)";
+                string query = "(&(ObjectCategory=computer))";
 
                 var distinguishedName = "OU=Domain Controllers," + config.ActiveDirectoryConfig.LdapDomain;
                 var attributeRequested = new string[] { "operatingSystem", "operatingSystemVersion" };
