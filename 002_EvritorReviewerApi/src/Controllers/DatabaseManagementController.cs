@@ -481,6 +481,7 @@ namespace Evritor.Reviewer.Api.Controllers
 
         [HttpPost]
         [Route("api/database/getFolderTree")]
+        [Authorize(Roles = "canmanagedatabase,canmanageserverconfiguration")]
         public async Task<IActionResult> GetFolderTree([FromBody] UserFolderSigned userFolderSigned)
         {
 
