@@ -150,6 +150,13 @@ public class ImportTests
         // A named printer with no data-collection service connected: the print is sent nowhere, as to a service that has gone.
         options["printerName"] = "Office";
         Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/groupsamples/print", Json(new { groupSamplePrintQuery = print }))).StatusCode);
+
+        // A chart fitted to 100 mm, shorter than a page, takes one page.
+        options["useFixedScaling"] = false;
+        options["fitToPages"] = true;
+        options["fitToPagesUnits"] = "mm";
+        options["fitToPagesLength"] = 100;
+        Assert.Equal(1, (int)await web.PostAsync("api/groupsamples/pageCheck", print));
     }
 
     [Fact]

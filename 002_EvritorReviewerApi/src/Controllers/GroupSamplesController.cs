@@ -621,7 +621,7 @@ namespace Evritor.Reviewer.Api.Controllers
                             pages = options.FitToPagesLength;
                             break;
                         case "mm":
-                            pages = options.FitToPagesLength / pointsPerPage;
+                            pages = (int)Math.Ceiling((double)options.FitToPagesLength / pointsPerPage);
                             break;
                         case "inches":
                             pages = (int)Math.Ceiling((options.FitToPagesLength * 25.4) / pointsPerPage);
