@@ -130,6 +130,7 @@ namespace Evritor.Reviewer.Api.Controllers
 
 
         [HttpPost]
+        [Authorize(Roles = "caneditaccessmanagement")]
         [Route("api/identityFoundationConfig")]
         public async Task<IActionResult> SetFoundation([FromBody]ElasticIdentityOptions doc)
         {
