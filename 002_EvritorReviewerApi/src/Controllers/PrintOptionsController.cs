@@ -126,6 +126,11 @@ namespace Evritor.Reviewer.Api.Controllers
         [Authorize(Roles = "canmanagesettings")]
         public async Task<IActionResult> SetPrinters([FromBody] PrintersSigned printersSigned)
         {
+            if (!printersSigned.IsValid)
+            {
+                return OkIfValid(printersSigned);
+            }
+
             var existingPrinters = await _printerData.GetPrinters().ConfigureAwait(false);
             foreach (var printer in printersSigned.Printers)
             {
