@@ -113,7 +113,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 newReportId = await _scheduledReports.SaveScheduledReport(scheduledReportItem, currentUser).ConfigureAwait(false);
             }
 
-            if (newReportId == null)
+            if (string.IsNullOrEmpty(newReportId))
             {
                 var errorMessage = _translation.Translate(TranslationKey.FailedToViewDocument, "none").Replace("%name%", scheduledReportItem.Job.ReportName);
                 var errRes = new SimpleResult<string>(errorMessage);
