@@ -532,9 +532,9 @@ namespace Evritor.Reviewer.Api.Controllers
             try
             {
                 var serviceUserLogin = JsonConvert.DeserializeObject<ServiceUser>(login);
-                if (!isLocal && serviceUserLogin != null && !string.IsNullOrEmpty(serviceUserLogin.UId))
+                if (isLocal && serviceUserLogin != null && !string.IsNullOrEmpty(serviceUserLogin.UId))
                 {
-                    isLocal = isLocal && serviceUserLogin.UId == Utils.GetReviewerServiceClientIdFromRegistery();
+                    isLocal = isLocal && serviceUserLogin.UId == (Utils.GetReviewerServiceClientIdFromRegistery() ?? Environment.MachineName);
                 }
                 if (serviceUserLogin == null)
                 {
