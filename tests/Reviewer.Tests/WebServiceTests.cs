@@ -326,6 +326,12 @@ public class WebServiceTests
         await using var web = await WebService.StartAsync(new TestLicense(ReviewerMode.Enterprise));
         var config = JObject.Parse(await web.Http.GetStringAsync("api/setup/initAdmin"));
         Assert.Equal(web.Port, (int)config["httpBindings"][0]["port"]);
+
+        // An administrator name that no account may take (here with a space) is refused, and the
+        // first run stays where it was.
+        var admin = new JObject { ["adminLogin"] = "Site Admin", ["adminEmail"] = "admin@example.com" };
+        Assert.Equal(HttpStatusCode.BadRequest, (await web.Http.PostAsync("api/setup/initAdmin", new StringContent(admin.ToString(), Encoding.UTF8, "application/json"))).StatusCode);
+        Assert.Equal(config.ToString(), JObject.Parse(await web.Http.GetStringAsync("api/setup/initAdmin")).ToString());
     }
 
     [Fact]

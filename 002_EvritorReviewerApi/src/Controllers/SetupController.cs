@@ -443,7 +443,11 @@ namespace Evritor.Reviewer.Api.Controllers
                     }
                     user.Groups.Add(group);
 
-                    await _userManager.CreateAsync(user).ConfigureAwait(false);
+                    IdentityResult createResult = await _userManager.CreateAsync(user).ConfigureAwait(false);
+                    if (!createResult.Succeeded)
+                    {
+                        return new BadRequestObjectResult(createResult.Errors);
+                    }
                 }
 
                 if (model.HttpsPort == 0)
