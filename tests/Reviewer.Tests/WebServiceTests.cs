@@ -4,15 +4,19 @@ using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using Evritor.Reviewer.Api.Extensions;
 using Evritor.Reviewer.Api.Hosting;
 using Evritor.Reviewer.Api.Migration.Tools;
 using Evritor.Reviewer.Data;
 using Evritor.Reviewer.Data.Interfaces;
 using Evritor.Reviewer.Services;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using NextGen.LicenseManager.Api.Models;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -221,6 +225,23 @@ public class WebServiceTests
         var response = await web.PostAsync("api/login", new { login = "nobody.here", password = "not-a-password", uuid = "web-test" });
         Assert.Equal("InvalidCredentials", (string)response["error"]);
         Assert.Empty(ReviewerWebHostBuilder.Sessions);
+    }
+
+    [Fact]
+    public async Task AnHtmlPageIsDeliveredWithItsRootFolderFilledIn()
+    {
+        // The page is rewritten in the web service's own middleware; the server, as Kestrel does,
+        // refuses synchronous writes to the response.
+        using var host = await new HostBuilder().ConfigureWebHost(web => web.UseTestServer().Configure(app =>
+        {
+            app.UseReviewerStaticFiles("/reviewer/");
+            app.Run(context =>
+            {
+                context.Response.ContentType = "text/html";
+                return context.Response.WriteAsync("<base href=\"%%_rootFolder_%%\"><!-- page -->");
+            });
+        })).StartAsync();
+        Assert.Equal("<base href=\"/reviewer/\">", await host.GetTestClient().GetStringAsync("/index.html"));
     }
 
     [Fact]

@@ -33,7 +33,14 @@ namespace Evritor.Reviewer.Api.Extensions
             // anything reaches the client.
             context.Response.Body = memory;
 
-            await nextMiddleware().ConfigureAwait(false);
+            try
+            {
+              await nextMiddleware().ConfigureAwait(false);
+            }
+            finally
+            {
+              context.Response.Body = originalStream;
+            }
 
             // A 304 or a non-HTML body is copied through unchanged from the buffer.
             if (context.Response.StatusCode == StatusCodes.Status304NotModified || context.Response.ContentType == null || !context.Response.ContentType.StartsWith("text/html"))
@@ -58,7 +65,7 @@ namespace Evritor.Reviewer.Api.Extensions
 
               // The page is re-encoded as UTF-8 and its length can change from the original.
               byte[] buffer = Encoding.UTF8.GetBytes(page);
-              originalStream.Write(buffer, 0, buffer.Length);
+              await originalStream.WriteAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
             }
           }
         }
