@@ -260,7 +260,7 @@ namespace Evritor.Reviewer.Api.Hosting.Authentication
             }
 
             int lastFailedAttempts = user.AccessFailedCount;
-            var result = await _signInManager.CheckPasswordSignInAsync(user, model.Password, model.RememberMe).ConfigureAwait(false);
+            var result = await _signInManager.CheckPasswordSignInAsync(user, model.Password, false).ConfigureAwait(false);
 
             if (result.IsLockedOut)
             {
