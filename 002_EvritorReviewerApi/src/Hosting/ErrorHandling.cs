@@ -105,8 +105,8 @@ namespace Evritor.Reviewer.Api.Hosting
   }
 
   /// <summary>
-  /// Message hides Exception.Message; only the (eventId, message, ex) constructor sets it, so the
-  /// other constructors leave it null and the JSON body then carries a null message.
+  /// Message hides Exception.Message; every constructor that takes a message sets it, while the
+  /// id-only constructor leaves it null and the JSON body then carries a null message.
   /// </summary>
   public class HttpStatusCodeException : Exception
   {
@@ -124,6 +124,7 @@ namespace Evritor.Reviewer.Api.Hosting
       : base(message)
     {
       this.EventId = eventId;
+      this.Message = message;
     }
 
     public HttpStatusCodeException(Guid eventId, string message, Exception ex)
