@@ -287,9 +287,9 @@ namespace Evritor.Reviewer.Api.Hosting
 
     public static async Task Restart()
     {
-      // The 2 s delay lets the request that raised the event finish first; ContinueWith with an
-      // async lambda returns an inner task that is not awaited, so Restart completes before the
-      // new host is up.
+      // The 2 s delay lets the request that raised the event finish first; the inner task of the
+      // async lambda is unwrapped and awaited, so Restart completes once the new host is up and
+      // its failures reach the caller.
       await Task.Delay(2000).ContinueWith(async (task) =>
       {
         WebHostEvent.Event -= MainWebHostEvent;
@@ -298,7 +298,7 @@ namespace Evritor.Reviewer.Api.Hosting
         _host = BuildWebHost(_rootPath, InterThreadService);
         await _host.StartAsync().ConfigureAwait(false);
 
-      }).ConfigureAwait(false);
+      }).Unwrap().ConfigureAwait(false);
     }
 
     private static async Task RestartWithServerConfig()
@@ -320,7 +320,7 @@ namespace Evritor.Reviewer.Api.Hosting
         _t.Elapsed += OnTimedEvent;
         _t.Enabled = true;
 
-      }).ConfigureAwait(false);
+      }).Unwrap().ConfigureAwait(false);
     }
 
     private static async void OnTimedEvent(Object source, ElapsedEventArgs e)
