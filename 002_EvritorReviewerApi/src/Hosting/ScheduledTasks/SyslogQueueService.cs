@@ -209,8 +209,18 @@ namespace Evritor.Reviewer.Api.Hosting.ScheduledTasks
                 // service keeps polling at the current interval.
                 _timer?.Change(syslogTimer, syslogTimer);
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Logger.Error(ex, "Syslog Queue processing failed");
+                try
+                {
+                    // Keeps polling after a failure; a disposed timer throws here and is ignored.
+                    if (!IsDead)
+                        _timer?.Change(syslogTimer, syslogTimer);
+                }
+                catch
+                {
+                }
             }
         }
 
