@@ -44,7 +44,7 @@ namespace Evritor.Reviewer.Api.Models
             {
                 GroupName = Name,
                 Channels = Channels.Select(x => new ChannelDescription(x)).ToList(),
-                MessageTypes = MessageTypes.ToList(),
+                MessageTypes = MessageTypes?.ToList() ?? new List<string>(),
                 Deleted = false,
                 IsCustomGroup = true,
                 GroupId = GroupId,
