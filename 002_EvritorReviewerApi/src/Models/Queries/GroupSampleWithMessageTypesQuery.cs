@@ -40,6 +40,7 @@ namespace Evritor.Reviewer.Api.Models.Queries
 
         public bool IncludeMessages { get; set; }
 
+        [Required(ErrorMessage = "Message types are required")]
         public List<string> MessageTypes { get; set; }
 
         public List<string> IncludedChannels { get; set; }
@@ -50,8 +51,8 @@ namespace Evritor.Reviewer.Api.Models.Queries
         public int FromRow { get; set; }
 
         /// <summary>
-        /// Builds a new query on each access; a null MessageTypes list throws, as does any name
-        /// that is not a MessageType member.
+        /// Builds a new query on each access; a null MessageTypes list gives null type ids, and any name
+        /// that is not a MessageType member is skipped.
         /// </summary>
         public GroupSampleQuery GroupSampleQuery
         {
@@ -66,7 +67,7 @@ namespace Evritor.Reviewer.Api.Models.Queries
                     IncludeMessages = IncludeMessages,
                     IncludeValues = IncludeValues,
                     IncludeChart = IncludeChart,
-                    IncludedMessageTypeIds = MessageTypes.Select(x => (MessageType)Enum.Parse(typeof(MessageType), x)).ToList(),
+                    IncludedMessageTypeIds = MessageTypes?.Where(x => Enum.TryParse(x, out MessageType _)).Select(x => (MessageType)Enum.Parse(typeof(MessageType), x)).ToList(),
                     IncludedChannels = IncludedChannels,
                     SampleInterval = SampleInterval,
                     IncludeExtraPoints = IncludeExtraPoints,
