@@ -288,6 +288,15 @@ public class WebServiceTests
     }
 
     [Fact]
+    public async Task TheLogReportIsPrintedWithoutAnEnd()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        var report = await web.Http.PostAsync("api/identityConfig/user/logReport", new StringContent(JObject.FromObject(new { currentPage = 1, pageSize = 100, start = DateTime.Today, selectedLogTypes = new[] { "Login" } }).ToString(), Encoding.UTF8, "application/json"));
+        Assert.Equal(HttpStatusCode.OK, report.StatusCode);
+        Assert.StartsWith("%PDF", await report.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task LoggingOutOrClosingTheTabEndsTheSessionSoTheUserLogsInAgain()
     {
         await using var web = await WebService.StartAsync();

@@ -16,8 +16,8 @@ namespace Evritor.Reviewer.Api.Models.Queries
         public string UId { get; set; }
 
         /// <summary>
-        /// Start and End are not required here, yet the conversion reads their values and throws
-        /// when either is null.
+        /// Start and End are not required here; for the log report a missing start is today and
+        /// a missing end is the start.
         /// </summary>
         public DateTime? Start { get; set; }
 
@@ -51,8 +51,8 @@ namespace Evritor.Reviewer.Api.Models.Queries
             {
                 PrintAuthorisingUserName = currentUser.UserName,
                 UserName = this.UId,
-                EndTime = End.Value,
-                StartTime = Start.Value,
+                EndTime = End ?? Start ?? DateTime.Today,
+                StartTime = Start ?? DateTime.Today,
                 SearchTerm = this.QuickSearch,
                 SelectedLogTypes = SelectedLogTypes,
                 
