@@ -873,12 +873,12 @@ public class PkdElasticConsumer : ElasticConsumer, IPkdDataConsumer
         }
 
         _lastAlarmStatus = _currentAlarmStatus;
-        // Indexing the first and last record throws if the file had no data records.
-        _fileStartTime = _dataRecords[0].Timestamp;
-        _fileEndTime = _dataRecords[^1].Timestamp;
+        // Without data records, the file header time is used as the file start and end.
+        _fileStartTime = _dataRecords.Count > 0 ? _dataRecords[0].Timestamp : _fileHeaderStartTime;
+        _fileEndTime = _dataRecords.Count > 0 ? _dataRecords[^1].Timestamp : _fileHeaderStartTime;
 
         // The result is discarded; only the lookup takes place.
-        GetNextAlarmStatus(_groupRecord.Id, _sampleInterval, _dataRecords[^1]);
+        GetNextAlarmStatus(_groupRecord.Id, _sampleInterval, _dataRecords.LastOrDefault());
         Response.StartTime = _fileStartTime;
         Response.EndTime = _fileEndTime > Response.EndTime ? _fileEndTime : Response.EndTime;
 
@@ -904,8 +904,8 @@ public class PkdElasticConsumer : ElasticConsumer, IPkdDataConsumer
             var groupEnd = GetGroupEnd(group.EndTime, _fileEndTime.DateTime);
             
             // Every known channel is marked inactive, then only those in this file's header are
-            // reactivated; a new channel takes its colours from the two AB entries, so it throws
-            // for totaliser or counter channels, whose AbPars list is empty.
+            // reactivated; a new channel takes its colours from the two AB entries, or the default
+            // colour for totaliser or counter channels, whose AbPars list is empty.
             group.Channels.ForEach(x => x.Active = false);
             foreach (var channel in _segmentRecord.ChannelHeaders)
             {
@@ -919,8 +919,8 @@ public class PkdElasticConsumer : ElasticConsumer, IPkdDataConsumer
                         ChanNo = channel.ChanNo,
                         Active = true,
                         ChannelHeaderType = channel.ChannelHeaderType,
-                        NormalColor = channel.AbPars[0].Colour,
-                        AlternativeColor = channel.AbPars[1].Colour
+                        NormalColor = channel.AbPars.ElementAtOrDefault(0)?.Colour ?? default,
+                        AlternativeColor = channel.AbPars.ElementAtOrDefault(1)?.Colour ?? default
                     });
                 }
                 else
