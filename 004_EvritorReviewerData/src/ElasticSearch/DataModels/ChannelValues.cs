@@ -7,7 +7,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
         /// <summary>
         /// The channel PV values.
         /// </summary>
-        [Nested(IncludeInParent = true)]
+        [Number(NumberType.Double)]
         public List<double> PvValues { get; set; }
     }
 }
