@@ -7,9 +7,9 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataModels
     public class CustomGroupRecord : BaseGroupRecord
     {
         /// <summary>
-        /// The date format carries a zone offset, so stored timestamps must include one to parse.
+        /// The date format accepts a zone name, or a numeric zone offset with optional fractional seconds.
         /// </summary>
-        [Date(Name = "@timestamp", Format = "yyyy-MM-dd'T'HH:mm:sszz")]
+        [Date(Name = "@timestamp", Format = "yyyy-MM-dd'T'HH:mm:sszz||strict_date_optional_time")]
         public DateTime TimeStamp { get; set; }
 
         [Keyword]
