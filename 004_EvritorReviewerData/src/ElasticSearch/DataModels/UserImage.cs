@@ -21,9 +21,9 @@ public class UserImage : BaseRecord
     public string UserName { get; set; }
 
     /// <summary>
-    /// Data is mapped as a keyword, so it is matched as one exact whole value.
+    /// Data is mapped as a keyword that is neither indexed nor kept in doc values, so it is only stored in the source.
     /// </summary>
-    [Keyword]
+    [Keyword(Index = false, DocValues = false)]
     public string Data { get; set; }
 
     [Date]
