@@ -99,6 +99,37 @@ public class ReviewerDataTests
     }
 
     [Fact]
+    public async Task ReimportingAFileThatGrewKeepsItsStartAndMovesItsEnd()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "uhh004-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var first = DateTime.UtcNow.AddMinutes(-3);
+            var store = new Store();
+            Assert.True(await store.Indexing.DatabaseInit());
+            using (var logger = new UhhLogger(dir))
+            {
+                Assert.True(logger.LogMessage("Audit", "admin logged in", 0, first));
+                Assert.True(logger.LogMessage("Audit", "admin printed", 0, first.AddMinutes(1)));
+                store.Import(Assert.Single(Directory.GetFiles(dir, "*.uhh")));
+                Assert.True(logger.LogMessage("Audit", "admin logged out", 0, first.AddMinutes(2)));
+            }
+            string file = Assert.Single(Directory.GetFiles(dir, "*.uhh"));
+            var before = await store.Imports.GetSampleFile(Path.GetFileName(file));
+
+            store.Import(file);
+
+            var after = await store.Imports.GetSampleFile(Path.GetFileName(file));
+            Assert.Equal(before.StartTime, after.StartTime);
+            Assert.True(after.EndTime > before.EndTime);
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
     public async Task ReimportingTheSameFileKeepsOneGroupAndAddsNoMessageTwice()
     {
         string dir = Path.Combine(Path.GetTempPath(), "uhh004-" + Guid.NewGuid().ToString("N"));

@@ -158,15 +158,11 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
     public async Task UpdateSampleFileEndTime(string importFileId, DateTime endTime)
     {
-      // This copy takes only the ticks, so its Kind is Unspecified, while EndTime keeps the Kind
-      // the caller passed in.
-      DateTime dateTime = new DateTime(endTime.Ticks);
       // A partial update: only the listed fields are sent, and the other stored fields stay as
       // they are.
       await this._elastic.UpdateDocument<DataFile>(importFileId, this._metadataIndex, (object) new
       {
-        EndTime = endTime,
-        StartTime = dateTime
+        EndTime = endTime
       }).ConfigureAwait(false);
     }
 
