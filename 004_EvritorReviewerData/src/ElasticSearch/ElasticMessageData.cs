@@ -196,10 +196,9 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 
                 if (isImportedUhhAnnotation && message.AnnotationType != AnnotationType.NoType)
                 {
-                    // The status update is started without being awaited. Its outcome and any
-                    // exception are not observed by this method, and it can still run after
-                    // BulkAsync returns.
-                    UpdateBatchStatusBasedOnAnnotationTypeAndReturnBatchName(message);
+                    // The status update is awaited before the next message, so updates to the
+                    // same batch run one after another and any exception reaches the caller.
+                    await UpdateBatchStatusBasedOnAnnotationTypeAndReturnBatchName(message).ConfigureAwait(false);
                 }
             }
 
