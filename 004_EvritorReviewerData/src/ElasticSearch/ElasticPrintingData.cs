@@ -202,12 +202,13 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
         public async Task DeletePrintingOptions(PrintingOptions options)
         {
-            // Removes every document in the index whose groupId matches, whatever its type, and
+            // Removes every printing options document in the index whose groupId matches, and
             // refreshes so later reads see the deletion.
             var response = await _elastic.DeleteByQueryAsync<object>(d => d
                 .Index(_metadataIndex)
                 .Refresh()
                 .Query(q => q
+                   .Term(t => t.Field("docType").Value(ESExtensions.GetDocType<PrintingOptions>())) && q
                    .Term(t => t.Field("groupId").Value(options.GroupId))),
            default(CancellationToken));
         }
