@@ -70,11 +70,11 @@ namespace Evritor.Reviewer.Data
             // The group counts as multi-instrument when the source groups hold more than one
             // distinct pair of instrument name and MAC address; then the shared fields become
             // placeholder values.
-            var instrunentGroup = sourceGroups.GroupBy(b => new { b.InstrumentName, b.MacAddr }).Count() > 1;
+            var instrunentGroup = customSourceGroups.GroupBy(b => new { b.InstrumentName, b.MacAddr }).Count() > 1;
             // With a single instrument its name and MAC are taken from the first source group, so
             // the list must not be empty.
-            var instrumentName = instrunentGroup ? "Virtual Instrument" : sourceGroups[0].InstrumentName;
-            var macAddress = instrunentGroup ? "Virtual" : sourceGroups[0].MacAddr;
+            var instrumentName = instrunentGroup ? "Virtual Instrument" : customSourceGroups[0].InstrumentName;
+            var macAddress = instrunentGroup ? "Virtual" : customSourceGroups[0].MacAddr;
 
             return new Group
             {
