@@ -135,6 +135,7 @@ namespace Evritor.Reviewer.Data
                             packedChannel.GroupChannelPropertyInfo = null;
                             continue;
                         }
+                        packedChannel.GroupChannelPropertyInfo = null;
                         foreach (var channelProp in channelProperties)
                         {
                             // When more than one property record matches a channel, the last one
