@@ -64,7 +64,7 @@ namespace Evritor.Reviewer.Data
             // The data is treated as virtual only when the source groups span more than one
             // distinct instrument, keyed by name plus MAC address. Two groups from the same
             // instrument still count as one.
-            var showVirtualData = sourceGroups.GroupBy(b => new { b.InstrumentName, b.MacAddr }).Count() > 1;
+            var showVirtualData = customSourceGroups.GroupBy(b => new { b.InstrumentName, b.MacAddr }).Count() > 1;
 
             // The custom instruments are copied into new records so OriginalInstruments does not
             // share instances with customGroupRecord.
@@ -89,7 +89,7 @@ namespace Evritor.Reviewer.Data
                 DataEnd = customSourceGroups.Max(x => x.EndTime),
                 DaylightSavings = new DaylightSavings { StartRules = lastGroupRecord.DaylightSavingsStart, EndRules = lastGroupRecord.DaylightSavingsEnd, Use = lastGroupRecord.DaylightSavingsUse },
                 TimezoneOffset = lastGroupRecord.TimezoneOffset,
-                Instrument = new Instrument { InstrumentName = sourceGroups.Count > 1 && showVirtualData ? "Virtual Instrument" : sourceGroups[0].InstrumentName, MacAddress = sourceGroups.Count > 1 && showVirtualData ? "Virtual" : sourceGroups[0].MacAddr },
+                Instrument = new Instrument { InstrumentName = customSourceGroups.Count > 1 && showVirtualData ? "Virtual Instrument" : customSourceGroups[0].InstrumentName, MacAddress = customSourceGroups.Count > 1 && showVirtualData ? "Virtual" : customSourceGroups[0].MacAddr },
                 MissedScheduledReports = customGroupRecord.MisfiredReports != null && customGroupRecord.MisfiredReports.Count > 0,
                 EstimatedRawDataSampleInterval = customGroupRecord.EstimatedRawDataSampleInterval,
                 Channels = groupChannels != null && groupChannels.Any() ?
