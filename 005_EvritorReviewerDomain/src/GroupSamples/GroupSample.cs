@@ -114,7 +114,7 @@ namespace Evritor.Reviewer.Domain.GroupSamples
                 entryNumber += reader.Current.NumEntries;
                 
                 //2. check and increase resultpage when going through the df
-                if ((entryNumber) / pageRowSize > currentResultPage) //when page page is changing
+                if ((entryNumber - 1) / pageRowSize > currentResultPage) //when page page is changing
                 {
                     currentResultPage++; //we will increase resultPage when we start a new page
                     // Example: a total of 203 entries with pageRowSize 100 leaves 3 entries of
@@ -259,14 +259,14 @@ namespace Evritor.Reviewer.Domain.GroupSamples
                     {
                         foreach(Channel item in channels) //most likely this will contain only one occurence
                         {
-                            if(readerCurrent.DataPoints.ContainsKey(chan))
+                            if(readerCurrent.DataPoints.ContainsKey(item))
                             {
                                 ChannelDataPointWihChannelInfo point = new ChannelDataPointWihChannelInfo() 
                                 {
-                                    Mode = readerCurrent.DataPoints[chan].Mode,
-                                    Recorded = readerCurrent.DataPoints[chan].Recorded,
-                                    Value = readerCurrent.DataPoints[chan].Value,
-                                    ValueText = readerCurrent.DataPoints[chan].ValueText,
+                                    Mode = readerCurrent.DataPoints[item].Mode,
+                                    Recorded = readerCurrent.DataPoints[item].Recorded,
+                                    Value = readerCurrent.DataPoints[item].Value,
+                                    ValueText = readerCurrent.DataPoints[item].ValueText,
                                     
                                     ChannelNumber = chan.ChannelNumber,
                                     ChannelName = chan.ChannelName,
@@ -377,8 +377,8 @@ namespace Evritor.Reviewer.Domain.GroupSamples
         }
 
         /// <summary>
-        /// Measures rendered width with System.Drawing. The bitmap, graphics and font are not
-        /// disposed. GDI+ runs only on Windows; elsewhere the width is Arial's average advance of
+        /// Measures rendered width with System.Drawing. The bitmap, graphics and font are
+        /// disposed after each call. GDI+ runs only on Windows; elsewhere the width is Arial's average advance of
         /// half an em per character (4 pt is 16/3 px at 96 dpi).
         /// </summary>
         private float GetLength(string text)
@@ -388,10 +388,13 @@ namespace Evritor.Reviewer.Domain.GroupSamples
                 return text.Length * 8f / 3f;
             }
             //temporary draw box to measure the width of the text
-            Image img = new Bitmap(1, 1);
-            Graphics drawing = Graphics.FromImage(img);
-            System.Drawing.SizeF size = drawing.MeasureString(text, new Font("Arial", 4));
-            return size.Width;
+            using (Image img = new Bitmap(1, 1))
+            using (Graphics drawing = Graphics.FromImage(img))
+            using (Font font = new Font("Arial", 4))
+            {
+                System.Drawing.SizeF size = drawing.MeasureString(text, font);
+                return size.Width;
+            }
         }
 
         /// <summary>
