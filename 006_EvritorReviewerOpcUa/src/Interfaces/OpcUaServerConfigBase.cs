@@ -227,7 +227,7 @@ namespace Evritor.Reviewer.OpcUa.Interfaces
         {
             lock (locker)
             {
-                return _opcUaNodes;
+                return _opcUaNodes == null ? null : new List<IOpcUaNode>(_opcUaNodes);
             }
         }
     }
