@@ -188,7 +188,7 @@ namespace Evritor.Reviewer.OpcUa
                     {
                         Array array = realtimevalue.Value as Array;
                         Array writevalue = value.Value as Array;
-                        if (indexToWrite.End != -1 && array.Length < indexToWrite.End)
+                        if (indexToWrite.End != -1 && array.Length <= indexToWrite.End)
                         {
                             ret = StatusCodes.BadIndexRangeNoData;
                         }
@@ -304,9 +304,9 @@ namespace Evritor.Reviewer.OpcUa
         /// </summary>
         protected override HistoryReadResult HistoryReadRaw(RequestContext context, ReadRawModifiedDetails details, HistoryDataHandle nodeHandle, TimestampsToReturn timestampsToReturn, string indexRange, QualifiedName dataEncoding, ref HistoryContinuationPoint continuationPoint)
         {
-            // True when no index range is given or when a data encoding is given. The flag is
+            // True when an index range is given or when a data encoding is given. The flag is
             // passed to every row conversion of this read.
-            bool applyIndexRangeOrEncoding = string.IsNullOrEmpty(indexRange) || !QualifiedName.IsNull(dataEncoding);
+            bool applyIndexRangeOrEncoding = !string.IsNullOrEmpty(indexRange) || !QualifiedName.IsNull(dataEncoding);
 
             HistoryReadResult results = new HistoryReadResult();
 
@@ -412,7 +412,7 @@ namespace Evritor.Reviewer.OpcUa
             if (details.StartTime == details.EndTime || details.StartTime == DateTime.MinValue && details.NumValuesPerNode != 0)
             {
 
-                HistoryDataRow[] values2 = opcUaNodeMethod.Node.GetHistoricalValue(opcUaNodeMethod.Offset, details.StartTime, details.EndTime, 1, false, timestampsToReturn).ToArray();
+                HistoryDataRow[] values2 = opcUaNodeMethod.Node.GetHistoricalValue(opcUaNodeMethod.Offset, details.StartTime, details.EndTime, details.StartTime == DateTime.MinValue ? 0 : 1, false, timestampsToReturn).ToArray();
                 HistoryDataRow[] filteredresults = values2.ToArray();
 
                 if (details.StartTime == DateTime.MinValue)
@@ -536,7 +536,7 @@ namespace Evritor.Reviewer.OpcUa
             // True when only one end of the interval is given. In that case NumValuesPerNode alone
             // limits how many values are collected.
             bool timeBounded = details.StartTime == DateTime.MinValue || details.EndTime == DateTime.MinValue;
-            bool applyIndexRangeOrEncoding = string.IsNullOrEmpty(indexRange) || !QualifiedName.IsNull(dataEncoding);
+            bool applyIndexRangeOrEncoding = !string.IsNullOrEmpty(indexRange) || !QualifiedName.IsNull(dataEncoding);
             // Bounds are only returned for raw reads. A read-modified request with bounds is
             // rejected before it gets here.
             bool returnBounds = !details.IsReadModified && details.ReturnBounds;
@@ -948,10 +948,13 @@ namespace Evritor.Reviewer.OpcUa
                     trigger = ExtensionObject.GetObject<DataChangeFilter>(settings.RequestedParameters.Filter).Trigger;
                 }
 
-                // change trigger ias applied to all items.
+                // change trigger is applied to the modified item only.
                 foreach (DataSourceMonitoredItem item in datasource.MonitoredItems)
                 {
-                    item.DataChangeTrigger = trigger;
+                    if (item.ItemHandle.MonitoredItemId == itemHandle.MonitoredItemId)
+                    {
+                        item.DataChangeTrigger = trigger;
+                    }
                 }
             }
 
