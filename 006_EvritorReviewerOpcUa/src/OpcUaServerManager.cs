@@ -258,8 +258,13 @@ namespace Evritor.Reviewer.OpcUa
         {
             if (args.NewIdentity is AnonymousIdentityToken)
             {
-                // A client that connects without a certificate has a null ClientCertificate, so
-                // this line throws for anonymous sign-ins on such connections.
+                // A client that connects without a certificate has a null ClientCertificate and
+                // cannot be identified, so its anonymous sign-in is rejected.
+                if (session.ClientCertificate == null)
+                {
+                    args.IdentityValidationError = StatusCodes.BadIdentityTokenInvalid;
+                    return;
+                }
                 var thumbprint = session.ClientCertificate.Thumbprint;
                 // Only a client presenting the certificate whose thumbprint is in the server
                 // config gets the fixed service identity and scope 1 without a login check.
