@@ -105,6 +105,8 @@ public class OpcUaService : IDisposable, IOpcUaService, IHostedService
                         _server.Dispose();
                     }
 
+                    _server = new OpcUaServerManager(_serviceProvider);
+
                     _application = new ApplicationInstanceBase();
 
                     // do not start Real Time Server if not enabled
