@@ -113,7 +113,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                         return dataPoint.Mode.Status;
                     }
                 }
-                if (dataPoint.Value != null)
+                if (dataPoint.Value != null && dataPoint.Mode != null)
                 {
                     if (dataPoint.Value.HasValue)
                     {
