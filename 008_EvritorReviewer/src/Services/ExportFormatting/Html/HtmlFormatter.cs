@@ -500,12 +500,12 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
             var siLabel =_translations.Translate(TranslationKey.LogTypes, "none");
 
             // Trims the list so the footer line fits one page: once the text is longer than 195
-            // characters less the label, it is cut to 184 characters and an ellipsis is appended.
+            // characters less the label, it is cut to at most 184 characters and an ellipsis is appended.
             // Example: a 10-character label allows 185 characters, so a 190-character list becomes
             // 184 characters plus "…".
             if (logTypes.Length > 195 - siLabel.Length)
             {
-                logTypes = logTypes.Substring(0, 184) + "…";
+                logTypes = logTypes.Substring(0, Math.Min(184, logTypes.Length)) + "…";
             }
 
             return logTypes;
