@@ -17,6 +17,7 @@ using Evritor.Reviewer.OpcUa.Interfaces;
 using Evritor.Reviewer.Services;
 using Evritor.Reviewer.Services.Enumerations;
 using Evritor.Reviewer.Services.ExportFormatting;
+using Evritor.Reviewer.Services.ExportFormatting.Html;
 using Evritor.Reviewer.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Nest;
@@ -101,6 +102,29 @@ public class Evritor008Tests
             "09:00:00.000 01/03/2026;12,5;1,0",
             "09:01:00.000 01/03/2026;13,2;"
         }, lines);
+    }
+
+    [Fact]
+    public async Task AMessageTallerThanAPageIsPrintedInTheTableOnAPageOfItsOwn()
+    {
+        var t0 = new DateTime(2026, 3, 1, 8, 0, 0, DateTimeKind.Utc);
+        var sample = new GroupSample
+        {
+            DaylightSavings = new DaylightSavings { Use = false },
+            Channels = new List<Channel>(),
+            Messages = new List<Message> { new() { Created = t0, Content = new string('x', 4000) }, new() { Created = t0.AddMinutes(1), Content = "Door opened" } }
+        };
+        var definition = new ChartExportDefinition
+        {
+            Sample = sample, Language = "en", IncludeMessagesInTable = true, CanRenderValuesTableAtRequestedSampleInterval = true,
+            MaximumRowsPerPage = 28, AverageMessageCharactersPerLine = 100, PrintDetailSettings = new()
+        };
+
+        // 4000 characters at 100 a line take 41 lines, about 30 rows: more than the 28 of a page.
+        var pages = await Task.Run(() => new HtmlTableFormatter(new Translations()).GenerateTablePages(definition, new())).WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Equal(2, pages.Count);
+        Assert.Contains(new string('x', 4000), pages[0]);
+        Assert.Contains("Door opened", pages[1]);
     }
 
     [Fact]

@@ -411,15 +411,15 @@ public class HtmlTableFormatter : ExportFormatter, IHtmlTableFormatter
         {
             double rowCount = 0;
             // TakeWhile stops at the first row that would push the running height past
-            // MaximumRowsPerPage. If a single row is taller than the page limit on its own,
-            // nothing is taken, startIndex never advances, and the loop never ends. Every row
-            // height must therefore stay at or below MaximumRowsPerPage.
+            // MaximumRowsPerPage. A single row taller than the page limit on its own is placed
+            // on a page of its own.
             var pageOfTableRows = tableRows.Skip(startIndex) // skip any rows that are already in a page
                 .TakeWhile(x => // include as many rows as possible without going
                     // over the maximum number of rows allowed on a page
                 { rowCount += x.RowHeight;
                     return rowCount <= Definition.MaximumRowsPerPage;
                 }).ToList();
+            if (pageOfTableRows.Count == 0) { pageOfTableRows.Add(tableRows[startIndex]); }
             startIndex += pageOfTableRows.Count;
 
             yield return $"<table><thead>{Subordinate.RenderAuditLogHeader()}</thead>" + $"<tbody>{Subordinate.RenderAuditLogRows(pageOfTableRows)}</tbody></table>";
@@ -433,14 +433,15 @@ public class HtmlTableFormatter : ExportFormatter, IHtmlTableFormatter
         {
             double rowCount = 0;
             // Same paging rule as the audit log pages. Value rows count as height 1 and message
-            // rows use their estimated height, so no single row may be taller than
-            // MaximumRowsPerPage, or this loop cannot advance.
+            // rows use their estimated height. A single row taller than MaximumRowsPerPage
+            // is placed on a page of its own.
             var pageOfTableRows = tableRows.Skip(startIndex) // skip any rows that are already in a page
                 .TakeWhile(x => // include as many rows as possible without going
                     // over the maximum number of rows allowed on a page
                 { rowCount += x.RowHeight;
                     return rowCount <= Definition.MaximumRowsPerPage;
                 }).ToList();
+            if (pageOfTableRows.Count == 0) { pageOfTableRows.Add(tableRows[startIndex]); }
             startIndex += pageOfTableRows.Count;
 
             yield return $"<table><thead>{Subordinate.RenderHeader(groupSample)}</thead>"
@@ -455,7 +456,7 @@ public class HtmlTableFormatter : ExportFormatter, IHtmlTableFormatter
         {
             double rowCount = 0;
             // Same paging rule, checked against the scheduled report's MaximumRowsPerPage. A
-            // single row taller than that limit stops startIndex from advancing.
+            // single row taller than that limit is placed on a page of its own.
             var pageOfTableRows = tableRows.Skip(startIndex) // skip any rows that are already in a page
                 .TakeWhile(x => // include as many rows as possible without going
                     // over the maximum number of rows allowed on a page
@@ -463,6 +464,7 @@ public class HtmlTableFormatter : ExportFormatter, IHtmlTableFormatter
                     rowCount += x.RowHeight;
                     return rowCount <= ScheduledReportDefinition.MaximumRowsPerPage;
                 }).ToList();
+            if (pageOfTableRows.Count == 0) { pageOfTableRows.Add(tableRows[startIndex]); }
             startIndex += pageOfTableRows.Count;
 
             yield return $"<table><thead>{Subordinate.RenderScheduledReportMessagesHeader(groupSample)}</thead>"
@@ -899,13 +901,13 @@ public class HtmlTableFormatter : ExportFormatter, IHtmlTableFormatter
                 // data points for the channel.
                 tableRow.StartValue = _translations.Translate(TranslationKey.NoData, Definition.Language);
 
-                if (stats is not null && channelToUse.DataPoints is not null)
+                if (stats is not null && channelToUse.DataPoints is not null && channelToUse.DataPoints.Count > 0)
                 {
                     var cursor1DataPoint = FindClosestDataPointToCursor(channelToUse.DataPoints, Definition.SingleCursorPos);
                     var cursor2DataPoint = FindClosestDataPointToCursor(channelToUse.DataPoints, Definition.DualCursorPos);
 
                     // The colours follow the mode at each cursor, which replaces the channel's
-                    // default colours. An empty data point list makes the cursor lookup throw.
+                    // default colours. An empty data point list is not looked up.
                     tableRow.Color = cursor1DataPoint.Mode.Color;
                     tableRow.AltColor = cursor2DataPoint.Mode.Color != tableRow.Color ? cursor2DataPoint.Mode.Color : null;
 
