@@ -1617,7 +1617,8 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
                     else
                     {
                         messagesToBeIncluded = Definition.Sample.Messages
-                            .Where(x => x.Created >= currentTime)
+                            .Where(x => x.Created >= currentTime &&
+                                        x.Created <= end)
                             .ToList();
                     }
 
