@@ -301,7 +301,7 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
         // time-axis band.
         chartBuilder.Append(Invariant($"<rect x=\"0\" y=\"0\" width=\"{axisWidths.Sum()}\" height=\"{contentHeightProcessed + 20}\"  fill=\"white\" />"));
 
-        int offset = 0, upperOffset = 0;
+        int offset = 0, upperOffset = 0, axisIndex = 0;
         foreach (var segment in currentCursorSegments)
         {
             for (int i = 0; i < segment.ValueRanges.Count; i++)
@@ -309,9 +309,9 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
                 GroupSampleValueRange valueRange = segment.ValueRanges[i];
                 // upperOffset grows by 12 for each range drawn and is returned to the caller.
                 upperOffset += 12;
-                // axisWidths is indexed by the range's position within its segment. Axes are
+                // axisWidths is indexed by the range's position across all segments. Axes are
                 // placed right-aligned at the running total of those widths.
-                offset += axisWidths[i];
+                offset += axisWidths[axisIndex++];
                 AddAxisMarkers(valueRange, chartBuilder, contentHeightProcessed, totalContentHeightProcessed, 
                     offset, startOffset, modifiedHeight, startY, perMajorGridLine, height, firstPageContentHeight);
             }
@@ -694,7 +694,7 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
             {
                 Value = orderedSpanHigh,
                 ValueText = GetReadableLogValue(orderedSpanHigh),
-                Normalized = Normalize(maxYAreInverted, ydec, orderedSpanLow, orderedSpanHigh)
+                Normalized = Normalize(maxYAreInverted, orderedSpanHigh, orderedSpanLow, orderedSpanHigh)
             });
 
             // Ticks are built from low to high, so they are reversed to run from top to bottom
@@ -1021,7 +1021,7 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
     private string RenderChannel(StringBuilder chartBuilder, Channel channel, DateTime start, 
         double pageMillisecondsPerMillimeter, int axisWidthY, string color, double startY, double totalContentHeight)
     {
-        Func<string, bool> isNotMissingData = status => status != null && !status.Equals(StatusTypeNameMap.Map[StatusType.NoData]);
+        Func<string, bool> isNotMissingData = status => status == null || !status.Equals(StatusTypeNameMap.Map[StatusType.NoData]);
         string status = string.Empty;
         if (channel.DataPoints.Count == 0)
         {
@@ -1038,10 +1038,10 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
 
         for (int i = 0; i < channel.DataPoints.Count; i++)
         {
-            if (channel.DataPoints[i].Value.HasValue && channel.DataPoints[i].Mode.Color == color && !isNotMissingData(channel.DataPoints[i].Mode.Status) && i > 0)
+            if (channel.DataPoints[i].Value.HasValue && channel.DataPoints[i].Mode.Color == color && isNotMissingData(channel.DataPoints[i].Mode.Status) && i > 0)
             {
                 double x = (channel.DataPoints[i].Recorded - start).TotalMilliseconds / pageMillisecondsPerMillimeter + axisWidthY;
-                bool trgMove = isNotMissingData(lastPoint.Data.Mode.Status) || !(i == lastPoint.Index + 1);
+                bool trgMove = !isNotMissingData(lastPoint.Data.Mode.Status) || !(i == lastPoint.Index + 1);
                 // A point continues the line only when the previous point has a value and is the
                 // one directly before it. Otherwise the pen moves without drawing.
                 char lineType = lastPoint.Data.Value.HasValue && !trgMove ? 'L' : 'M';
@@ -1088,14 +1088,14 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
         double valueWithinSpan = Math.Max(Math.Min(dataPoint.Value.PointValue, maxSpan), minSpan);
         string getStatus = dataPoint.Mode.Status;
 
-        // Every status accepted by ClipToHighValueStatus is drawn at SpanHigh, and NaN status is
-        // drawn at SpanLow.
+        // Every status accepted by ClipToHighValueStatus is drawn at SpanHigh, and NaN status and
+        // every status accepted by ClipToLowValueStatus are drawn at SpanLow.
         if (getStatus != null && ClipToHighValueStatus(getStatus))
         {
             valueWithinSpan = dataPoint.Mode.Range.SpanHigh;
         }
 
-        if (getStatus != null && getStatus == StatusTypeNameMap.Map[StatusType.NotANumber])
+        if (getStatus != null && (getStatus == StatusTypeNameMap.Map[StatusType.NotANumber] || ClipToLowValueStatus(getStatus)))
         {
             valueWithinSpan = dataPoint.Mode.Range.SpanLow;
         }
@@ -1128,8 +1128,13 @@ public class SvgReportChartFormatter : ExportFormatter, ISvgReportChartFormatter
     private bool ClipToHighValueStatus(string status)
     {
         bool statusIsClippedToHigh = status == StatusTypeNameMap.Map[StatusType.ABOVE_VALUES_RANGE] || status == StatusTypeNameMap.Map[StatusType.PositivePast9s] || status == StatusTypeNameMap.Map[StatusType.PositiveInfinity];
+        return statusIsClippedToHigh;
+    }
+
+    private bool ClipToLowValueStatus(string status)
+    {
         bool statusIsClippedToLow = status == StatusTypeNameMap.Map[StatusType.NegInfinity] || status == StatusTypeNameMap.Map[StatusType.NegativeBeyond9s] || status == StatusTypeNameMap.Map[StatusType.BELOW_SENSOR_RANGE];
-        return statusIsClippedToHigh || statusIsClippedToLow;
+        return statusIsClippedToLow;
     }
 
 
