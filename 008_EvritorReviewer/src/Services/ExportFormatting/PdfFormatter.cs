@@ -187,8 +187,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
 			htmlToPdfConverter.Document.AutoResizePdfPageWidth = false;
 
 			byte[] fileBytes = null;
-			// Conversion failures are logged and swallowed, so this returns null rather than
-			// throwing; every caller then stores that null as the export content.
+			// Conversion failures are logged and then rethrown to the caller.
 			try
 			{
 				fileBytes = htmlToPdfConverter.ConvertHtmlToMemory(html, null);
@@ -196,6 +195,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
 			catch (Exception ex)
 			{
 				Log.Logger.Error("Generating pdf fails: " + ex.Message);
+				throw;
 			}
 
 			return fileBytes;
