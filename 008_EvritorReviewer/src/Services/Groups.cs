@@ -207,9 +207,13 @@ namespace Evritor.Reviewer.Services
 
             var audits = await this._userData.GetGroupIdsOfUserProfile(userId).ConfigureAwait(false);
 
-            // Unlike GetGroups(userId), this check does not grant access to site-less groups, and
-            // a user with an empty profile list sees none.
-            return audits.Any(id => id == groupId);
+            // As in GetGroups(userId), site-less groups are visible to every user, and a user with
+            // an empty profile list sees all groups.
+            if (!audits.Any() || audits.Any(id => id == groupId))
+                return true;
+
+            var allGroups = await GetGroups().ConfigureAwait(false);
+            return allGroups.Any(x => x.GroupId == groupId && string.IsNullOrEmpty(x.SiteId));
         }
 
         public async Task<GroupBatch> GetBatch(string batchId)
