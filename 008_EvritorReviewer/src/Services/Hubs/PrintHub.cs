@@ -32,7 +32,7 @@ namespace Evritor.Reviewer.Services.Hubs
         private readonly IOpcUaService _opcUaService;
         private readonly IOpcUaConfigData _opcUaConfigData;
         #region datastorage
-        private static string _connectionId;
+        private string _connectionId => Context?.ConnectionId ?? "EPM";
 
         private static readonly ConcurrentDictionary<string, string> _serviceList = new();
         private static readonly ConcurrentDictionary<string, string> _printerList = new();
@@ -427,11 +427,9 @@ namespace Evritor.Reviewer.Services.Hubs
             if (Context == null)
             {
                 uid = "EPM";
-                _connectionId = "EPM";
             }
             else
             {
-                _connectionId = Context.ConnectionId;
                 var nameid = Context.User.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier");
                 uid = nameid?.Value;
             }
