@@ -267,10 +267,10 @@ namespace Evritor.Reviewer.Services
                 // archive. Every annotation in one import shares a single creation time.
                 var annotations = await this.GetAnnotationsFromJsonFile(archived["annotations"].Item2, groupId).ConfigureAwait(false);
                 var time = DateTime.Now;
-                annotations.ForEach(async annotation =>
+                foreach (var annotation in annotations)
                 {
                     await this._messageData.CreateAnnotation(time, annotation).ConfigureAwait(false);
-                });
+                }
                 archived["annotations"].Item2.Dispose();
             }
             else if (uhhImporter.IsUhhFile(sampleFileStream, fileName))
