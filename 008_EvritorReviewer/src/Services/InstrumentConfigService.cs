@@ -75,7 +75,7 @@ namespace Evritor.Reviewer.Services
                 var list = await GetCardList(uId, 0, count);
                 // A MAC address alone isn't enough. The card holding it must also have collection
                 // running and be online.
-                return list.Data.Any(x => x.InstrumentsInfo.Any(y => y.MacAddr == macAddr) && x.CollectIsRunning && x.IsOnline);
+                return list.Data.Any(x => x.InstrumentsInfo != null && x.InstrumentsInfo.Any(y => y.MacAddr == macAddr) && x.CollectIsRunning && x.IsOnline);
 
             }
             catch (Exception)
@@ -316,21 +316,28 @@ namespace Evritor.Reviewer.Services
         /// </summary>
         public async void CollectFiles(InstrumentInfoCardViewModel instrument)
         {
-            if (instrument is null)
+            try
             {
-                throw new ArgumentNullException("Missing argument");
+                if (instrument is null)
+                {
+                    throw new ArgumentNullException("Missing argument");
+                }
+
+                var queryId = Guid.NewGuid().ToString();
+
+                var connectionId = PrintHub.GetConnectionId(instrument.Uid);
+
+                _apiToClientConnection.SetConnectionId(connectionId);
+                var user = _httpContextAccessor.HttpContext.User;
+
+                await _apiToClientConnection.SendAsync("CollectFiles", queryId,
+                    user.Claims.First(x => x.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value, 
+                    user.Identity.Name, instrument).ConfigureAwait(false);
             }
-
-            var queryId = Guid.NewGuid().ToString();
-
-            var connectionId = PrintHub.GetConnectionId(instrument.Uid);
-
-            _apiToClientConnection.SetConnectionId(connectionId);
-            var user = _httpContextAccessor.HttpContext.User;
-
-            await _apiToClientConnection.SendAsync("CollectFiles", queryId,
-                user.Claims.First(x => x.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value, 
-                user.Identity.Name, instrument).ConfigureAwait(false);
+            catch (Exception)
+            {
+                // An async void method has no caller to observe a failure, so it ends here.
+            }
 
         }
 
@@ -340,31 +347,45 @@ namespace Evritor.Reviewer.Services
         /// </summary>
         public async void StopServer(string uId,int serverId)
         {
-            var queryId = Guid.NewGuid().ToString();
+            try
+            {
+                var queryId = Guid.NewGuid().ToString();
 
-            var connectionId = PrintHub.GetConnectionId(uId);
-            _apiToClientConnection.SetConnectionId(connectionId);
-            var user = _httpContextAccessor.HttpContext.User;
+                var connectionId = PrintHub.GetConnectionId(uId);
+                _apiToClientConnection.SetConnectionId(connectionId);
+                var user = _httpContextAccessor.HttpContext.User;
 
-            await _apiToClientConnection.SendAsync("StopServer", queryId,
-                user.Claims.First(x => x.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value,
-                user.Identity.Name,serverId).ConfigureAwait(false);
+                await _apiToClientConnection.SendAsync("StopServer", queryId,
+                    user.Claims.First(x => x.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value,
+                    user.Identity.Name,serverId).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // An async void method has no caller to observe a failure, so it ends here.
+            }
 
 
         }
 
         public async void StartServer(string uId, int serverId)
         {
-            var queryId = Guid.NewGuid().ToString();
+            try
+            {
+                var queryId = Guid.NewGuid().ToString();
 
-            var connectionId = PrintHub.GetConnectionId(uId);
-            _apiToClientConnection.SetConnectionId(connectionId);
+                var connectionId = PrintHub.GetConnectionId(uId);
+                _apiToClientConnection.SetConnectionId(connectionId);
 
-            var user = _httpContextAccessor.HttpContext.User;
+                var user = _httpContextAccessor.HttpContext.User;
 
-            await _apiToClientConnection.SendAsync("StartServer", queryId,
-                user.Claims.First(x => x.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value,
-                user.Identity.Name, serverId).ConfigureAwait(false);
+                await _apiToClientConnection.SendAsync("StartServer", queryId,
+                    user.Claims.First(x => x.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier").Value,
+                    user.Identity.Name, serverId).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // An async void method has no caller to observe a failure, so it ends here.
+            }
         }
 
         /// <summary>
