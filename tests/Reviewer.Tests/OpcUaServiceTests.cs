@@ -5,6 +5,7 @@ using System.Text.Json;
 using Evritor.Reviewer.OpcUa;
 using Evritor.Reviewer.OpcUa.Interfaces;
 using Evritor.Reviewer.OpcUa.Models;
+using Evritor.Reviewer.Services.OpcUaModel.Nodes;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Serilog;
@@ -165,6 +166,10 @@ public class OpcUaServiceTests
             const string group = "/Evritor Data Reviewer/Data Access/Oven (3952126)/Groups/Line 4 (Oven)";
             Assert.Equal("Line 4", tree[group + "/GroupName"].GetProperty("value").GetString());
             Assert.Equal("21.5", tree[group + "/Channels/Temp/Values"].GetProperty("value").GetString());
+
+            // The channel's sample history from the group's start holds its one sample.
+            var channel = OpcUaServerConfigBase.GetNodes().OfType<ChannelNode>().First();
+            Assert.Single(channel.GetHistoricalValue("Samples", channel.HistoryConfiguration.StartOfArchive.Value, DateTime.UtcNow, 0, false, NormeTra.UaBase.TimestampsToReturn.Source));
         }
         finally
         {

@@ -79,9 +79,15 @@ public class ChannelNode : IOpcUaNode
     public bool Historizing(string offset)
     {
         var onlineMonitor = _instrumentConfigService.IsOnline(MacAddr);
-        // Waits synchronously. An exception from the task surfaces here, before the IsFaulted
-        // check.
-        onlineMonitor.Wait();
+        // Waits synchronously. An exception from the task is caught here and reads as false.
+        try
+        {
+            onlineMonitor.Wait();
+        }
+        catch (AggregateException)
+        {
+            return false;
+        }
 
         if (onlineMonitor.IsFaulted)
         {
@@ -289,9 +295,9 @@ public class ChannelNode : IOpcUaNode
     {
         var historyDataRows = new List<HistoryDataRow>();
 
-        // Start and end are passed swapped here, unlike GetValueHistory. The loop below walks the
+        // Start and end are passed as in GetValueHistory. The loop below walks the
         // result backwards.
-        var samples = GetReviewerChannelSamples(end, start, maxValues, returnBound);
+        var samples = GetReviewerChannelSamples(start, end, maxValues, returnBound);
 
         // Walks from the last element to the first, so rows come out in the reverse of the store's
         // order.
@@ -465,7 +471,7 @@ public class ChannelNode : IOpcUaNode
                 {
                     // Picks the status record, newest end time first, whose window matches the
                     // sample time. With no match the sample keeps the Okay default.
-                    var record = statusResults.Where(x => x.StartTime >= sampleResult.Key && x.EndTime < sampleResult.Key)
+                    var record = statusResults.Where(x => x.ChannelNumber == nameCh && x.StartTime <= sampleResult.Key && x.EndTime >= sampleResult.Key)
                         .OrderByDescending(x => x.EndTime).FirstOrDefault();
 
                     if (null != record)
