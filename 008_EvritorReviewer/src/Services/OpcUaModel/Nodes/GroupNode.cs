@@ -53,7 +53,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 case "Batches":
                 case "Messages":
                     var onlineTask = _instrumentConfigService.IsOnline(MacAddr);
-                    onlineTask.Wait();
+                    onlineTask.ContinueWith(t => { }).Wait();
                     return !onlineTask.IsFaulted && onlineTask.Result ? true : false;
             }
             return false;
@@ -203,7 +203,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
         {
             // A faulted query is treated the same as no messages.
             var dataTask = _elasticMessageData.GetLastMessages(UpdateId);
-            dataTask.Wait();
+            dataTask.ContinueWith(t => { }).Wait();
             if (!dataTask.IsFaulted && dataTask.Result != null && dataTask.Result.Any())
             {
                 return new DataValue(new Variant(new ReviewerMessage(dataTask.Result.First())), dataTask.Result.First().Timestamp);
