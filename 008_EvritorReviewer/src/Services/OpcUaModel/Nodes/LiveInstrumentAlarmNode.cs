@@ -145,14 +145,11 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
             }
 
 
-            // An unbounded request returns only the first stored row, which is the oldest one
-            // still retained, not the newest.
+            // An unbounded request returns every stored row.
             if (start == DateTime.MinValue && end == DateTime.MaxValue)
             {
                 var result = new List<HistoryDataRow>();
-                var lastvalue = this._historicalValues[offset].FirstOrDefault();
-                if (lastvalue != null)
-                    result.Add(lastvalue);
+                result.AddRange(this._historicalValues[offset]);
 
                 return result;
 
@@ -160,11 +157,11 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
             }
 
             // Bounds widen the range to the first row before start and the first row after end.
-            // Rows are in insertion order, so the start bound can be the oldest row rather than
-            // the nearest one.
+            // Rows are in insertion order, so the start bound is the last row before start,
+            // which is the nearest one.
             if (returnBound)
             {
-                var startValue = this._historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp < start);
+                var startValue = this._historicalValues[offset].LastOrDefault(x => x.SourceTimestamp < start);
                 var endValue = this._historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp > end);
 
                 if (startValue != null)
@@ -208,8 +205,8 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
         public StatusCode WriteValue(string offset, object value, StatusCode statusCode, DateTime sourceTimeStamp)
         {
             // A config object is stored under the offset, and an alarm response is applied through
-            // UpdateAlarm. Either way the method still ends in BadTypeMismatch below, because
-            // ExtensionObject is not one of the scalar types.
+            // UpdateAlarm. Either way the method returns Good; any other ExtensionObject ends in
+            // BadTypeMismatch below, because ExtensionObject is not one of the scalar types.
             if(value is ExtensionObject)
             {
                 var config = ExtensionObject.GetObject<ReviewerModbusAlarmConfig>(value as ExtensionObject);
@@ -223,6 +220,8 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 {
                     this.UpdateAlarm(alarm, sourceTimeStamp);
                 }
+                if (config != null || alarm != null)
+                    return StatusCodes.Good;
                 
             }
 
