@@ -96,9 +96,9 @@ public class LiveInstrumentChannelNode : IOpcUaNode
             }
             _lastValues["Values"] = new DataValue(new Variant(channel.PVData), channel.TimeStamp);
             _historicalValues["Values"].Add(new HistoryDataRow() {SourceTimestamp = channel.TimeStamp, StatusCode = StatusCodes.Good, Value =new DataValue(new Variant(channel.PVData), channel.TimeStamp) });
-            // Historizing compares against this server start time, not against the sample's
+            // Historizing compares against the time this update arrived, not against the sample's
             // TimeStamp.
-            _lastUpdate = channel.StartServerDateTime;
+            _lastUpdate = DateTime.UtcNow;
         }
 
         if (channel == null)
@@ -144,25 +144,20 @@ public class LiveInstrumentChannelNode : IOpcUaNode
             throw new NotImplementedException();
         }
 
-        // A request for the whole range returns only the first stored row, or nothing if the list
-        // is empty.
+        // A request for the whole range returns every stored row.
         if (start == DateTime.MinValue && end == DateTime.MaxValue)
         {
             var retList = new List<HistoryDataRow>();
-            var prev = _historicalValues[offset].FirstOrDefault();
-            if (prev != null)
-            {
-                retList.Add(prev);
-            }
+            retList.AddRange(_historicalValues[offset]);
 
             return retList;
         }
 
-        // Widens the range to the timestamp of the first stored row before start and the first
+        // Widens the range to the timestamp of the last stored row before start and the first
         // after end, so rows just outside the request are returned as bounds.
         if (returnBound)
         {
-            var prev = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp < start);
+            var prev = _historicalValues[offset].LastOrDefault(x => x.SourceTimestamp < start);
             var nxt = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp > end);
             if (prev != null)
             {
