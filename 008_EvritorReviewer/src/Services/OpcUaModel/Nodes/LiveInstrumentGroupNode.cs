@@ -183,7 +183,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                     return _groupId;
                 Task<string> task = _elasticGroupData.GetGroupId(_groupName, _instrumentName, _macAddr);
                 // The property getter blocks until the lookup finishes.
-                task.Wait();
+                try { task.Wait(); } catch (AggregateException) { }
                 if(!task.IsFaulted)
                     _groupId = task.Result;
                 return _groupId;
@@ -236,9 +236,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 if (start == DateTime.MinValue && end == DateTime.MaxValue)
                 {
                     var list = new List<HistoryDataRow>();
-                    var firstItem = _historicalValues[offset].FirstOrDefault();
-                    if (firstItem != null)
-                        list.Add(firstItem);
+                    list.AddRange(_historicalValues[offset]);
                     return list;
                 }
 
@@ -248,7 +246,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                     // With bounds requested, the window widens to the timestamps of the first rows
                     // found outside it on each side, so those boundary rows are included in the
                     // result below.
-                    var firstItem = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp < start);
+                    var firstItem = _historicalValues[offset].LastOrDefault(x => x.SourceTimestamp < start);
                     var lastItem = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp > end);
                     if (firstItem != null)
                         start = firstItem.SourceTimestamp;
@@ -330,6 +328,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 return StatusCodes.BadTypeMismatch;
             }
 
+            newValue.StatusCode = statusCode;
             _lastValues[offset] = newValue;
             _lastUpdate[offset] = DateTime.UtcNow;
 
