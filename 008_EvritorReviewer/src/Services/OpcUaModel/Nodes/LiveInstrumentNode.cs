@@ -83,16 +83,14 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 if (start == DateTime.MinValue && end == DateTime.MaxValue)
                 {
                     var list = new List<HistoryDataRow>();
-                    var firstItem = _historicalValues[offset].FirstOrDefault();
-                    if (firstItem != null)
-                        list.Add(firstItem);
+                    list.AddRange(_historicalValues[offset]);
                     return list;
                 }
 
                 // handle read raw modified
                 if (returnBound)
                 {
-                    var firstItem = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp < start);
+                    var firstItem = _historicalValues[offset].LastOrDefault(x => x.SourceTimestamp < start);
                     var lastItem = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp > end);
                     if (firstItem != null)
                         start = firstItem.SourceTimestamp; 
@@ -159,13 +157,16 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                             group.UpdateGroup(gr, statusCode, sourceTimeStamp);
                     }
                     _lastValues[offset] = new DataValue(new Variant((IEncodeable)val),val.TimeStamp);
+                    _lastUpdate[offset] = DateTime.UtcNow;
                 }
                 // Clients are notified even when the object could not be decoded, in which case
                 // null is sent.
                 AlerterHub.LiveUpdate(val);
+                if (val != null)
+                    return StatusCodes.Good;
             }
-            // The ExtensionObject case is not in this type chain, so it reaches BadTypeMismatch
-            // after being stored above.
+            // A decoded ExtensionObject returns above; anything else not in this type chain
+            // reaches BadTypeMismatch.
             if (value is float)
             {
                 newValue = new DataValue((float)value, sourceTimeStamp);
