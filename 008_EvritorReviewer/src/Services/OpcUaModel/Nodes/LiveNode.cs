@@ -98,24 +98,19 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                     throw new NotImplementedException();
                 }
 
-                // An unbounded request (MinValue to MaxValue) returns only the oldest stored row,
-                // not the whole buffer.
+                // An unbounded request (MinValue to MaxValue) returns the whole buffer.
                 if (start == DateTime.MinValue && end == DateTime.MaxValue)
                 {
                     var returnValuesList = new List<HistoryDataRow>();
-                    var returnValue = _historicalValues[offset].FirstOrDefault();
-                    if (returnValue != null)
-                    {
-                        returnValuesList.Add(returnValue);
-                    }
+                    returnValuesList.AddRange(_historicalValues[offset]);
                     return returnValuesList;
                 }
 
-                // Rows are stored oldest first, so these searches find the first row before start
+                // Rows are stored oldest first, so these searches find the nearest row before start
                 // and the first row after end, and the window is widened to include them.
                 if (returnBound)
                 {
-                    var start2 = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp < start);
+                    var start2 = _historicalValues[offset].LastOrDefault(x => x.SourceTimestamp < start);
                     var end2 = _historicalValues[offset].FirstOrDefault(x => x.SourceTimestamp > end);
                     if (start2 != null)
                     {
