@@ -40,11 +40,12 @@ namespace Evritor.Reviewer.Services
                 // as history.
                 revisions = revs.Hits.FirstOrDefault().Source;
             }
-            else
+            else if (revs.IsValid || revs.ApiCall?.HttpStatusCode is 400 or 404)
             {
-                // An empty index, or a failed search, seeds both numbers from random values in
-                // 0..999998, zero-padded to six digits, and stores them so later calls read them
-                // back.
+                // An empty index, a missing one (404) or one with no "@timestamp" to sort on (400)
+                // seeds both numbers from random values in 0..999998, zero-padded to six digits,
+                // and stores them so later calls read them back. Any other failed search stores
+                // nothing and returns revisions without numbers.
                 var rnd = new Random();
                 revisions.SecurityRevisionNumber = rnd.Next(999999).ToString("D6");
                 revisions.ConfigRevisionNumber = rnd.Next(999999).ToString("D6");
@@ -115,6 +116,11 @@ namespace Evritor.Reviewer.Services
                                       Refresh(Refresh.True)
                                   ).ConfigureAwait(false);
 
+                    if (!indexResponse.IsValid)
+                    {
+                        return string.Empty;
+                    }
+
                     // The event and the live value are sent only after the document is indexed,
                     // and they carry the same number that is returned.
                     _opcUaService.RaiseEvent<RevisionNode>("Revision", "SecurityRevision", $"Revision number was changed.", new WasIs { Was = latestRevision.SecurityRevisionNumber, Is = newRevision.SecurityRevisionNumber }, EventSeverity.Medium);
@@ -151,6 +157,11 @@ namespace Evritor.Reviewer.Services
                                       r => r.Index(SecurityAddonOptions.Index).
                                       Refresh(Refresh.True)
                                   ).ConfigureAwait(false);
+
+                    if (!indexResponse.IsValid)
+                    {
+                        return string.Empty;
+                    }
 
                     _opcUaService.RaiseEvent<RevisionNode>("Revision", "ConfigurationRevision", $"Revision number was changed.", new WasIs { Was = latestRevision.ConfigRevisionNumber, Is = newRevision.ConfigRevisionNumber }, EventSeverity.Medium);
                     _opcUaService.SetRealtimeValue<RevisionNode>("Revision", "ConfigurationRevision", new Variant(newRevision.ConfigRevisionNumber));
