@@ -273,9 +273,9 @@ namespace Evritor.Reviewer.Services
                 await _schedulerService.UnScheduleJob(scheduledReportItem.Job);
                 await _schedulerService.SaveQuartzJob(scheduledReportItem.Job, currentUser.UserName);
 
-                // On this path the job is scheduled whatever its Automatic flag is. New jobs are
-                // scheduled only when Automatic is set.
-                await _schedulerService.ScheduleJob<ScheduledReportJob, RunScheduledReport>(scheduledReportItem.Job, false);
+                // As with new jobs, the job is scheduled only when Automatic is set.
+                if (scheduledReportItem.Job.Automatic)
+                    await _schedulerService.ScheduleJob<ScheduledReportJob, RunScheduledReport>(scheduledReportItem.Job, false);
                 _opcUaService.UpdateOpcTree("DataAccess");
                 return scheduledReportItem.Job.UId;
             }
@@ -497,7 +497,7 @@ namespace Evritor.Reviewer.Services
                         {
                             var user = _userManager.Users.Where(u => u.Id == userId).FirstOrDefault();
                             // Deleted, retired and unconfirmed users get no email.
-                            if (!user.Deleted && !user.Retired && user.Email.Confirmed == true)
+                            if (user != null && !user.Deleted && !user.Retired && user.Email.Confirmed == true)
                             {
                                 emailAddresses.Add(user.Email.Normalized);
                             }
