@@ -3,6 +3,7 @@ using Nest;
 using AspNetCore.Identity.ElasticSearch;
 using Quartz;
 using Quartz.Impl;
+using Quartz.Spi;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -141,14 +142,13 @@ namespace Evritor.Reviewer.Services
                     .UsingJobData(dataMap)
                     .WithDescription(QuartDescription(job))
                     .Build();
-                // Pause job job if it is flagged
-                if (isPaused) await _scheduler.PauseJob(jobKey);
-
                 // Evaluate next run
                 var trigger = await GetTrigger(job).ConfigureAwait(false);
 
                 // A jobDetail define the job and a trigger define a time to run it
                 await _scheduler.ScheduleJob(quartzJob, trigger).ConfigureAwait(false);
+                // Pause job job if it is flagged
+                if (isPaused) await _scheduler.PauseJob(jobKey);
                 // for your informations
                 var nextfire = await GetNextFireTime(job.UId).ConfigureAwait(false);
                 // This is only for the log message. An empty list means the trigger has no future
@@ -388,6 +388,7 @@ namespace Evritor.Reviewer.Services
         public async Task<List<DateTime>> GetNextFireTime(IQuartzJobData job, int n = 5)
         {
             var trigger = await GetTrigger(job).ConfigureAwait(false);
+            ((IOperableTrigger)trigger).ComputeFirstFireTimeUtc(null);
             return await GetNextFireTime(trigger, n).ConfigureAwait(false);
         }
 
@@ -644,10 +645,9 @@ namespace Evritor.Reviewer.Services
                 }
                 if (!string.IsNullOrEmpty(job.SelectedGroupViewId))
                 {
-                    // Appends the name of the site the clean up is limited to. The site id is
-                    // expected to exist in the site store, because FirstOrDefault(...).Name does
-                    // not guard against null.
-                    result += " " + _translation.Translate(TranslationKey.InView) + " " + _siteManager.Sites.FirstOrDefault(x => x.Id == job.SelectedGroupViewId).Name;
+                    // Appends the name of the site the clean up is limited to. A site id missing
+                    // from the site store gives an empty name.
+                    result += " " + _translation.Translate(TranslationKey.InView) + " " + _siteManager.Sites.FirstOrDefault(x => x.Id == job.SelectedGroupViewId)?.Name;
                 }
             }
             else if (quartzJob is ScheduledReportJob)
@@ -1193,9 +1193,9 @@ namespace Evritor.Reviewer.Services
                         }
                         else
                         {
-                            // Groups under an instrument node come from its parent's site id and
-                            // from the instrument MAC held in CleanUpElementId.
-                            foreach (var instrument in groups.Where(x => x.SiteId == result.Parent.Id && x.Instrument.MacAddress == result.CleanUpElementId))
+                            // Groups under a site node are those whose site id matches the
+                            // node's id.
+                            foreach (var instrument in groups.Where(x => x.SiteId == result.Id))
                             {
                                 var newInstrument = new CleanUpItem()
                                 {
@@ -1203,7 +1203,7 @@ namespace Evritor.Reviewer.Services
                                     Id = instrument.GroupId,
                                     CleanUpElementId = instrument.GroupId,
                                     Title = instrument.GroupName + " (" + instrument.Instrument.InstrumentName + ")",
-                                    Job = jobs.FirstOrDefault(x => x.CleanUpType == CleanUpTypeEnum.Instrument && x.CleanUpElementId == instrument.GroupId),
+                                    Job = jobs.FirstOrDefault(x => x.CleanUpType == CleanUpTypeEnum.Group && x.CleanUpElementId == instrument.GroupId),
                                     Children = new List<CleanUpItem>(),
                                     Parent = result,
                                     InstrumentType = instrument.Instrument.InstrumentType,
@@ -1233,7 +1233,7 @@ namespace Evritor.Reviewer.Services
                                     Id = instrument.GroupId,
                                     CleanUpElementId = instrument.GroupId,
                                     Title = instrument.GroupName + " (" + instrument.Instrument.InstrumentName + ")",
-                                    Job = jobs.FirstOrDefault(x => x.CleanUpType == CleanUpTypeEnum.Instrument && x.CleanUpElementId == instrument.GroupId),
+                                    Job = jobs.FirstOrDefault(x => x.CleanUpType == CleanUpTypeEnum.Group && x.CleanUpElementId == instrument.GroupId),
                                     Children = new List<CleanUpItem>(),
                                     Parent = result,
                                     InstrumentType = instrument.Instrument.InstrumentType,
@@ -1261,7 +1261,7 @@ namespace Evritor.Reviewer.Services
                                     Id = instrument.GroupId,
                                     CleanUpElementId = instrument.GroupId,
                                     Title = instrument.GroupName + " (" + instrument.Instrument.InstrumentName + ")",
-                                    Job = jobs.FirstOrDefault(x => x.CleanUpType == CleanUpTypeEnum.Instrument && x.CleanUpElementId == instrument.GroupId),
+                                    Job = jobs.FirstOrDefault(x => x.CleanUpType == CleanUpTypeEnum.Group && x.CleanUpElementId == instrument.GroupId),
                                     Children = new List<CleanUpItem>(),
                                     Parent = result,
                                     InstrumentType = instrument.Instrument.InstrumentType,
