@@ -112,7 +112,7 @@ namespace Evritor.Reviewer.Services
                 {TranslationKey.PWResetEmail,                 "Enviado um email para redefinição de senha para o usuário %u%"},
                 {TranslationKey.PWResetEmailBy,               "Foi enviado um email para redefinição de senha para o usuário %u%"},
                 {TranslationKey.PWChangeRequired,             "Alteração de senha solicitada"},
-                {TranslationKey.LoginSuccess,                 "Login do usuário sem sucesso"},
+                {TranslationKey.LoginSuccess,                 "Login do usuário com sucesso"},
                 {TranslationKey.EmailUnconfirmed,             "Email do usuário não confirmado"},
                 {TranslationKey.UserLoggedOut,                "Usuário fez logout"},
                 {TranslationKey.LockedAfterNMins,             "Conta do usuário bloqueada por %m% minutos após %a% tentativas sem sucesso"},
