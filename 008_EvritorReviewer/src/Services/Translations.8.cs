@@ -53,7 +53,7 @@ namespace Evritor.Reviewer.Services
                 { TranslationKey.AnnotationAnnotate, $"Kommentar (Erstellen)" },
                 { TranslationKey.AnnotationApproved, $"Kommentar (Bestätigt)" },
                 { TranslationKey.AnnotationReviewed, $"Kommentar (Geprüft)" },
-                { TranslationKey.AnnotationFail, $"Kommentar (Veröffentlicht)" },
+                { TranslationKey.AnnotationFail, $"Kommentar (Fehlgeschlagen)" },
                 { TranslationKey.AnnotationReleased, $"Kommentar (Veröffentlicht)" },
                 { TranslationKey.System, $"System" },
                 { TranslationKey.Power, $"Netz" },
