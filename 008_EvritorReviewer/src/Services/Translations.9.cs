@@ -17,8 +17,8 @@ public partial class Translations : ITranslations
 		{
 			// print strings
 			{TranslationKey.PrintChart,"主图表 "},
-			{ TranslationKey.PrintChartFirstText,"开始: % D0% "},
-			{ TranslationKey.PrintChartDuration,"图表持续时间: % P0% "},
+			{ TranslationKey.PrintChartFirstText,"开始: %D0% "},
+			{ TranslationKey.PrintChartDuration,"图表持续时间: %P0% "},
 			{ TranslationKey.PrintInstrument,"设备: %I%"},
 			{ TranslationKey.PrintGroup,"组别: %G%"},
 			{ TranslationKey.PrintTitle,"设备: %S0%, 组别: %S1% / %S2% "},
@@ -105,7 +105,7 @@ public partial class Translations : ITranslations
 			{ TranslationKey.PWResetEmailBy,"用户%u%被发送重置密码邮件"},
 			{ TranslationKey.PWChangeRequired,"需要更改密码"},
 			{ TranslationKey.LoginSuccess,"用户登录成功"},
-			{ TranslationKey.EmailUnconfirmed,"用户邮件被确认"},
+			{ TranslationKey.EmailUnconfirmed,"用户邮件未被确认"},
 			{ TranslationKey.UserLoggedOut,"用户已登出"},
 			{ TranslationKey.LockedAfterNMins,"用户帐户在%a%次失败尝试后被锁定了%m%分钟"},
 			{ TranslationKey.InvalidPW,"无效密码"},
