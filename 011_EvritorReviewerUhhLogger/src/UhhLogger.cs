@@ -113,6 +113,7 @@ namespace Evritor.Reviewer.UhhLogger
             {
                 // After a failure the next write goes to a new sequence-numbered file rather than
                 // the one that may be damaged.
+                _iBufSize = 0;
                 IncSeqNo();
                 CloseFile();
 
