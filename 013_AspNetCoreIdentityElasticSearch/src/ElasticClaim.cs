@@ -94,12 +94,15 @@ namespace AspNetCore.Identity.ElasticSearch
 
         public static bool operator ==(ElasticClaim left, Claim right)
         {
-            return Equals(left, right);
+            if (ReferenceEquals(left, null))
+                return ReferenceEquals(right, null);
+
+            return left.Equals(right);
         }
 
         public static bool operator !=(ElasticClaim left, Claim right)
         {
-            return !Equals(left, right);
+            return !(left == right);
         }
     }
 }
