@@ -98,6 +98,8 @@ namespace AspNetCore.Identity.ElasticSearch
                     r.Index(Options.Index).Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.IdentityOptionType))
                         .Version(true)
                         .Take(10000)).ConfigureAwait(false);
+                if (!res.IsValid && res.ApiCall?.HttpStatusCode != 404)
+                    throw new InvalidOperationException("Identity settings search failed.", res.OriginalException);
                 if (res.IsValid && res.Hits.Count > 0)
                 {
                     config = res.Hits.OrderByDescending(x => x.Version).FirstOrDefault()?.Source;
@@ -190,8 +192,10 @@ namespace AspNetCore.Identity.ElasticSearch
         {
             // Refresh.True makes the write searchable immediately, so the re-read in GetAsync
             // finds it.
-            await NestClient.IndexAsync(doc, r => r.Index(Options.Index)
+            var res = await NestClient.IndexAsync(doc, r => r.Index(Options.Index)
                 .Refresh(Refresh.True)).ConfigureAwait(false);
+            if (!res.IsValid)
+                throw new InvalidOperationException("Identity settings write failed.", res.OriginalException);
         }
     }
 }
