@@ -64,7 +64,7 @@ namespace AspNetCore.Identity.ElasticSearch
 
         public override bool Equals(object o)
         {
-            return base.Equals(o);
+            return Equals(o as ElasticUserLogin);
         }
 
         /// <summary>
@@ -81,12 +81,12 @@ namespace AspNetCore.Identity.ElasticSearch
 
         public static bool operator ==(ElasticUserLogin left, UserLoginInfo right)
         {
-            return object.Equals(left, right);
+            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
         }
 
         public static bool operator !=(ElasticUserLogin left, UserLoginInfo right)
         {
-            return !(object.Equals(left, right));
+            return !(left == right);
         }
     }
 }
