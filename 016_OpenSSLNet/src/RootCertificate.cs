@@ -143,7 +143,7 @@ namespace OpenSSL.Net
                         {
                             command.Append(" -addext basicConstraints=critical,CA:TRUE,pathlen:0"); // not working on windows before 10 LTSB 1607
                         }
-                        command.Append($" -subj \"{_CSRRequest.RootSubject}\"");
+                        command.Append($" -subj \"{EscapeScriptString(_CSRRequest.RootSubject)}\"");
                         command.Append($" -key \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.RootName.Sanitize()}.key\"");
                         command.Append(" -sha256");
                         command.Append($" -days {days}");
@@ -267,7 +267,7 @@ namespace OpenSSL.Net
                         StringBuilder command = new StringBuilder();
                         command.Append(binPath + "\\openssl");
                         command.Append(" req -new ");
-                        command.Append($" -subj \"{_CSRRequest.Subject}\"");
+                        command.Append($" -subj \"{EscapeScriptString(_CSRRequest.Subject)}\"");
                         command.Append($" -key \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.key\"");
                         command.Append($" -out \"{EscapeScriptString(_CSRRequest.CertPath)}/{_CSRRequest.CommonName.Sanitize()}.csr\"");
                         command.Append($" -passin \"pass:{_CSRRequest.ChallangePassword.Sanitize()}\"");
