@@ -30,6 +30,8 @@ namespace ReviewerServices.Client
                     Thread.Sleep(wait);
                     // The queue is opened and released on every pass, waiting up to 30 seconds for
                     // the lock, so other writers can enqueue between passes.
+                    try
+                    {
                     using(var queue = PersistentQueue.WaitFor("notificationQueue", TimeSpan.FromSeconds(30)))
                     using(var session = queue.OpenSession())
                     {
@@ -62,6 +64,12 @@ namespace ReviewerServices.Client
                             wait = TimeSpan.FromSeconds(1);
                             continue;
                         }
+                    }
+                    }
+                    catch
+                    {
+                        // The queue could not be opened or read; retry after the back-off.
+                        wait = TimeSpan.FromSeconds(15);
                     }
                 }
             });
