@@ -196,12 +196,20 @@ namespace ReviewerServices.Client.CollectData
 
 
                 //clear completed ftp-pulls
-                for (int i = 0; i < collectThreads.Count; i++)
+                await AppConstants.serviceCollectThreadLock.WaitAsync();
+                try
                 {
-                    if (collectThreads[i].Value.IsComplete)
+                    for (int i = collectThreads.Count - 1; i >= 0; i--)
                     {
-                        collectThreads.Remove(collectThreads[i]);
+                        if (collectThreads[i].Value.IsComplete)
+                        {
+                            collectThreads.RemoveAt(i);
+                        }
                     }
+                }
+                finally
+                {
+                    AppConstants.serviceCollectThreadLock.Release();
                 }
 
                 IEnumerable<FtpServerGroup> groupsToPull = await ftpPullGroups.GetFtpServerGroupsToPullAsync();
@@ -401,6 +409,7 @@ namespace ReviewerServices.Client.CollectData
         /// <returns>success</returns>
         public bool RemoveFromThreadList(int serverId)
         {
+            AppConstants.serviceCollectThreadLock.Wait();
             try
             {
                 // First() throws when the Id is missing. The catch turns that into false, so
@@ -411,6 +420,10 @@ namespace ReviewerServices.Client.CollectData
             catch
             {
                 return false;
+            }
+            finally
+            {
+                AppConstants.serviceCollectThreadLock.Release();
             }
         }
 
@@ -468,10 +481,18 @@ namespace ReviewerServices.Client.CollectData
                     logger.Information($"Reviewer Collect Data Stop {i}, wait for " + collectThreads.Count().ToString() + " threads to stop..");
                     i--;
                     Thread.Sleep(2000);
-                    //clean up any empty collectThreads entries
-                    collectThreads.RemoveAll(x => x.Value == null);
-                    //clean up any completed collectThreads entries
-                    collectThreads.RemoveAll(x => x.Value != null && x.Value.IsComplete);
+                    AppConstants.serviceCollectThreadLock.Wait();
+                    try
+                    {
+                        //clean up any empty collectThreads entries
+                        collectThreads.RemoveAll(x => x.Value == null);
+                        //clean up any completed collectThreads entries
+                        collectThreads.RemoveAll(x => x.Value != null && x.Value.IsComplete);
+                    }
+                    finally
+                    {
+                        AppConstants.serviceCollectThreadLock.Release();
+                    }
                 }
             }
 
