@@ -444,9 +444,9 @@ namespace ReviewerServices.Client.CollectData
             {
                 foreach (var ftpServer in ftpServers)
                 {
-                    // IsOnline is read before the null check below, so a null server in the list
-                    // throws here.
-                    var wasOnline = ftpServer.IsOnline;
+                    // A null server in the list counts as not online and is skipped by the check
+                    // below.
+                    var wasOnline = ftpServer != null && ftpServer.IsOnline;
                     if (!String.IsNullOrEmpty(ftpServer?.NetAddress))
                     {
                         if (this.networkUtilities.InstrumentIsNotThere(ftpServer, true))
@@ -640,6 +640,7 @@ namespace ReviewerServices.Client.CollectData
                     }
                     catch 
                     {
+                        throw;
                     }
                     finally
                     {
