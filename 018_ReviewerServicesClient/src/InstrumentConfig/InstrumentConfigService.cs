@@ -311,9 +311,9 @@ namespace ReviewerServices.Client.InstrumentConfig
             await AppConstants.serviceEFLock.WaitAsync();
             try
             {
-               // The lookup compares FtpServerGroupId with instrument.ServerId, so the value
-               // passed in ServerId must be a group id for a server to be found.
-               dbFtpServer = _context.FtpServer.FirstOrDefault(x => x.FtpServerGroupId == instrument.ServerId);
+               // The lookup compares the server Id with instrument.ServerId, which carries the
+               // server id set when the cards are built.
+               dbFtpServer = _context.FtpServer.FirstOrDefault(x => x.Id == instrument.ServerId);
             }
             catch (Exception e)
             {
@@ -477,10 +477,10 @@ namespace ReviewerServices.Client.InstrumentConfig
             await AppConstants.serviceEFLock.WaitAsync();
             try
             {
-               // The id from the card is matched against the server id here, while GetAllCards
-               // fills card.Id with the group id. A server in a disabled group is not found, and
-               // the save then goes down the add-new path.
-               ftpServer = _context.FtpServer.FirstOrDefault(x => !x.FtpServerGroup.Disabled && x.Id == card.Id);
+               // The id from the card is matched against the server's group id here, because
+               // GetAllCards fills card.Id with the group id. A server in a disabled group is not
+               // found, and the save then goes down the add-new path.
+               ftpServer = _context.FtpServer.FirstOrDefault(x => !x.FtpServerGroup.Disabled && x.FtpServerGroupId == card.Id);
             }
             catch (Exception e)
             {
