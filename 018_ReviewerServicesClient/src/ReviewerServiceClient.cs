@@ -175,6 +175,7 @@ namespace ReviewerServices.Client
             // 900000 ms is 15 minutes between inbox size checks.
             aliveTimer = new Timer(900000);
             aliveTimer.Elapsed += new ElapsedEventHandler(AliveTimerElapsed);
+            aliveTimer.Start();
         }
         #endregion constructors
 
@@ -455,14 +456,13 @@ namespace ReviewerServices.Client
                     _logger.Information("Failed to connect to hub '" + _apiUrl + "'. Exception: {0}.", ex.Message);
                 }
             }
-            catch (AggregateException ex)
+            catch (Exception ex)
             {
-                // Only AggregateException is caught here, so a failure in GetServerId or
-                // DisposeAsync of another type skips the reset of ConnectionPending below.
+                // A failure in GetServerId or DisposeAsync is logged here, so the reset of
+                // ConnectionPending below still runs.
                 _logger.Information("Exception thrown when attempting to connect. Exception: {0}. ", ex.Message);
             }
-            // Not reached when an exception escapes the try, which leaves ConnectionPending true
-            // and blocks later timer attempts.
+            // Reached after every attempt, so later timer attempts are not blocked.
             ConnectionPending = false;
         }
 
