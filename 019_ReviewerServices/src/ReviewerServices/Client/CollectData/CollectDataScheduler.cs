@@ -49,9 +49,11 @@ namespace ReviewerServices.Client.CollectData
         /// <summary>
         /// A static list holds one entry per group, keyed by group Id. It is read and changed from
         /// the timer callbacks, from the collect threads through RemoveFromThreadList and from
-        /// Stop, with no lock around it.
+        /// Stop, under collectThreadsLock.
         /// </summary>
         public static System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, ThreadWaiter>> collectThreads;
+
+        private static readonly object collectThreadsLock = new object();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CollectDataScheduler"/> class.
@@ -248,11 +250,14 @@ namespace ReviewerServices.Client.CollectData
                 }
                 // Removing while moving forward skips the entry that slides into slot i. The
                 // RemoveAll calls below clear whatever this loop misses.
-                for (int i = 0; i < collectThreads.Count; i++)
+                lock (collectThreadsLock)
                 {
-                    if (collectThreads[i].Value.IsComplete)
+                    for (int i = 0; i < collectThreads.Count; i++)
                     {
-                        collectThreads.Remove(collectThreads[i]);
+                        if (collectThreads[i].Value.IsComplete)
+                        {
+                            collectThreads.Remove(collectThreads[i]);
+                        }
                     }
                 }
 
@@ -260,18 +265,21 @@ namespace ReviewerServices.Client.CollectData
 
                 try
                 {
-                    // Remove entries from running list with null values/objects
-                    // This is such that a null object (broken) never prevents running/restarting of the thread.
-                    collectThreads.RemoveAll(x => x.Value == null);
-
-                    // Cleanup all the completed threads
-                    collectThreads.RemoveAll(x => (x.Value != null) && x.Value.IsComplete);
-
-                    // AddThreads skips groups that already have a live entry, so each group runs
-                    // at most one collect thread at a time.
-                    foreach (var wFtpServerGroup in groupToPull)
+                    lock (collectThreadsLock)
                     {
-                        this.AddThreads(wFtpServerGroup, pullState);
+                        // Remove entries from running list with null values/objects
+                        // This is such that a null object (broken) never prevents running/restarting of the thread.
+                        collectThreads.RemoveAll(x => x.Value == null);
+
+                        // Cleanup all the completed threads
+                        collectThreads.RemoveAll(x => (x.Value != null) && x.Value.IsComplete);
+
+                        // AddThreads skips groups that already have a live entry, so each group runs
+                        // at most one collect thread at a time.
+                        foreach (var wFtpServerGroup in groupToPull)
+                        {
+                            this.AddThreads(wFtpServerGroup, pullState);
+                        }
                     }
 
                 }
@@ -426,7 +434,10 @@ namespace ReviewerServices.Client.CollectData
             try
             {
                 // First throws when no entry exists, and the catch turns that into false.
-                collectThreads.Remove(collectThreads.First(x => x.Key == serverId));
+                lock (collectThreadsLock)
+                {
+                    collectThreads.Remove(collectThreads.First(x => x.Key == serverId));
+                }
                 return true;
             }
             catch
@@ -471,7 +482,13 @@ namespace ReviewerServices.Client.CollectData
             {
                 // Period 0 with due time -1 disarms the timer. ServerStatusTimer is left alone
                 // here and stops itself on its next tick once Abort is set.
-                this.Timer.Change(-1, 0);
+                try
+                {
+                    this.Timer.Change(-1, 0);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
 
             if (collectThreads != null)
@@ -485,12 +502,15 @@ namespace ReviewerServices.Client.CollectData
                     eventsLeft--;
                     Thread.Sleep(2000);
 
-                    // Remove entries from running list with null values/objects
-                    // This is such that a null object (broken) never prevents running/restarting of the thread.
-                    collectThreads.RemoveAll(x => x.Value == null);
+                    lock (collectThreadsLock)
+                    {
+                        // Remove entries from running list with null values/objects
+                        // This is such that a null object (broken) never prevents running/restarting of the thread.
+                        collectThreads.RemoveAll(x => x.Value == null);
 
-                    // Cleanup all the completed threads
-                    collectThreads.RemoveAll(x => (x.Value != null) && x.Value.IsComplete);
+                        // Cleanup all the completed threads
+                        collectThreads.RemoveAll(x => (x.Value != null) && x.Value.IsComplete);
+                    }
                 }
             }
 
