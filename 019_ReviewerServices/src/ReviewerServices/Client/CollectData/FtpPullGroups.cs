@@ -217,6 +217,10 @@ namespace ReviewerServices.Client.CollectData
                 // segment is used as it is.
                 if(string.IsNullOrEmpty(ftpServer.RootDirectory))
                 {
+                    if (instrument.Directory == null)
+                    {
+                        continue;
+                    }
                     directory = instrument.Directory;
                     if (instrument.Directory.Split('/').Length > 1)
                     {
@@ -526,7 +530,7 @@ namespace ReviewerServices.Client.CollectData
                                 // The previous online state is read before the probe, so
                                 // CheckWasOnline reports only the transition from online to
                                 // offline, not every failed poll.
-                                bool wasOnline = ftpServer.IsOnline;
+                                bool wasOnline = ftpServer != null && ftpServer.IsOnline;
                                 if (!string.IsNullOrEmpty(ftpServer?.NetAddress))
                                 {
                                     if (this.networkUtilities.InstrumentIsNotThere(ftpServer))
@@ -725,12 +729,13 @@ namespace ReviewerServices.Client.CollectData
                     await AppConstants.serviceFtpLock.WaitAsync();
                     try
                     {
-                        // Copy failures are swallowed. The steps below still run against a temp
-                        // file that may be missing or partial, and the record is saved as pulled.
+                        // Copy failures propagate, so the file is neither delivered nor saved as
+                        // pulled.
                         await ftpServerService.CopyFileAsync(client, file.FtpServer, instrument.Directory, file, tempPath, redundantInstrument);
                     }
                     catch
                     {
+                        throw;
                     }
                     finally
                     {
@@ -768,18 +773,15 @@ namespace ReviewerServices.Client.CollectData
                         }
                     }
 
-                    // Update UhhFile timestamp
-                    stopCollect = await SaveDataFileInformation(ftpServerGroup, uhhFile, instrument, file, redundantInstrument);
-
                     string tempPathReplica = string.Empty;
                     string fileNameReplica = string.Empty;
                     if (file.FtpServer.R_Enable)
                     {
                         fileNameReplica = Path.GetFileNameWithoutExtension(file.Name) + "@FFFFFF" + Path.GetExtension(file.Name);
                         tempPathReplica = fileStorageService.GetTemporaryFilePath(fileNameReplica);
-                        // This throws if a temp file of the same name is still left over from an
-                        // earlier run.
-                        File.Copy(tempPath, tempPathReplica);
+                        // A temp file of the same name left over from an earlier run is
+                        // overwritten.
+                        File.Copy(tempPath, tempPathReplica, true);
                         // Without individual cards, only the replica copy reaches the inbox and
                         // the original temp file is deleted.
                         if (file.FtpServer.R_EnableIndividualCards)
@@ -806,6 +808,9 @@ namespace ReviewerServices.Client.CollectData
                         string destinationFilename = fileStorageService.MoveFileToInbox(tempPathReplica, moveToFastInbox, ftpServerGroup.FtpServers.First().Id);
                         this.logger.Information($"File {instrument.Directory}/{fileNameReplica} from {instrument.Name} modified at {file.DateModified:u} transfered to {destinationFilename}");
                     }
+
+                    // Update UhhFile timestamp
+                    stopCollect = await SaveDataFileInformation(ftpServerGroup, uhhFile, instrument, file, redundantInstrument);
                     string groupName = string.Empty;
                     if (file.Name.Contains('~'))
                     {
