@@ -277,6 +277,32 @@ public class DataCollectionServiceTests : IDisposable
         }
     }
 
+    [Fact]
+    public async Task ASavedCardChangesItsOwnServer()
+    {
+        var services = ConfigureServices();
+        var context = services.GetRequiredService<ServicesDbContext>();
+        // A group without a server comes first, so the card's group id differs from its server's id.
+        context.FtpServerGroup.Add(new FtpServerGroup { Name = "no server" });
+        context.FtpServerGroup.Add(new FtpServerGroup
+        {
+            Name = "Line 3",
+            FtpServers = new List<FtpServer> { new FtpServer { NetAddress = "10.0.0.3" } },
+            Instruments = new List<Instrument> { new Instrument { Name = "Line 3", Directory = "/data" } },
+        });
+        context.SaveChanges();
+        var card = Assert.Single(await services.GetRequiredService<IInstrumentListService>().GetAllCards());
+        var config = services.GetRequiredService<IInstrumentConfigService>();
+        var hub = new RecordingConnection();
+        config.SetConnection(hub);
+
+        card.NetAddress = "10.0.0.4";
+        await config.SaveCard("q1", "me", "me", card);
+
+        Assert.Equal("SaveCardFeedBack(q1, OK)", Assert.Single(hub.Calls));
+        Assert.Equal("10.0.0.4", Assert.Single(context.FtpServer.AsNoTracking()).NetAddress);
+    }
+
     /// <summary>A Modbus TCP slave answering function code 3 from <paramref name="registers"/>.</summary>
     private static async Task ServeHoldingRegisters(TcpListener listener, ushort[] registers)
     {

@@ -213,9 +213,9 @@ namespace ReviewerServices.Client.InstrumentConfig
                                     // leave the Modbus info unchanged.
                                     if (instruments.Select(x => x.InstId).Distinct().Count() == 1)
                                     {
-                                        var instrument = instruments.FirstOrDefault(x => x.UhhBatchHeaderRecords != null);
+                                        var instrument = instruments.FirstOrDefault(x => x.UhhBatchHeaderRecords != null) ?? instruments.First();
 
-                                        // instrument is null when no file has batch headers.
+                                        // With no batch headers in any file, the first parsed instrument is used.
                                         instrumentInfo.MacAddr = instrument.MacAddr;
 
                                         if (instrument.UhhBatchHeaderRecords != null)
@@ -378,9 +378,9 @@ namespace ReviewerServices.Client.InstrumentConfig
                 await AppConstants.serviceEFLock.WaitAsync();
                 try
                 {
-                    // The server is found by group Id: instrument.ServerId is compared with
-                    // FtpServerGroupId.
-                    ftpServer = _context.FtpServer.FirstOrDefault(x => x.FtpServerGroupId == instrument.ServerId);
+                    // The server is found by its Id: instrument.ServerId carries the server id set
+                    // when the cards are built.
+                    ftpServer = _context.FtpServer.FirstOrDefault(x => x.Id == instrument.ServerId);
                 }
                 catch (Exception ex)
                 {
@@ -596,7 +596,7 @@ namespace ReviewerServices.Client.InstrumentConfig
                 // check and insert path.
                 try
                 {
-                    ftpServer = _context.FtpServer.FirstOrDefault(x => !x.FtpServerGroup.Disabled && x.Id == card.Id);
+                    ftpServer = _context.FtpServer.FirstOrDefault(x => !x.FtpServerGroup.Disabled && x.FtpServerGroupId == card.Id);
                 }
                 catch (Exception ex)
                 {
@@ -663,7 +663,17 @@ namespace ReviewerServices.Client.InstrumentConfig
 
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                try
+                {
+                    await _hubConnection.InvokeAsync("SaveCardFeedBack", queryId, ex.Message);
+                }
+                catch
+                {
+
+                }
+            }
         }
 
         private async Task ServerFoundSaveCard(InstrumentCardViewModel card, FtpServer ftpServer)
@@ -855,22 +865,32 @@ namespace ReviewerServices.Client.InstrumentConfig
 
                 // Every change above, to the server, group, instruments and Modbus info, is
                 // written in this single save. If anything before it throws, all of it is logged
-                // and dropped, and the Modbus restart below still runs.
+                // and dropped, and the error is passed on to the caller.
                 await _context.SaveChangesAsync();
             }
             catch (Exception ex)
             {
                 Log.Error("Err in SaveCard 5 : " + ex.Message);
+                throw;
             }
             finally
             {
                 AppConstants.serviceEFLock.Release();
             }
 
-            // This read happens after the lock is released. A disabled Modbus entry is always
+            // This read takes the lock again. A disabled Modbus entry is always
             // stopped and never restarted. An enabled one is stopped first, so polling restarts
             // with the saved settings.
-            var modbusInfoToStart = _context.ModbusInstrumentInfo.FirstOrDefault(x => x.FtpServerId == ftpServer.Id);
+            ModbusInstrumentInfo? modbusInfoToStart = null;
+            await AppConstants.serviceEFLock.WaitAsync();
+            try
+            {
+                modbusInfoToStart = _context.ModbusInstrumentInfo.FirstOrDefault(x => x.FtpServerId == ftpServer.Id);
+            }
+            finally
+            {
+                AppConstants.serviceEFLock.Release();
+            }
 
             if (modbusInfoToStart != null)
             {
@@ -922,7 +942,7 @@ namespace ReviewerServices.Client.InstrumentConfig
 
 
                 // The Modbus block sits inside the instrument loop, so card.ModbusInfo is added
-                // and started once per instrument. With no instruments, no Modbus info is stored.
+                // and started with the first instrument only. With no instruments, no Modbus info is stored.
                 foreach (var item in card.InstrumentsInfo)
                 {
                     _context.Instrument.Add(new Instrument()
@@ -938,7 +958,7 @@ namespace ReviewerServices.Client.InstrumentConfig
 
                     await _context.SaveChangesAsync();
 
-                    if (card.ModbusInfo != null)
+                    if (card.ModbusInfo != null && _context.Entry(card.ModbusInfo).State == EntityState.Detached)
                     {
                         card.ModbusInfo.FtpServerId = ftpServer.Id;
                       
@@ -959,6 +979,7 @@ namespace ReviewerServices.Client.InstrumentConfig
             catch(Exception ex)
             {
                 Log.Error("Err in SaveCard 4 : " + ex.Message);
+                throw;
             }
             finally
             {
@@ -1026,11 +1047,11 @@ namespace ReviewerServices.Client.InstrumentConfig
 
                     await _context.SaveChangesAsync();
 
-                    // Modbus info is added only when the card has a ServiceId. The same
-                    // card.ModbusInfo object is added again on every loop pass.
+                    // Modbus info is added only when the card has a ServiceId. The
+                    // card.ModbusInfo object is added once, with the first server that saves.
                     if (card.ModbusInfo != null)
                     {
-                        if (card.ModbusInfo.ServiceId != null)
+                        if (card.ModbusInfo.ServiceId != null && _context.Entry(card.ModbusInfo).State == EntityState.Detached)
                         {
                             card.ModbusInfo.FtpServerId = ftpServer.Id;
 
@@ -1465,6 +1486,7 @@ namespace ReviewerServices.Client.InstrumentConfig
         /// </summary>
         public async Task SetSiteDatasources(string queryId, string userName, SiteModel model)
         {
+            string result = "OK";
             await AppConstants.serviceEFLock.WaitAsync();
             try
             {
@@ -1490,6 +1512,7 @@ namespace ReviewerServices.Client.InstrumentConfig
             {
                 Log.Logger.Error("Err in SetSiteDatasources : " + ex.Message);
                 _context.RefreshAll();
+                result = ex.Message;
             }
             finally
             {
@@ -1499,9 +1522,9 @@ namespace ReviewerServices.Client.InstrumentConfig
 
             try
             {
-                // "OK" is sent even when the save failed.
+                // The error text is sent when the save failed.
                 await _hubConnection.InvokeAsync("SetSiteDatasources", queryId,
-                               "OK");
+                               result);
 
             }
             catch
