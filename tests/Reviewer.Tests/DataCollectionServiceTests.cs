@@ -4,6 +4,7 @@ using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Evritor.Reviewer;
 using Evritor.Reviewer.Common;
 using Evritor.Reviewer.Common.ClientToApiService;
 using Evritor.Reviewer.Data.ElasticSearch.Interfaces;
@@ -19,6 +20,7 @@ using ReviewerServices.Client;
 using ReviewerServices.Client.CollectData;
 using ReviewerServices.Client.InstrumentConfig;
 using ReviewerServices.Client.ModbusMaster;
+using ReviewerServices.Client.ModbusMaster.Evritor6000_Series;
 using ReviewerServices.Client.Notifications;
 using ReviewerServices.Client.Printing;
 using ReviewerServices.Client.Push;
@@ -303,7 +305,29 @@ public class DataCollectionServiceTests : IDisposable
         Assert.Equal("10.0.0.4", Assert.Single(context.FtpServer.AsNoTracking()).NetAddress);
     }
 
-    /// <summary>A Modbus TCP slave answering function code 3 from <paramref name="registers"/>.</summary>
+    [Fact]
+    public void AcknowledgingA6000AlarmWritesTheRegisterOfItsChannelTypeAndKeepsItsActiveBit()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var registers = new ushort[65536];
+        // Channel 1 of type 2: alarm 1 active and unacknowledged.
+        registers[63983 + 3] = 0x0003;
+        _ = ServeHoldingRegisters(listener, registers);
+        try
+        {
+            var series = new Evritor6000Series(new ModbusInstrumentInfo { NetAddr = "127.0.0.1", NetPort = ((IPEndPoint)listener.LocalEndpoint).Port, ModbusSlaveAddr = 1 });
+
+            Assert.True(series.AckAlarm(new ReviewerModbusAlarmResponse { ChannelNo = 1, ChannelType = 2, AlarmNo = 1 }));
+            Assert.Equal(0x0007, registers[63983 + 3]);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    /// <summary>A Modbus TCP slave answering function codes 3 and 6 from and to <paramref name="registers"/>.</summary>
     private static async Task ServeHoldingRegisters(TcpListener listener, ushort[] registers)
     {
         while (true)
@@ -316,6 +340,12 @@ public class DataCollectionServiceTests : IDisposable
                 try { await stream.ReadExactlyAsync(request); }
                 catch (EndOfStreamException) { break; }
                 int start = request[8] << 8 | request[9], count = request[10] << 8 | request[11];
+                if (request[7] == 6)
+                {
+                    registers[start] = (ushort)count;
+                    await stream.WriteAsync(request);
+                    continue;
+                }
                 var answer = new byte[9 + 2 * count];
                 Array.Copy(request, answer, 4);
                 answer[5] = (byte)(3 + 2 * count);

@@ -434,7 +434,22 @@ namespace ReviewerServices.Client.ModbusMaster.Evritor6000_Series
             //get register for channel no - configuration from channelNo
             var channelNo = alarm.ChannelNo;
             // Offset 3 within the channel's 4-register data block is the alarm-bit register.
-            var index = 63683 + (channelNo - 1) * 4 + 3;
+            int dataSettingReadIndex = 63683;
+
+            switch ((ModbusChannelType6000)alarm.ChannelType)
+            {
+                case ModbusChannelType6000.Channel4:
+                    dataSettingReadIndex = 64583;
+                    break;
+                case ModbusChannelType6000.Channel2:
+                    dataSettingReadIndex = 63983;
+                    break;
+                case ModbusChannelType6000.Channel3:
+                    dataSettingReadIndex = 64383;
+                    break;
+            }
+
+            var index = dataSettingReadIndex + (channelNo - 1) * 4 + 3;
 
             var AlarmNo = alarm.AlarmNo - 1;
 
@@ -466,7 +481,7 @@ namespace ReviewerServices.Client.ModbusMaster.Evritor6000_Series
 
                     ushort bytes2send = 0;
 
-                    for (int i = 15; i > 0; i--)
+                    for (int i = 15; i >= 0; i--)
                     {
                         if (bit[15 - i])
                             bytes2send |= (ushort)(1 << i);
