@@ -31,10 +31,8 @@ namespace ReviewerServices.Client.ModbusMaster
             }
             stopwatch.Stop();
             // Assumes the reading was taken halfway through the round trip. It subtracts half the
-            // elapsed Stopwatch ticks, then adds the instrument offset. ElapsedTicks counts
-            // Stopwatch ticks, which match DateTime ticks only when Stopwatch.Frequency is
-            // 10,000,000.
-            DateTime responseTime = DateTime.UtcNow.AddTicks(_instrumentTimestampAdjust - (stopwatch.ElapsedTicks/2));
+            // elapsed time in DateTime ticks, then adds the instrument offset.
+            DateTime responseTime = DateTime.UtcNow.AddTicks(_instrumentTimestampAdjust - (stopwatch.Elapsed.Ticks/2));
             return new DataValue(response, responseTime);
         }
 
