@@ -109,6 +109,8 @@ public class DataCollectionServiceTests : IDisposable
         var registers = new ushort[10];
         registers[5] = 1234;
         registers[6] = (ushort)short.MaxValue;
+        registers[7] = 0xFFFF;
+        registers[8] = 0xFFFE;
         _ = ServeHoldingRegisters(listener, registers);
         try
         {
@@ -131,8 +133,10 @@ public class DataCollectionServiceTests : IDisposable
             // 32767 is the instrument's "no value", so the reading stays "Error".
             dataSource.DataSourceValues[0].Address = 6;
             await modbus.TestModbusValue("q2", "me", dataSource);
+            dataSource.DataSourceValues[0] = new ModbusDataSourceValueModel { Address = 7, DataSourceValueType = ModbusDataSourceValueType.SignedInt32 };
+            await modbus.TestModbusValue("q3", "me", dataSource);
 
-            Assert.Equal(new[] { "TestModbusValue(q1, 123.4)", "TestModbusValue(q2, Error)" }, hub.Calls);
+            Assert.Equal(new[] { "TestModbusValue(q1, 123.4)", "TestModbusValue(q2, Error)", "TestModbusValue(q3, -2)" }, hub.Calls);
         }
         finally
         {

@@ -149,7 +149,7 @@ namespace ReviewerServices.Client.ModbusMaster
                     {
                     int? res = ReadInt32((ushort)dataValue.Address);
                     if (res != null)
-                        return new Variant(res.Value - uint.MaxValue);
+                        return new Variant(res.Value);
                     break;
                 }
 
