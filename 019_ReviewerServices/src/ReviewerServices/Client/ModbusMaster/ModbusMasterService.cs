@@ -387,9 +387,8 @@ namespace ReviewerServices.Client.ModbusMaster
 
         public async Task TestOpcUa(string queryId, string userName, int serviceId)
         {
-            // TestService is not awaited here, so the value serialized is the Task object, not the
-            // connect string.
-            var result = TestService(serviceId);
+            // TestService is awaited here, so the value serialized is the connect string.
+            var result = await TestService(serviceId);
             await _hubConnection.InvokeAsync("TestModbusServiceFeedback", queryId, JsonConvert.SerializeObject(result));
         }
         /// <summary>
@@ -815,6 +814,7 @@ namespace ReviewerServices.Client.ModbusMaster
             try
             {
                 var updateDataSource = _context.ModbusDataSource
+                    .Include(x => x.DataSourceValues)
                     .Where(x => x.Id == dataSource.Id).FirstOrDefault();
                 if (updateDataSource != null)
                 {
@@ -824,10 +824,10 @@ namespace ReviewerServices.Client.ModbusMaster
                     updateDataSource.ModbusPort = dataSource.NetPort;
                     updateDataSource.SampleRate = dataSource.SampleRate;
                     updateDataSource.ModbusSlaveAddr = dataSource.ModbusSlaveAddr;
-                    // The value list is replaced by an empty list before merging. The lookup below
-                    // therefore never finds a match, and every incoming value is added as a new
-                    // row.
-                    updateDataSource.DataSourceValues = new List<ModbusDataSourceValue>();
+                    // The stored values are loaded with the data source and merged below; the
+                    // list is created only when none exists.
+                    if (updateDataSource.DataSourceValues == null)
+                        updateDataSource.DataSourceValues = new List<ModbusDataSourceValue>();
                     updateDataSource.InstrumentTimeStampAddress = dataSource.InstrumentTimeStampAddress;
                     updateDataSource.RecordingTimespan = dataSource.RecordingTimespan;
                     updateDataSource.UhhGroupName = dataSource.UhhGroupName;
@@ -1002,8 +1002,7 @@ namespace ReviewerServices.Client.ModbusMaster
         public async Task StopInstrumentInfo(string queryId, string userName, ModbusInstrumentInfo instrumentInfo)
         {
             await StopInstrumentInfo(instrumentInfo);
-            // The hub method name here ends with a trailing space, unlike the other method names.
-            await _hubConnection.InvokeAsync("StopInstrumentInfo ", queryId, "OK");
+            await _hubConnection.InvokeAsync("StopInstrumentInfo", queryId, "OK");
         }
         public async Task StopInstrumentInfo(ModbusInstrumentInfo instrumentInfo)
         {
