@@ -21,6 +21,7 @@ using ReviewerServices.Client.CollectData;
 using ReviewerServices.Client.InstrumentConfig;
 using ReviewerServices.Client.ModbusMaster;
 using ReviewerServices.Client.ModbusMaster.Evritor6000_Series;
+using ReviewerServices.Client.ModbusMaster.Nanodac;
 using ReviewerServices.Client.Notifications;
 using ReviewerServices.Client.Printing;
 using ReviewerServices.Client.Push;
@@ -307,6 +308,36 @@ public class DataCollectionServiceTests : IDisposable
 
         Assert.Equal("SaveCardFeedBack(q1, OK)", Assert.Single(hub.Calls));
         Assert.Equal("10.0.0.4", Assert.Single(context.FtpServer.AsNoTracking()).NetAddress);
+    }
+
+    [Fact]
+    public void TheNanodacReportsBothAlarmsOfChannel5OnceFromItsOwnAlarmRegisters()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var registers = new ushort[65536];
+        // Channel 5's alarm 1 is active and its alarm 2 unacknowledged.
+        registers[7243] = 1;
+        registers[7243 + 32 + 4] = 1;
+        _ = ServeHoldingRegisters(listener, registers);
+        try
+        {
+            var channel = new ModbusChannel { ChannelNo = 5, ChannelType = 11 };
+            channel.Alarms.Add(new ModbusAlarm { AlarmNo = 1, AlarmType = 1 });
+            channel.Alarms.Add(new ModbusAlarm { AlarmNo = 2, AlarmType = 1 });
+            var group = new ModbusGroupInfo { GroupNo = 1 };
+            group.ModbusChannels.Add(channel);
+            var info = new ModbusInstrumentInfo { NetAddr = "127.0.0.1", NetPort = ((IPEndPoint)listener.LocalEndpoint).Port, ModbusSlaveAddr = 1 };
+            info.ModbusGroupsInfo.Add(group);
+
+            var alarms = new EvritorNanodacSeries(info).GetInstrumentResponse().Groups[0].Channels[0].Alarms;
+
+            Assert.Equal(new[] { "True False", "False True" }, alarms.Select(a => $"{a.Active} {a.Unacknoledged}"));
+        }
+        finally
+        {
+            listener.Stop();
+        }
     }
 
     [Fact]

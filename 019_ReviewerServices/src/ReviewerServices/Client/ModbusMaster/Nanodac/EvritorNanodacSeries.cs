@@ -69,9 +69,8 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
 
                     timer.Stop();
                     // Subtracts half the elapsed read time from the offset-adjusted clock, so the
-                    // timestamp falls at the midpoint of the register reads. Stopwatch ticks are
-                    // converted as if they were DateTime ticks.
-                    iResponse.TimeStamp = DateTime.UtcNow.AddTicks(_instrumentTimestampAdjust - timer.ElapsedTicks / 2);
+                    // timestamp falls at the midpoint of the register reads.
+                    iResponse.TimeStamp = DateTime.UtcNow.AddTicks(_instrumentTimestampAdjust - timer.Elapsed.Ticks / 2);
 
                     iResponse.EndServerDateTime = DateTime.UtcNow;
 
@@ -103,11 +102,11 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
 
                         channelResponse.Alarms = new ReviewerModbusAlarmResponseCollection();
 
-                        foreach (var alarm in channel.Alarms.Where(x => x.AlarmType != 0))
+                        if (channel.Alarms.Any(x => x.AlarmType != 0))
                         {
                             if (channel.ChannelNo < 5)
                             {
-                                var alarmNo = 6219 + (channel.ChannelNo - 36);
+                                var alarmNo = 6219 + (channel.ChannelNo - 1) * 128;
                                 var alarmResponse = modbusClient.ReadHoldingRegisters((ushort)alarmNo, 37);
 
                                 // Each channel reports two alarms spaced 32 registers apart.
@@ -130,11 +129,10 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
 
                             }
 
-                            // Channel 5 falls into neither range, so no alarm entries are produced
-                            // for it.
-                            if (channel.ChannelNo > 5 && channel.ChannelNo < 16)
+                            // Channels 5 and above use the second alarm range.
+                            if (channel.ChannelNo > 4 && channel.ChannelNo < 16)
                             {
-                                var alarmNo = 7243 + (channel.ChannelNo - 180);
+                                var alarmNo = 7243 + (channel.ChannelNo - 5) * 128;
                                 var alarmResponse = modbusClient.ReadHoldingRegisters((ushort)alarmNo, 37);
 
                                 for (var index = 0; index< 2; index++)
