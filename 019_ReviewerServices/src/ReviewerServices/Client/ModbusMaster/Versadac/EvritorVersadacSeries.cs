@@ -93,9 +93,8 @@ namespace ReviewerServices.Client.ModbusMaster.Versadac
 
                 // The timestamp is placed at the middle of the read window and shifted by the
                 // measured clock offset, so the reads are stamped with the instrument's time.
-                // ElapsedTicks counts Stopwatch ticks, which equal DateTime ticks only when
-                // Stopwatch.Frequency is 10,000,000.
-                response.TimeStamp = DateTime.UtcNow.AddTicks(_instrumentTimestampAdjust - timeStamp.ElapsedTicks / 2);
+                // Elapsed.Ticks is in DateTime ticks whatever Stopwatch.Frequency is.
+                response.TimeStamp = DateTime.UtcNow.AddTicks(_instrumentTimestampAdjust - timeStamp.Elapsed.Ticks / 2);
                 response.EndServerDateTime = DateTime.UtcNow;
 
                 foreach (ModbusGroupInfo group in _info.ModbusGroupsInfo)
