@@ -40,8 +40,9 @@ namespace ReviewerServices.Client.ModbusMaster
             _context = context;
             _translations = translations;
             _stop = false;
-            _timer = new Timer(DoWork, null, 0, Timeout.Infinite);
+            _timer = new Timer(DoWork, null, Timeout.Infinite, Timeout.Infinite);
             _modbusMasterService = modbusMasterService;
+            _timer.Change(0, Timeout.Infinite);
         }
 
         public void Stop()
@@ -160,7 +161,11 @@ namespace ReviewerServices.Client.ModbusMaster
 
             if (!_stop)
             {
-                _timer.Change(_timerSleep * 1000, Timeout.Infinite);
+                try
+                {
+                    _timer.Change(_timerSleep * 1000, Timeout.Infinite);
+                }
+                catch (ObjectDisposedException) { }
             }
 
         }
