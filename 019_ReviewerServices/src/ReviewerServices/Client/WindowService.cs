@@ -381,9 +381,9 @@ namespace ReviewerServices.Client
             // The audit log is stopped synchronously before the other three, which then stop at
             // the same time.
             ServiceProvider.GetService<IAuditLogService>().Stop();
-            // StartNew with an async lambda returns a Task<Task>, so WaitAll waits only until the
-            // first await inside it and not for Disconnect to finish.
-            Task t0 = Task.Factory.StartNew(async () =>
+            // Task.Run unwraps the task of the async lambda, so WaitAll waits for Disconnect to
+            // finish.
+            Task t0 = Task.Run(async () =>
             {
                 _eventLog?.WriteEntry("Stopping Printing Service");
                 var connector = ServiceProvider.GetService<IConnectorService>();
