@@ -82,6 +82,24 @@ public class ReviewerServicesDataTests : IDisposable
         Assert.Equal(again.Id, (await service.FindByInstrumentIdAsync(0x00A1F3))!.Id);
     }
 
+    [Fact]
+    public void AnEditedModbusConfigurationKeepsAMatchedChannelAndTheBatchSettingsOfANewGroup()
+    {
+        // Channel 1 is stored as types 0 and 1; the edit drops type 1 and adds group 2 in batch mode.
+        var kept = new ModbusChannel { ChannelNo = 1, ChannelType = 0 };
+        var stored = new ModbusInstrumentInfo();
+        stored.ModbusGroupsInfo.Add(new ModbusGroupInfo { GroupNo = 1, ModbusChannels = { kept, new ModbusChannel { ChannelNo = 1, ChannelType = 1 } } });
+        var edited = new ModbusInstrumentInfo();
+        edited.ModbusGroupsInfo.Add(new ModbusGroupInfo { GroupNo = 1, ModbusChannels = { new ModbusChannel { ChannelNo = 1, ChannelType = 0 } } });
+        edited.ModbusGroupsInfo.Add(new ModbusGroupInfo { GroupNo = 2, BatchActive = true, ModbusBatchFields = { new ModbusBatchField { FieldNo = 1, Description = "Lot" } } });
+
+        ModbusInstrumentInfo.UpdateInstrumentInfo(stored, edited);
+
+        Assert.Same(kept, Assert.Single(stored.ModbusGroupsInfo[0].ModbusChannels));
+        Assert.True(stored.ModbusGroupsInfo[1].BatchActive);
+        Assert.Equal("Lot", Assert.Single(stored.ModbusGroupsInfo[1].ModbusBatchFields).Description);
+    }
+
     public void Dispose()
     {
         SqliteConnection.ClearAllPools();

@@ -135,7 +135,7 @@ namespace ReviewerServices.Data.Models
                         });
                     }
 
-                    var channelsToRemove = new List<int>();
+                    var channelsToRemove = new List<ModbusChannel>();
                     foreach (var channel in group.ModbusChannels)
                     {
                         // Channels match on the pair ChannelNo and ChannelType, so a channel whose
@@ -181,13 +181,13 @@ namespace ReviewerServices.Data.Models
                         }
                         else
                         {
-                            // Removal is by ChannelNo alone, so this also drops a matched channel
-                            // of another type that shares the number.
-                            channelsToRemove.Add(channel.ChannelNo);
+                            // Removal is by the channel object itself, so a matched channel of
+                            // another type that shares the number stays.
+                            channelsToRemove.Add(channel);
                         }
                     }
 
-                    group.ModbusChannels.RemoveAll(x => channelsToRemove.Contains(x.ChannelNo));
+                    group.ModbusChannels.RemoveAll(x => channelsToRemove.Any(c => ReferenceEquals(c, x)));
                     //add new channels to group
                     List<ModbusChannel> newChannelsToAdd = new List<ModbusChannel>();
                     foreach (var channel in existingGroup.ModbusChannels)
@@ -221,14 +221,23 @@ namespace ReviewerServices.Data.Models
 
             modbusInstrumentInfo.ModbusGroupsInfo.RemoveAll(x => groupNoToRemove.Contains(x.GroupNo));
 
-            // New groups take only name, number and the model's channel list itself; batch
-            // settings and batch fields are not copied.
+            // New groups take name, number, batch settings, copies of the batch fields and the
+            // model's channel list itself.
             foreach (var newGroup in model.ModbusGroupsInfo.Where(x => !modbusInstrumentInfo.ModbusGroupsInfo.Select(y => y.GroupNo).Contains(x.GroupNo)))
             {
                 modbusInstrumentInfo.ModbusGroupsInfo.Add(new ModbusGroupInfo()
                 {
                     GroupName = newGroup.GroupName,
                     GroupNo = newGroup.GroupNo,
+                    BatchActive = newGroup.BatchActive,
+                    BatchField1Type = newGroup.BatchField1Type,
+                    BatchMode = newGroup.BatchMode,
+                    ModbusBatchFields = (newGroup.ModbusBatchFields ?? new List<ModbusBatchField>())
+                        .Select(f => new ModbusBatchField()
+                        {
+                            FieldNo = f.FieldNo,
+                            Description = f.Description,
+                        }).ToList(),
                     ModbusChannels = newGroup.ModbusChannels,
                 });
             }
