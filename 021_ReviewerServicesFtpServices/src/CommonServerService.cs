@@ -481,7 +481,7 @@ namespace ReviewerServices.FtpServices
             {
                 if (priorDate != DateTime.MinValue && priorDate != file.DateModified)
                 {
-                    aggregate += priorDate - file.DateModified;
+                    aggregate += file.DateModified - priorDate;
                 }
 
                 priorDate = file.DateModified;
