@@ -154,7 +154,7 @@ namespace ReviewerServices.FtpServices
 
                 // With instruments configured, each instrument's own directory is listed;
                 // otherwise the server root directory is scanned once.
-                if (ftpServerGroup.Instruments != null)
+                if (ftpServerGroup.Instruments != null && ftpServerGroup.Instruments.Any())
                 {
                     foreach (var instrument in ftpServerGroup.Instruments)
                     {
