@@ -626,6 +626,7 @@ namespace ReviewerServices.FtpServices
                 {
                     await client.FtpClient.LogOutAsync().ConfigureAwait(false);
                     client.FtpClient.Dispose();
+                    client.FtpClient = new FtpClient();
                 }
                 catch (IOException e)
                 {
@@ -708,6 +709,7 @@ namespace ReviewerServices.FtpServices
                         catch { }
 
                         if (fileContents != null)
+                        using (fileContents)
                         {
                             InstrumentInfo info = await instrumentService.GetInstrumentInfo(fileContents, file.Name, fromNewInstrument).ConfigureAwait(false);
 
