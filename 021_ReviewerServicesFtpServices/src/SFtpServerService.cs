@@ -239,7 +239,17 @@ namespace ReviewerServices.FtpServices
 
                 var fileList = new List<FtpDirectoryListing>();
 
+                if (client.SftpClient == null || client.SftpClient.IsConnected == false)
+                {
+                    throw new FtpException("Unable to start sftp client.");
+                }
+
                 await this.GetFileTreeListAsync(client, fileList, rootDirectory, 0, hubConnection, ftpServer, queryId).ConfigureAwait(false);
+
+                if (client.SftpClient == null || client.SftpClient.IsConnected == false)
+                {
+                    throw new FtpException("Sftp session lost while listing " + rootDirectory);
+                }
 
                 fileList.ForEach(f => f.FtpServer = ftpServer);
 
