@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -206,10 +207,13 @@ namespace ReviewerServices.PushServices
             }
 
 
-            // The cache key is only the file name and size, so within the 300 seconds a different
-            // file with the same name and length reuses the earlier checksum.
-            if (this.cache.TryGetValue(FormattableString.Invariant($"{fileName}-{fileSize}"), out string value))
+            // The cache key is the file name and size; the stored content is compared as well, so a
+            // different file with the same name and length gets its own checksum.
+            string value;
+            if (this.cache.TryGetValue(FormattableString.Invariant($"{fileName}-{fileSize}"), out (byte[] Data, string Hash) entry)
+                && entry.Data != null && entry.Data.SequenceEqual(data))
             {
+                value = entry.Hash;
                 this.logger.Information($"Using cached hash for {fileName}");
             }
             else
@@ -230,7 +234,7 @@ namespace ReviewerServices.PushServices
                 var options = new MemoryCacheEntryOptions()
                     .SetAbsoluteExpiration(TimeSpan.FromSeconds(300));
 
-                this.cache.Set(FormattableString.Invariant($"{fileName}-{fileSize}"), value, options);
+                this.cache.Set(FormattableString.Invariant($"{fileName}-{fileSize}"), (data, value), options);
             }
 
             return value;

@@ -61,6 +61,11 @@ public class PushServicesTests : IDisposable
         Assert.True(File.Exists(Path.Combine(storage.RejectsPath, "bad.uhh")));
         Assert.Equal(Convert.ToHexString(MD5.HashData(good)).ToLowerInvariant(), received["good.uhh"].Checksum);
         Assert.Equal("SharedSecret collector-token", received["good.uhh"].Authorization);
+        // A new file of the same name and size gets its own checksum.
+        byte[] changed = { 5, 6, 7, 8 };
+        File.WriteAllBytes(Path.Combine(storage.InboxPath, "good.uhh"), changed);
+        push.PushFiles();
+        Assert.Equal(Convert.ToHexString(MD5.HashData(changed)).ToLowerInvariant(), received["good.uhh"].Checksum);
         Assert.True(push.ApiSpaServiceIsLocal());
         await app.StopAsync();
     }
