@@ -278,12 +278,12 @@ namespace NormeTra.UaBase
                 if (browsePath[ii] == '/')
                 {
                     // Repeated '/' characters are skipped, so "//A" gives the same names as "/A".
+                    while (start < ii && browsePath[start] == '/') { start++; }
+
                     if (ii - start == 0)
                     {
                         continue;
                     }
-
-                    while (browsePath[start] == '/') { start++; }
 
                     string segment = browsePath.Substring(start, ii - start);
 

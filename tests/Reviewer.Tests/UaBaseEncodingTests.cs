@@ -132,4 +132,10 @@ public class UaBaseEncodingTests
         var messages = Assert.Throws<StatusException>(() => Decode(bytes, new MessageContext { MaxMessageSize = bytes.Length - 1 }));
         Assert.Equal(StatusCodes.BadEncodingLimitsExceeded, messages.StatusCode.Code);
     }
+
+    [Fact]
+    public void ABrowsePathWithRepeatedSlashesGivesTheSameNames()
+    {
+        Assert.Equal(AbsoluteName.ToQualifiedNames("/Objects/Server"), AbsoluteName.ToQualifiedNames("//Objects//Server"));
+    }
 }
