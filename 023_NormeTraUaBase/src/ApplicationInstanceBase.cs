@@ -2235,7 +2235,7 @@ namespace NormeTra.UaBase
             try
             {
                 // With silent set a certificate without an application URI is only logged, and the
-                // comparison below then overwrites ApplicationUri with that empty value.
+                // configured ApplicationUri is kept.
                 if (string.IsNullOrEmpty(ApplicationCertificate.ApplicationUri))
                 {
                     StatusCode error = new StatusCode(StatusCodes.BadConfigurationError, "Application certificate does not have an application URI. SubjectName of used certificate is '"+ApplicationCertificate.SubjectName+"'");
@@ -2247,7 +2247,7 @@ namespace NormeTra.UaBase
                     }
                 }
 
-                if (ApplicationCertificate.ApplicationUri != ApplicationUri)
+                if (!string.IsNullOrEmpty(ApplicationCertificate.ApplicationUri) && ApplicationCertificate.ApplicationUri != ApplicationUri)
                 {
                     TraceBase<TraceStackModuleInfo>.Error($"ERROR: Overriding ApplicationUri ({ApplicationUri}) with URI from ApplicationCertificate ({ApplicationCertificate.ApplicationUri}).");
                     // The certificate's URI wins over the configured one and is written back into
