@@ -245,10 +245,10 @@ namespace NormeTra.UaBase
                         }
                     }
 
-                    if (m_waitHandle != null)
+                    if (m_waitHandle != null && m_isCompleted)
                     {
-                        // Other threads still blocked on this handle get ObjectDisposedException
-                        // and return false.
+                        // The handle has already been set by OperationCompleted, so threads
+                        // blocked on it have been woken.
                         m_waitHandle.Dispose();
                         m_waitHandle = null;
                     }
