@@ -1071,9 +1071,9 @@ namespace NormeTra.UaBase
             foreach (var datatype in m_types)
             {
                 // Each type in the target namespace is emitted after its dependencies. A type
-                // already pulled in as a dependency is not checked here, so processedTypes.Add
-                // throws if it is reached again in this loop.
-                if (datatype.Key.Namespace == NamespaceUri)
+                // already pulled in as a dependency is skipped when it is reached again in this
+                // loop.
+                if (datatype.Key.Namespace == NamespaceUri && !processedTypes.ContainsKey(datatype.Key))
                 {
                     processedTypes.Add(datatype.Key, datatype.Value);
                     FindDependentTypes(NamespaceUri, datatype.Value, types, processedTypes);
