@@ -221,7 +221,7 @@ namespace NormeTra.UaBase
             {
                 var value = obj as ByteString;
 
-                if (value == null || value.m_values == null) return false;
+                if (ReferenceEquals(value, null) || value.m_values == null) return false;
                 array = value.m_values;
             }
 
@@ -295,7 +295,7 @@ namespace NormeTra.UaBase
             {
                 var value = obj as ByteString;
 
-                if (value != null)
+                if (!ReferenceEquals(value, null))
                 {
                     array = value.m_values;
                 }
@@ -455,7 +455,7 @@ namespace NormeTra.UaBase
         {
             // Returns the internal array itself rather than a copy. Writes to the result change
             // this ByteString.
-            if (value == null) return null;
+            if (ReferenceEquals(value, null)) return null;
             return value.m_values;
         }
 
