@@ -473,6 +473,8 @@ public class Certificate : ICertificate, IFormattable
                 }
                 catch (Exception e)
                 {
+                    publicKey = null;
+
                     if (TraceBase<TraceStackModuleInfo>.IncludeInfo)
                     {
                         TraceBase<TraceStackModuleInfo>.Info($"Could not load certificate using X509KeyStorageFlags {StorageFlags[ii]} ({e})");
