@@ -128,10 +128,8 @@ namespace NormeTra.UaBase
                 // after the defaults are applied.
                 settings.SubjectName = SecurityUtils.ChangeSubjectNameDelimiter(settings.SubjectName, '/');
 
-                // This temp file comes from the system temp folder and keeps its inherited
-                // permissions. The other operations use GetTempFile, which honours TempFileFolder
-                // and restricts access to the current user.
-                string tempFile = System.IO.Path.GetTempFileName();
+                // GetTempFile honours TempFileFolder and restricts access to the current user.
+                string tempFile = GetTempFile();
 
                 try
                 {
