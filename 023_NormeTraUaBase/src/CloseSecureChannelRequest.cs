@@ -18,9 +18,10 @@ namespace NormeTra.UaBase
 		[OnDeserializing]
 		private void Initialize(StreamingContext context)
 		{
-			// On deserialization this only publishes an already-set MessageContext as the thread
-			// context; it does not create the default header the way the response classes do.
+			// On deserialization this publishes an already-set MessageContext as the thread
+			// context and creates the default header the way the response classes do.
 			if (MessageContext != null) MessageContext.ThreadContext = MessageContext;
+			Initialize();
 		}
 		#endregion
 		#region Constructors
