@@ -257,17 +257,18 @@ public class DataTypeNode : TypeNode
 
             case Attributes.DataTypeDefinition:
                 {
-                    // Only the type is checked here and the DataTypeDefinition field is left as it
-                    // is; the value goes on to the base Write.
+                    // The type is checked and the value is stored in the DataTypeDefinition field.
                     if (!typeof(ExtensionObject).IsInstanceOfType(value))
                     {
                         return StatusCodes.BadTypeMismatch;
                     }
-                    break;
+
+                    DataTypeDefinition = (ExtensionObject)value;
+                    return StatusCodes.Good;
                 }
         }
 
-        // IsAbstract and DataTypeDefinition also reach the base Write after their own handling;
+        // IsAbstract also reaches the base Write after its own handling;
         // any other attribute id goes straight there.
         return base.Write(attributeId, value);
     }
