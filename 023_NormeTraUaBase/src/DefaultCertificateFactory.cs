@@ -235,10 +235,18 @@ namespace NormeTra.UaBase
 
                 var publicKey = certificate.InternalCertificate.GetRSAPublicKey();
 
-                var request = new CertificateRequest(SecurityUtils.ChangeSubjectNameDelimiter(settings.SubjectName, ','), publicKey,
+                var subjectName = string.IsNullOrEmpty(settings.SubjectName) ? certificate.SubjectName : settings.SubjectName;
+                var applicationUri = string.IsNullOrEmpty(settings.ApplicationUri) ? certificate.ApplicationUri : settings.ApplicationUri;
+                var domainNames = settings.DomainNames;
+                if (domainNames == null || domainNames.Count == 0)
+                {
+                    domainNames = certificate.DomainNames != null ? new List<string>(certificate.DomainNames) : new List<string>();
+                }
+
+                var request = new CertificateRequest(SecurityUtils.ChangeSubjectNameDelimiter(subjectName, ','), publicKey,
                     SecurityUtils.GetHashAlgorithmName(certificate), RSASignaturePadding.Pkcs1);
 
-                var uri = new X509SubjectAltNameExtension(settings.ApplicationUri, settings.DomainNames);
+                var uri = new X509SubjectAltNameExtension(applicationUri, domainNames);
                 request.CertificateExtensions.Add(new X509Extension(uri, false));
 
                 using (var privateKey = certificate.InternalCertificate.GetRSAPrivateKey())
