@@ -349,7 +349,7 @@ namespace NormeTra.UaBase {
             var serials = new List<ICertificateRevocationList>();
 
             foreach (ICertificateRevocationList crl in m_crls) {
-                if (issuer == null || crl.Issuer.Thumbprint == issuer.Thumbprint) {
+                if (issuer == null || (crl.Issuer != null && crl.Issuer.Thumbprint == issuer.Thumbprint)) {
                     serials.Add(crl);
                 }
             }
