@@ -599,6 +599,7 @@ public class DefaultCertificateValidator : ICertificateValidator, IDisposable
 					// On the first mismatch the chain index is pushed past the end, so every later
 					// step searches the stores instead of the supplied chain.
 					chainIndex = chain.Count;
+					continue;
 				}
 				chainIndex++;
 			}
