@@ -944,15 +944,14 @@ public class DefaultRsaCryptoProvider : ICryptoProvider, IDisposable
             }
 
             // check signature.
+            int diff = 0;
+
             for (int ii = 0; ii < hash.Length; ii++)
             {
-                if (hash[ii] != signature.Array[signature.Offset + ii])
-                {
-                    return false;
-                }
+                diff |= hash[ii] ^ signature.Array[signature.Offset + ii];
             }
 
-            return true;
+            return diff == 0;
         }
     }
     #endregion
