@@ -66,16 +66,19 @@ namespace NormeTra.UaBase
         private uint FromString(string name)
         {
             // An unknown name is appended and gets the next id. For example, the first new name
-            // gets 6. The list only grows and has no locking, so concurrent callers can race.
-            int scopeId = m_scopes.IndexOf(name);
-
-            if (scopeId == -1)
+            // gets 6. The list only grows and is locked while it is read and extended.
+            lock (m_scopes)
             {
-                scopeId = m_scopes.Count;
-                m_scopes.Add(name);
-            }
+                int scopeId = m_scopes.IndexOf(name);
 
-            return (uint)scopeId;
+                if (scopeId == -1)
+                {
+                    scopeId = m_scopes.Count;
+                    m_scopes.Add(name);
+                }
+
+                return (uint)scopeId;
+            }
         }
         #endregion
 
