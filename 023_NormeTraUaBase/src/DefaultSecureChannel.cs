@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using static NormeTra.UaBase.TraceBase<NormeTra.UaBase.TraceStackModuleInfo>;
@@ -52,6 +53,8 @@ namespace NormeTra.UaBase
         private long m_localRequestId;
         private readonly object m_lock = new object();
         private readonly BufferCollection m_cache = new BufferCollection();
+        // The decrypted copy of the chunk being processed, or null when the chunk was not decrypted.
+        private byte[] m_decryptedMessage;
         
         #endregion
 
@@ -981,9 +984,17 @@ namespace NormeTra.UaBase
                 VerifySignatureAndGetEndOfData(message, messageSize, offset, keyset, out endOfData);
             }
             
+            uint requestId;
+
+            using (BinaryDecoder decoder = new BinaryDecoder(message, offset + UnencryptedSymmetricHeaderSize, endOfData - UnencryptedSymmetricHeaderSize, Settings.MessageContext))
+            {
+                decoder.ReadUInt32(null); //skip the sequence number;
+                requestId = decoder.ReadUInt32(null);
+            }
+
             var requestHeader = GetRequestHeader(message, offset, endOfData);
 
-            return CreateResponse(requestHeader.RequestHandle, null, new ServiceFault
+            return CreateResponse(requestId, null, new ServiceFault
             {
                 ResponseHeader = new ResponseHeader
                 {
@@ -1459,7 +1470,7 @@ namespace NormeTra.UaBase
                     }
                     else
                     {
-                        certificateChanged = Object.Equals(remoteCertificateAsByteArray, RemoteCertificate.GetRawData(true));
+                        certificateChanged = !remoteCertificateAsByteArray.SequenceEqual(RemoteCertificate.GetRawData(true));
                     }
 
                     if (certificateChanged)
@@ -2338,14 +2349,24 @@ namespace NormeTra.UaBase
             {
                 // On failure all partial chunks and the incoming buffer are returned to the pool
                 // before rethrowing.
+                byte[] receivedBuffer = m_decryptedMessage ?? request.Array;
+
                 foreach (ArraySegment<byte> segment in m_cache)
                 {
+                    if (segment.Array == receivedBuffer)
+                    {
+                        receivedBuffer = null;
+                    }
+
                     Settings.BufferManager.ReturnBuffer(segment.Array, "DefaultSecureChannel.ProcessMessage");
                 }
                 
                 m_cache.Clear();
                 
-                Settings.BufferManager.ReturnBuffer(request.Array, "DefaultSecureChannel.ProcessRequest");
+                if (receivedBuffer != null)
+                {
+                    Settings.BufferManager.ReturnBuffer(receivedBuffer, "DefaultSecureChannel.ProcessRequest");
+                }
                 
                 throw;
             }
@@ -2394,7 +2415,7 @@ namespace NormeTra.UaBase
 
                 m_cache.Clear();
 
-                Settings.BufferManager.ReturnBuffer(response.Array, "DefaultSecureChannel.ProcessResponse");
+                Settings.BufferManager.ReturnBuffer(m_decryptedMessage ?? response.Array, "DefaultSecureChannel.ProcessResponse");
 
                 throw;
             }
@@ -2411,7 +2432,7 @@ namespace NormeTra.UaBase
             }
             catch
             {
-                Settings.BufferManager.ReturnBuffer(request.Array, "DefaultSecureChannel.ProcessCloseRequest");
+                Settings.BufferManager.ReturnBuffer(m_decryptedMessage ?? request.Array, "DefaultSecureChannel.ProcessCloseRequest");
                 throw;
             }
         }
@@ -2606,6 +2627,7 @@ namespace NormeTra.UaBase
         {
             requestId = 0;
             aborted = false;
+            m_decryptedMessage = null;
 
             #region Check Message Headers
 
@@ -2643,6 +2665,8 @@ namespace NormeTra.UaBase
                     startOfEncryption,
                     ref offset,
                     ref message);
+
+                m_decryptedMessage = message;
             }
 
             // verify the signature and get the end of data.
