@@ -146,10 +146,18 @@ namespace NormeTra.UaBase
 
 					case ExtensionObjectEncoding.Xml:
 					{
-						// This cast assumes an Xml body is an XmlString. The string constructor
-						// stores an XmlElement with Xml encoding, so cloning such an instance
-						// would fail here.
-						extension.Body = ((XmlString)Body).Clone();
+						// An Xml body is either an XmlElement, stored by the string constructor,
+						// or an XmlString.
+						XmlElement element = Body as XmlElement;
+
+						if (element != null)
+						{
+							extension.Body = element.CloneNode(true);
+						}
+						else
+						{
+							extension.Body = ((XmlString)Body).Clone();
+						}
 						break;
 					}
 
