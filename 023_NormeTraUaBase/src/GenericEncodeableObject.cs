@@ -177,6 +177,7 @@ namespace NormeTra.UaBase
             catch (Exception e)
             {
                 TraceBase<TraceStackModuleInfo>.Warning(e, "Error encoding Type:{0}.", TypeDefinition.Name);
+                throw;
             }
         }
 
@@ -891,7 +892,7 @@ namespace NormeTra.UaBase
                     // array otherwise.
                     if (value.IsNull)
                     {
-                        if (value.ArrayLength < 0)
+                        if (field.ValueRank < 0)
                         {
                             encoder.WriteInt32(field.Name, 0);
                         }
@@ -928,7 +929,7 @@ namespace NormeTra.UaBase
                     // matches its bit length.
                     if (value.IsNull)
                     {
-                        if (value.ArrayLength < 0)
+                        if (field.ValueRank < 0)
                         {
                             switch (optionSet.LengthInBits)
                             {
