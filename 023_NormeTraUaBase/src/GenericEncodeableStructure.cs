@@ -186,6 +186,7 @@ public class GenericEncodeableStructure : BaseGenericEncodeableObject, IEnumerab
         catch (Exception e)
         {
             TraceBase<TraceStackModuleInfo>.Warning(e, "Error encoding Type:{0}.", DataType.Name);
+            throw;
         }
     }
 
@@ -250,6 +251,7 @@ public class GenericEncodeableStructure : BaseGenericEncodeableObject, IEnumerab
         catch (Exception e)
         {
             TraceBase<TraceStackModuleInfo>.Warning(e, "Error encoding Type:{0}.", DataType.Name);
+            throw;
         }
     }
 
