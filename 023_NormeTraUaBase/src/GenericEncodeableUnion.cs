@@ -168,6 +168,7 @@ public class GenericEncodeableUnion : BaseGenericEncodeableObject
         catch (Exception e)
         {
             TraceBase<TraceStackModuleInfo>.Warning(e, "Error encoding Type:{0}.", DataType.Name);
+            throw;
         }
         finally
         {
@@ -186,8 +187,7 @@ public class GenericEncodeableUnion : BaseGenericEncodeableObject
         try
         {
             // The switch field is trusted as read: one larger than the field count makes the index
-            // lookup throw, and the exception is only logged, leaving m_switchField set to that
-            // value.
+            // lookup throw; the union is then cleared and the exception is passed on.
             m_switchField = decoder.ReadUInt32("SwitchField");
 
             if (m_switchField == 0)
@@ -201,7 +201,9 @@ public class GenericEncodeableUnion : BaseGenericEncodeableObject
         }
         catch (Exception e)
         {
+            Clear();
             TraceBase<TraceStackModuleInfo>.Warning(e, "Error decoding Type:{0}.", DataType.Name);
+            throw;
         }
         finally
         {
