@@ -173,7 +173,7 @@ namespace NormeTra.UaBase
 					TraceBase<TraceStackModuleInfo>.Info("Normalizing ArrayDimensions of " + Name + "." + newField.Name);
 				}
 			}
-			else if (field.ArrayDimensions == null || field.ArrayDimensions.Count != newField.ValueRank)
+			else if (field.ArrayDimensions == null || field.ArrayDimensions.Count == 0 || field.ArrayDimensions.Count != newField.ValueRank)
 			{
 				if (TraceBase<TraceStackModuleInfo>.IncludeInfo)
 				{

@@ -138,4 +138,14 @@ public class UaBaseEncodingTests
     {
         Assert.Equal(AbsoluteName.ToQualifiedNames("/Objects/Server"), AbsoluteName.ToQualifiedNames("//Objects//Server"));
     }
+
+    [Fact]
+    public void AStructureFieldOfOneOrMoreDimensionsWithoutArrayDimensionsIsAdded()
+    {
+        // A wire field description leaves ArrayDimensions empty.
+        var definition = new GenericStructuredDataTypeDefinition { Name = "Recipe" };
+        definition.AddField(new StructureFieldDataType { Name = "Values", DataType = DataTypeIds.Double, ValueRank = ValueRanks.OneOrMoreDimensions },
+            new GenericSimpleDataTypeDefinition("Double", DataTypeIds.Double, BuiltInType.Double));
+        Assert.Equal(ValueRanks.OneOrMoreDimensions, Assert.Single(definition.Fields).ValueRank);
+    }
 }
