@@ -485,9 +485,9 @@ namespace NormeTra.UaBase
         public override int GetHashCode()
         {
             int hash = 17;
-            // IdType is part of the hash even when Identifier is null. Equals treats two null
-            // identifiers of different types as equal, yet their hashes can differ.
-            hash = hash * 17483 + (int)IdType;
+            // IdType is part of the hash only when Identifier is set, since Equals treats two null
+            // identifiers of different types as equal.
+            hash = hash * 17483 + (Identifier != null ? (int)IdType : 0);
             hash = hash * 17483 + NamespaceIndex;
 
             if (Identifier != null)
