@@ -420,7 +420,7 @@ namespace NormeTra.UaBase
 		{
 			// Equal ids must hash equally: a URI-based id hashes the URI, and an index-based id
 			// hashes the index, mirroring how Equals compares them.
-			int hash = (int)IdType;
+			int hash = Identifier != null ? (int)IdType : 0;
 
 			if (String.IsNullOrEmpty(NamespaceUri))
 			{
@@ -824,9 +824,7 @@ namespace NormeTra.UaBase
 				return NodeId.Null;
 			}
 	
-			uint? identifier = nodeId.Identifier as uint?;
-
-			return new NodeId(nodeId.IdType, identifier, nodeId.NamespaceIndex);
+			return ToNodeId(nodeId, namespaceUris);
 		}
 		#endregion
 
