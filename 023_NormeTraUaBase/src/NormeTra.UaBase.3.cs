@@ -339,11 +339,12 @@ namespace NormeTra.UaBase
         {
 	        get
 	        {
-		        // When the private folder exists, the count comes only from .pfx files, even if it
-		        // holds fewer files than the public folder.
+		        // When the private folder exists, the count is the larger of the .pfx and .der
+		        // file counts.
 		        if (m_privateKeys.Exists)
 		        {
-			        return m_privateKeys.GetFiles("*.pfx").Length;
+			        return Math.Max(m_privateKeys.GetFiles("*.pfx").Length,
+				        m_publicKeys.Exists ? m_publicKeys.GetFiles("*.der").Length : 0);
                 }
                 else if (m_publicKeys.Exists)
 		        {
