@@ -316,6 +316,11 @@ namespace NormeTra.UaSchema
 
         public NormeTra.UaBase.EndpointType[] GetEndpoints()
         {
+            if (Endpoints == null)
+            {
+                return null;
+            }
+
             var result = new NormeTra.UaBase.EndpointType[Endpoints.Length];
 
             for (int ii = 0; ii < Endpoints.Length; ii++)
