@@ -470,6 +470,7 @@ namespace NormeTra.UaSchema
             if (m_threadPoolSettings != null) { Set<ThreadPoolSettings>(m_threadPoolSettings, null); }
             if (m_traceSettings != null) { Set<TraceSettings>(m_traceSettings, null); }
             if (m_transportSettings != null) { Set<TransportSettings>(m_transportSettings, null); }
+            if (m_gdsSettings != null) { Set<GdsSettings>(m_gdsSettings, null); }
         }
 
         /// <summary>
