@@ -73,6 +73,9 @@ namespace NormeTra.UaBase
             // A null template throws NullReferenceException here.
             FailedDataSetMessagesCounter = template.FailedDataSetMessagesCounter;
             DecryptionErrorsCounter = template.DecryptionErrorsCounter;
+            OutOfOrderMessagesCounter = template.OutOfOrderMessagesCounter;
+            MissedMessagesBySequenceNumberCounter = template.MissedMessagesBySequenceNumberCounter;
+            MissedMessagesByTimeoutCounter = template.MissedMessagesByTimeoutCounter;
             // Copied as is, without the null/ushort/uint check that DataSetMessage.SequenceNumber
             // applies. DataSetMessage.SequenceNumberToUInt16 turns any other type into 0 with
             // BadNoData.
@@ -83,6 +86,7 @@ namespace NormeTra.UaBase
             Version = template.Version;
             SecurityTokenId = template.SecurityTokenId;
             TimeToNextTokenId = template.TimeToNextTokenId;
+            Status = template.Status;
         }
     }
 
