@@ -117,6 +117,7 @@ namespace NormeTra.UaBase
                         {
                             foreach (LinkedListNode<ReferenceNode> link in entry.Value)
                             {
+                                if (link.Value.IsInverse != isInverse || link.Value.ReferenceTypeId != referenceTypeId) continue;
                                 matches.Add(link.Value);
                             }
                         }
@@ -143,7 +144,7 @@ namespace NormeTra.UaBase
                             {
                                 // Compares the stored type against the dictionary key, because the
                                 // shared list also holds links of other types to the same target.
-                                if (reference.Value.ReferenceTypeId == entry.Key)
+                                if (reference.Value.ReferenceTypeId == entry.Key && reference.Value.IsInverse == isInverse)
                                 {
                                     matches.Add(reference.Value);
                                     // Only the first link of the matching type is taken for each

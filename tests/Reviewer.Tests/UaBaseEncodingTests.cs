@@ -148,4 +148,17 @@ public class UaBaseEncodingTests
             new GenericSimpleDataTypeDefinition("Double", DataTypeIds.Double, BuiltInType.Double));
         Assert.Equal(ValueRanks.OneOrMoreDimensions, Assert.Single(definition.Fields).ValueRank);
     }
+
+    [Fact]
+    public void ReferencesOfOneTypeAreFoundWithoutTheOtherTypesToTheSameTarget()
+    {
+        // An area that organizes an object and is also its notifier.
+        var area = new ReferenceTable();
+        var tank = new ExpandedNodeId(5002u, (ushort)2);
+        area.Add(ReferenceTypeIds.Organizes, false, tank, true);
+        area.Add(ReferenceTypeIds.HasNotifier, false, tank, true);
+
+        ReferenceNode notifier = Assert.Single(area.Find(ReferenceTypeIds.HasNotifier, false, false, null));
+        Assert.Equal(ReferenceTypeIds.HasNotifier, notifier.ReferenceTypeId);
+    }
 }
