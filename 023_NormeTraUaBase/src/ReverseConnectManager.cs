@@ -200,6 +200,7 @@ namespace NormeTra.UaBase
                         m_transportListeners.Remove(url);
 
                         // Remove closed connections from the connection groups
+                        lock (m_connectionGroups)
                         foreach (var connectionGroup in m_connectionGroups)
                         {
                             List<IncomingReverseConnection> openConnections = new List<IncomingReverseConnection>();
@@ -321,7 +322,7 @@ namespace NormeTra.UaBase
         /// <summary>
         /// Returns the created ReverseGroups
         /// </summary>
-        public IEnumerable<IncomingReverseConnectionGroup> IncomingReverseConnections => m_connectionGroups.Values;
+        public IEnumerable<IncomingReverseConnectionGroup> IncomingReverseConnections { get { lock (m_connectionGroups) { return new List<IncomingReverseConnectionGroup>(m_connectionGroups.Values); } } }
         #endregion
         #region Event Handlers
         /// <summary>
@@ -482,8 +483,9 @@ namespace NormeTra.UaBase
             // Normalize URL
             var url = new Uri(endpointUrl);
 
-            // new Uri throws for a null or malformed URL. This lookup does not take the
+            // new Uri throws for a null or malformed URL. This lookup takes the
             // m_connectionGroups lock.
+            lock (m_connectionGroups)
             return m_connectionGroups.TryGetValue(url.ToString(), out connectionGroup);
         }
 
