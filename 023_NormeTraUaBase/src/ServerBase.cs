@@ -1037,9 +1037,9 @@ namespace NormeTra.UaBase
                         }
                     }
 
-                    // The original string is added, so the host change made in the builder is not
+                    // The URL from the builder is added, so the host change made above is
                     // included in the result.
-                    discoveryUrls.Add(discoveryUrl);
+                    discoveryUrls.Add(builder.ToString());
                 }
             }
 
