@@ -97,6 +97,8 @@ namespace NormeTra.UaBase
         /// </returns>
         public int TranslateIndex(int index, StringTable target)
         {
+            string item;
+
             lock (m_lock)
             {
                 // An index past the end and a null entry both give -1 instead of throwing.
@@ -105,17 +107,17 @@ namespace NormeTra.UaBase
                     return -1;
                 }
 
-                string item = this[index];
-
-                if (item == null)
-                {
-                    return -1;
-                }
-
-                // The target's own lock is taken here while this table's lock is still held. If
-                // the target has duplicates, the first match is returned.
-                return target.IndexOf(item);
+                item = this[index];
             }
+
+            if (item == null)
+            {
+                return -1;
+            }
+
+            // The target's own lock is taken here after this table's lock is released. If
+            // the target has duplicates, the first match is returned.
+            return target.IndexOf(item);
         }
 
         /// <summary>
@@ -152,8 +154,7 @@ namespace NormeTra.UaBase
                         continue;
                     }
 
-                    Add(item);
-                    index = this.Count - 1;
+                    index = GetIndexOrAppend(item);
                 }
 
                 mapping[ii] = (ushort)index;
