@@ -257,7 +257,14 @@ namespace NormeTra.UaBase
             {
                 // Shutting down the send side first lets the peer read the final message and then
                 // end of stream.
-                c.Client.Shutdown(SocketShutdown.Send);
+                try
+                {
+                    c.Client.Shutdown(SocketShutdown.Send);
+                }
+                catch (Exception)
+                {
+                    // not important
+                }
                 c.Close();
                 m_client = null;
             }
