@@ -51,6 +51,7 @@ namespace NormeTra.UaBase
             {
                 if (disposing)
                 {
+                    m_cts.Cancel();
                     CloseAll();
                     m_cts.Dispose();
                 }
@@ -174,9 +175,9 @@ namespace NormeTra.UaBase
                     return;
                 }
 
-                TcpClient client = await m_listener.AcceptTcpClientAsync().ConfigureAwait(false);
                 try
                 {
+                    TcpClient client = await m_listener.AcceptTcpClientAsync().ConfigureAwait(false);
                     // A failure while setting up one connection is logged, and accepting
                     // continues.
                     await AcceptConnection(client, m_cts.Token).ConfigureAwait(false);
