@@ -95,7 +95,7 @@ namespace NormeTra.UaBase
                     var file = new FileInfo(LogFilePath);
                     // The pattern matches the current log, its time-stamped backups and its
                     // numbered names, because all of them start with the prefix.
-                    var searchPattern = prefix.Substring(file.Directory.FullName.Length + 1) + "*.*";
+                    var searchPattern = Path.GetFileName(prefix) + "*.*";
 
                     var oldFiles = new List<string>();
 
