@@ -267,7 +267,7 @@ namespace NormeTra.UaBase
 		{
 			if (filename == null)        throw new ArgumentNullException("filename");
 
-			using (System.IO.FileStream istrm = new System.IO.FileStream(filename, System.IO.FileMode.Open))
+			using (System.IO.FileStream istrm = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 			{
 				return UABinaryFileDataType.Read(istrm, context, out fileNamespaceUris);
 			}
