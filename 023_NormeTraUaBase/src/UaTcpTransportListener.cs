@@ -917,6 +917,7 @@ namespace NormeTra.UaBase
                         case TcpMessageType.OpenChannel:
                             {
                                 OpenSecureChannelData openSecureChannelData = null;
+                                var openSucceeded = false;
                                 try
                                 {
                                     lock (m_lockForSendMessage)
@@ -1030,6 +1031,7 @@ namespace NormeTra.UaBase
                                         // before this point leaves the connection removable by the
                                         // eviction rules.
                                         connection.Opened = true;
+                                        openSucceeded = true;
 
                                         TraceBase.Info(
                                             "CHANNEL ACCEPTED {1} {2} {3} {0}",
@@ -1045,14 +1047,14 @@ namespace NormeTra.UaBase
                                 finally
                                 {
                                     // The audit event runs in finally, so it fires for failed
-                                    // opens as well. Status is still set to true in that case.
+                                    // opens as well. Status reports whether the open succeeded.
                                     openSecureChannelData = connection.SecureChannel.UserData as OpenSecureChannelData;
                                     if (openSecureChannelData != null)
                                     {
                                         var handler = SecureChannelOpened;
                                         if (handler != null)
                                         {
-                                            openSecureChannelData.Status = true;
+                                            openSecureChannelData.Status = openSucceeded;
                                             handler(this, openSecureChannelData);
                                         }
                                     }
@@ -1118,10 +1120,8 @@ namespace NormeTra.UaBase
                 }
                 catch (Exception ex)
                 {
-                    // Error responses below are built from the secure channel, but the fault path
-                    // still reads messageBuffer after it has been returned to the pool here.
-                    e.Connection.BufferManager.ReturnBuffer(messageBuffer.Array, "Listener_MessageReceived");
-
+                    // Error responses below are built from the secure channel; messageBuffer is
+                    // returned to the pool once the fault path no longer reads it.
                     ArraySegment<byte> errorMessage;
 
                     var se = ex as StatusException;
@@ -1172,6 +1172,8 @@ namespace NormeTra.UaBase
                             DisconnectSyncAndSendError(connection.Transport, errorMessage);
                         }
                     }
+
+                    e.Connection.BufferManager.ReturnBuffer(messageBuffer.Array, "Listener_MessageReceived");
 
                     if (se != null)
                     {
