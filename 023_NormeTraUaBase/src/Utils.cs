@@ -176,6 +176,8 @@ namespace NormeTra.UaBase
             if (extensions == null) { throw new ArgumentNullException(nameof(extensions)); }
 
             // Only a null name falls back to the type's name; an empty name is used as given.
+            var useEnvelope = elementName == null || elementName.IsEmpty;
+
             if (elementName == null)
             {
                 elementName = EncodeableFactory.GetXmlName(typeof(T));
@@ -183,13 +185,12 @@ namespace NormeTra.UaBase
 
             using (var ostrm = new MemoryStream())
             {
-                // A null value stores an empty byte array under the key instead of removing the
-                // entry.
+                // A null value removes the entry.
                 if (value != null)
                 {
                     if (!UsesXmlSerialization(typeof(T)))
                     {
-                        new DataContractSerializer(typeof(T)).WriteObject(ostrm, value);
+                        (useEnvelope ? new DataContractSerializer(typeof(T)) : new DataContractSerializer(typeof(T), elementName.Name, elementName.Namespace)).WriteObject(ostrm, value);
                     }
                     else
                     {
@@ -198,13 +199,22 @@ namespace NormeTra.UaBase
                             writer.Formatting = Formatting.Indented;
                             writer.Indentation = 2;
 
-                            var serializer = new XmlSerializer(typeof(T));
+                            var serializer = useEnvelope
+                                ? new XmlSerializer(typeof(T))
+                                : new XmlSerializer(typeof(T), new XmlRootAttribute { ElementName = elementName.Name, Namespace = elementName.Namespace, IsNullable = true });
                             serializer.Serialize(writer, value);
                         }
                     }
                 }
                 // An entry with the same name is replaced.
-                extensions[elementName] = ostrm.ToArray();
+                if (value == null)
+                {
+                    extensions.Remove(elementName);
+                }
+                else
+                {
+                    extensions[elementName] = ostrm.ToArray();
+                }
             }
         }
 
@@ -443,9 +453,11 @@ namespace NormeTra.UaBase
                 }
             }
 
-            // The loop may stop with target characters left over; the result returns true in that
-            // case as well.
-            return t < target.Length || s >= pattern.Length;
+            // Trailing '*' characters may match nothing; otherwise both target and pattern must be
+            // used up.
+            while (s < pattern.Length && pattern[s] == '*') { s++; }
+
+            return t >= target.Length && s >= pattern.Length;
         }
 
         /// <summary>
