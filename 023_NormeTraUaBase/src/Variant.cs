@@ -909,7 +909,7 @@ namespace NormeTra.UaBase
 			// caller cannot modify the stored value.
 			if (m_typeInfo.BuiltInType == BuiltInType.ByteString && m_typeInfo.ValueRank == ValueRanks.Scalar)
 			{
-				return (m_value as IEnumerable<byte>).ToArray();
+				return (m_value as IEnumerable<byte>)?.ToArray();
 			}
 			return (byte[])TypeUtils.Cast(m_value, m_typeInfo,  BuiltInType.Byte);
 		}
