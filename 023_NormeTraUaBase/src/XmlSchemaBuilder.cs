@@ -854,7 +854,7 @@ namespace NormeTra.UaBase
                         return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.ByteString };
                     }
 
-                    case "Datetime":	
+                    case "DateTime":	
                     { 
                         return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.DateTime };
                     }
@@ -1119,12 +1119,12 @@ namespace NormeTra.UaBase
                 // When the text after the underscore is not an integer, the value is the facet's
                 // position among the enumeration facets. For example, "Big_Red" as the fourth
                 // facet gives Big with value 3.
-                if (index > 0 && !int.TryParse(facet.Value.Substring(index + 1), out factValue))
+                if (index < 0 || (index > 0 && !int.TryParse(facet.Value.Substring(index + 1), out factValue)))
                 {
                     factValue = value;
                 }
 
-                enumeratedDefinition.Add(facet.Value.Substring(0, index), factValue);
+                enumeratedDefinition.Add(index < 0 ? facet.Value : facet.Value.Substring(0, index), factValue);
                 // The counter advances only for enumeration facets, because other facets were
                 // skipped above.
                 value++;
@@ -1175,7 +1175,7 @@ namespace NormeTra.UaBase
             // alongside them stay out of the output.
             foreach (KeyValuePair<XmlQualifiedName, XmlSchemaObject> entry in m_types)
             {
-                if (entry.Key.Namespace == NamespaceUri)
+                if (entry.Key.Namespace == NamespaceUri && !foundTypes.ContainsKey(entry.Key))
                 {
                     foundTypes.Add(entry.Key, entry.Value);
                     // Dependencies reached from this entry are appended before the entry itself,
