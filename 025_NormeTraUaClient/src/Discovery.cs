@@ -219,9 +219,10 @@ namespace NormeTra.UaClient
 
             builder.Query = null;
 
-            // The group is stored in a field shared by every operation on this instance, so
-            // concurrent reverse requests overwrite one another's reference.
-            m_connectionGroup = ReverseConnectManager.GetConnectionGroup(builder.ToString());
+            // The group is held in a local for this request; the shared field only records the
+            // most recent lookup.
+            IncomingReverseConnectionGroup connectionGroup = ReverseConnectManager.GetConnectionGroup(builder.ToString());
+            m_connectionGroup = connectionGroup;
 
             return DiscoveryClient.Create(
                 Application,
@@ -229,7 +230,7 @@ namespace NormeTra.UaClient
                 discoveryUri,
                 transportProfileUri,
                 m_threadPool,
-                m_connectionGroup,
+                connectionGroup,
                 settings != null && settings.OperationTimeout > 0 ? settings.OperationTimeout : -1);
         }
 
