@@ -638,7 +638,7 @@ namespace NormeTra.UaClient
         {
             if (m_file == null)
             {
-                throw new ObjectDisposedException("FileObjectStream");
+                return;
             }
 
             // With no handle, no open was made, so only the model is released.
@@ -647,7 +647,7 @@ namespace NormeTra.UaClient
                 m_file.Close(m_fileHandle);
             }
 
-            // Dispose sets m_file to null, so a second Close throws ObjectDisposedException.
+            // Dispose sets m_file to null, so a second Close does nothing.
             Dispose(true);
         }
 

@@ -82,6 +82,12 @@ public class UaClientTests
             });
             Assert.True(changes.TryTake(out DataValue changed, 10000), "no data change after the write");
             Assert.Equal(7.25, changed.Value);
+
+            // A stream closed inside its using block is then disposed without an error.
+            using (var stream = new FileObjectStream(session, nodeId))
+            {
+                stream.Close();
+            }
         }
         finally
         {
