@@ -611,6 +611,7 @@ namespace NormeTra.UaClient
                 // check if the session has been abandoned.
                 if (!ReferenceEquals(ar.Session, m_session))
                 {
+                    ar.Fault(StatusCodes.BadOperationAbandoned);
                     return;
                 }
 
