@@ -703,7 +703,7 @@ namespace NormeTra.UaClient
             if (String.IsNullOrEmpty(securityProfileToCheck)) return false;
 
             // The ranking is None < Basic128Rsa15 < Basic256 < Basic256Sha256 <
-            // Aes128_Sha256_RsaOaep. Equal profiles return false, so the policy found first is
+            // Aes128_Sha256_RsaOaep < Aes256_Sha256_RsaPss. Equal profiles return false, so the policy found first is
             // kept.
             switch (securityProfileToCheck)
             {
@@ -731,11 +731,13 @@ namespace NormeTra.UaClient
                         return true;
                     break;
                 }
-                // Aes256_Sha256_RsaPss and unknown URIs never replace a policy already selected.
                 case SecurityPolicies.Aes256_Sha256_RsaPss:
                 {
-                    return false;
+                    if (securityProfileToCheckAgainst == SecurityPolicies.None || securityProfileToCheckAgainst == SecurityPolicies.Basic128Rsa15 || securityProfileToCheckAgainst == SecurityPolicies.Basic256 || securityProfileToCheckAgainst == SecurityPolicies.Basic256Sha256 || securityProfileToCheckAgainst == SecurityPolicies.Aes128_Sha256_RsaOaep)
+                        return true;
+                    break;
                 }
+                // Unknown URIs never replace a policy already selected.
                 default:
                 {
                     break;
