@@ -676,9 +676,9 @@ namespace NormeTra.UaClient
                 timeout = -1;
             }
 
-            // The event is only set on a transition into Connected, so a wait that never sees that
-            // transition ends here; the helper is disconnected before the throw so no half-open
-            // session is left behind.
+            // The event is set on a transition into Connected or when the connect fails, so only a
+            // wait that sees neither ends here; the helper is disconnected before the throw so no
+            // half-open session is left behind.
             if (!m_event.WaitOne(timeout))
             {
                 Disconnect();
@@ -851,6 +851,7 @@ namespace NormeTra.UaClient
                 if (Object.ReferenceEquals(session, m_session))
                 {
                     TraceBase<TraceClientModuleInfo>.Error(e, "Unexpected error connecting to server.");
+                    m_event.Set();
                 }
 
                 return;

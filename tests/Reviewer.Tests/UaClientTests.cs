@@ -88,6 +88,11 @@ public class UaClientTests
             {
                 stream.Close();
             }
+
+            // A helper's connect that fails (a user name this endpoint does not take) reports the
+            // error instead of waiting forever.
+            using var helper = new SessionMethodHelper(application) { EndpointUrl = server.EndpointUrl, AdminCredentials = new UserIdentity { IdentityType = UserIdentityType.UserName, UserName = "nobody", Password = "none" } };
+            Assert.True(Task.Run(() => Assert.Throws<StatusException>(() => helper.Connect(0))).Wait(20000), "the helper's connect did not return");
         }
         finally
         {
