@@ -560,11 +560,11 @@ namespace NormeTra.UaClient
                             reconnectAsyncResult.ServerCertificateUpdateRequired = true;
                             asyncResult.OperationCompleted();
                             BeginReconnectCycle(asyncResult, true);
+                            return;
                         }
                     }
                 }
-                // This runs even after the certificate retry branch above, so a second outcome may
-                // be applied to the same result.
+                // This runs only when the certificate retry branch above was not taken.
                 if (!ReconnectRequired(ex, asyncResult))
                 {
                     asyncResult.Fault(ex);
