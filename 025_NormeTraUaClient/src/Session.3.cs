@@ -765,7 +765,7 @@ namespace NormeTra.UaClient
                 {
                     // For a stale cycle the state is not changed, but the finally block below
                     // still clears all session fields and sets State.Disconnected.
-                    asyncResult.Fault(e);
+                    exception = e;
                     return;
                 }
 
