@@ -541,9 +541,9 @@ namespace NormeTra.UaClient
                 // any password is built into a token.
                 if (EndpointDescription.SecurityMode == MessageSecurityMode.None)
                 {
-                    // The test looks at the session's current UserIdentity property, not the
-                    // userIdentity argument.
-                    if (UserIdentity != null && UserIdentity.IdentityType == UserIdentityType.UserName)
+                    // The test looks at the userIdentity argument, which is the identity about to
+                    // be sent.
+                    if (userIdentity != null && userIdentity.IdentityType == UserIdentityType.UserName)
                     {
                         ICertificate serverInstance = SecurityUtils.LoadCertificate(EndpointDescription.ServerCertificate, false);
                         ICertificate[] serverChain = SecurityUtils.LoadCertificateChain(EndpointDescription.ServerCertificate);
