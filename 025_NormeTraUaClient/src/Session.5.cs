@@ -170,7 +170,7 @@ namespace NormeTra.UaClient {
                     asyncResult.CurrentNodesToBrowseIndex = nextNodesToBrowseIndex;
                     asyncResult.ContinuationPoints = continuationPoints;
                     asyncResult.Session.BeginBrowseNext(requestHeader, false, continuationPoints, new System.AsyncCallback(OnBrowseListComplete), asyncResult);
-                } else if (asyncResult.CurrentIndex < asyncResult.NodesToBrowse.Count) {
+                } else if (asyncResult.CurrentIndex < asyncResult.NodesToBrowse.Count || asyncResult.NodesToReBrowse.Count > 0) {
                     asyncResult.CurrentNodesToBrowse = new NormeTra.UaBase.BrowseDescriptionCollection();
                     asyncResult.CurrentNodesToBrowseIndex = new System.Collections.Generic.List<int>();
                     // ContinuationPoints is cleared so the next callback treats the reply as a
