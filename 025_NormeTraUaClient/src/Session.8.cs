@@ -626,8 +626,29 @@ namespace NormeTra.UaClient
             }
             catch (Exception e)
             {
-                // The transport made for this attempt is always disposed on failure, since it
-                // never became the current session.
+                // Once this transport has become the current session, the activation succeeded and
+                // the session is kept; only the completion of the request remains.
+                bool isCurrentSession;
+
+                lock (m_lock)
+                {
+                    isCurrentSession = ar.Session != null && object.ReferenceEquals(ar.Session, m_session);
+                }
+
+                if (isCurrentSession)
+                {
+                    TraceBase<TraceClientModuleInfo>.Error(e, "Error after session was reactivated.");
+
+                    if (!ar.IsCompleted)
+                    {
+                        ar.OperationCompleted();
+                    }
+
+                    return;
+                }
+
+                // Otherwise the transport made for this attempt is disposed, since it never
+                // became the current session.
                 ar.Session.Dispose();
                 ar.Session = null;
 
