@@ -857,6 +857,7 @@ namespace NormeTra.UaClient
 
                 ar.Session                 = m_session;
                 ar.RequestSettings         = settings;
+                details.IsReadModified     = true;
                 ar.Details                 = details;
                 // Neither is replaced by Source, so returned values always carry at least a source
                 // timestamp.
