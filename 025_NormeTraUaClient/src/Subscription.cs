@@ -833,6 +833,13 @@ namespace NormeTra.UaClient
                                 }
                         }
                     }
+                    // Results are concatenated in slot order, so the items are kept in that same order.
+                    List<MonitoredItem> orderedItems = new List<MonitoredItem>(noSourceTimestampList);
+                    orderedItems.AddRange(bothTimestampList);
+                    orderedItems.AddRange(serverTimestampList);
+                    orderedItems.AddRange(sourceTimestampList);
+                    orderedItems.AddRange(errorList);
+                    args.MonitoredItems = orderedItems;
                     // Every group must be counted before any call starts. The completion handler
                     // knows all calls are done only when the number of filled slots equals this
                     // count.
@@ -872,25 +879,25 @@ namespace NormeTra.UaClient
                     {
                         args.CurrentCreateMonitoredItemsCall = currentCreateMonitoredItemsCall++;
                         BeginCreateMonitoredItems(noSourceTimestampList, TimestampsToReturn.Neither, args.RequestSettings,
-                            OnCreateMonitoredItemsAfterCreateComplete, args);
+                            CreateSlotCallback(args.CurrentCreateMonitoredItemsCall), args);
                     }
                     if (bothTimestampList.Count > 0)
                     {
                         args.CurrentCreateMonitoredItemsCall = currentCreateMonitoredItemsCall++;
                         BeginCreateMonitoredItems(bothTimestampList, TimestampsToReturn.Both, args.RequestSettings,
-                            OnCreateMonitoredItemsAfterCreateComplete, args);
+                            CreateSlotCallback(args.CurrentCreateMonitoredItemsCall), args);
                     }
                     if (serverTimestampList.Count > 0)
                     {
                         args.CurrentCreateMonitoredItemsCall = currentCreateMonitoredItemsCall++;
                         BeginCreateMonitoredItems(serverTimestampList, TimestampsToReturn.Server, args.RequestSettings,
-                            OnCreateMonitoredItemsAfterCreateComplete, args);
+                            CreateSlotCallback(args.CurrentCreateMonitoredItemsCall), args);
                     }
                     if (sourceTimestampList.Count > 0)
                     {
                         args.CurrentCreateMonitoredItemsCall = currentCreateMonitoredItemsCall++;
                         BeginCreateMonitoredItems(sourceTimestampList, TimestampsToReturn.Source, args.RequestSettings,
-                            OnCreateMonitoredItemsAfterCreateComplete, args);
+                            CreateSlotCallback(args.CurrentCreateMonitoredItemsCall), args);
                     }
                     if (errorList.Count > 0)
                     {
@@ -898,7 +905,7 @@ namespace NormeTra.UaClient
                         // Items with an Invalid setting are sent with args.TimestampsToReturn.
                         // BeginCreate never sets that property, so it keeps its default value.
                         BeginCreateMonitoredItems(errorList, args.TimestampsToReturn, args.RequestSettings,
-                            OnCreateMonitoredItemsAfterCreateComplete, args);
+                            CreateSlotCallback(args.CurrentCreateMonitoredItemsCall), args);
                     }
                 }
                 else
@@ -918,6 +925,19 @@ namespace NormeTra.UaClient
                     TraceBase<TraceClientModuleInfo>.ProgramFlow("<= Subscription.OnCreateComplete");
                 }
             }
+        }
+
+        /// <summary>
+        /// Returns a callback that records the slot of one create-monitored-items call.
+        /// </summary>
+        /// <param name="slot">The 1-based slot number of the call.</param>
+        private AsyncCallback CreateSlotCallback(int slot)
+        {
+            return r =>
+            {
+                ((CreateMonitoredItemsAsyncResult)r).CurrentCreateMonitoredItemsCall = slot;
+                OnCreateMonitoredItemsAfterCreateComplete(r);
+            };
         }
 
         /// <summary>
@@ -950,11 +970,9 @@ namespace NormeTra.UaClient
                 {
                     lock (m_lock)
                     {
-                        // CurrentCreateMonitoredItemsCall is read from the shared args when the
-                        // callback runs, not captured when the call is issued. A later Begin call
-                        // may already have overwritten it, so the slot index can belong to a
-                        // different group.
-                        args.CreateMonitoredItemsResults[args.CurrentCreateMonitoredItemsCall - 1] = monitoredItemResults;
+                        // The slot number is captured when each call is issued and carried on
+                        // that call's own result, so each group fills its own slot.
+                        args.CreateMonitoredItemsResults[((CreateMonitoredItemsAsyncResult)result).CurrentCreateMonitoredItemsCall - 1] = monitoredItemResults;
                         bool allCreateMonitoredItemsCallsCompleted = true;
                         //check if all calls have been completed
                         foreach (var result2 in args.CreateMonitoredItemsResults)
@@ -969,9 +987,8 @@ namespace NormeTra.UaClient
                             // build return result accross all calls
                             args.Results = new List<StatusCode>();
                             // Results are concatenated in slot order (Neither, Both, Server,
-                            // Source, Invalid). That is not the order of args.MonitoredItems, so
-                            // an index into Results need not match the same index in
-                            // MonitoredItems.
+                            // Source, Invalid), which is the order args.MonitoredItems was put
+                            // in before the calls were issued.
                             foreach (var result2 in args.CreateMonitoredItemsResults)
                             {
                                 args.Results.AddRange(result2);

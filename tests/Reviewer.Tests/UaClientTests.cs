@@ -93,6 +93,12 @@ public class UaClientTests
             // error instead of waiting forever.
             using var helper = new SessionMethodHelper(application) { EndpointUrl = server.EndpointUrl, AdminCredentials = new UserIdentity { IdentityType = UserIdentityType.UserName, UserName = "nobody", Password = "none" } };
             Assert.True(Task.Run(() => Assert.Throws<StatusException>(() => helper.Connect(0))).Wait(20000), "the helper's connect did not return");
+
+            // Items added before the create, in two timestamp groups, are created with it.
+            var grouped = new Subscription(session);
+            grouped.CreateMonitoredItems(new List<MonitoredItem> { new DataMonitoredItem(nodeId) }, TimestampsToReturn.Source, null);
+            grouped.CreateMonitoredItems(new List<MonitoredItem> { new DataMonitoredItem(nodeId) }, TimestampsToReturn.Both, null);
+            Assert.True(Task.Run(grouped.Create).Wait(10000), "the create with two timestamp groups did not complete");
         }
         finally
         {
