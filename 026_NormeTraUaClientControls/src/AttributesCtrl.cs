@@ -23,6 +23,7 @@ namespace NormeTra.UaClient.Controls
         #region Private Fields
         private Session m_session;
         private NodeId m_nodeId;
+        private ReadValueIdCollection m_nodesToRead;
         #endregion
 
         #region Constructors
@@ -65,6 +66,7 @@ namespace NormeTra.UaClient.Controls
             try
             {
                 AttributesLV.Items.Clear();
+                m_nodesToRead = null;
 
                 // Absolute ids refer to nodes outside this session's server and are not shown.
                 if (NodeId.IsNull(nodeId) || nodeId.IsAbsolute)
@@ -93,6 +95,7 @@ namespace NormeTra.UaClient.Controls
 
                 // The request list travels in the state because results are matched to it by
                 // position.
+                m_nodesToRead = nodesToRead;
                 m_session.BeginRead(
                     nodesToRead,
                     0,
@@ -124,8 +127,8 @@ namespace NormeTra.UaClient.Controls
             {
                 List<DataValue> results = state.Session.EndRead(result);
 
-                // check if session still valid.
-                if (!ReferenceEquals(state.Session, m_session))
+                // check if session and request still current.
+                if (!ReferenceEquals(state.Session, m_session) || !ReferenceEquals(state.NodesToRead, m_nodesToRead))
                 {
                     return;
                 }
