@@ -279,7 +279,10 @@ namespace NormeTra.UaClient.Controls
                     }
 
                     // use next reference.
-                    SelectNode(references, index - 1, node.Nodes);
+                    if (SelectNode(references, index - 1, node.Nodes))
+                    {
+                        return true;
+                    }
                 }
             }
 
@@ -573,7 +576,9 @@ namespace NormeTra.UaClient.Controls
                 {
                     // A pending selection resumes only after the last page, when all children are
                     // in the tree.
-                    SelectNode(m_data.References, m_data.Index, m_data.Node.Nodes);
+                    SelectNodeAsyncData data = m_data;
+                    m_data = null;
+                    SelectNode(data.References, data.Index, data.Node.Nodes);
                 }
             }
             catch (Exception exception)
