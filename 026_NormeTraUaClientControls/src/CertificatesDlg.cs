@@ -383,7 +383,7 @@ namespace NormeTra.UaClient.Controls
             // 
             // RemoveTrustBTN
             // 
-            this.RemoveTrustBTN.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.RemoveTrustBTN.DialogResult = System.Windows.Forms.DialogResult.None;
             this.RemoveTrustBTN.Enabled = false;
             this.RemoveTrustBTN.Location = new System.Drawing.Point(84, 3);
             this.RemoveTrustBTN.Name = "RemoveTrustBTN";
