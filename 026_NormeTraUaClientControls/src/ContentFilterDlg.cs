@@ -86,6 +86,11 @@ namespace NormeTra.UaClient.Controls
             // rows to the operator's count. It must run after the existing operands are loaded. If
             // it ran earlier, the padding rows would be added first and the loaded operands
             // appended after them with clashing "[n]" labels.
+            if (!OperatorCB.Items.Contains(element.FilterOperator))
+            {
+                OperatorCB.Items.Add(element.FilterOperator);
+            }
+
             OperatorCB.SelectedItem = element.FilterOperator;
 
             foreach (ColumnHeader header in OperandsLV.Columns)
