@@ -56,6 +56,8 @@ namespace NormeTra.UaClient.Controls
                 {
                     m_subscription = null;
                 }
+
+                UpdateControls();
             }
         }
 
@@ -79,6 +81,8 @@ namespace NormeTra.UaClient.Controls
                 // session, it starts over with a fresh Subscription.
                 m_subscription = new Subscription(m_session);
             }
+
+            UpdateControls();
         }
 
         #endregion
@@ -106,7 +110,7 @@ namespace NormeTra.UaClient.Controls
             CurrentPublishingIntervalTB.Text = m_subscription.CurrentPublishingInterval.ToString();
             CurrentKeepAliveTimeTB.Text      = m_subscription.CurrentMaxKeepAliveTime.ToString();
             CurrentLifeTimeTB.Text           = m_subscription.CurrentLifetime.ToString();
-            CurrentMaxNotificationsTB.Text   = m_subscription.CurrentMaxKeepAliveTime.ToString();
+            CurrentMaxNotificationsTB.Text   = m_subscription.CurrentMaxNotificationsPerPublish.ToString();
             CurrentPriorityTB.Text           = m_subscription.CurrentPriority.ToString();
             CurrentPublishingEnabledCK.Checked = m_subscription.CurrentPublishingEnabled;
 
