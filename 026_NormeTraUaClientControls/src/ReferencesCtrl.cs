@@ -58,6 +58,7 @@ namespace NormeTra.UaClient.Controls
             try
             {
                 ReferencesLV.Items.Clear();
+                m_browseState = null;
 
                 // A null or absolute id clears the list and the node.
                 if (NodeId.IsNull(nodeId) || nodeId.IsAbsolute)
@@ -85,9 +86,10 @@ namespace NormeTra.UaClient.Controls
                 context.ResultMask = (uint)BrowseResultMask.All;
                 context.MaxReferencesToReturn = 0;
                 
-                // The session is passed as state so the callback can tell whether the results
-                // belong to the current session.
-                m_session.BeginBrowse(m_nodeId, context, OnBrowseReferencesComplete, m_session);
+                // The session is passed in a new state object so the callback can tell whether the
+                // results belong to the current session and node.
+                m_browseState = new object[] { m_session };
+                m_session.BeginBrowse(m_nodeId, context, OnBrowseReferencesComplete, m_browseState);
             }
             catch (Exception exception)
             {
@@ -108,16 +110,17 @@ namespace NormeTra.UaClient.Controls
 
             // Uses the session from the state rather than m_session, which may have changed since
             // the browse began.
-            Session session = (Session)result.AsyncState;
+            object[] state = (object[])result.AsyncState;
+            Session session = (Session)state[0];
             
             try
             {
                 byte[] continuationPoint = null;
                 List<ReferenceDescription> references = session.EndBrowse(result, out continuationPoint);
 
-                // EndBrowse still completes the call first; results from a replaced session are
-                // discarded.
-                if (!Object.ReferenceEquals(session, m_session))
+                // EndBrowse still completes the call first; results from a replaced session or
+                // node are discarded.
+                if (!Object.ReferenceEquals(session, m_session) || !Object.ReferenceEquals(state, m_browseState))
                 {
                     return;
                 }
@@ -143,7 +146,7 @@ namespace NormeTra.UaClient.Controls
                 // handles them.
                 if (!ByteString.IsNull(continuationPoint))
                 {
-                    session.BeginBrowseNext(continuationPoint, OnBrowseReferencesComplete, session);
+                    session.BeginBrowseNext(continuationPoint, OnBrowseReferencesComplete, state);
                 }
             }
             catch (Exception e)
@@ -228,6 +231,7 @@ namespace NormeTra.UaClient.Controls
         #region Private Fields
         private Session m_session;
         private NodeId m_nodeId;
+        private object[] m_browseState;
         #endregion
     }
 }
