@@ -214,28 +214,30 @@ namespace ReviewerServices.Client.ModbusMaster.Evritor6000_Series
             }
         }
 
+        /// <summary>
+        /// The first data register of a channel type's channels (4 registers a channel).
+        /// </summary>
+        static int DataSettingReadIndex(ModbusChannelType6000 channelType)
+        {
+            switch(channelType)
+            {
+                case ModbusChannelType6000.Channel4:
+                    return 64583;
+                case ModbusChannelType6000.Channel2:
+                    return 63983;
+                case ModbusChannelType6000.Channel3:
+                    return 64383;
+                default:
+                    return 63683;
+            }
+        }
+
         List<ushort> GetChannelsResponse(ModbusClient client, ModbusInstrumentInfo modbusInfo, ModbusChannelType6000 channelType)
         {
             int minChannelNo = 0;
             int maxChannelNo = 0;
 
-            int dataSettingReadIndex = 63683;
-
-            switch(channelType)
-            {
-                case ModbusChannelType6000.Channel4:
-                    dataSettingReadIndex = 64583;
-                    break;
-                case ModbusChannelType6000.Channel2:
-                    dataSettingReadIndex = 63983;
-                    break;
-                case ModbusChannelType6000.Channel3:
-                    dataSettingReadIndex = 64383;
-                    break;
-                default:
-                    dataSettingReadIndex = 63683;
-                    break;
-            }
+            int dataSettingReadIndex = DataSettingReadIndex(channelType);
 
             foreach (var groupInfo in modbusInfo.ModbusGroupsInfo)
             {
@@ -434,22 +436,7 @@ namespace ReviewerServices.Client.ModbusMaster.Evritor6000_Series
             //get register for channel no - configuration from channelNo
             var channelNo = alarm.ChannelNo;
             // Offset 3 within the channel's 4-register data block is the alarm-bit register.
-            int dataSettingReadIndex = 63683;
-
-            switch ((ModbusChannelType6000)alarm.ChannelType)
-            {
-                case ModbusChannelType6000.Channel4:
-                    dataSettingReadIndex = 64583;
-                    break;
-                case ModbusChannelType6000.Channel2:
-                    dataSettingReadIndex = 63983;
-                    break;
-                case ModbusChannelType6000.Channel3:
-                    dataSettingReadIndex = 64383;
-                    break;
-            }
-
-            var index = dataSettingReadIndex + (channelNo - 1) * 4 + 3;
+            var index = DataSettingReadIndex((ModbusChannelType6000)alarm.ChannelType) + (channelNo - 1) * 4 + 3;
 
             var AlarmNo = alarm.AlarmNo - 1;
 
