@@ -638,10 +638,6 @@ namespace ReviewerServices.Client.CollectData
                         await ftpServerService.CopyFileAsync(client, file.FtpServer, instrument.Directory, file,
                             tempPath);
                     }
-                    catch 
-                    {
-                        throw;
-                    }
                     finally
                     {
                         AppConstants.serviceFtpLock.Release();

@@ -733,10 +733,6 @@ namespace ReviewerServices.Client.CollectData
                         // pulled.
                         await ftpServerService.CopyFileAsync(client, file.FtpServer, instrument.Directory, file, tempPath, redundantInstrument);
                     }
-                    catch
-                    {
-                        throw;
-                    }
                     finally
                     {
                         AppConstants.serviceFtpLock.Release();
