@@ -15,6 +15,11 @@ namespace NormeTra.UaClient.Controls
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && m_session != null)
+            {
+                m_session.ConnectionStatusUpdate -= m_StatusUpdate;
+                m_session = null;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();

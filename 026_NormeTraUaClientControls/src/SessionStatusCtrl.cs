@@ -179,6 +179,12 @@ namespace NormeTra.UaClient.Controls
         {
             if (disposing)
             {
+                if (m_session != null)
+                {
+                    m_session.ConnectionStatusUpdate -= m_StatusUpdate;
+                    m_session = null;
+                }
+
                 if (components != null)
                 {
                     components.Dispose();
