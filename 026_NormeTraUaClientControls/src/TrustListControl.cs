@@ -443,14 +443,16 @@ namespace NormeTra.UaClient.Controls
                     status = CertificateStatus.UntrustedIssuer;
                 }
 
-                // A certificate already in a store is moved; an unknown one goes through
-                // AddCertificate.
+                // A certificate already in a store is moved; an unknown one is first written to
+                // the store for its status and then gets a row through AddCertificate, so a failed
+                // write leaves no row.
                 if (GetCertificateStatus(certificate.Thumbprint) != CertificateStatus.Unknown)
                 {
                     MoveCertificate(certificate, status);
                 }
                 else
                 {
+                    MoveCertificate(certificate, status);
                     AddCertificate(status, certificate);
                 }
 
