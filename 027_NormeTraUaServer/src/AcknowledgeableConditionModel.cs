@@ -205,10 +205,10 @@ namespace NormeTra.UaServer
                 handler = this as IAcknowledgeableConditionMethods;
             }
 
-            if (handler == null)
+            if (handler == null && (methodHandle.MethodDeclarationId == MethodIds.AcknowledgeableConditionType_Acknowledge || methodHandle.MethodDeclarationId == MethodIds.AcknowledgeableConditionType_Confirm))
             {
                 // With no handler from either source, both Acknowledge and Confirm are refused,
-                // and other methods never reach the base dispatcher.
+                // while other methods still reach the base dispatcher.
                 return StatusCodes.BadUserAccessDenied;
             }
 

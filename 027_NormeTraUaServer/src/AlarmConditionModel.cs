@@ -1778,7 +1778,14 @@ namespace NormeTra.UaServer
                 target = this as IAlarmConditionMethods;
             }
             
-            if (target == null)
+            // Without an alarm handler the alarm methods are refused, while the inherited condition
+            // methods still go to the base dispatcher.
+            if (target == null &&
+                methodHandle.MethodDeclarationId != MethodIds.ConditionType_AddComment &&
+                methodHandle.MethodDeclarationId != MethodIds.ConditionType_Disable &&
+                methodHandle.MethodDeclarationId != MethodIds.ConditionType_Enable &&
+                methodHandle.MethodDeclarationId != MethodIds.AcknowledgeableConditionType_Acknowledge &&
+                methodHandle.MethodDeclarationId != MethodIds.AcknowledgeableConditionType_Confirm)
             {
                 return StatusCodes.BadUserAccessDenied;
             }
