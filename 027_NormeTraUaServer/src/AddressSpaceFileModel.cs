@@ -56,10 +56,10 @@ namespace NormeTra.UaServer
             List<Variant> outputArguments)
         {
             // The implementation comes from FileMethods first and this model second; if neither
-            // provides it, every call, including the inherited file methods, is refused.
+            // provides it, ExportNamespace is refused.
             IAddressSpaceFileMethods methods = FileMethods as IAddressSpaceFileMethods;
             if (methods == null) methods = this as IAddressSpaceFileMethods;
-            if (methods == null) return StatusCodes.BadUserAccessDenied;
+            if (methods == null && methodHandle.MethodDeclarationId == NormeTra.UaBase.MethodIds.AddressSpaceFileType_ExportNamespace) return StatusCodes.BadUserAccessDenied;
             
             // Only ExportNamespace is handled here; it takes no input arguments and gives no
             // output arguments.
