@@ -569,7 +569,7 @@ namespace NormeTra.UaServer
         {
             using (MergeTransitions())
             {
-                var statusCode = base.Acknowledge(this.EventId, comment, clientUserId);
+                var statusCode = base.Acknowledge(eventId, comment, clientUserId);
                 
                 if (statusCode.IsGood())
                 {
