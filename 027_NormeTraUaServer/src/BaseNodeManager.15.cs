@@ -536,7 +536,7 @@ namespace NormeTra.UaServer
 
                     for (int ii = 0; ii < components.Length; ii++)
                     {
-                        if (settings.FirstComponentDelimiter != 0)
+                        if (ii == 0 && settings.FirstComponentDelimiter != 0)
                         {
                             sb.Append(settings.FirstComponentDelimiter);
                         }
