@@ -275,11 +275,10 @@ namespace NormeTra.UaServer
                     }
                 }
 
-                // The evaluated permissions are written only when the node has none yet, or when
-                // the new collection is null or empty, so that the cached value is cleared. A node
-                // that already holds evaluated permissions keeps them when a non-empty collection
-                // is assigned. Nothing here is written unless RolePermissionsEvaluated is true.
-                if (RolePermissionsEvaluated && (node.IRolePermissions == null || rolePermissions == null))
+                // The evaluated permissions replace the cached value, and a null or empty
+                // collection clears it. Nothing here is written unless RolePermissionsEvaluated is
+                // true.
+                if (RolePermissionsEvaluated)
                 {
                     node.IRolePermissions = rolePermissions;
                 }
@@ -294,10 +293,9 @@ namespace NormeTra.UaServer
                     {
                         child.RolePermissions = permissions;
 
-                        // Children follow the same rule as the root. The check is against each
-                        // child's own cached value, while rolePermissions is the single result
-                        // evaluated for the root's collection.
-                        if (RolePermissionsEvaluated && (child.IRolePermissions == null || rolePermissions == null))
+                        // Children follow the same rule as the root. rolePermissions is the
+                        // single result evaluated for the root's collection.
+                        if (RolePermissionsEvaluated)
                         {
                             child.IRolePermissions = rolePermissions;
                         }
@@ -568,6 +566,10 @@ namespace NormeTra.UaServer
                 if (!children.ContainsKey(nodeId))
                 {
                     Node child = FindInMemoryNode(nodeId);
+                    if (child == null)
+                    {
+                        continue;
+                    }
                     children.Add(nodeId, child);
                     CollectChildren(child, children);
                 }
