@@ -917,10 +917,15 @@ namespace NormeTra.UaServer
 
                         processedData = continuationPoint2.Calculator.GetProcessedValue(false);
                     }
+
+                    if (continuationPoint != null)
+                    {
+                        break;
+                    }
                 }
 
                 // calculate final value
-                processedData = continuationPoint2.Calculator.GetProcessedValue(true);
+                processedData = (continuationPoint == null) ? continuationPoint2.Calculator.GetProcessedValue(true) : null;
 
                 while (processedData != null)
                 {
