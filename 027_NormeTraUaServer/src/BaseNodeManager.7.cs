@@ -637,10 +637,19 @@ namespace NormeTra.UaServer
 
             try
             {
-                // The finish step always dispatches to HistoryUpdateEvents, so deletes queued by
-                // BeginHistoryDeleteEvent on the same transaction type also reach that method and
-                // are passed through GetList<UpdateEventDetails>.
-                if (transaction.HistoryEventHandles.Count > 0)
+                // Deletes queued by BeginHistoryDeleteEvent are dispatched to HistoryDeleteEvents
+                // with their DeleteEventDetails; updates go to HistoryUpdateEvents.
+                IList<DeleteEventDetails> deleteDetails = transaction.GetList<DeleteEventDetails>();
+
+                if (transaction.HistoryEventHandles.Count > 0 && deleteDetails != null && deleteDetails.Count > 0)
+                {
+                    HistoryDeleteEvents(
+                        transaction.Context,
+                        transaction,
+                        transaction.HistoryEventHandles,
+                        deleteDetails);
+                }
+                else if (transaction.HistoryEventHandles.Count > 0)
                 {
                     HistoryUpdateEvents(
                         transaction.Context,
