@@ -283,11 +283,11 @@ namespace NormeTra.UaServer
 		    // do node access control checks.
 		    if (!context.IsDefaultServerContext)
 		    {
-		        if (nodeHandle.AttributeId == Attributes.Value)
+		        // A VariableType has no AccessLevel: its Value is governed by the WriteMask bit
+		        // ValueForVariableType, so it takes the WriteMask path below.
+		        if (nodeHandle.AttributeId == Attributes.Value && nodeClass != NodeClass.VariableType)
 		        {
-		            // The cast assumes that a Value write on an in-memory node targets a
-		            // VariableNode; a VariableTypeNode here would throw InvalidCastException. The
-		            // static AccessLevel is checked first, then the user's rights.
+		            // The static AccessLevel is checked first, then the user's rights.
 		            byte userAccessLevel = (node != null) ? ((VariableNode)node).AccessLevel : Server.InternalClient.ReadAttribute<byte>(Server.DefaultRequestContext, nodeHandle.NodeId, Attributes.AccessLevel, 0);
 
 		            // current write
