@@ -889,6 +889,12 @@ namespace NormeTra.UaServer
                         break;
                     }
 
+                    // a bound the reader did not find is no raw data for the aggregate.
+                    if (rawValue.StatusCode == StatusCodes.BadBoundNotFound)
+                    {
+                        continue;
+                    }
+
                     // apply the raw data to the aggregate
                     continuationPoint2.Calculator.QueueRawValue(rawValue);
 

@@ -8,8 +8,8 @@ namespace NormeTra.UaServer
         #region AggregateValues
         /// <summary>
         /// This builds the aggregate continuation point on top of a plain raw read of the requested
-        /// interval. ReturnBounds is false and NumValuesPerNode is 0, so the reader returns every
-        /// raw value in the interval with no per-node limit. The aggregate calculator then works
+        /// interval. ReturnBounds is true and NumValuesPerNode is 0, so the reader returns every
+        /// raw value in the interval plus the bounding values, with no per-node limit. The aggregate calculator then works
         /// from those raw values.
         /// </summary>
         protected virtual HistoryDataReadProcessedContinuationPoint CreateHistoryContinuationPoint(
@@ -26,7 +26,7 @@ namespace NormeTra.UaServer
             {
                 StartTime = details.StartTime,
                 EndTime = details.EndTime,
-                ReturnBounds = false,
+                ReturnBounds = true,
                 NumValuesPerNode = 0,
                 IsReadModified = false,
             };
