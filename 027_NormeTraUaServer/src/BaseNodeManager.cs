@@ -195,7 +195,7 @@ namespace NormeTra.UaServer
             {
                 // Fast path for a uri already owned. Note that the server-wide index is returned
                 // here, while the loop below returns the local array position.
-                if (NamespaceUris.Contains(namespaceUri))
+                if (NamespaceUris != null && NamespaceUris.Contains(namespaceUri))
                 {
                     return (ushort)Server.NamespaceUris.IndexOf(namespaceUri);
                 }
