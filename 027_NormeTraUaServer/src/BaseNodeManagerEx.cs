@@ -329,9 +329,9 @@ namespace NormeTra.UaServer
                 oldMinTime = datasourcedh.DataSource.GetMinSamplingInterval();
                 minTime = datasourcedh.DataSource.SetMonitoringMode(itemHandle.MonitoredItemId, monitoringMode);
             }
-            // Unlike the other paths, only a change from no enabled items to some enabled item is
-            // reported; disabling the last item raises no notice.
-            if (oldMinTime == -1 && minTime != -1) OnMonitoringChanged(context, datasourcedh, oldMinTime, minTime);
+            // As in the other paths, any change of the fastest enabled interval is reported,
+            // including disabling the last item.
+            if (oldMinTime != minTime) OnMonitoringChanged(context, datasourcedh, oldMinTime, minTime);
             return StatusCodes.Good;
         }
         #endregion
