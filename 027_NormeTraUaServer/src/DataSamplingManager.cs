@@ -357,8 +357,8 @@ namespace NormeTra.UaServer
                     }
 
                     var now = Utils.GetTickCount();
-                    // With no groups left, nextPoll stays at long.MaxValue. The cast below then
-                    // wraps, which can make the delay negative and loop again without waiting.
+                    // With no groups left, nextPoll stays at long.MaxValue, and the wait is then
+                    // the full MinPollingInterval.
                     var nextPoll = long.MaxValue;
 
                     lock (m_Lock)
@@ -375,9 +375,10 @@ namespace NormeTra.UaServer
                     // The wait is capped at MinPollingInterval, so the stop event and newly added
                     // groups are checked at least that often. For example, a next poll due in 450
                     // ms gives a 100 ms wait.
-                    delay = Math.Min((int)(nextPoll - now), (int)MinPollingInterval);
+                    delay = (int)Math.Min(nextPoll - now, (long)MinPollingInterval);
                 }
-                while (delay <= 0 || !m_StopPollingEvent.WaitOne(delay));
+                while ((delay <= 0 || !m_StopPollingEvent.WaitOne(delay)) &&
+                       Volatile.Read(ref m_PollingThread) == Thread.CurrentThread);
             }
             catch (Exception e)
             {
@@ -458,14 +459,14 @@ namespace NormeTra.UaServer
                     };
                     error = ioManager.BeginRead(handle, item.NodeToRead);
 
-                    // A failed BeginRead reports only that item, then returns without reading the
-                    // remaining items and without FinishDataTransaction.
+                    // A failed BeginRead reports only that item, and the remaining items are
+                    // still read before FinishDataTransaction.
                     if (StatusCode.IsBad(error))
                     {
                         ReportItem(
                             item,
                             new DataValue(error));
-                        return;
+                        continue;
                     }
                 }
 
