@@ -279,7 +279,7 @@ namespace NormeTra.UaServer
             {
                 if (configuration.SubscribedDataSet != null)
                 {
-                    ret = SubscribedDataSet.Update(configuration.SubscribedDataSet, DataSetMetaData);
+                    ret = SubscribedDataSet.Update(configuration.SubscribedDataSet, configuration.DataSetMetaData);
 
                     if (ret.IsBad())
                     {
