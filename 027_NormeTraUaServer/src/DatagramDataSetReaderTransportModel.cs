@@ -58,11 +58,10 @@ namespace NormeTra.UaServer
 		/// <inheritdoc/>
 		internal override DataSetReaderTransportDataType ToDataType()
 		{
-			// Address is dereferenced without a null check, so the model must hold an address
-			// before it is converted.
+			// A model without an address is converted to a record with a null address.
 			return new DatagramDataSetReaderTransportDataType()
 			{
-				Address = Address.ToDataType(),
+				Address = Address?.ToDataType(),
 				DatagramQos = DatagramQos,
 				QosCategory = QosCategory,
 				Topic = Topic,
@@ -87,8 +86,7 @@ namespace NormeTra.UaServer
 		:
 			base(template)
 		{
-			// A null template leaves every property null, Address included, so an empty model
-			// cannot be converted.
+			// A null template leaves every property null, Address included.
 			if (template != null)
 			{
 				if (template.Address != null)
