@@ -351,9 +351,20 @@ namespace NormeTra.UaServer
 
 			if (m == null)
 			{
-				// When neither source handles dialog methods, every call, even the inherited
-				// condition methods, is refused.
-				return StatusCodes.BadUserAccessDenied;
+				// When neither source handles dialog methods, the dialog calls are refused and the
+				// inherited condition methods go to the base dispatcher.
+				if (methodHandle.MethodDeclarationId == MethodIds.DialogConditionType_Respond ||
+					methodHandle.MethodDeclarationId == MethodIds.DialogConditionType_Respond2)
+				{
+					return StatusCodes.BadUserAccessDenied;
+				}
+
+				return base.DispatchMethod(
+					context,
+					methodHandle,
+					inputArguments,
+					inputArgumentResults,
+					outputArguments);
 			}
 
 			// Respond
