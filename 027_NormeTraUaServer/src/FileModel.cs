@@ -509,7 +509,7 @@ namespace NormeTra.UaServer
 
                 if ((accessMasks & UserAccessMask.Write) != 0)
                 {
-                    permissions |= PermissionType.WriteRolePermissions;
+                    permissions |= PermissionType.Write;
                 }
 
                 return this.NodeAccessInfo.HasAccess(permissions, context.ScopeIds, context.SecurityMode);
