@@ -155,8 +155,8 @@ namespace NormeTra.UaServer
 			}
 			// assign basic event fields.
 			EventId = (!ByteString.IsNull(eventId)) ? eventId : Guid.NewGuid().ToByteArray();
-			// Unlike the other overload, EventType here is the resolved argument, but the
-			// published EventType field below is taken from the source node's type definition.
+			// As in the other overload, EventType here is the resolved argument and is also the
+			// published EventType field below.
 			EventType = (this.EventType = (!NodeId.IsNull(eventType)) ? ExpandedNodeId.ToNodeId(eventType, m_manager.NamespaceUris) : ObjectTypeIds.BaseEventType);
 			SourceNode = (this.SourceNode = sourceNode.NodeId);
 			
@@ -176,9 +176,8 @@ namespace NormeTra.UaServer
 				RolePermissions = rolePermissions;
 			}
 			Set("EventId", EventId);
-			// Subscribers receive the source node's TypeDefinitionId as EventType, which can
-			// differ from the EventType property set above.
-			Set("EventType", sourceNode.TypeDefinitionId);
+			// Subscribers receive the EventType property set above.
+			Set("EventType", EventType);
 			Set("SourceNode", SourceNode);
 			Set("SourceName", sourceNode.BrowseName.Name);
 			Set("Time", Time);
