@@ -335,7 +335,7 @@ namespace NormeTra.UaServer
                     DataValue datavalue = fullContinuationPoint.Reader.GetValue();
 
                     // check for exact match - no other other processing required.
-                    if (datavalue.SourceTimestamp == details.ReqTimes[ii])
+                    if (datavalue.SourceTimestamp == details.ReqTimes[ii] && datavalue.StatusCode != StatusCodes.BadBoundNotFound)
                     {
                         // An exact match is returned as stored. It skips interpolation and
                         // RemoveTimestampsIfRequired, so its timestamps are not trimmed.

@@ -29,8 +29,9 @@ namespace NormeTra.UaServer
             // backward only when EndTime is set and earlier than StartTime. For example, a start
             // at 10:00 with an end at 09:00 runs backward.
             m_timeFlowsBackward = (details.StartTime == DateTime.MinValue || (details.EndTime != DateTime.MinValue && details.EndTime < details.StartTime));
-            m_startTime = details.StartTime;
-            m_endTime = details.EndTime;
+            // With StartTime unset, the walk starts at EndTime and has no lower time limit.
+            m_startTime = (details.StartTime == DateTime.MinValue) ? details.EndTime : details.StartTime;
+            m_endTime = (details.StartTime == DateTime.MinValue) ? DateTime.MinValue : details.EndTime;
             m_numValuesPerNode = details.NumValuesPerNode;
             m_isReadModified = details.IsReadModified;
 
@@ -274,15 +275,11 @@ namespace NormeTra.UaServer
                     // retrieve first matching back-item in batch database or report start-size StateCode Bad_BoundNotFound
                     if (!m_timeFlowsBackward && dataValue != null && dataValue.SourceTimestamp > m_timestamp)
                     {
-                        // The same before-start lookup as in Next. The extra MoveNext then steps
-                        // forward again so that the following step starts from the original
-                        // position.
+                        // The same before-start lookup as in Next.
                         if (m_enumerator.MoveBack())
                         {
                             dataValue = m_enumerator.GetValue();
                         }
-                        // Correct next
-                        m_enumerator.MoveNext();
                     }
 
                     if (dataValue == null)
@@ -438,8 +435,8 @@ namespace NormeTra.UaServer
             dataValue = new DataValue
             {
                 StatusCode = StatusCodes.BadBoundNotFound,
-                ServerTimestamp = m_timestamp,
-                SourceTimestamp = m_timestamp
+                ServerTimestamp = timestamp,
+                SourceTimestamp = timestamp
             };
 
             SaveDataValue(dataValue);
