@@ -102,10 +102,7 @@ namespace NormeTra.UaServer
                     if (!m_timeFlowsBackward && dataValue != null && dataValue.SourceTimestamp > m_timestamp)
                     {
                         // Retrieve previous batch Element - there is still a chance that the start time equals the first element in the new batch
-                        if (m_enumerator.MoveBack())
-                        {
-                            dataValue = m_enumerator.GetValue();
-                        }
+                        dataValue = m_enumerator.MoveBack() ? m_enumerator.GetValue() : null;
                     }
                     // If no value exists on that side of StartTime, a BadBoundNotFound value
                     // stamped with StartTime is returned instead.
@@ -276,10 +273,7 @@ namespace NormeTra.UaServer
                     if (!m_timeFlowsBackward && dataValue != null && dataValue.SourceTimestamp > m_timestamp)
                     {
                         // The same before-start lookup as in Next.
-                        if (m_enumerator.MoveBack())
-                        {
-                            dataValue = m_enumerator.GetValue();
-                        }
+                        dataValue = m_enumerator.MoveBack() ? m_enumerator.GetValue() : null;
                     }
 
                     if (dataValue == null)

@@ -126,6 +126,7 @@ namespace NormeTra.UaServer
                 }
 
                 m_view  = view;
+                m_lock  = view.Table;
                 // Search returns -1 for an empty view, the view count when every row is before the
                 // timestamp, otherwise the first row at or after it.
                 m_index = Search(timestamp);
@@ -175,11 +176,11 @@ namespace NormeTra.UaServer
             {
                 lock (m_lock)
                 {
-                    // From the end marker the index becomes the last row and is then decremented,
-                    // so the first MoveBack after the end lands on the second-to-last row.
+                    // From the end marker the index becomes the view count and is then decremented,
+                    // so the first MoveBack after the end lands on the last row.
                     if (m_index == Int32.MaxValue)
                     {
-                        m_index = m_view.Count-1;
+                        m_index = m_view.Count;
                     }
 
                     if (m_index < 0)
@@ -189,6 +190,11 @@ namespace NormeTra.UaServer
                     else
                     {
                         m_index--;
+                    }
+
+                    if (m_index < 0)
+                    {
+                        return false;
                     }
 
                     if (m_index >= m_view.Count)
@@ -355,6 +361,7 @@ namespace NormeTra.UaServer
             m_dataset.Tables[0].Columns.Add("Timestamp", typeof(DateTime));
             m_dataset.Tables[0].Columns.Add("Value", typeof(DataValue));
             m_dataset.Tables[0].Columns.Add("ModificationInfo", typeof(ModificationInfo));
+            m_lock = m_dataset.Tables[0];
         }
 
         /// <inheritdoc/>
