@@ -85,8 +85,8 @@ namespace NormeTra.UaServer
 		/// <param name="annotation">The annotation to adjust.</param>
 		internal void AdjustAnnotation(ref InstanceAnnotation annotation)
 		{
-			// When either mode is set, both modes are overwritten together, so a mode left null
-			// here clears any mode set earlier on the annotation.
+			// When either mode is set, the set modes are overwritten, and a mode left null
+			// here keeps any mode set earlier on the annotation.
 			if (m_bindMode != null || m_initMode != null)
 			{
 				annotation = new InstanceAnnotation
@@ -95,8 +95,8 @@ namespace NormeTra.UaServer
 					NamespaceUri = annotation.NamespaceUri,
 					AttributeId = annotation.AttributeId,
 					IsAttribute = annotation.IsAttribute,
-					BindMode = m_bindMode,
-					InitMode = m_initMode
+					BindMode = m_bindMode ?? annotation.BindMode,
+					InitMode = m_initMode ?? annotation.InitMode
 				};
 			}
 		}
@@ -170,8 +170,8 @@ namespace NormeTra.UaServer
 		internal void AdjustAnnotation(string propertyName, ref InstanceAnnotation annotation)
 		{
 			// The all-properties annotator runs first and the per-property one second, so a
-			// per-property setting wins. Because each replaces both modes, a per-property
-			// annotator with only BindMode set also clears an InitMode given for all properties.
+			// per-property setting wins. Because each replaces only the modes it sets, a per-property
+			// annotator with only BindMode set keeps an InitMode given for all properties.
 			m_allInstances?.AdjustAnnotation(ref annotation);
 			if (m_instances.TryGetValue(propertyName, out InstanceAnnotator instance))
 			{
