@@ -191,17 +191,16 @@ namespace NormeTra.UaServer
 
             // save the updated value.
             field = value;
-            // Runs before the status is thrown below, so listeners see the new value even when the
-            // caller gets an exception.
+            // Runs before the status is recorded below, so listeners see the new value first.
             RaisePropertyChangedEvent(propertyName);
 
             // set the status code
             // must do after raise event in order for notifications to work.
             if (statusCode.Code != StatusCodes.Good)
             {
-                // The field is already updated at this point. Any code other than Good still
-                // reaches the caller as an exception.
-                throw new StatusException(statusCode);
+                // The field is already updated at this point. Any code other than Good is
+                // recorded for the property.
+                SetStatusCode(propertyName, statusCode);
             }
 
             // value was changed.
