@@ -249,7 +249,7 @@ namespace NormeTra.UaServer
                 // Nullable enum properties, such as MyEnum?, are converted to their underlying
                 // enum type. Enum.ToObject then maps the wire integer, for example 2, to the enum
                 // member that has that value.
-                newValue = Enum.ToObject(Nullable.GetUnderlyingType(type) ?? type, value);
+                newValue = value == null ? null : Enum.ToObject(Nullable.GetUnderlyingType(type) ?? type, value);
             }
             else if (
                     dataType.BuiltInType != BuiltInType.Null &&
