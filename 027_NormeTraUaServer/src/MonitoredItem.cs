@@ -336,8 +336,8 @@ namespace NormeTra.UaServer
             get
             {
                 // A finished aggregate interval makes the item ready even without a new raw value,
-                // and regardless of mode or the pending flag.
-                if (m_calculator != null && m_calculator.HasEndTimePassed(DateTime.UtcNow)) {
+                // and regardless of the pending flag, unless the item is Disabled.
+                if (m_calculator != null && m_monitoringMode != MonitoringMode.Disabled && m_calculator.HasEndTimePassed(DateTime.UtcNow)) {
                     return true;
                 }
 
