@@ -24,13 +24,6 @@ namespace NormeTra.UaServer
         /// value.
         /// </summary>
         private readonly ServerManager m_server;
-
-        /// <summary>
-        /// Set by GetModelHandle and read later by the value handler, so the handler always works
-        /// from the instance most recently passed to GetModelHandle, not necessarily from this
-        /// object.
-        /// </summary>
-        private NamespaceMetadataModel m_model;
         #endregion
 
         #region Constructors
@@ -51,14 +44,14 @@ namespace NormeTra.UaServer
         /// </summary>
         public override ModelHandle GetModelHandle(StringTable namespaceUris, object instance)
         {
-            m_model = instance as NamespaceMetadataModel;
+            NamespaceMetadataModel model = instance as NamespaceMetadataModel;
             // An instance of any other type gets no handle, and no mappings are set up for it.
-            if (m_model == null)
+            if (model == null)
             {
                 return null;
             }
 
-            ModelHandle handle = ModelMapper.GetModelHandle(namespaceUris, m_model);
+            ModelHandle handle = ModelMapper.GetModelHandle(namespaceUris, model);
             if (handle != null && handle.Mappings.Count > 0)
             {
                 foreach (ModelMapping modelMapping in handle.Mappings)
@@ -67,7 +60,7 @@ namespace NormeTra.UaServer
                     // paths that merely end in that name keep their default mapping.
                     if (modelMapping.BrowsePath.Length == 1 && modelMapping.BrowsePath[0] == "DefaultUserRolePermissions")
                     {
-                        modelMapping.MappingData = new Delegate[] { new ModelMappingGetValueHandler(GetDefaultUserRolePermissions) };
+                        modelMapping.MappingData = new Delegate[] { new ModelMappingGetValueHandler(context => GetDefaultUserRolePermissions(context, model)) };
                     }
                 }
             }
@@ -79,11 +72,11 @@ namespace NormeTra.UaServer
         /// Returns the subset of DefaultRolePermissions whose roles the caller holds, matched
         /// through the server's effective role configurations by role Id.
         /// </summary>
-        private DataValue GetDefaultUserRolePermissions(IMapperContext context)
+        private DataValue GetDefaultUserRolePermissions(IMapperContext context, NamespaceMetadataModel model)
         {
             // Without a request context there are no caller roles, and without defaults or a
             // server nothing can be matched, so the value is empty but still carries timestamps.
-            if (context is not RequestContext requestContext || m_model.DefaultRolePermissions == null || m_server == null)
+            if (context is not RequestContext requestContext || model.DefaultRolePermissions == null || m_server == null)
             {
                 return new DataValue { SourceTimestamp = DateTime.UtcNow, ServerTimestamp = DateTime.UtcNow };
             }
@@ -96,7 +89,7 @@ namespace NormeTra.UaServer
             // the one for 7.
             foreach (uint roleId in requestContext.RoleIds)
             {
-                foreach (RolePermissionType rolePermissionType in m_model.DefaultRolePermissions)
+                foreach (RolePermissionType rolePermissionType in model.DefaultRolePermissions)
                 {
                     // A default entry whose RoleId has no effective configuration is never
                     // returned.
