@@ -54,6 +54,7 @@ namespace NormeTra.UaServer
                     ntarget.ValueRank               = nsource.ValueRank;
                     ntarget.ArrayDimensions         = nsource.ArrayDimensions;
                     ntarget.AccessLevel             = nsource.AccessLevel;
+                    ntarget.UserAccessLevel         = nsource.UserAccessLevel;
                     ntarget.MinimumSamplingInterval = nsource.MinimumSamplingInterval;
                     ntarget.Historizing             = nsource.Historizing;
                     ntarget.TypeDefinitionId        = nsource.TypeDefinitionId;
