@@ -1653,7 +1653,7 @@ namespace NormeTra.UaServer
         {
           var removeCode = this.RemoveWriter(conf, r);
           ret.ReferencesResults[i] = removeCode;
-          changed = removeCode.IsGood();
+          changed |= removeCode.IsGood();
         }
       }
 
@@ -1665,7 +1665,7 @@ namespace NormeTra.UaServer
         {
           var removeCode = this.RemoveReader(conf, r);
           ret.ReferencesResults[i] = removeCode;
-          changed = removeCode.IsGood();
+          changed |= removeCode.IsGood();
         }
       }
 
@@ -1677,7 +1677,7 @@ namespace NormeTra.UaServer
         {
           var removeCode = this.RemoveWriterGroup(conf, r);
           ret.ReferencesResults[i] = removeCode;
-          changed = removeCode.IsGood();
+          changed |= removeCode.IsGood();
         }
       }
 
@@ -1689,7 +1689,7 @@ namespace NormeTra.UaServer
         {
           var removeCode = this.RemoveReaderGroup(conf, r);
           ret.ReferencesResults[i] = removeCode;
-          changed = removeCode.IsGood();
+          changed |= removeCode.IsGood();
         }
       }
 
@@ -1701,7 +1701,7 @@ namespace NormeTra.UaServer
         {
           var removeCode = this.RemoveConnection(conf, r);
           ret.ReferencesResults[i] = removeCode;
-          changed = removeCode.IsGood();
+          changed |= removeCode.IsGood();
         }
       }
 
@@ -1715,7 +1715,7 @@ namespace NormeTra.UaServer
         {
           var removeCode = this.RemovePublishedDataSet(conf, r);
           ret.ReferencesResults[i] = removeCode;
-          changed = removeCode.IsGood();
+          changed |= removeCode.IsGood();
         }
       }
 
@@ -1768,7 +1768,7 @@ namespace NormeTra.UaServer
           this.ModifyPublishedDataSet(conf, r, out code, out nodeId, out changedDataSetName);
           ret.ReferencesResults[i] = code;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
 
           if (code.IsGood())
           {
@@ -1788,7 +1788,7 @@ namespace NormeTra.UaServer
           this.ModifyConnection(conf, r, out code, out nodeId);
           ret.ReferencesResults[i] = code;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -1803,7 +1803,7 @@ namespace NormeTra.UaServer
           this.ModifyReaderGroup(conf, r, out code, out nodeId);
           ret.ReferencesResults[i] = code;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -1818,7 +1818,7 @@ namespace NormeTra.UaServer
           this.ModifyWriterGroup(conf, r, out code, out nodeId);
           ret.ReferencesResults[i] = code;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -1833,7 +1833,7 @@ namespace NormeTra.UaServer
           this.ModifyReader(conf, r, preferredLocales, roles, out code, out nodeId);
           ret.ReferencesResults[i] = code;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -1848,7 +1848,7 @@ namespace NormeTra.UaServer
           this.ModifyWriter(conf, r, preferredLocales, roles, out code, out nodeId);
           ret.ReferencesResults[i] = code;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2039,7 +2039,7 @@ namespace NormeTra.UaServer
           ret.ReferencesResults[i] = code;
           ret.ConfigurationValues[i] = value;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2056,7 +2056,7 @@ namespace NormeTra.UaServer
           ret.ReferencesResults[i] = code;
           ret.ConfigurationValues[i] = value;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2073,7 +2073,7 @@ namespace NormeTra.UaServer
           ret.ReferencesResults[i] = code;
           ret.ConfigurationValues[i] = value;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2090,7 +2090,7 @@ namespace NormeTra.UaServer
           ret.ReferencesResults[i] = code;
           ret.ConfigurationValues[i] = value;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2107,7 +2107,7 @@ namespace NormeTra.UaServer
           ret.ReferencesResults[i] = code;
           ret.ConfigurationValues[i] = value;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2124,7 +2124,7 @@ namespace NormeTra.UaServer
           ret.ReferencesResults[i] = code;
           ret.ConfigurationValues[i] = value;
           ret.ConfigurationObjects[i] = nodeId;
-          changed = code.IsGood();
+          changed |= code.IsGood();
         }
       }
 
@@ -2167,6 +2167,7 @@ namespace NormeTra.UaServer
       DummyArgument dummy = null)
       : base((PubSubKeyServiceModel) template)
     {
+      this.m_connections = new List<PubSubConnectionModel>();
       if (template == null)
       {
         this.PublishedDataSets = new DataSetFolderModel();
