@@ -276,11 +276,9 @@ namespace NormeTra.UaServer
 
             try
             {
-                TraceBase<TraceServerModuleInfo>.Error("HistoryReadResults={0}", new Variant((IEnumerable<StatusCode>)new List<StatusCode>(data.Results.Select(i => i.StatusCode))));
-
                 if (TraceBase<TraceServerModuleInfo>.IncludeInterfaceCall)
                 {
-                    TraceBase<TraceServerModuleInfo>.InterfaceCall("HistoryReadResults={0}", new Variant((IEnumerable<StatusCode>)new List<StatusCode>(data.Results.Select(i => i.StatusCode))));
+                    TraceBase<TraceServerModuleInfo>.InterfaceCall("HistoryReadResults={0}", new Variant((IEnumerable<StatusCode>)new List<StatusCode>(data.Results.Select(i => i != null ? i.StatusCode : (StatusCode)StatusCodes.BadTimeout))));
                 }
 
                 // check if call was cancelled.
