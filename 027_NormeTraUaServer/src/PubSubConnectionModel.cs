@@ -97,7 +97,7 @@ namespace NormeTra.UaServer
             ConnectionProperties = ((List<KeyValuePair>)configuration.ConnectionProperties)?.ToArray();
             PublisherId = configuration.PublisherId;
             TransportProfileUri = new SelectionListModel<string>() { Value = configuration.TransportProfileUri };
-            // This may be null when no settings are given and the profile is not "opc.udp". Update
+            // This may be null when no settings are given and the profile is not UDP UADP. Update
             // then keeps requiring null settings.
             TransportSettings = CreateTransportSettings(configuration.TransportSettings, configuration.TransportProfileUri);
             Diagnostics = new PubSubDiagnosticsConnectionModel();
@@ -299,9 +299,10 @@ namespace NormeTra.UaServer
                 case BrokerConnectionTransportDataType bt:
                     return new BrokerConnectionTransportModel(bt);
             }
-            // Only an exact "opc.udp" gets default datagram settings. Any other profile without
-            // settings yields null.
-            if (transportProfileUri == "opc.udp") // UDP Transport without transport settings, use the default settings
+            // Only the UDP UADP profile URI (or "opc.udp") gets default datagram settings. Any other
+            // profile without settings yields null.
+            if (transportProfileUri == "http://opcfoundation.org/UA-Profile/Transport/pubsub-udp-uadp"
+                || transportProfileUri == "opc.udp") // UDP Transport without transport settings, use the default settings
             {
                 return new DatagramConnectionTransportModel();
             }
