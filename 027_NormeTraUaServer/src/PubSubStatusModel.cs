@@ -338,6 +338,12 @@ namespace NormeTra.UaServer
 
                     this.m_synchronizationContext.Post(() =>
                     {
+                        // A pause or disable during the start already moved the element on; the
+                        // late result must not overwrite that state.
+                        if (this.ElementState != elementState)
+                        {
+                            return;
+                        }
                         this.ElementState = nextState;
                         // Only a successful restart after an error counts as operational from
                         // error; a first start does not.
@@ -365,7 +371,14 @@ namespace NormeTra.UaServer
                     // Setting Restarting fires the handler again, which calls StartAsync. So
                     // retries repeat every 2 seconds until a start succeeds or the model is
                     // disposed.
-                    this.m_synchronizationContext.Post(() => this.ElementState = PubSubElementState.Restarting);
+                    this.m_synchronizationContext.Post(() =>
+                    {
+                        // A pause or disable during the delay ends the retry cycle.
+                        if (this.ElementState == PubSubElementState.StartError)
+                        {
+                            this.ElementState = PubSubElementState.Restarting;
+                        }
+                    });
                     break;
             }
 
