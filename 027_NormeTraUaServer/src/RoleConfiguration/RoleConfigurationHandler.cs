@@ -74,13 +74,15 @@ namespace NormeTra.UaServer.RoleConfiguration
 
         /// <summary>
         /// The text format is read strictly in order: an optional "[nstable]" section first, then
-        /// "[roles]". Both header checks advance the position, so when the first line is not
-        /// "[nstable]" it is skipped and the second line is tested for "[roles]".
+        /// "[roles]". The "[nstable]" check advances the position only on a match, so a file may
+        /// begin directly with "[roles]".
         /// </summary>
         private static RoleConfigurations LoadIni(FileInfo file)
         {
             RoleConfigurations result = new RoleConfigurations();
             result.File = file;
+            // Without the optional "[nstable]" section the table is empty, as Save writes it.
+            result.NamespaceTable = new string[0];
 
             string[] iniData = PrepareIniFile(file.FullName);
 
@@ -88,7 +90,11 @@ namespace NormeTra.UaServer.RoleConfiguration
             // indexes the first line.
             if (iniData.Length == 0) throw new RoleConfigurationHandlerException("configuration file is empty");
             int position = 0;
-            if (iniData[position++] == "[nstable]") result.NamespaceTable = CollectNamespaces(iniData, ref position);
+            if (iniData[position] == "[nstable]")
+            {
+                position++;
+                result.NamespaceTable = CollectNamespaces(iniData, ref position);
+            }
             if (iniData[position++] == "[roles]")
             {
                 result.EnableOnlineConfiguration = GetEnableOnlineConfiguration(iniData, ref position);
