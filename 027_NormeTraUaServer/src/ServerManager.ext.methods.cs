@@ -259,7 +259,10 @@ namespace NormeTra.UaServer
         {
             lock (m_serverObject)
             {
-                m_serverObject.ServerStatus.SecondsTillShutdown--;
+                if (m_serverObject.ServerStatus.SecondsTillShutdown > 0)
+                {
+                    m_serverObject.ServerStatus.SecondsTillShutdown--;
+                }
 
                 // The ticker stops itself when the countdown reaches zero. The null check matters
                 // because RequestServerStateChange disposes and clears this timer under the same
@@ -587,15 +590,10 @@ namespace NormeTra.UaServer
                     var newPublicKey = PlatformUtils.GetPublicKey(m_newCertificate).ExportParameters(false);
                     var oldPublicKey = PlatformUtils.GetPublicKey(oldCertificate).ExportParameters(false);
 
-                    if (privateKey != null && newPublicKey.Equals(oldPublicKey))
+                    // RSAParameters holds arrays, so the keys are compared by their contents.
+                    if (privateKey != null && !(TypeUtils.IsEqual(newPublicKey.Modulus, oldPublicKey.Modulus) && TypeUtils.IsEqual(newPublicKey.Exponent, oldPublicKey.Exponent)))
                     {
                         privateKey = null;
-
-                        if (m_newCertificate != null && newPublicKey.Equals(oldPublicKey))
-                        {
-                            privateKey = m_newCertificate;
-                            m_newCertificate = null;
-                        }
                     }
 
                     // Returning here leaves the stores and configuration unchanged, because
