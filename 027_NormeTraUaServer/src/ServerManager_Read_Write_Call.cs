@@ -456,7 +456,7 @@ namespace NormeTra.UaServer
                 // determine transaction type.
                 TransactionType transactionType = TransactionType.Unknown;
 
-                switch ((historyReadDetails.TypeId.Identifier as uint?).Value)
+                switch ((historyReadDetails?.TypeId.Identifier as uint?).GetValueOrDefault())
                 {
                     // Each details type is accepted by its data type id or by either of its
                     // encoding ids.
@@ -493,7 +493,7 @@ namespace NormeTra.UaServer
                         }
                 }
 
-                if (transactionType == TransactionType.Unknown)
+                if (transactionType == TransactionType.Unknown && historyReadDetails != null)
                 {
                     // Details of any other type reject the whole request.
                     throw new StatusException(StatusCodes.BadHistoryOperationUnsupported);
