@@ -1258,7 +1258,7 @@ namespace NormeTra.UaServer
 		private UserIdentityToken ValidateUserIdentityToken(RequestContext context, ExtensionObject identityToken, SignatureData userTokenSignature, out UserTokenPolicy policy)
 		{
 			// extract the identity token.
-			UserIdentityToken token = (UserIdentityToken)identityToken.Body;
+			UserIdentityToken token = identityToken?.Body as UserIdentityToken;
 
 			// find the user token policy.
 			policy = FindUserTokenPolicy(identityToken);
