@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -54,9 +55,14 @@ namespace NormeTra.UaServer
         public override void Send(SendOrPostCallback d, object state)
         {
             var ev = new ManualResetEventSlim();
-            var item = new WorkItem { m_action = _ => { try { d(state); } finally { ev.Set(); } }, m_state = null };
+            Exception error = null;
+            var item = new WorkItem { m_action = _ => { try { d(state); } catch (Exception ex) { error = ex; } finally { ev.Set(); } }, m_state = null };
             m_queue.Add(item);
             ev.Wait();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
         }
 
         #endregion
@@ -127,6 +133,12 @@ namespace NormeTra.UaServer
                             if (task.Exception != null)
                             {
                                 tcs.SetException(task.Exception);
+                                return;
+                            }
+
+                            if (task.IsCanceled)
+                            {
+                                tcs.SetCanceled();
                                 return;
                             }
 
