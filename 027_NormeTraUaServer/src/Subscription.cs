@@ -1042,7 +1042,7 @@ namespace NormeTra.UaServer
                 else
                 {
                     TraceServerModuleInfo.Info("CLEARED DROPPED {0}", m_sentMessages.Count);
-                    m_sentMessages.RemoveRange(0, messages.Count);
+                    m_sentMessages.RemoveRange(0, Math.Min(messages.Count, m_sentMessages.Count));
                 }
             }
 
@@ -1206,12 +1206,15 @@ namespace NormeTra.UaServer
                 m_diagnostics.NextSequenceNumber = (uint)m_sequenceNumber;
             }
 
+            // zero means no limit on the notifications per message.
+            uint maxNotifications = (m_maxNotificationsPerPublish == 0) ? UInt32.MaxValue : m_maxNotificationsPerPublish;
+
             // put event notifications into message.
-            if (events.Count > 0 && notificationCount < m_maxNotificationsPerPublish)
+            if (events.Count > 0 && notificationCount < maxNotifications)
             {
                 EventNotificationList message2 = new EventNotificationList();
 
-                while (events.Count > 0 && notificationCount < m_maxNotificationsPerPublish)
+                while (events.Count > 0 && notificationCount < maxNotifications)
                 {
                     message2.Events.Add(events.Dequeue());
                     notificationCount++;
@@ -1221,7 +1224,7 @@ namespace NormeTra.UaServer
             }
 
             // put datachange notifications into message.
-            if (datachanges.Count > 0 && notificationCount < m_maxNotificationsPerPublish)
+            if (datachanges.Count > 0 && notificationCount < maxNotifications)
             {
                 bool diagnostics = false;
 
@@ -1229,7 +1232,7 @@ namespace NormeTra.UaServer
                 message2.MonitoredItems = new MonitoredItemNotificationCollection(datachanges.Count);
                 message2.DiagnosticInfos = new DiagnosticInfoCollection(datachanges.Count);
 
-                while (datachanges.Count > 0 && notificationCount < m_maxNotificationsPerPublish)
+                while (datachanges.Count > 0 && notificationCount < maxNotifications)
                 {
                     MonitoredItemNotification datachange = datachanges.Dequeue();
 
@@ -2561,6 +2564,7 @@ namespace NormeTra.UaServer
         {
             // the condition item being monitored.
             MonitoredItem conditionItem = null;
+            LinkedListNode<MonitoredItem> conditionNode = null;
 
             // queue the refesh start event.
             GenericEvent startEvent = new GenericEvent(m_server.FilterManager);
@@ -2594,6 +2598,7 @@ namespace NormeTra.UaServer
                     
                     monitoredItem.QueueEvent(m_server.DefaultRequestContext, startEvent, true);
                     conditionItem = monitoredItem;
+                    conditionNode = node;
                     break;
                 }
 
@@ -2638,9 +2643,9 @@ namespace NormeTra.UaServer
                 message);
 
             conditionItem.QueueEvent(m_server.DefaultRequestContext, endEvent, true);
-            // The wrapper node is in no list, so OnReadyToPublish only flags the item's triggered
-            // items.
-            OnReadyToPublish(new LinkedListNode<MonitoredItem>(conditionItem));
+            // OnReadyToPublish moves the item's node to the publish list so the events go out on
+            // the next publish.
+            OnReadyToPublish(conditionNode);
         }
                 
         /// <summary>
