@@ -613,10 +613,9 @@ namespace NormeTra.UaServer
                 Hierarchy.Remove(node);
             }
 
-            // A reference is dropped if either end lies below an optional path. A reference whose
-            // end is exactly the optional node (no trailing "/") does not match here, so it stays
-            // in References.
-            foreach (FullyInstantiatedReference reference in References.Where(item => optionals.Any(o => item.SourcePath.StartsWith(o) || item.TargetPath.StartsWith(o))).ToList())
+            // A reference is dropped if either end is an optional node or lies below one. A "/"
+            // is appended to each end so that the optional node itself also matches.
+            foreach (FullyInstantiatedReference reference in References.Where(item => optionals.Any(o => (item.SourcePath + "/").StartsWith(o) || (item.TargetPath + "/").StartsWith(o))).ToList())
             {
                 References.Remove(reference);
             }
