@@ -209,6 +209,7 @@ namespace NormeTra.UaServer
             }
 
             var model =  new ExtensionFieldModel(key, value);
+            model.NodeId = new NodeId(System.Guid.NewGuid(), 1);
             m_dictionary.Add(key, model);
 
             // The event fires after the entry is stored, so handlers can already find it. Handlers
