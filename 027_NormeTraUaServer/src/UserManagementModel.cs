@@ -255,7 +255,10 @@ namespace NormeTra.UaServer
         {
             // The handler is removed before Users is cleared, so a late change event cannot refill
             // it after disposal.
-            m_userManager.UsersChanged -= UserManager_UsersChangedEvent;
+            if (m_userManager != null)
+            {
+                m_userManager.UsersChanged -= UserManager_UsersChangedEvent;
+            }
 
             Users = null;
         }
