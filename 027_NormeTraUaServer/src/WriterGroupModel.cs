@@ -228,6 +228,7 @@ namespace NormeTra.UaServer
                 m_writerGroup.DiagnosticsUpdated -= WriterGroup_DiagnosticsUpdated;
                 m_writerGroup.Dispose();
                 m_writerGroup = null;
+                PropagateWriterGroup();
                 Status.PubSubElement = null;
             }
         }
