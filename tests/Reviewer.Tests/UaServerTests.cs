@@ -59,6 +59,8 @@ public class UaServerTests
 
         // a node the address space does not hold is refused, not answered with a value.
         Assert.Equal("BadNodeIdUnknown", result.RootElement.GetProperty("unknownNode").GetProperty("statusCode").GetString());
+        // a release of continuation points needs no history read details.
+        Assert.Equal("BadContinuationPointInvalid", result.RootElement.GetProperty("releaseContinuationPoint").GetString());
 
         JsonElement browse = result.RootElement.GetProperty("browse");
         Assert.Equal("Good", browse.GetProperty("statusCode").GetString());

@@ -1,12 +1,13 @@
 // The OPC UA client of the UaServer tests (tests/Reviewer.Tests/UaServerTests.cs): a node-opcua
 // client that connects to the endpoint URL given on the command line without security, reads the
 // server's Server_ServerStatus_CurrentTime (i=2258), reads a node that does not exist
-// (ns=0;i=999999) and browses the Objects folder (i=85). Given a user name and password after the
+// (ns=0;i=999999), releases an unknown history continuation point without history read details
+// and browses the Objects folder (i=85). Given a user name and password after the
 // URL it opens the session as that user, else anonymously. It walks the nodes of the server's own
 // namespaces below the Objects folder and reads each variable's value (the Reviewer tree of the
 // OpcUaService tests). It prints one JSON line with the results and exits with 0, or prints the
 // error and exits with 1.
-const { OPCUAClient, MessageSecurityMode, SecurityPolicy, AttributeIds, BrowseDirection, NodeClass, UserTokenType } = require("node-opcua");
+const { OPCUAClient, MessageSecurityMode, SecurityPolicy, AttributeIds, BrowseDirection, NodeClass, UserTokenType, HistoryReadRequest } = require("node-opcua");
 
 const [endpointUrl, userName, password] = process.argv.slice(2);
 
@@ -25,6 +26,10 @@ const [endpointUrl, userName, password] = process.argv.slice(2);
 
     const dataValue = await session.read({ nodeId: "i=2258", attributeId: AttributeIds.Value });
     const unknown = await session.read({ nodeId: "i=999999", attributeId: AttributeIds.Value });
+    const release = await session.historyRead(new HistoryReadRequest({
+        releaseContinuationPoints: true,
+        nodesToRead: [{ nodeId: "i=2258", continuationPoint: Buffer.alloc(16) }],
+    })).then((response) => response.results[0].statusCode.name, (err) => String(err.message || err));
     const browseResult = await session.browse({
         nodeId: "i=85",
         browseDirection: BrowseDirection.Forward,
@@ -58,6 +63,7 @@ const [endpointUrl, userName, password] = process.argv.slice(2);
             value: dataValue.value.value instanceof Date ? dataValue.value.value.toISOString() : String(dataValue.value.value),
         },
         unknownNode: { statusCode: unknown.statusCode.name },
+        releaseContinuationPoint: release,
         browse: {
             statusCode: browseResult.statusCode.name,
             references: browseResult.references.map((r) => ({
