@@ -83,6 +83,21 @@ public class UaClientTests
             Assert.True(changes.TryTake(out DataValue changed, 10000), "no data change after the write");
             Assert.Equal(7.25, changed.Value);
 
+            // A condition refresh of one event item (ConditionRefresh2) sends that item its
+            // RefreshStartEvent and RefreshEndEvent; a requested queue size of 0 is revised.
+            var events = new System.Collections.Concurrent.BlockingCollection<NodeId>();
+            subscription.NewEvents += (s, e) => e.Events.ForEach(n => events.Add(n.Get<NodeId>("EventType")));
+            var eventItem = new NormeTra.UaClient.EventMonitoredItem(ObjectIds.Server) { QueueSize = 0 };
+            created = subscription.CreateMonitoredItems(new List<MonitoredItem> { eventItem });
+            Assert.True(StatusCode.IsGood(created[0]), created[0].ToString());
+            StatusCode refreshed = session.Call(ObjectTypeIds.ConditionType, MethodIds.ConditionType_ConditionRefresh2,
+                new List<Variant> { new Variant(subscription.SubscriptionId), new Variant(eventItem.ServerHandle) }, out _, out _);
+            Assert.True(StatusCode.IsGood(refreshed), refreshed.ToString());
+            Assert.True(events.TryTake(out NodeId refreshStart, 10000), "no RefreshStartEvent");
+            Assert.Equal(ObjectTypeIds.RefreshStartEventType, refreshStart);
+            Assert.True(events.TryTake(out NodeId refreshEnd, 10000), "no RefreshEndEvent");
+            Assert.Equal(ObjectTypeIds.RefreshEndEventType, refreshEnd);
+
             // A stream closed inside its using block is then disposed without an error.
             using (var stream = new FileObjectStream(session, nodeId))
             {
