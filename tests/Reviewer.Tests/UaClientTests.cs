@@ -66,6 +66,14 @@ public class UaClientTests
             Assert.True(StatusCode.IsGood(written[0]), written[0].ToString());
             Assert.Equal(42.5, session.Read(read)[0].Value);
 
+            // A VariableType's Value has no AccessLevel: its WriteMask decides, and
+            // BaseDataVariableType's does not allow the write.
+            List<StatusCode> typeWritten = session.Write(new List<WriteValue>
+            {
+                new WriteValue { NodeId = VariableTypeIds.BaseDataVariableType, AttributeId = Attributes.Value, Value = new DataValue { WrappedValue = new Variant(1.0) } },
+            });
+            Assert.Equal(StatusCodes.BadNotWritable, typeWritten[0].Code);
+
             var changes = new System.Collections.Concurrent.BlockingCollection<DataValue>();
             var subscription = new Subscription(session) { PublishingInterval = 100 };
             subscription.DataChanged += (s, e) => e.DataChanges.ForEach(c => changes.Add(c.Value));
