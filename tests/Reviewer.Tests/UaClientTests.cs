@@ -122,6 +122,10 @@ public class UaClientTests
             grouped.CreateMonitoredItems(new List<MonitoredItem> { new DataMonitoredItem(nodeId) }, TimestampsToReturn.Source, null);
             grouped.CreateMonitoredItems(new List<MonitoredItem> { new DataMonitoredItem(nodeId) }, TimestampsToReturn.Both, null);
             Assert.True(Task.Run(grouped.Create).Wait(10000), "the create with two timestamp groups did not complete");
+
+            // A recursive permission update passes over a child that another node manager holds.
+            nodeManager.AddReference(server.Server.DefaultRequestContext, nodeId, ReferenceTypeIds.Organizes, false, ObjectIds.Server, false);
+            nodeManager.SetNodePermissions(nodeId, nodeManager.GetNodePermission(nodeId), true);
         }
         finally
         {
