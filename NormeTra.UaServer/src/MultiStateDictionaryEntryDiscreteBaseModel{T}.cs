@@ -27,14 +27,13 @@ namespace NormeTra.UaServer
         {
             get
             {
-                object objA = base.Value;
-                object val1 = objA;
+                object value = base.Value;
                 // A null stored value reads as default(T) instead of failing on the cast.
-                if (objA == null)
+                if (value == null)
                 {
-                    val1 = default(T);
+                    value = default(T);
                 }
-                return (T)val1;
+                return (T)value;
             }
             set
             {

@@ -25,15 +25,14 @@ namespace NormeTra.UaServer
         {
             get
             {
-                object objA = base.Value;
-                object val1 = objA;
+                object value = base.Value;
                 // Null maps to default(T); a stored value of an incompatible type throws
                 // InvalidCastException here.
-                if (objA == null)
+                if (value == null)
                 {
-                    val1 = default(T);
+                    value = default(T);
                 }
-                return (T)val1;
+                return (T)value;
             }
             set
             {

@@ -24,14 +24,13 @@ namespace NormeTra.UaServer
         {
             get
             {
-                object objA = base.Value;
-                object val1 = objA;
+                object value = base.Value;
                 // Null maps to default(T), for example 0 for an integer T.
-                if (objA == null)
+                if (value == null)
                 {
-                    val1 = default(T);
+                    value = default(T);
                 }
-                return (T)val1;
+                return (T)value;
             }
             set
             {
