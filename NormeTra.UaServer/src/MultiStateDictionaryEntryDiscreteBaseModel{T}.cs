@@ -7,14 +7,14 @@ namespace NormeTra.UaServer
     /// </summary>
     public class MultiStateDictionaryEntryDiscreteBaseModel<T> : MultiStateDictionaryEntryDiscreteBaseModel
     {
-        public MultiStateDictionaryEntryDiscreteBaseModel() : this((MultiStateDictionaryEntryDiscreteBaseModel<T>)null)
+        public MultiStateDictionaryEntryDiscreteBaseModel() : this(null)
         {
         }
 
         /// <summary>
         /// The base copies entries and matrix first; only the typed value is copied here.
         /// </summary>
-        public MultiStateDictionaryEntryDiscreteBaseModel(MultiStateDictionaryEntryDiscreteBaseModel<T> template) : base((MultiStateDictionaryEntryDiscreteBaseModel)template, (DummyArgument)null)
+        public MultiStateDictionaryEntryDiscreteBaseModel(MultiStateDictionaryEntryDiscreteBaseModel<T> template) : base(template, null)
         {
             if (template != null)
             {

@@ -8,11 +8,11 @@ namespace NormeTra.UaServer
     /// </summary>
     public class MultiStateDictionaryEntryDiscreteModel<T> : MultiStateDictionaryEntryDiscreteModel
     {
-        public MultiStateDictionaryEntryDiscreteModel() : this((MultiStateDictionaryEntryDiscreteModel<T>)null)
+        public MultiStateDictionaryEntryDiscreteModel() : this(null)
         {
         }
 
-        public MultiStateDictionaryEntryDiscreteModel(MultiStateDictionaryEntryDiscreteModel<T> template) : base((MultiStateDictionaryEntryDiscreteModel)template, (DummyArgument)null)
+        public MultiStateDictionaryEntryDiscreteModel(MultiStateDictionaryEntryDiscreteModel<T> template) : base(template, null)
         {
             if (template != null)
             {

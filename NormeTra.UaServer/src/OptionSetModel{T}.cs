@@ -7,11 +7,11 @@ namespace NormeTra.UaServer
     /// </summary>
     public class OptionSetModel<T> : OptionSetModel
     {
-        public OptionSetModel() : this((OptionSetModel<T>)null)
+        public OptionSetModel() : this(null)
         {
         }
 
-        public OptionSetModel(OptionSetModel<T> template) : base((OptionSetModel)template, (DummyArgument)null)
+        public OptionSetModel(OptionSetModel<T> template) : base(template, null)
         {
             if (template != null)
             {
