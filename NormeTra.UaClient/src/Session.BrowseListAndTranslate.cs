@@ -12,7 +12,7 @@ namespace NormeTra.UaClient {
                 // The session can be replaced while a request is in flight. A reply that belongs
                 // to the old session faults the operation.
                 if (asyncResult.Session != m_session) {
-                    asyncResult.Fault((NormeTra.UaBase.StatusCode)0x80B30000u);
+                    asyncResult.Fault(NormeTra.UaBase.StatusCodes.BadOperationAbandoned);
                     return;
                 }
                 NormeTra.UaBase.ClientBase.ValidateResponse(results, asyncResult.ContinuationPoints);
@@ -122,7 +122,7 @@ namespace NormeTra.UaClient {
                 // The session can be replaced while a request is in flight. A reply that belongs
                 // to the old session faults the operation instead of being mixed into the results.
                 if (asyncResult.Session != m_session) {
-                    asyncResult.Fault((NormeTra.UaBase.StatusCode)0x80B30000u);
+                    asyncResult.Fault(NormeTra.UaBase.StatusCodes.BadOperationAbandoned);
                     return;
                 }
                 NormeTra.UaBase.ClientBase.ValidateResponse(results, asyncResult.CurrentNodesToBrowse);
@@ -142,7 +142,7 @@ namespace NormeTra.UaClient {
                     // This status puts the node on the rebrowse list, and its slot goes back to
                     // null so its references are gathered again from scratch instead of added to a
                     // partial list.
-                    if (results[index].StatusCode == 0x804B0000u) {
+                    if (results[index].StatusCode == NormeTra.UaBase.StatusCodes.BadNoContinuationPoints) {
                         asyncResult.References[asyncResult.CurrentNodesToBrowseIndex[index]] = null;
                         asyncResult.NodesToReBrowse.Add(asyncResult.CurrentNodesToBrowse[index]);
                         asyncResult.NodesToReBrowseIndex.Add(asyncResult.CurrentNodesToBrowseIndex[index]);
@@ -396,7 +396,7 @@ namespace NormeTra.UaClient {
                 NormeTra.UaBase.DiagnosticInfoCollection diagnosticInfos = null;
                 NormeTra.UaBase.ResponseHeader responseHeader = asyncResult.Session.EndTranslateBrowsePathsToNodeIds(result, out results, out diagnosticInfos);
                 if (asyncResult.Session != m_session) {
-                    asyncResult.Fault((NormeTra.UaBase.StatusCode)0x80B30000u);
+                    asyncResult.Fault(NormeTra.UaBase.StatusCodes.BadOperationAbandoned);
                     return;
                 }
                 NormeTra.UaBase.ClientBase.ValidateResponse(results, asyncResult.CurrentPathsToTranslate);
@@ -405,7 +405,7 @@ namespace NormeTra.UaClient {
                     // Non-zero codes are rebuilt to carry the diagnostics and string table of
                     // their own operation. They do not throw: each path result keeps its own
                     // status.
-                    if (results[index].StatusCode != 0u) {
+                    if (results[index].StatusCode != NormeTra.UaBase.StatusCodes.Good) {
                         results[index].StatusCode = new NormeTra.UaBase.StatusCode(results[index].StatusCode, index, diagnosticInfos, responseHeader.StringTable);
                     }
                     asyncResult.Results.Add(results[index]);

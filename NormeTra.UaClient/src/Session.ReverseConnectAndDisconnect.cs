@@ -26,25 +26,25 @@ namespace NormeTra.UaClient
             // adding a code here turns that failure into a final one.
             switch (status.CodeBits)
             {
-                case 0x80120000:
-                case 0x80130000:
-                case 0x80140000:
-                case 0x80150000:
-                case 0x80160000:
-                case 0x80170000:
-                case 0x80180000:
-                case 0x80190000:
-                case 0x801A0000:
-                case 0x801B0000:
-                case 0x801C0000:
-                case 0x801D0000:
-                case 0x801E0000:
-                case 0x801F0000:
-                case 0x80200000:
-                case 0x80210000:
-                case 0x80570000:
-                case 0x80860000:
-                case 0x80C60000:
+                case StatusCodes.BadCertificateInvalid:
+                case StatusCodes.BadSecurityChecksFailed:
+                case StatusCodes.BadCertificateTimeInvalid:
+                case StatusCodes.BadCertificateIssuerTimeInvalid:
+                case StatusCodes.BadCertificateHostNameInvalid:
+                case StatusCodes.BadCertificateUriInvalid:
+                case StatusCodes.BadCertificateUseNotAllowed:
+                case StatusCodes.BadCertificateIssuerUseNotAllowed:
+                case StatusCodes.BadCertificateUntrusted:
+                case StatusCodes.BadCertificateRevocationUnknown:
+                case StatusCodes.BadCertificateIssuerRevocationUnknown:
+                case StatusCodes.BadCertificateRevoked:
+                case StatusCodes.BadCertificateIssuerRevoked:
+                case StatusCodes.BadUserAccessDenied:
+                case StatusCodes.BadIdentityTokenInvalid:
+                case StatusCodes.BadIdentityTokenRejected:
+                case StatusCodes.BadUserSignatureInvalid:
+                case StatusCodes.BadSecureChannelClosed:
+                case StatusCodes.BadIdentityChangeNotSupported:
                     return true;
                 default:
                     return false;
