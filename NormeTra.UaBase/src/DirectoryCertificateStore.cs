@@ -773,17 +773,17 @@ namespace NormeTra.UaBase
 
 			        // The extension and folder are stripped from the public path to get a search
 			        // pattern, e.g. ".../certs/Srv [12AB].der" gives "Srv [12AB].*".
-			        int num = publicKeyFilePath.LastIndexOf('.');
+			        int index = publicKeyFilePath.LastIndexOf('.');
 
-			        if (num > 0)
+			        if (index > 0)
 			        {
-				        publicKeyFilePath = publicKeyFilePath.Substring(0, num);
+				        publicKeyFilePath = publicKeyFilePath.Substring(0, index);
                     }
 
-                    num = publicKeyFilePath.LastIndexOf(Path.DirectorySeparatorChar);
-                    if (num > 0)
+                    index = publicKeyFilePath.LastIndexOf(Path.DirectorySeparatorChar);
+                    if (index > 0)
 			        {
-				        publicKeyFilePath = publicKeyFilePath.Substring(num + 1);
+				        publicKeyFilePath = publicKeyFilePath.Substring(index + 1);
                     }
 
                     publicKeyFilePath += ".*";
@@ -832,7 +832,7 @@ namespace NormeTra.UaBase
 		        return StatusCodes.BadCertificateRevocationUnknown;
 	        }
 
-	        bool flag = false;
+	        bool verifiedCrlFound = false;
 
 	        FileInfo[] files = directoryInfo.GetFiles("*.crl");
 
@@ -871,7 +871,7 @@ namespace NormeTra.UaBase
 
 			        // The flag is set only after a verified CRL from this issuer does not list the
 			        // certificate. Without one, the result is revocation unknown, not Good.
-			        flag = true;
+			        verifiedCrlFound = true;
 		        }
 		        catch (Exception ex)
 		        {
@@ -881,7 +881,7 @@ namespace NormeTra.UaBase
 		        }
 	        }
 
-	        if (!flag)
+	        if (!verifiedCrlFound)
 	        {
 		        return StatusCodes.BadCertificateRevocationUnknown;
 	        }

@@ -976,26 +976,26 @@ namespace NormeTra.UaClient
 
                     if (eventMonitoredItem.FilterErrors.WhereClauseResult != null)
                     {
-                        var result1 = eventMonitoredItem.FilterErrors.WhereClauseResult;
+                        var whereClauseResult = eventMonitoredItem.FilterErrors.WhereClauseResult;
 
-                        if (result1.ElementResults != null && result1.ElementDiagnosticInfos != null)
+                        if (whereClauseResult.ElementResults != null && whereClauseResult.ElementDiagnosticInfos != null)
                         {
-                            for (int ii = 0; ii < result1.ElementResults.Count; ii++)
+                            for (int ii = 0; ii < whereClauseResult.ElementResults.Count; ii++)
                             {
-                                result1.ElementResults[ii].StatusCode = new StatusCode(result1.ElementResults[ii].StatusCode, ii, result1.ElementDiagnosticInfos, stringTable);
+                                whereClauseResult.ElementResults[ii].StatusCode = new StatusCode(whereClauseResult.ElementResults[ii].StatusCode, ii, whereClauseResult.ElementDiagnosticInfos, stringTable);
 
-                                if (result1.ElementResults[ii].OperandStatusCodes != null && result1.ElementResults[ii].OperandDiagnosticInfos != null)
+                                if (whereClauseResult.ElementResults[ii].OperandStatusCodes != null && whereClauseResult.ElementResults[ii].OperandDiagnosticInfos != null)
                                 {
-                                    for (int jj = 0; jj < result1.ElementResults[ii].OperandStatusCodes.Count; jj++)
+                                    for (int jj = 0; jj < whereClauseResult.ElementResults[ii].OperandStatusCodes.Count; jj++)
                                     {
-                                        result1.ElementResults[ii].OperandStatusCodes[jj] = new StatusCode(result1.ElementResults[ii].OperandStatusCodes[jj], jj, result1.ElementResults[ii].OperandDiagnosticInfos, stringTable);
+                                        whereClauseResult.ElementResults[ii].OperandStatusCodes[jj] = new StatusCode(whereClauseResult.ElementResults[ii].OperandStatusCodes[jj], jj, whereClauseResult.ElementResults[ii].OperandDiagnosticInfos, stringTable);
                                     }
 
-                                    result1.ElementResults[ii].OperandDiagnosticInfos = null;
+                                    whereClauseResult.ElementResults[ii].OperandDiagnosticInfos = null;
                                 }
                             }
 
-                            result1.ElementDiagnosticInfos = null;
+                            whereClauseResult.ElementDiagnosticInfos = null;
                         }
                     }
                 }
