@@ -104,7 +104,7 @@ namespace Evritor.Reviewer.Data
                     NormalColor = ConvertColor(x.NormalColor),
                     AlternativeColor = ConvertColor(x.AlternativeColor),
                     ChannelName = x.Descriptor,
-                    Group = (GroupDescription)ConvertGroup(customSourceGroups.Find(y => y.Channels.Contains(x))),
+                    Group = ConvertGroup(customSourceGroups.Find(y => y.Channels.Contains(x))),
                     Units = x.Units
                 }).ToList() : null,
                 MessageTypes = group.MessagesTypes,

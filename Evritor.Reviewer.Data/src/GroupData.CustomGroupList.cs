@@ -183,7 +183,7 @@ namespace Evritor.Reviewer.Data
                                                // equality on the channel object (Contains uses the
                                                // list's instances). This works because x came from
                                                // one of these same groups' Channels lists.
-                                               channelDescription.Group = (GroupDescription)ConvertGroup(customSourceGroups.Find(y => y.Channels.Contains(x)));
+                                               channelDescription.Group = ConvertGroup(customSourceGroups.Find(y => y.Channels.Contains(x)));
                                                return channelDescription;
                                            }).ToList() : null,
                 MessageTypes = customGroupRecord.MessagesTypes,
