@@ -104,7 +104,6 @@ public partial class GroupData : IGroupData
 
     protected static bool Contains(string val, string searchText)
     {
-        var ret = false;
         // An empty search matches everything; an empty value matches no non-empty search.
         if (string.IsNullOrEmpty(searchText)) return true;
 
@@ -121,7 +120,7 @@ public partial class GroupData : IGroupData
         {
             if (val.Contains(token)) return true;
         }
-        return ret;
+        return false;
     }
     #endregion
 }

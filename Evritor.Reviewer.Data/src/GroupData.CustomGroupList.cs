@@ -207,8 +207,7 @@ namespace Evritor.Reviewer.Data
             // Only groups passing the date and instrument filter and the user's visibility rules
             // are considered. UsersCantSeeUnassignedViews is passed straight through to that
             // filter.
-            var groupRecordsFilteredByDate = await GetGroupRecordsFilteredByDateAndInstrument(user, query, UsersCantSeeUnassignedViews).ConfigureAwait(false);
-            var recordsFilteredByDate = groupRecordsFilteredByDate;
+            var recordsFilteredByDate = await GetGroupRecordsFilteredByDateAndInstrument(user, query, UsersCantSeeUnassignedViews).ConfigureAwait(false);
             // The result is materialised once so the emptiness check, the count and the paging do
             // not enumerate the source more than once.
             var recordsFilteredByDateEnumerable = recordsFilteredByDate as GroupRecord[] ?? recordsFilteredByDate.ToArray();

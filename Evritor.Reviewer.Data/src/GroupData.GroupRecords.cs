@@ -271,8 +271,7 @@ namespace Evritor.Reviewer.Data
             var customgroups = await _elasticGroupData.GetCustomGroups().ConfigureAwait(false);
             // A custom group is returned once even if several of its instruments use the group; a
             // null CustomInstruments list would throw.
-            var records1 = customgroups.Where(cg => cg.CustomInstruments.Any(i => i.GroupId == groupId)).ToList();
-            return records1;
+            return customgroups.Where(cg => cg.CustomInstruments.Any(i => i.GroupId == groupId)).ToList();
         }
     }
 }
