@@ -28,8 +28,8 @@ namespace Evritor.Reviewer.Data
             {
                 List<Group> groups = new List<Group>();
                 groupNameResolved(group.Name);
-                var ctn = group.Channels.Select(y => y.ParentGroupId).Distinct().ToList();
-                groups = (await _elasticGroupData.GetGroups(ctn).ConfigureAwait(false)).Select(x => ConvertGroupNoPointProps(x)).ToList();
+                var parentGroupIds = group.Channels.Select(y => y.ParentGroupId).Distinct().ToList();
+                groups = (await _elasticGroupData.GetGroups(parentGroupIds).ConfigureAwait(false)).Select(x => ConvertGroupNoPointProps(x)).ToList();
                 // A custom channel is kept only when id, type and parent group all match, so a
                 // parent channel of the same number but another type stays out.
                 groups.ForEach(x => x.Channels = x.Channels.Where(y => group.Channels.Exists(z => z.ChannelId == y.ChannelNumber && z.ChannelType == y.ChannelType.ToString() && z.ParentGroupId == y.Group.GroupId)).ToList()); // clean up based on custom channel collection, since it might not contain all of the parent channels
@@ -46,8 +46,8 @@ namespace Evritor.Reviewer.Data
             else
             {
                 List<Group> groups = new List<Group>();
-                var bucket = await _elasticGroupData.GetGroup(groupId).ConfigureAwait(false);
-                var grp = ConvertGroupNoPointProps(bucket);
+                var groupRecord = await _elasticGroupData.GetGroup(groupId).ConfigureAwait(false);
+                var grp = ConvertGroupNoPointProps(groupRecord);
                 if (grp == null)
                 {
                     return null;
