@@ -38,16 +38,16 @@ namespace Evritor.Reviewer.Data
 
                 if (customSourceGroups.Any())
                 {
-                    // earliestGroup is the source with the latest EndTime and latestGroup the one
+                    // lastEndingGroup is the source with the latest EndTime and firstStartingGroup the one
                     // with the earliest StartTime, so together they bound the view's whole span.
-                    var earliestGroup = customSourceGroups.OrderByDescending(x => x.EndTime).First();
-                    var latestGroup = customSourceGroups.OrderBy(x => x.StartTime).First();
+                    var lastEndingGroup = customSourceGroups.OrderByDescending(x => x.EndTime).First();
+                    var firstStartingGroup = customSourceGroups.OrderBy(x => x.StartTime).First();
 
                     // The view counts as overlapping the range when its earliest source start is
                     // at or before query.End and its latest source end is at or after query.Start.
                     // For example, sources spanning 10–20 and 30–40 give a view span of 10–40,
                     // which matches a query of 35–50.
-                    if (latestGroup.StartTime <= query.End && earliestGroup.EndTime >= query.Start)
+                    if (firstStartingGroup.StartTime <= query.End && lastEndingGroup.EndTime >= query.Start)
                     {
                         validCustomGroupIds.Add(cg.Id);
                     }
