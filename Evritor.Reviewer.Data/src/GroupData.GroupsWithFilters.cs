@@ -184,7 +184,6 @@ namespace Evritor.Reviewer.Data
                     // Order by segment start-time
                     var ordered = segments.OrderBy(v => v.Start);
 
-                    // OD10013 - Group raw sampling interval and channels properties do not match in status bar when opening any group. 
                     // The raw-sampling-interval shown in the status bar is the 'fastest', or smallest sampling-interval recorded. 
                     // This may not be that of the first/existing channel. 
                     // Calculate the smallest sampling-interval, regardless of the channel it belongs to.
