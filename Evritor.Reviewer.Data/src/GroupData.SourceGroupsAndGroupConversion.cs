@@ -232,10 +232,6 @@ namespace Evritor.Reviewer.Data
         }
 
         /// <summary>
-        /// Copies only id, name, number and data range; unlike the others it does not accept a null
-        /// record.
-        /// </summary>
-        /// <summary>
         /// A channel of a group as the client shows it, with its point properties: the channel's
         /// saved properties where it has any, otherwise its own span, zone and scale with every
         /// override off and plain deviation markers.
@@ -328,6 +324,10 @@ namespace Evritor.Reviewer.Data
             };
         }
 
+        /// <summary>
+        /// Copies only id, name, number and data range; unlike the others it does not accept a null
+        /// record.
+        /// </summary>
         private Group ConvertGroupBASIC(GroupRecord group)
         {
             return new Group
