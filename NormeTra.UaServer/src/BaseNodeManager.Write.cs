@@ -53,13 +53,13 @@ namespace NormeTra.UaServer
 
 		    if (StatusCode.IsGood(result) && (attributeHandle.UserAccessManager != null)) {
 		        if (attributeHandle.UserAccessManager.HasAccess(context, attributeHandle, UserAccessMask.Read)) {
-		            userAccessLevel |= 0x01; // current read
+		            userAccessLevel |= AccessLevels.CurrentRead;
 		        }
 		        
 		        if (attributeHandle.UserAccessManager.HasAccess(context, attributeHandle, UserAccessMask.Write)) {
-		            userAccessLevel |= 0x02; // current write
-		            userAccessLevel |= 0x40; // timestamp write
-		            userAccessLevel |= 0x20; // status write
+		            userAccessLevel |= AccessLevels.CurrentWrite;
+		            userAccessLevel |= AccessLevels.TimestampWrite;
+		            userAccessLevel |= AccessLevels.StatusWrite;
 		        }
 		    }
 
@@ -69,14 +69,14 @@ namespace NormeTra.UaServer
 
 		    if (StatusCode.IsGood(result) && (historyDataHandle.UserAccessManager != null)) {
 		        if (historyDataHandle.UserAccessManager.HasAccess(context, historyDataHandle, UserAccessMask.ReadDataHistory)) {
-		            userAccessLevel |= 0x04; // history read
+		            userAccessLevel |= AccessLevels.HistoryRead;
 		        }
 		        
 		        if (
 		            historyDataHandle.UserAccessManager.HasAccess(context, historyDataHandle, UserAccessMask.UpdateDataHistory) || 
 		            historyDataHandle.UserAccessManager.HasAccess(context, historyDataHandle, UserAccessMask.DeleteDataHistory) ||
 		            historyDataHandle.UserAccessManager.HasAccess(context, historyDataHandle, UserAccessMask.InsertDataHistory)) { 
-	                userAccessLevel |= 0x08; // history write
+	                userAccessLevel |= AccessLevels.HistoryWrite;
 		        }
 		    }
 
@@ -291,7 +291,7 @@ namespace NormeTra.UaServer
 		            byte userAccessLevel = (node != null) ? ((VariableNode)node).AccessLevel : Server.InternalClient.ReadAttribute<byte>(Server.DefaultRequestContext, nodeHandle.NodeId, Attributes.AccessLevel, 0);
 
 		            // current write
-		            if ((userAccessLevel & 0x02) == 0)
+		            if ((userAccessLevel & AccessLevels.CurrentWrite) == 0)
 		            {
 		                return StatusCodes.BadNotWritable;
 		            }
@@ -303,7 +303,7 @@ namespace NormeTra.UaServer
 		                uint accessLevelEx = (node != null) ? ((VariableNode)node).AccessLevelEx : Server.InternalClient.ReadAttribute<UInt32>(Server.DefaultRequestContext, nodeHandle.NodeId, Attributes.AccessLevelEx, 0u);
 
 		                // write full array only
-		                if ((accessLevelEx & 0x400) != 0)
+		                if ((accessLevelEx & (uint)AccessLevelExType.WriteFullArrayOnly) != 0)
 		                {
 		                    return StatusCodes.BadWriteNotSupported;
 		                }
@@ -321,14 +321,14 @@ namespace NormeTra.UaServer
                     if (value.SourceTimestamp != DateTime.MinValue || value.ServerTimestamp != DateTime.MinValue)
                     {
                         // timestamp write
-                        if ((userAccessLevel & 0x40) == 0)
+                        if ((userAccessLevel & AccessLevels.TimestampWrite) == 0)
                         {
                             return StatusCodes.BadWriteNotSupported;
                         }
                     }
 
                     // status write
-                    if (value.StatusCode != StatusCodes.Good && (userAccessLevel & 0x20) == 0)
+                    if (value.StatusCode != StatusCodes.Good && (userAccessLevel & AccessLevels.StatusWrite) == 0)
                     {
                         return StatusCodes.BadWriteNotSupported;
                     }
