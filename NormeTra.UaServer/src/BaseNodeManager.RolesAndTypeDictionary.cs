@@ -56,7 +56,7 @@ namespace NormeTra.UaServer
                     if (TraceBase<TraceServerModuleInfo>.IncludeData) TraceBase<TraceServerModuleInfo>.Data($"DefaultAccessRestrictions found for {namespaceMataDataId}");
                     var values = Server.InternalClient.Read(Server.DefaultRequestContext, TimestampsToReturn.Neither,
                         new ReadValueIdCollection{
-                                                            new ReadValueId(){ AttributeId = (uint)Attributes.Value, NodeId = accessRestrictionIds }});
+                                                            new ReadValueId(){ AttributeId = Attributes.Value, NodeId = accessRestrictionIds }});
                     if (values[0].StatusCode.IsGood() && values[0].WrappedValue.IsNull == false)
                     {
                         // The value may arrive as the enum itself or as a plain unsigned integer.
@@ -83,7 +83,7 @@ namespace NormeTra.UaServer
                                      {
                                          new ReadValueId
                                          {
-                                             AttributeId = (uint) Attributes.Value,
+                                             AttributeId = Attributes.Value,
                                              NodeId = rolePermissionIds
                                          }
                                      });
