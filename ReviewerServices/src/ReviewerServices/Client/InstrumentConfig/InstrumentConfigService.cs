@@ -449,14 +449,14 @@ namespace ReviewerServices.Client.InstrumentConfig
 
                 foreach (var inp in listing)
                 {
-                    var succ = _uhhFilename.InstrumentId(inp.Name);
+                    var modelId = _uhhFilename.InstrumentId(inp.Name);
 
                     // A 12-character id is reduced to its last 6 characters before the MAC
                     // comparison. For example, "AABBCC112233" becomes "112233". Shorter or longer
                     // ids are compared whole.
-                    var s2 = succ.Length == 12 ? succ.Substring(6, 6) : succ;
+                    var mac = modelId.Length == 12 ? modelId.Substring(6, 6) : modelId;
 
-                    if (instrument.MacAddr.EndsWith(s2))
+                    if (instrument.MacAddr.EndsWith(mac))
                     {
                         var f = new InstrumentFileModel()
                         {
