@@ -592,9 +592,9 @@ namespace ReviewerServices.FtpServices
             client.SftpClient.ConnectionInfo.Timeout = TimeSpan.FromMilliseconds(ftpServer.Timeout != null? ftpServer.Timeout.Value : 30000);
             try
             {
-                // t counts failed attempts. The loop ends after 5 failures or the first successful
+                // failedAttempts counts the failures. The loop ends after 5 failures or the first successful
                 // Connect.
-                int t = 0;
+                int failedAttempts = 0;
                 do
                 {
                     try
@@ -631,42 +631,42 @@ namespace ReviewerServices.FtpServices
                         {
                             if (!redundantInstrument)
                             {
-                                logger.Warning($"Connection {t} SshConnectionException to sftp {ftpServer.NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
+                                logger.Warning($"Connection {failedAttempts} SshConnectionException to sftp {ftpServer.NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
                             }
                             else
                             {
                                 if (ftpServer.IsInstrument)
                                 {
-                                    logger.Warning($"Connection {t} SshConnectionException to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
+                                    logger.Warning($"Connection {failedAttempts} SshConnectionException to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
                                 }
                                 else
                                 {
-                                    logger.Warning($"Connection {t} SshConnectionException to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.R_FtpUser} : " + ex.Message);
+                                    logger.Warning($"Connection {failedAttempts} SshConnectionException to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.R_FtpUser} : " + ex.Message);
                                 }
                             }
                         }
-                        ++t;
+                        ++failedAttempts;
                     }
                     catch (Exception ex)
                     {
                         if (!redundantInstrument)
                         {
-                            logger.Warning($"Connection {t} error to sftp {ftpServer.NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
+                            logger.Warning($"Connection {failedAttempts} error to sftp {ftpServer.NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
                         }
                         else
                         {
                             if (ftpServer.IsInstrument)
                             {
-                                logger.Warning($"Connection {t} error to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
+                                logger.Warning($"Connection {failedAttempts} error to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.FtpUser} : " + ex.Message);
                             }
                             else
                             {
-                                logger.Warning($"Connection {t} error to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.R_FtpUser} : " + ex.Message);
+                                logger.Warning($"Connection {failedAttempts} error to redundant sftp {ftpServer.R_NetAddress} as {ftpServer.R_FtpUser} : " + ex.Message);
                             }
                         }
-                        ++t;
+                        ++failedAttempts;
                     }
-                }  while(t < 5 && !client.SftpClient.IsConnected);
+                }  while(failedAttempts < 5 && !client.SftpClient.IsConnected);
 
                 // If all five attempts fail without KeyExchangeFailed, no exception is thrown and
                 // the method returns with a disconnected client. Callers must check IsConnected,
