@@ -189,7 +189,7 @@ namespace ReviewerServices.Client
                 // minutes to stop a quiet link being dropped as dead.
                 connection.ServerTimeout = TimeSpan.FromMinutes(2);
                 var hubConnection = new ClientToApiSignalR(connection);
-                services.AddSingleton<IClientToApiConnection>((Func<IServiceProvider, IClientToApiConnection>)((ctx) => hubConnection));
+                services.AddSingleton<IClientToApiConnection>((ctx) => hubConnection);
             }
             else
             {

@@ -927,8 +927,8 @@ namespace ReviewerServices.Client.CollectData
         /// </summary>
         public async Task<TimeSpan> TimeToNextPollAsync()
         {
-            IEnumerable<TimeSpan> pullDues = (await this.serverGroupService.GetAllAsync()).Select((Func<FtpServerGroup, TimeSpan>)
-                ((FtpServerGroup g) => this.serverGroupService.PullDueIn(g)));
+            IEnumerable<TimeSpan> pullDues = (await this.serverGroupService.GetAllAsync()).Select(
+                (FtpServerGroup g) => this.serverGroupService.PullDueIn(g));
             TimeSpan[] array = pullDues as TimeSpan[] ?? pullDues.ToArray();
             if (!array.Any())
             {
