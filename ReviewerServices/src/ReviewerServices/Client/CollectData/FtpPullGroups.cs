@@ -929,14 +929,14 @@ namespace ReviewerServices.Client.CollectData
         {
             IEnumerable<TimeSpan> pullDues = (await this.serverGroupService.GetAllAsync()).Select(
                 (FtpServerGroup g) => this.serverGroupService.PullDueIn(g));
-            TimeSpan[] array = pullDues as TimeSpan[] ?? pullDues.ToArray();
-            if (!array.Any())
+            TimeSpan[] waits = pullDues as TimeSpan[] ?? pullDues.ToArray();
+            if (!waits.Any())
             {
                 return TimeSpan.FromSeconds(30);
             }
             // The 30-second floor keeps overdue groups (a negative due time) from causing a busy
             // poll loop.
-            return new[] { array.Min(), TimeSpan.FromSeconds(30) }.Max();
+            return new[] { waits.Min(), TimeSpan.FromSeconds(30) }.Max();
         }
 
         public async Task InstrumentStatus(int serverId, bool online)
