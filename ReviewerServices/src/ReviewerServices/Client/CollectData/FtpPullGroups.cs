@@ -932,11 +932,11 @@ namespace ReviewerServices.Client.CollectData
             TimeSpan[] waits = pullDues as TimeSpan[] ?? pullDues.ToArray();
             if (!waits.Any())
             {
-                return TimeSpan.FromSeconds(30);
+                return TimeSpan.FromSeconds(MinimumNextPollWait);
             }
             // The 30-second floor keeps overdue groups (a negative due time) from causing a busy
             // poll loop.
-            return new[] { waits.Min(), TimeSpan.FromSeconds(30) }.Max();
+            return new[] { waits.Min(), TimeSpan.FromSeconds(MinimumNextPollWait) }.Max();
         }
 
         public async Task InstrumentStatus(int serverId, bool online)
