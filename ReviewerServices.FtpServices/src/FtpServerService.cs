@@ -231,7 +231,7 @@ namespace ReviewerServices.FtpServices
                         Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() ||       // this is outside the node structure that we need, it is also slow to walk
                         Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant() || // this is outside the node structure that we need, it is also slow to walk
                         Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Length >= 3 && ("/" + Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Substring(3, Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).Length - 3).ToUpperInvariant()) == nextDirectory.ToUpperInvariant()))    // this is outside the node structure that we need, it is also slow to walk
-                    && (node.NodeType == FtpNodeType.Directory) && depth < 5)
+                    && (node.NodeType == FtpNodeType.Directory) && depth < DirectoryRecursionLimit)
                 {
                     await GetFileTreeListAsync(client, list, nextDirectory, depth + 1, hubConnection, server, queryId).ConfigureAwait(false);
                 }
@@ -501,7 +501,7 @@ namespace ReviewerServices.FtpServices
             try
             {
                 // Six attempts: the post-decrement runs the body for the values 6 down to 1.
-                int tryCount = 6;
+                int tryCount = MaximumTranferRetries;
                 Exception lastException = null;
                 while (tryCount-- > 0)
                 {
@@ -679,7 +679,7 @@ namespace ReviewerServices.FtpServices
                     string instId = uhhFilename.InstrumentId(file.Name);
                     // Ids longer than six characters are cut to the first six, e.g. "ABCDEF12"
                     // becomes "ABCDEF".
-                    instId = instId.Length > 6 ? instId.Substring(0, 6) : instId;
+                    instId = instId.Length > DefaultInstrumentIdLengthInFileName ? instId.Substring(0, DefaultInstrumentIdLengthInFileName) : instId;
 
                     // When the name gives no id, the file is downloaded and the id is read from
                     // its contents as six uppercase hex digits, e.g. 255 gives "0000FF". Download

@@ -147,7 +147,7 @@ namespace ReviewerServices.FtpServices
             var instrumentId = uhhFilename.InstrumentId(uhhFileName);
             // Only the first six characters are used as the identifier, so a longer id field in
             // the file name is cut to its leading part.
-            instrumentId = instrumentId.Length > DefaultInstrumentIdLengthInFileName ? instrumentId.Substring(0,6) : instrumentId;
+            instrumentId = instrumentId.Length > DefaultInstrumentIdLengthInFileName ? instrumentId.Substring(0,DefaultInstrumentIdLengthInFileName) : instrumentId;
 
             var instId = 0;
             try

@@ -121,7 +121,7 @@ namespace ReviewerServices.FtpServices
             try
             {
                 // The post-decrement runs the body for tryCount 6 down to 1, six times in all.
-                var tryCount = 6;
+                var tryCount = MaximumTranferRetries;
                 Exception lastException = null;
                 while (tryCount-- > 0)
                 {
@@ -325,7 +325,7 @@ namespace ReviewerServices.FtpServices
                         (System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles).Length - 3).ToUpperInvariant()) &&
                         (System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86).Length - 3).ToUpperInvariant()) &&
                         (System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Length < 3 || dir.ToUpperInvariant() != "/" + System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Substring(3, System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData).Length - 3).ToUpperInvariant()) &&
-                        node.IsDirectory && depth < 5)
+                        node.IsDirectory && depth < DirectoryRecursionLimit)
                     {
                         // The excluded names come from this host's special folders minus the first
                         // three characters. For example, "C:\Windows" becomes "/WINDOWS", which is
@@ -364,7 +364,7 @@ namespace ReviewerServices.FtpServices
 
                 string instId = uhhFilename.InstrumentId(ftpFile.Name);    // from file name
                 // Name IDs are cut to six characters to match the X6 form used below.
-                instId = instId.Length > 6 ? instId.Substring(0, 6) : instId;
+                instId = instId.Length > DefaultInstrumentIdLengthInFileName ? instId.Substring(0, DefaultInstrumentIdLengthInFileName) : instId;
 
                 BinaryReader fileContents;
                 if (string.IsNullOrWhiteSpace(instId))
