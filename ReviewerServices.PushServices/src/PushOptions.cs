@@ -1,3 +1,4 @@
+using Evritor.Reviewer.Common;
 using Microsoft.Win32;
 using System;
 
@@ -43,7 +44,7 @@ namespace ReviewerServices.PushServices
                 if (Port == 0)
                 {
                     Protocol = "https";
-                    Port = 443;
+                    Port = AppConstants.PORT_DEFAULT;
                 }
 
                 try
