@@ -334,7 +334,7 @@ namespace ReviewerServices.Client.ModbusMaster.Versadac
                         ModbusGroupInfo group = new ModbusGroupInfo();
 
                         int groupNameAddress = 0xC100 + (i * 32);
-                        group.GroupNo = (int)(i + 1);
+                        group.GroupNo = i + 1;
                         group.GroupName = client.ReadString((ushort)groupNameAddress, 20, false);
                         int startReadRegister = 0x2800 + (i * 256);
 
