@@ -297,15 +297,15 @@ namespace ReviewerServices.Client.CollectData
                     await AppConstants.serviceEFLock.WaitAsync();
                     try
                     {
-                        string error1 = this.translations.Translate(TranslationKey.NoUhhFilesFound).Replace("%serverAddresses%", serverAddresses).Replace("%directories%", directories);
+                        string message = this.translations.Translate(TranslationKey.NoUhhFilesFound).Replace("%serverAddresses%", serverAddresses).Replace("%directories%", directories);
                         this.errorStoreService.AddErrorToDb(new ErrorNotification
                         {
                             AttemptCollectedTime = attemptCollectedTime,
-                            Message = error1,
+                            Message = message,
                             InstrumentName = instrumentName,
                             ServerAddresses = serverAddresses
                         }, this.context);
-                        this.logger.Warning(error1);
+                        this.logger.Warning(message);
                     }
                     catch (Exception ex)
                     {
@@ -869,15 +869,15 @@ namespace ReviewerServices.Client.CollectData
             await AppConstants.serviceEFLock.WaitAsync();
             try
             {
-                var groupId = this.context.FtpServerGroup.FirstOrDefault(x => x.Id == ftpServerGroup.Id);
+                var ftpGroup = this.context.FtpServerGroup.FirstOrDefault(x => x.Id == ftpServerGroup.Id);
                 bool stopCollectTemp = false;
-                if (groupId == null)
+                if (ftpGroup == null)
                 {
                     stopCollectTemp = true;
                 }
                 else
                 {
-                    stopCollectTemp = groupId.StopCollect;
+                    stopCollectTemp = ftpGroup.StopCollect;
                 }
                 if (!stopCollectTemp)
                 {
