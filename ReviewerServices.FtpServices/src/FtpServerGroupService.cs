@@ -58,15 +58,12 @@ namespace ReviewerServices.FtpServices
         /// </summary>
         public async Task<IEnumerable<FtpServerGroup>> GetAllAsync()
         {
-            var groups = await context.FtpServerGroup.Include(r => r.FtpServers).Include(r => r.Instruments).ToListAsync().ConfigureAwait(false);
-
-            return groups;
+            return await context.FtpServerGroup.Include(r => r.FtpServers).Include(r => r.Instruments).ToListAsync().ConfigureAwait(false);
         }
 
         public async Task<FtpServerGroup> GetAsync(int id)
         {
-            var group = await context.FtpServerGroup.Where(g => g.Id == id).Include(r => r.FtpServers).Include(r => r.Instruments).FirstAsync().ConfigureAwait(false);
-            return group;
+            return await context.FtpServerGroup.Where(g => g.Id == id).Include(r => r.FtpServers).Include(r => r.Instruments).FirstAsync().ConfigureAwait(false);
         }
 
         /// <summary>
