@@ -255,15 +255,13 @@ namespace ReviewerServices.Client.ModbusMaster
 
         public ushort[] ReadHoldingRegisters(ushort startAddress, ushort numberOfPoints)
         {
-            var registers = _master.ReadHoldingRegisters(_slaveNo, startAddress, numberOfPoints);
-            return registers;
+            return _master.ReadHoldingRegisters(_slaveNo, startAddress, numberOfPoints);
 
         }
 
         public ushort[] ReadHoldingRegisters(uint startAddress, ushort numberOfPoints)
         {
-            var registers = _master.ReadHoldingRegisters32(_slaveNo, startAddress, numberOfPoints);
-            return registers;
+            return _master.ReadHoldingRegisters32(_slaveNo, startAddress, numberOfPoints);
 
         }
 
@@ -275,9 +273,7 @@ namespace ReviewerServices.Client.ModbusMaster
             }
 
             var registers = _master.ReadHoldingRegisters(_slaveNo, address, length);
-            var res = UshortsToString(registers, int16Format);
-
-            return res;
+            return UshortsToString(registers, int16Format);
         }
 
         public string ReadString(uint address, ushort length, bool int16Format)
@@ -288,9 +284,7 @@ namespace ReviewerServices.Client.ModbusMaster
             }
 
             var registers = _master.ReadHoldingRegisters32(_slaveNo, address, length);
-            var res = UshortsToString(registers, int16Format);
-
-            return res;
+            return UshortsToString(registers, int16Format);
         }
 
         public Int32? ReadInt32(ushort address)
