@@ -1296,7 +1296,7 @@ namespace NormeTra.UaBase
 
                 // The rejected store keeps at most MaxRejectedCertificatesCount entries, or 100
                 // when no CertificateStoreSettings section exists.
-                settings.MaxCertificates = (uint)((ApplicationSettings.CertificateStoreSettings != null) ?
+                settings.MaxCertificates = ((ApplicationSettings.CertificateStoreSettings != null) ?
                     ApplicationSettings.CertificateStoreSettings.MaxRejectedCertificatesCount : 100);
 
                 RejectedStore = SecurityProvider.CreateCertificateStore(settings);

@@ -71,8 +71,8 @@ namespace NormeTra.UaBase
             Settings = settings;
             // Zero or negative settings fall back to 20000 for the token lifetime and 120000 for
             // the channel lifetime.
-            DefaultTokenLifetime = (Settings.MinTokenLifetime > 0)?(uint)Settings.MinTokenLifetime:20000;
-            SecureChannelLifetime = (Settings.SecureChannelLifetime > 0)?(uint)Settings.SecureChannelLifetime:120000;
+            DefaultTokenLifetime = (Settings.MinTokenLifetime > 0)?Settings.MinTokenLifetime:20000;
+            SecureChannelLifetime = (Settings.SecureChannelLifetime > 0)?Settings.SecureChannelLifetime:120000;
         }
 
         /// <summary cref="IDisposable.Dispose(bool)" />
@@ -424,7 +424,7 @@ namespace NormeTra.UaBase
                      // check if the profile supports the certificate.
                      if (CryptoProvider.IsCertificateAllowed(instance))
                      {
-                         LocalCertificate = (ICertificate)instance;
+                         LocalCertificate = instance;
                          break;
                      }
                  }
@@ -1213,7 +1213,7 @@ namespace NormeTra.UaBase
 
                 // The decrypted message must fit the fixed-size buffer taken below, since open
                 // messages are limited to MinMessageSize.
-                if (startOfEncryption + plainTextSize > (int)MinMessageSize)
+                if (startOfEncryption + plainTextSize > MinMessageSize)
                 {
                     throw new StatusException(StatusCodes.BadSecurityChecksFailed, "MessageSize would be too big.");
                 }
@@ -1446,7 +1446,7 @@ namespace NormeTra.UaBase
                             {
                                 if (thumbprintAsString == instance.Thumbprint)
                                 {
-                                    LocalCertificate = (ICertificate)instance;
+                                    LocalCertificate = instance;
                                     break;
                                 }
                             }
@@ -2220,7 +2220,7 @@ namespace NormeTra.UaBase
                     encoder.WriteUInt32(null, SecureChannelId);
                     // A null key set happens only when security is disabled; the token id is then
                     // taken from whichever token is active.
-                    encoder.WriteUInt32(null, (UInt32)(keyset != null ? keyset.TokenId : ((IsCurrentKeySetActive)?CurrentTokenId:PreviousTokenId)));
+                    encoder.WriteUInt32(null, (keyset != null ? keyset.TokenId : ((IsCurrentKeySetActive)?CurrentTokenId:PreviousTokenId)));
 
                     // Everything before this point (type, size, channel id, token id) stays
                     // unencrypted; encryption starts at usedLength.

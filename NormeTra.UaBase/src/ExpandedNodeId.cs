@@ -801,7 +801,7 @@ namespace NormeTra.UaBase
 				
 			// The position in the list becomes the namespace index; an index above 65535 would
 			// wrap in the ushort cast below.
-			int index = ((System.Collections.Generic.IList<string>)namespaceUris).IndexOf(nodeId.NamespaceUri);
+			int index = namespaceUris.IndexOf(nodeId.NamespaceUri);
 
 			if (index < 0)
 			{

@@ -247,8 +247,8 @@ namespace NormeTra.UaBase
                     }
                     if (scopeIds[i] == m_ownerId)
                     {
-                        permissionMask = (uint)((int)requiredPermissions << (int)(UA_NUM_PERMISSION_BITS * 2));
-                        if ((permissionMask & ((m_mode) & (PermissionMask << (int)(UA_NUM_PERMISSION_BITS * 2)))) == permissionMask)
+                        permissionMask = (uint)((int)requiredPermissions << (UA_NUM_PERMISSION_BITS * 2));
+                        if ((permissionMask & ((m_mode) & (PermissionMask << (UA_NUM_PERMISSION_BITS * 2)))) == permissionMask)
                         {
                             return HasAccess(securityMode);
                         }

@@ -102,7 +102,7 @@ namespace NormeTra.UaBase
             lock (m_lock)
             {
                 // An index past the end and a null entry both give -1 instead of throwing.
-                if (index >= (int)Count)
+                if (index >= Count)
                 {
                     return -1;
                 }

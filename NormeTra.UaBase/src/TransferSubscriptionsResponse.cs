@@ -126,7 +126,7 @@ namespace NormeTra.UaBase
 			// The array result is converted to the collection type through its implicit operator,
 			// so a null array becomes an empty collection.
 			Results = (TransferResultCollection)(TransferResult[])decoder.ReadEncodeableArray("Results", typeof(TransferResult));
-			DiagnosticInfos = (DiagnosticInfoCollection)decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
+			DiagnosticInfos = decoder.ReadDiagnosticInfoArray("DiagnosticInfos");
 
             decoder.PopNamespace();
         }

@@ -30,7 +30,7 @@ namespace NormeTra.UaBase
 		/// <param name="info">The type info.</param>
         public Variant(object source, TypeInfo info)
         :
-            this((TypeInfo)info, source)
+            this(info, source)
         {
 		}
 
