@@ -281,7 +281,7 @@ namespace NormeTra.UaClient
                 {
                     if (ar.RequestSettings.MaxOperationsPerRequest != 0)
                     {
-                        if ((uint)ar.RequestSettings.MaxOperationsPerRequest <= ar.CurrentMethodsToCall.Count)
+                        if (ar.RequestSettings.MaxOperationsPerRequest <= ar.CurrentMethodsToCall.Count)
                         {
                             break;
                         }
@@ -606,7 +606,7 @@ namespace NormeTra.UaClient
                 {
                     if (ar.RequestSettings.MaxOperationsPerRequest != 0)
                     {
-                        if ((uint)ar.RequestSettings.MaxOperationsPerRequest <= ar.CurrentNodesToRead.Count)
+                        if (ar.RequestSettings.MaxOperationsPerRequest <= ar.CurrentNodesToRead.Count)
                         {
                             break;
                         }
