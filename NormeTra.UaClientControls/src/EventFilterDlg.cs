@@ -143,7 +143,7 @@ namespace NormeTra.UaClient.Controls
 			// references[0] is the node the user picked. A Variable selects its Value attribute;
 			// any other node class selects its NodeId. An empty list throws here, and the calling
 			// handler reports it.
-			operand.AttributeId = (uint)((references[0].NodeClass == NodeClass.Variable)?Attributes.Value:Attributes.NodeId);
+			operand.AttributeId = ((references[0].NodeClass == NodeClass.Variable)?Attributes.Value:Attributes.NodeId);
 
 			if (references.Count > 1)
 			{
@@ -266,7 +266,7 @@ namespace NormeTra.UaClient.Controls
 					// For a dropped path the last entry is always taken as the type definition,
 					// whatever its node class, and all other entries form the path in reverse.
 					operand.TypeDefinitionId = (NodeId)references[references.Count - 1].NodeId;
-					operand.AttributeId = (uint)((references[0].NodeClass == NodeClass.Variable)?Attributes.Value:Attributes.NodeId);
+					operand.AttributeId = ((references[0].NodeClass == NodeClass.Variable)?Attributes.Value:Attributes.NodeId);
 
 					if (references.Count > 1)
 					{
