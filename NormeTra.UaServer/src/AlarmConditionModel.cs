@@ -214,7 +214,7 @@ namespace NormeTra.UaServer
                     return StatusCodes.BadNotSupported;
                 }
                 
-                if ((bool)SuppressedState.Id)
+                if (SuppressedState.Id)
                 {
                     return StatusCodes.BadInvalidState;
                 }
@@ -262,7 +262,7 @@ namespace NormeTra.UaServer
                     return StatusCodes.BadNotSupported;
                 }
                 
-                if (!(bool)SuppressedState.Id)
+                if (!SuppressedState.Id)
                 {
                     return StatusCodes.BadInvalidState;
                 }
@@ -310,7 +310,7 @@ namespace NormeTra.UaServer
                     return StatusCodes.BadNotSupported;
                 }
                 
-                if ((bool)OutOfServiceState.Id)
+                if (OutOfServiceState.Id)
                 {
                     return StatusCodes.BadInvalidState;
                 }
@@ -358,7 +358,7 @@ namespace NormeTra.UaServer
                     return StatusCodes.BadNotSupported;
                 }
                 
-                if (!(bool)OutOfServiceState.Id)
+                if (!OutOfServiceState.Id)
                 {
                     return StatusCodes.BadInvalidState;
                 }
@@ -406,7 +406,7 @@ namespace NormeTra.UaServer
                     return StatusCodes.BadNotSupported;
                 }
                 
-                if (!(bool)LatchedState.Id || (bool)ActiveState.Id)
+                if (!LatchedState.Id || ActiveState.Id)
                 {
                     return StatusCodes.BadInvalidState;
                 }
@@ -451,7 +451,7 @@ namespace NormeTra.UaServer
                     return StatusCodes.BadNotSupported;
                 }
                 
-                if ((bool)SilenceState.Id)
+                if (SilenceState.Id)
                 {
                     return StatusCodes.BadInvalidState;
                 }
@@ -477,7 +477,7 @@ namespace NormeTra.UaServer
                 return StatusCodes.BadNotSupported;
             }
             
-            if ((bool)ActiveState.Id)
+            if (ActiveState.Id)
             {
                 return StatusCodes.BadInvalidState;
             }
@@ -532,7 +532,7 @@ namespace NormeTra.UaServer
                 return StatusCodes.BadNotSupported;
             }
             
-            if (!(bool)ActiveState.Id)
+            if (!ActiveState.Id)
             {
                 return StatusCodes.BadInvalidState;
             }
@@ -588,7 +588,7 @@ namespace NormeTra.UaServer
             EnabledState.EffectiveTransitionTime = this.Time;
             
               #if (!OPCUA_EXCLUDE_SuppressedState)
-            if (SuppressedState != null && (bool)SuppressedState.Id)
+            if (SuppressedState != null && SuppressedState.Id)
             {
                 EnabledState.EffectiveDisplayName = SuppressedState.EffectiveDisplayName ?? SuppressedState.Value ?? "Suppressed";
                 return;
@@ -604,21 +604,21 @@ namespace NormeTra.UaServer
               #endif
             
               #if (!OPCUA_EXCLUDE_OutOfServiceState)
-            if (OutOfServiceState != null && (bool)OutOfServiceState.Id)
+            if (OutOfServiceState != null && OutOfServiceState.Id)
             {
                 EnabledState.EffectiveDisplayName = OutOfServiceState.EffectiveDisplayName ?? OutOfServiceState.Value ?? "Out Of Service";
                 return;
             }
               #endif
             
-            if (AckedState != null && !(bool)AckedState.Id)
+            if (AckedState != null && !AckedState.Id)
             {
                 EnabledState.EffectiveDisplayName = AckedState.EffectiveDisplayName ?? AckedState.Value ?? "Unacknowledged";
                 return;
             }
             
               #if (!OPCUA_EXCLUDE_ConfirmedState)
-            if (ConfirmedState != null && !(bool)ConfirmedState.Id)
+            if (ConfirmedState != null && !ConfirmedState.Id)
             {
                 EnabledState.EffectiveDisplayName = ConfirmedState.EffectiveDisplayName ?? ConfirmedState.Value ?? "Unconfirmed";
                 return;
@@ -626,14 +626,14 @@ namespace NormeTra.UaServer
               #endif
             
               #if (!OPCUA_EXCLUDE_ActiveState)
-            if (ActiveState != null && (bool)ActiveState.Id)
+            if (ActiveState != null && ActiveState.Id)
             {
                 EnabledState.EffectiveDisplayName = ActiveState.EffectiveDisplayName ?? ActiveState.Value ?? "Active";
                 return;
             }
               #endif
             
-            if (LatchedState != null && (bool)LatchedState.Id)
+            if (LatchedState != null && LatchedState.Id)
             {
                 EnabledState.EffectiveDisplayName = LatchedState.EffectiveDisplayName ?? LatchedState.Value ?? "Latched";
                 return;
@@ -710,7 +710,7 @@ namespace NormeTra.UaServer
               #endif
             
               #if (!OPCUA_EXCLUDE_SuppressedState)
-            if (SuppressedState != null && (bool)SuppressedState.Id)
+            if (SuppressedState != null && SuppressedState.Id)
             {
                 SuppressedOrShelved = true;
                 return;
@@ -718,7 +718,7 @@ namespace NormeTra.UaServer
               #endif
             
               #if (!OPCUA_EXCLUDE_OutOfServiceState)
-            if (OutOfServiceState != null && (bool)OutOfServiceState.Id)
+            if (OutOfServiceState != null && OutOfServiceState.Id)
             {
                 SuppressedOrShelved = true;
             }
@@ -823,12 +823,12 @@ namespace NormeTra.UaServer
                 ActiveState = new TwoStateVariableModel(template.ActiveState);
                 if (template.AudibleEnabled != null)
                 {
-                    AudibleEnabled = (bool?)template.AudibleEnabled;
+                    AudibleEnabled = template.AudibleEnabled;
                 }
 
                 if (template.AudibleSound != null)
                 {
-                    AudibleSound = (byte[])((byte[])template.AudibleSound).Clone();
+                    AudibleSound = (byte[])template.AudibleSound.Clone();
                 }
 
                 EnabledState = new TwoStateVariableModel(template.EnabledState);
@@ -839,7 +839,7 @@ namespace NormeTra.UaServer
 
                 if (template.FirstInGroupFlag != null)
                 {
-                    FirstInGroupFlag = (bool?)template.FirstInGroupFlag;
+                    FirstInGroupFlag = template.FirstInGroupFlag;
                 }
 
                 InputNode = (template.InputNode == null) ? (NodeId)null : (NodeId)template.InputNode.Clone();
@@ -850,17 +850,17 @@ namespace NormeTra.UaServer
 
                 if (template.MaxTimeShelved != null)
                 {
-                    MaxTimeShelved = (double?)template.MaxTimeShelved;
+                    MaxTimeShelved = template.MaxTimeShelved;
                 }
 
                 if (template.OffDelay != null)
                 {
-                    OffDelay = (double?)template.OffDelay;
+                    OffDelay = template.OffDelay;
                 }
 
                 if (template.OnDelay != null)
                 {
-                    OnDelay = (double?)template.OnDelay;
+                    OnDelay = template.OnDelay;
                 }
 
                 if (template.OutOfServiceState != null)
@@ -870,12 +870,12 @@ namespace NormeTra.UaServer
 
                 if (template.ReAlarmRepeatCount != null)
                 {
-                    ReAlarmRepeatCount = (short?)template.ReAlarmRepeatCount;
+                    ReAlarmRepeatCount = template.ReAlarmRepeatCount;
                 }
 
                 if (template.ReAlarmTime != null)
                 {
-                    ReAlarmTime = (double?)template.ReAlarmTime;
+                    ReAlarmTime = template.ReAlarmTime;
                 }
 
                 if (template.ShelvingState != null)

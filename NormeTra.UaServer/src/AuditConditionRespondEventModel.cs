@@ -34,7 +34,7 @@ namespace NormeTra.UaServer
 			{
 				// The base constructor copies the inherited fields; only this type's own field is
 				// copied here.
-				SelectedResponse = (UInt32)template.SelectedResponse;
+				SelectedResponse = template.SelectedResponse;
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace NormeTra.UaServer
             m_FieldHandles = (template!=null)?template.m_FieldHandles:null;
 			if(template!=null)
 			{
-				TransitionNumber = (UInt32)template.TransitionNumber;
+				TransitionNumber = template.TransitionNumber;
 			}
 		}
 

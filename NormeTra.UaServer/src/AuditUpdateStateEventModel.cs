@@ -34,8 +34,8 @@ namespace NormeTra.UaServer
 			{
 				// The state ids are typed as Object and are copied by reference, so template and
 				// copy hold the same instance.
-				NewStateId = (Object)template.NewStateId;
-				OldStateId = (Object)template.OldStateId;
+				NewStateId = template.NewStateId;
+				OldStateId = template.OldStateId;
 			}
 		}
 

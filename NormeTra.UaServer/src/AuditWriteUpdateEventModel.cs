@@ -42,7 +42,7 @@ namespace NormeTra.UaServer
         public object NewValue
         {
             get { return m_NewValue; }
-            set { SetField<object>(ref m_NewValue, (object)value, "NewValue"); }
+            set { SetField<object>(ref m_NewValue, value, "NewValue"); }
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace NormeTra.UaServer
         public object OldValue
         {
             get { return m_OldValue; }
-            set { SetField<object>(ref m_OldValue, (object)value, "OldValue"); }
+            set { SetField<object>(ref m_OldValue, value, "OldValue"); }
         }
         #endregion
 

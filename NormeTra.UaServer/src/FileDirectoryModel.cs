@@ -91,7 +91,7 @@ namespace NormeTra.UaServer
                 NormeTra.UaBase.NodeId directoryNodeId;
                 // A null name argument is passed on as null so that the name check rejects it;
                 // other values are converted with ToString.
-                var error = methods.CreateDirectory(context, this, (inputArguments[0].IsNull)?null:(System.String)inputArguments[0].ToString(), out directoryNodeId);
+                var error = methods.CreateDirectory(context, this, (inputArguments[0].IsNull)?null:inputArguments[0].ToString(), out directoryNodeId);
                 if (error.IsGood())
                 {
                     outputArguments[0] = new NormeTra.UaBase.Variant(directoryNodeId);
@@ -105,7 +105,7 @@ namespace NormeTra.UaServer
                 System.UInt32 fileHandle;
                 // The second argument asks for the new file to be opened; the handle is returned
                 // only when that succeeds.
-                var error = methods.CreateFile(context, this, (inputArguments[0].IsNull)?null:(System.String)inputArguments[0].ToString(), inputArguments[1].ToBoolean(), out fileNodeId, out fileHandle);
+                var error = methods.CreateFile(context, this, (inputArguments[0].IsNull)?null:inputArguments[0].ToString(), inputArguments[1].ToBoolean(), out fileNodeId, out fileHandle);
                 if (error.IsGood())
                 {
                     outputArguments[0] = new NormeTra.UaBase.Variant(fileNodeId);
@@ -126,7 +126,7 @@ namespace NormeTra.UaServer
                 NormeTra.UaBase.NodeId newNodeId;
                 // The arguments are the object, the target directory, the copy flag and the new
                 // name, in that order; a null new name is passed on as null.
-                var error = methods.MoveOrCopy(context, this, inputArguments[0].ToNodeId(), inputArguments[1].ToNodeId(), inputArguments[2].ToBoolean(), (inputArguments[3].IsNull)?null:(System.String)inputArguments[3].ToString(), out newNodeId);
+                var error = methods.MoveOrCopy(context, this, inputArguments[0].ToNodeId(), inputArguments[1].ToNodeId(), inputArguments[2].ToBoolean(), (inputArguments[3].IsNull)?null:inputArguments[3].ToString(), out newNodeId);
                 if (error.IsGood())
                 {
                     outputArguments[0] = new NormeTra.UaBase.Variant(newNodeId);

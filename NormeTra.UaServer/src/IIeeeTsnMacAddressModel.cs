@@ -35,12 +35,12 @@ namespace NormeTra.UaServer
 			}
 		    // The destination is always assigned, as null when the template has none, while the
 		    // source below is assigned only when present.
-		    DestinationAddress = (byte[])((template.DestinationAddress != null)?((byte[])template.DestinationAddress.Clone()):null);
+		    DestinationAddress = ((template.DestinationAddress != null)?((byte[])template.DestinationAddress.Clone()):null);
 		    if (template.SourceAddress != null)
 		    {
 		        // The inner null test repeats the outer one, so the null branch is never taken
 		        // here.
-		        SourceAddress = (byte[])((template.SourceAddress != null)?((byte[])template.SourceAddress.Clone()):null);
+		        SourceAddress = ((template.SourceAddress != null)?((byte[])template.SourceAddress.Clone()):null);
 		    }
 		}
 		#endregion

@@ -45,7 +45,7 @@ namespace NormeTra.UaServer
 		    // the same instance and no separate copy is made.
 		    if (template.PhysAddress != null)
 		    {
-		        PhysAddress = (string)((template.PhysAddress != null)?((string)template.PhysAddress.Clone())as string:null);
+		        PhysAddress = ((template.PhysAddress != null)?((string)template.PhysAddress.Clone())as string:null);
 		    }
 		    // Speed is rebuilt from the template's Speed, not shared, so later changes to one
 		    // model's Speed object do not reach the other.

@@ -39,8 +39,8 @@ namespace NormeTra.UaServer
 			}
 		    // Clone on a string returns the same instance, so this assigns the template's string,
 		    // or null when the template has none.
-		    MappingUri = (string)((template.MappingUri != null)?((string)template.MappingUri.Clone())as string:null);
-		    PriorityLabel = (string)((template.PriorityLabel != null)?((string)template.PriorityLabel.Clone())as string:null);
+		    MappingUri = ((template.MappingUri != null)?((string)template.MappingUri.Clone())as string:null);
+		    PriorityLabel = ((template.PriorityLabel != null)?((string)template.PriorityLabel.Clone())as string:null);
 		    // The DSCP and PCP values are independent; either, both or neither may be set, and a
 		    // missing one stays null.
 		    if (template.PriorityValue_DSCP != null)

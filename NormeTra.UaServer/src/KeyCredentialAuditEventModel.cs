@@ -34,7 +34,7 @@ namespace NormeTra.UaServer
 			{
 				// Strings are immutable, so copying the reference gives the copy its own value in
 				// effect.
-				ResourceUri = (String)template.ResourceUri;
+				ResourceUri = template.ResourceUri;
 			}
 		}
 

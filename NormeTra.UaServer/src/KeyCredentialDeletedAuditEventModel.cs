@@ -34,7 +34,7 @@ namespace NormeTra.UaServer
 			{
 				// The base constructor already copied ResourceUri; this sets the same stored value
 				// again through the base property.
-				ResourceUri = (String)template.ResourceUri;
+				ResourceUri = template.ResourceUri;
 			}
 		}
 

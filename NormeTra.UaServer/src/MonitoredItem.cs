@@ -1400,7 +1400,7 @@ namespace NormeTra.UaServer
             MonitoredItemCreateResult finalResult = null;
 
             // A bad result leaves the item without a handle, so Id stays 0.
-            if (((StatusCode)result.StatusCode).IsBad())
+            if (result.StatusCode.IsBad())
             {
                 finalResult = new MonitoredItemCreateResult { StatusCode = result.StatusCode};
                 return finalResult;
@@ -1455,7 +1455,7 @@ namespace NormeTra.UaServer
         {
             MonitoredItemCreateResult finalResult = null;
 
-            if (((StatusCode)result.StatusCode).IsBad())
+            if (result.StatusCode.IsBad())
             {
                 finalResult = new MonitoredItemCreateResult { StatusCode = result.StatusCode };
                 return finalResult;
@@ -1503,7 +1503,7 @@ namespace NormeTra.UaServer
         {
             MonitoredItemModifyResult finalResult = new MonitoredItemModifyResult();
 
-            if (((StatusCode)result.StatusCode).IsBad())
+            if (result.StatusCode.IsBad())
             {
                 finalResult.StatusCode = result.StatusCode;
                 return finalResult;
@@ -1547,7 +1547,7 @@ namespace NormeTra.UaServer
         {
             MonitoredItemModifyResult finalResult = new MonitoredItemModifyResult();
 
-            if (((StatusCode)result.StatusCode).IsBad())
+            if (result.StatusCode.IsBad())
             {
                 finalResult.StatusCode = result.StatusCode;
                 return finalResult;

@@ -146,12 +146,12 @@ namespace NormeTra.UaServer
                 // elements are shared with the template.
                 if (template.DefaultRolePermissions != null)
                 {
-                    this.DefaultRolePermissions = (RolePermissionType[])(template.DefaultRolePermissions.Clone() as RolePermissionType[]);
+                    this.DefaultRolePermissions = (template.DefaultRolePermissions.Clone() as RolePermissionType[]);
                 }
 
                 if (template.DefaultUserRolePermissions != null)
                 {
-                    this.DefaultUserRolePermissions = (RolePermissionType[])(template.DefaultUserRolePermissions.Clone() as RolePermissionType[]);
+                    this.DefaultUserRolePermissions = (template.DefaultUserRolePermissions.Clone() as RolePermissionType[]);
                 }
 
                 // Value types are copied without a null check because they always hold a value.

@@ -265,7 +265,7 @@ namespace NormeTra.UaServer
       {
         ConfigurationProperties = (KeyValuePairCollection)this.ConfigurationProperties,
         ConfigurationVersion = ConfigurationVersion.GetValueOrDefault(),
-        Connections = new PubSubConnectionDataTypeCollection((IEnumerable<PubSubConnectionDataType>)Enumerable.Select<PubSubConnectionModel, PubSubConnectionDataType>((IEnumerable<PubSubConnectionModel>)this.m_connections, (Func<PubSubConnectionModel, PubSubConnectionDataType>)(c => c.ToDataType(includePersistOnlyData)))),
+        Connections = new PubSubConnectionDataTypeCollection(Enumerable.Select<PubSubConnectionModel, PubSubConnectionDataType>((IEnumerable<PubSubConnectionModel>)this.m_connections, (Func<PubSubConnectionModel, PubSubConnectionDataType>)(c => c.ToDataType(includePersistOnlyData)))),
         DataSetClasses = null,
         DefaultSecurityKeyServices = null,
         Enabled = false,
@@ -670,7 +670,7 @@ namespace NormeTra.UaServer
       out NodeId nodeId,
       out PubSubConfigurationValueDataType value)
     {
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       value = (PubSubConfigurationValueDataType) null;
       WriterGroupDataType group;
       WriterGroupModel writerGroupModel = this.FindWriterGroup((PubSubConfigurationDataType) conf, r, out code, out group);
@@ -733,7 +733,7 @@ namespace NormeTra.UaServer
       out NodeId nodeId,
       out PubSubConfigurationValueDataType value)
     {
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       value = (PubSubConfigurationValueDataType) null;
       ReaderGroupDataType group;
       ReaderGroupModel readerGroupModel = this.FindReaderGroup((PubSubConfigurationDataType) conf, r, out code, out group);
@@ -793,7 +793,7 @@ namespace NormeTra.UaServer
       }
       else
       {
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
       }
     }
 
@@ -870,7 +870,7 @@ namespace NormeTra.UaServer
       }
       else
       {
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
       }
     }
 
@@ -950,7 +950,7 @@ namespace NormeTra.UaServer
       out NodeId nodeId,
       out PubSubConfigurationValueDataType value)
     {
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       value = (PubSubConfigurationValueDataType) null;
       PubSubConnectionDataType connectionDataType;
       PubSubConnectionModel pubSubConnectionModel = this.FindConnection((PubSubConfigurationDataType) conf, r, out code, out connectionDataType);
@@ -1005,7 +1005,7 @@ namespace NormeTra.UaServer
       }
       else
       {
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
       }
     }
 
@@ -1043,13 +1043,13 @@ namespace NormeTra.UaServer
       if (pubSubConnectionModel == null)
       {
         code = StatusCodes.BadNotFound;
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
         value = (PubSubConfigurationValueDataType) null;
       }
       else if ((int) r.GroupIndex >= connectionDataType.WriterGroups.Count)
       {
         code = StatusCodes.BadInvalidArgument;
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
         value = (PubSubConfigurationValueDataType) null;
       }
       else
@@ -1059,7 +1059,7 @@ namespace NormeTra.UaServer
         if (writerGroupModel == null)
         {
           code = StatusCodes.BadNoMatch;
-          nodeId = (NodeId) NodeId.Null;
+          nodeId = NodeId.Null;
           value = (PubSubConfigurationValueDataType) null;
         }
         else
@@ -1105,7 +1105,7 @@ namespace NormeTra.UaServer
       out NodeId nodeId,
       out PubSubConfigurationValueDataType value)
     {
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       value = (PubSubConfigurationValueDataType) null;
       PubSubConnectionDataType connectionDataType;
       PubSubConnectionModel pubSubConnectionModel = this.FindConnection((PubSubConfigurationDataType) conf, r, out code, out connectionDataType);
@@ -1154,7 +1154,7 @@ namespace NormeTra.UaServer
       }
       else
       {
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
       }
     }
 
@@ -1191,13 +1191,13 @@ namespace NormeTra.UaServer
       if (pubSubConnectionModel == null)
       {
         code = StatusCodes.BadNotFound;
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
         value = (PubSubConfigurationValueDataType) null;
       }
       else if ((int) r.GroupIndex >= connectionDataType.ReaderGroups.Count)
       {
         code = StatusCodes.BadInvalidArgument;
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
         value = (PubSubConfigurationValueDataType) null;
       }
       else
@@ -1207,7 +1207,7 @@ namespace NormeTra.UaServer
         if (readerGroupModel == null)
         {
           code = StatusCodes.BadNoMatch;
-          nodeId = (NodeId) NodeId.Null;
+          nodeId = NodeId.Null;
           value = (PubSubConfigurationValueDataType) null;
         }
         else
@@ -1251,7 +1251,7 @@ namespace NormeTra.UaServer
       out NodeId nodeId,
       out PubSubConfigurationValueDataType value)
     {
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       value = (PubSubConfigurationValueDataType) null;
       if ((int) r.ConnectionIndex >= conf.Connections.Count)
       {
@@ -1308,7 +1308,7 @@ namespace NormeTra.UaServer
       }
       else
       {
-        nodeId = (NodeId) NodeId.Null;
+        nodeId = NodeId.Null;
       }
     }
 
@@ -1357,7 +1357,7 @@ namespace NormeTra.UaServer
       out NodeId nodeId,
       out PubSubConfigurationValueDataType value)
     {
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       value = (PubSubConfigurationValueDataType) null;
       if ((int) r.ElementIndex >= conf.PublishedDataSets.Count)
       {
@@ -1405,7 +1405,7 @@ namespace NormeTra.UaServer
       out string name)
     {
       name = (string) null;
-      nodeId = (NodeId) NodeId.Null;
+      nodeId = NodeId.Null;
       if ((int) r.ElementIndex >= conf.PublishedDataSets.Count)
       {
         code = StatusCodes.BadInvalidArgument;

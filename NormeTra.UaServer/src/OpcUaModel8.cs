@@ -150,7 +150,7 @@ namespace NormeTra.UaServer
 			{
 				return;
 			}
-		    CommonName = (string)((template.CommonName != null)?((string)template.CommonName.Clone())as string:null);
+		    CommonName = ((template.CommonName != null)?((string)template.CommonName.Clone())as string:null);
 		}
 		#endregion
 

@@ -76,7 +76,7 @@ namespace NormeTra.UaServer
             if (methodHandle.MethodDeclarationId == MethodIds.PubSubKeyServiceType_GetSecurityGroup)
             {	
 			// A null argument becomes a null id rather than the string form of a null variant.
-			System.String securityGroupId = inputArguments[0].IsNull ? null : (System.String)inputArguments[0].ToString();
+			System.String securityGroupId = inputArguments[0].IsNull ? null : inputArguments[0].ToString();
 			NodeId groupProperties;		
 			StatusCode statusCode = objectToCall.GetSecurityGroup(context,
 				this,				securityGroupId,
@@ -91,7 +91,7 @@ namespace NormeTra.UaServer
             }
             if (methodHandle.MethodDeclarationId == MethodIds.PubSubKeyServiceType_GetSecurityKeys)
             {	
-			System.String securityGroupId = inputArguments[0].IsNull ? null : (System.String)inputArguments[0].ToString();
+			System.String securityGroupId = inputArguments[0].IsNull ? null : inputArguments[0].ToString();
 			// The token id and key count are read as unsigned 32-bit values and passed on as
 			// given. The handler decides what a zero count or an unknown token means.
 			System.UInt32 startingTokenId = inputArguments[1].ToUInt32();

@@ -49,8 +49,8 @@ namespace NormeTra.UaServer
             if (methodHandle.MethodDeclarationId == MethodIds.RoleSetType_AddRole)
             {	
 			// Null role names and null mapping rules are passed to the handler as null strings.
-			System.String roleName = inputArguments[0].IsNull ? null : (System.String)inputArguments[0].ToString();
-			System.String identityMappingRuleString = inputArguments[1].IsNull ? null : (System.String)inputArguments[1].ToString();
+			System.String roleName = inputArguments[0].IsNull ? null : inputArguments[0].ToString();
+			System.String identityMappingRuleString = inputArguments[1].IsNull ? null : inputArguments[1].ToString();
 			NodeId role;		
 			StatusCode statusCode = objectToCall.AddRole(context,
 				this,				roleName,

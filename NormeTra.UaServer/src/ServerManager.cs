@@ -560,7 +560,7 @@ namespace NormeTra.UaServer
                     DefaultRequestContext,
                     VariableIds.Server_ServerDiagnostics_EnabledFlag,
                     Attributes.AccessLevel,
-                    new Variant((byte)AccessLevels.CurrentRead));
+                    new Variant(AccessLevels.CurrentRead));
 
                 // Both AccessLevel and UserAccessLevel are reduced to CurrentRead, so neither
                 // grants CurrentWrite and no client can write the flag.
@@ -568,7 +568,7 @@ namespace NormeTra.UaServer
                     DefaultRequestContext,
                     VariableIds.Server_ServerDiagnostics_EnabledFlag,
                     Attributes.UserAccessLevel,
-                    new Variant((byte)AccessLevels.CurrentRead));
+                    new Variant(AccessLevels.CurrentRead));
 
                 // EnabledFlag can be changed by the UA client, if AccessLevel contains CurrentWrite; false will reset statistics counters to zero!
                 InternalClient.WriteAttribute(

@@ -128,7 +128,7 @@ namespace NormeTra.UaServer
 				ClientUserIdOfSession = template.ClientUserIdOfSession == null ? null : template.ClientUserIdOfSession.Clone() as string;
 				Encoding = template.Encoding == null ? null : template.Encoding.Clone() as string;
 				// SecurityMode is an enum value and is copied directly.
-				SecurityMode = (NormeTra.UaBase.MessageSecurityMode)template.SecurityMode;
+				SecurityMode = template.SecurityMode;
 				SecurityPolicyUri = template.SecurityPolicyUri == null ? null : template.SecurityPolicyUri.Clone() as string;
 				// SessionId is cloned rather than shared, so changing the copy's node id leaves
 				// the template alone.

@@ -1602,7 +1602,7 @@ namespace NormeTra.UaServer
                     // separate lock further down.
                     if (m_monitoredItems.Count >= m_limits.MaxMonitoredItemsPerSubscription)
                     {
-                        return new StatusCode((uint)StatusCodes.BadTooManyMonitoredItems, "Too many monitored items for this subscription. Max is {0}", m_limits.MaxMonitoredItemsPerSubscription);
+                        return new StatusCode(StatusCodes.BadTooManyMonitoredItems, "Too many monitored items for this subscription. Max is {0}", m_limits.MaxMonitoredItemsPerSubscription);
                     }
                 }
 

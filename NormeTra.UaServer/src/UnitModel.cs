@@ -38,7 +38,7 @@ namespace NormeTra.UaServer
             {
                 // Description and Discipline are only assigned when the template has them, leaving
                 // the default otherwise; Symbol and UnitSystem are assigned null explicitly.
-                if ((LocalizedText)template.Description != null) { this.Description = template.Description.Clone() as LocalizedText; }
+                if (template.Description != null) { this.Description = template.Description.Clone() as LocalizedText; }
                 // Cloning a string returns the same instance, which is harmless because strings
                 // are immutable.
                 if (template.Discipline != null) { this.Discipline = template.Discipline.Clone() as string; }

@@ -682,7 +682,7 @@ namespace NormeTra.UaServer
                 var result = instance.AddDataSetWriter(
                     context,
                     this,
-                    (DataSetWriterDataType)inputArguments[0].GetValue(new DataSetWriterDataType()),
+                    inputArguments[0].GetValue(new DataSetWriterDataType()),
                     out dataSetWriterId);
 
                 if (result.IsGood())
