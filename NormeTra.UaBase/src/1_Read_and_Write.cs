@@ -234,7 +234,7 @@ namespace NormeTra.UaBase
 			else
 			{
 				// The top bits 10 mark this code as bad, so IsBad returns true.
-				m_code = 0x80000000;
+				m_code = StatusCodes.Bad;
 				m_diagnostics = new Diagnostics(null, null, (LocalizedText)e.Message, e.StackTrace, 0u);
 			}
 

@@ -149,9 +149,8 @@ public class GenericEncodeableStructure : BaseGenericEncodeableObject, IEnumerab
             // check for null.
             if (m_values is null || DataType.Fields.Count > m_values.Length)
             {
-                const uint badEncodingError = 0x80060000;
                 throw new StatusException(
-                    badEncodingError,
+                    StatusCodes.BadEncodingError,
                     $"Cannot encode structure with missing values. Expected={DataType.Fields.Count} Actual={(m_values != null ? m_values.Length : 0)}");
             }
 
@@ -201,8 +200,7 @@ public class GenericEncodeableStructure : BaseGenericEncodeableObject, IEnumerab
         {
             if (m_values is null || DataType.Fields.Count > m_values.Length)
             {
-                const uint badEncodingError = 0x80060000;
-                throw new StatusException(badEncodingError,
+                throw new StatusException(StatusCodes.BadEncodingError,
                     $"Cannot decode structure with missing values. Expected={DataType.Fields.Count} Actual={(m_values != null ? m_values.Length : 0)}");
             }
 
