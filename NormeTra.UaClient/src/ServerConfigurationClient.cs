@@ -61,12 +61,12 @@ namespace NormeTra.UaClient
             state.ValuesToRead.Add(new ReadValueId
             {
                 NodeId = VariableIds.ServerConfiguration_ServerCapabilities,
-                AttributeId = 13
+                AttributeId = Attributes.Value
             });
             state.ValuesToRead.Add(new ReadValueId
             {
                 NodeId = VariableIds.ServerConfiguration_SupportedPrivateKeyFormats,
-                AttributeId = 13
+                AttributeId = Attributes.Value
             });
             // When not connected, the read is deferred until the connect callback; the same state
             // object is returned either way, so callers always wait on it through
