@@ -782,9 +782,9 @@ namespace NormeTra.UaServer
         DataSetReaderDataType configuration = ((PubSubConfigurationDataType) conf).Connections[(int) r.ConnectionIndex].ReaderGroups[(int) r.GroupIndex].DataSetReaders[(int) r.ElementIndex];
         nodeId = reader.NodeId;
         code = reader.Update(configuration, preferredLocales, roles);
-        // When Update returns 0x80E40000, the reader cannot be changed in place, so it is removed
+        // When Update returns BadRequestNotAllowed, the reader cannot be changed in place, so it is removed
         // and added again. The NodeId reported then belongs to the new reader.
-        if (code == 0x80E40000u)
+        if (code == StatusCodes.BadRequestNotAllowed)
         {
           ReaderGroupDataType group;
           StatusCode code1;
@@ -859,9 +859,9 @@ namespace NormeTra.UaServer
         DataSetWriterDataType configuration = ((PubSubConfigurationDataType) conf).Connections[(int) r.ConnectionIndex].WriterGroups[(int) r.GroupIndex].DataSetWriters[(int) r.ElementIndex];
         nodeId = writer.NodeId;
         code = writer.Update(configuration, preferredLocales, roles);
-        // Same rule as for readers: when Update returns 0x80E40000, the writer is removed and
+        // Same rule as for readers: when Update returns BadRequestNotAllowed, the writer is removed and
         // added again, and the new NodeId is reported.
-        if (code == 0x80E40000u)
+        if (code == StatusCodes.BadRequestNotAllowed)
         {
           WriterGroupDataType group;
           StatusCode code1;
@@ -1419,10 +1419,10 @@ namespace NormeTra.UaServer
           nodeId = publishedDataSet.NodeId;
           name = publishedDataSet.Name;
           StatusCode statusCode = publishedDataSet.Update(dataSet);
-          // 0x80E40000 means the data set cannot be updated in place. The old model is released
+          // BadRequestNotAllowed means the data set cannot be updated in place. The old model is released
           // before it is removed, and a new one is built from the request; its NodeId replaces the
           // one set above.
-          if (!(statusCode == 0x80E40000u))
+          if (!(statusCode == StatusCodes.BadRequestNotAllowed))
           {
             code = statusCode;
           }
