@@ -25,15 +25,15 @@ namespace NormeTra.UaServer
         {
             get
             {
-                object objA = base.Value;
-                object val1 = objA;
+                object storedValue = base.Value;
+                object result = storedValue;
                 // A null stored value reads as default(T), so value types never see a null cast; a
                 // stored value of another type throws on the cast.
-                if (objA == null)
+                if (storedValue == null)
                 {
-                    val1 = default(T);
+                    result = default(T);
                 }
-                return (T)val1;
+                return (T)result;
             }
             set
             {

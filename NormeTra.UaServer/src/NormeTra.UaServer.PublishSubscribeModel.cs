@@ -373,13 +373,13 @@ namespace NormeTra.UaServer
           return this.UpdateConfiguration(conf, requireCompleteUpdate, configurationReferences, preferredLocales, roles);
         }
 
-        var c1 = body.Body as PubSubConfigurationDataType;
-        if (c1 != null)
+        var oldConf = body.Body as PubSubConfigurationDataType;
+        if (oldConf != null)
         {
           var c2 = new PubSubConfiguration2DataType
           {
-            PublishedDataSets = c1.PublishedDataSets,
-            Connections = c1.Connections,
+            PublishedDataSets = oldConf.PublishedDataSets,
+            Connections = oldConf.Connections,
           };
 
           conf = c2;
@@ -414,10 +414,10 @@ namespace NormeTra.UaServer
       // finds connections and groups by name, so matched elements can then be modified or get
       // children added in the same request.
       this.MatchElements(conf, references, length, ret);
-      bool flag = this.RemoveElements(conf, references, length, ret);
+      bool elementsRemoved = this.RemoveElements(conf, references, length, ret);
       // The non-short-circuit | makes sure the modify and add phases always run, even when an
       // earlier phase already reports a change. The match result is not part of ChangesApplied.
-      bool changesApplied = flag | this.ModifyElements(conf, references, length, preferredLocales, roles, ret) | this.AddElements(conf, references, length, preferredLocales, roles, ret);
+      bool changesApplied = elementsRemoved | this.ModifyElements(conf, references, length, preferredLocales, roles, ret) | this.AddElements(conf, references, length, preferredLocales, roles, ret);
       ret.ChangesApplied = changesApplied;
       // The configuration is saved only when something changed and every reference result is good.
       // A partly failed request changes the live model but is not persisted.
@@ -653,8 +653,8 @@ namespace NormeTra.UaServer
         return StatusCodes.BadInvalidArgument;
       }
       DataSetWriterDataType writerDataType = group.DataSetWriters[(int) r.ElementIndex];
-      object obj;
-      return !writerGroupModel.RemoveWriter(writerDataType.Name, out obj) ? StatusCodes.BadNoMatch : StatusCodes.Good;
+      object state;
+      return !writerGroupModel.RemoveWriter(writerDataType.Name, out state) ? StatusCodes.BadNoMatch : StatusCodes.Good;
     }
 
     /// <summary>
@@ -787,8 +787,8 @@ namespace NormeTra.UaServer
         if (code == StatusCodes.BadRequestNotAllowed)
         {
           ReaderGroupDataType group;
-          StatusCode code1;
-          this.RemoveAndReaddReader(this.FindReaderGroup((PubSubConfigurationDataType) conf, r, out code1, out group), configuration, preferredLocales, roles, out code, out nodeId);
+          StatusCode groupCode;
+          this.RemoveAndReaddReader(this.FindReaderGroup((PubSubConfigurationDataType) conf, r, out groupCode, out group), configuration, preferredLocales, roles, out code, out nodeId);
         }
       }
       else
@@ -864,8 +864,8 @@ namespace NormeTra.UaServer
         if (code == StatusCodes.BadRequestNotAllowed)
         {
           WriterGroupDataType group;
-          StatusCode code1;
-          this.RemoveAndReaddWriter(this.FindWriterGroup((PubSubConfigurationDataType) conf, r, out code1, out group), configuration, preferredLocales, roles, out code, out nodeId);
+          StatusCode groupCode;
+          this.RemoveAndReaddWriter(this.FindWriterGroup((PubSubConfigurationDataType) conf, r, out groupCode, out group), configuration, preferredLocales, roles, out code, out nodeId);
         }
       }
       else
@@ -900,14 +900,14 @@ namespace NormeTra.UaServer
       out NodeId nodeId)
     {
       nodeId = (NodeId) null;
-      object obj;
-      if (!group.RemoveWriter(configuration.Name, out obj))
+      object state;
+      if (!group.RemoveWriter(configuration.Name, out state))
       {
         throw new InvalidOperationException("Cannot remove writer " + configuration.Name);
       }
       try
       {
-        DataSetWriterModel dataSetWriterModel = group.AddWriter(configuration, preferredLocales, roles, obj, out code);
+        DataSetWriterModel dataSetWriterModel = group.AddWriter(configuration, preferredLocales, roles, state, out code);
         if (dataSetWriterModel != null)
         {
           code = StatusCodes.Good;
