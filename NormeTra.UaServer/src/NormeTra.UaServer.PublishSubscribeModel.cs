@@ -376,13 +376,11 @@ namespace NormeTra.UaServer
         var oldConf = body.Body as PubSubConfigurationDataType;
         if (oldConf != null)
         {
-          var c2 = new PubSubConfiguration2DataType
+          conf = new PubSubConfiguration2DataType
           {
             PublishedDataSets = oldConf.PublishedDataSets,
             Connections = oldConf.Connections,
           };
-
-          conf = c2;
           return this.UpdateConfiguration(conf, requireCompleteUpdate, configurationReferences, preferredLocales, roles);
         }
       }
