@@ -124,10 +124,10 @@ namespace Evritor.Data
                 return (byte)(this.nibbleData & 0b1111);
             }
 
-            int num1 = (this.nibbleData >> 4) & 0b1111;
+            int highNibble = (this.nibbleData >> 4) & 0b1111;
 
             this.noStoredNibbleData = true;
-            return (byte)num1;
+            return (byte)highNibble;
         }
 
         /// <summary>
