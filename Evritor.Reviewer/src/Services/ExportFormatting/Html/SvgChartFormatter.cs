@@ -2050,7 +2050,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
 
         internal virtual ArcText GenerateGridArcPath(double theta, float radius, string textString, string id, int percentage, string colour)
         {            
-            var text2 = new Text()
+            var text = new Text()
             {
                 Value = textString,
                 Colour = colour,
@@ -2060,11 +2060,11 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
 
             // create the arc path for the grid marker text:
             float newRadius = percentage == 100
-                ? radius - text2.FontSize * .8f
+                ? radius - text.FontSize * .8f
                 : textString == "0"
-                    ? radius + text2.FontSize * .0f
-                    : radius - text2.FontSize * .40f;
-            return GenerateArcPath(theta, newRadius, text2, id);
+                    ? radius + text.FontSize * .0f
+                    : radius - text.FontSize * .40f;
+            return GenerateArcPath(theta, newRadius, text, id);
         }
 
         internal virtual ArcText GenerateXAxisArcPath(double theta, float radius, string textString, string id, bool isBold)
