@@ -1799,7 +1799,7 @@ namespace Evritor.Reviewer.Api.Hosting.OpcUa
                                 // so its Run methods always point at the current ReportNode.
                                 if (rNode != null)
                                 {
-                                    // someone has been quicker than me issue 3153
+                                    // someone has been quicker than me
                                     _nodeManager.DeleteNode(_nodeManager.Server.DefaultRequestContext, rNode.Node.NodeId, true);
                                     RemoveNode<ReportNode>(report.Id);
 
