@@ -582,8 +582,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
         private float GetFloatWithHAValue(DateTime d)
         {
             DateTime now = new DateTime(d.Year, d.Month, d.Day, d.Hour, d.Minute, d.Second);
-            float num = (float)Math.Sin(Convert.ToDouble(now.Ticks));
-            return num;
+            return (float)Math.Sin(Convert.ToDouble(now.Ticks));
         }
 
         private void RaiseSystemEvent(string message)
