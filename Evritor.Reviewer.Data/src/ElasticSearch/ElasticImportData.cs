@@ -150,7 +150,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
     {
       // The property names of the anonymous object have to match the document's field names, or
       // the update writes to a different field.
-      await this._elastic.UpdateDocument<DataFile>(sampleFileId, this._metadataIndex, (object) new
+      await this._elastic.UpdateDocument<DataFile>(sampleFileId, this._metadataIndex, new
       {
         Path = filePath
       }).ConfigureAwait(false);
@@ -160,7 +160,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
     {
       // A partial update: only the listed fields are sent, and the other stored fields stay as
       // they are.
-      await this._elastic.UpdateDocument<DataFile>(importFileId, this._metadataIndex, (object) new
+      await this._elastic.UpdateDocument<DataFile>(importFileId, this._metadataIndex, new
       {
         EndTime = endTime
       }).ConfigureAwait(false);
@@ -168,7 +168,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
     public async Task UpdateSampleFileTimeSegment(string importFileId, int timeSeg)
     {
-      await this._elastic.UpdateDocument<DataFile>(importFileId, this._metadataIndex, (object) new
+      await this._elastic.UpdateDocument<DataFile>(importFileId, this._metadataIndex, new
       {
         TimeSeg = timeSeg
       }).ConfigureAwait(false);
