@@ -50,7 +50,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 printOptions = await _printing.GetPrintOptions(query.ToDomainModel(user), user).ConfigureAwait(false);
             }
 
-            return OkIfValid(query, (object)printOptions);
+            return OkIfValid(query, printOptions);
         }
 
         [Route("generalPrintOptions")]

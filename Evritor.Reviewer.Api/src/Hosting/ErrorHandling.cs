@@ -42,7 +42,7 @@ namespace Evritor.Reviewer.Api.Hosting
           if (context.Response.HasStarted)
           {
             Guid eventId = Guid.NewGuid();
-            Log.Error(ex, string.Format("EventId:{0}", (object)eventId));
+            Log.Error(ex, string.Format("EventId:{0}", eventId));
             throw;
           }
           await HandleExceptionAsync(context, (Exception)ex).ConfigureAwait(false);
@@ -55,7 +55,7 @@ namespace Evritor.Reviewer.Api.Hosting
           if (context.Response.HasStarted)
           {
             Guid eventId = Guid.NewGuid();
-            Log.Error(ex, string.Format("EventId:{0}", (object)eventId));
+            Log.Error(ex, string.Format("EventId:{0}", eventId));
             throw;
           }
           await HandleExceptionAsync(context, ex).ConfigureAwait(false);
@@ -96,7 +96,7 @@ namespace Evritor.Reviewer.Api.Hosting
         Guid eventId = Guid.NewGuid();
         result = CreateResult(eventId, "Bad request");
         Log.Information("EventId {@EventId}", eventId);
-        Log.Error(exception, string.Format("{0}", (object)eventId));
+        Log.Error(exception, string.Format("{0}", eventId));
         context.Response.ContentType = "application/json";
         context.Response.StatusCode = 400;
         return context.Response.WriteAsync(result);
