@@ -97,7 +97,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 var res = await NestClient.SearchAsync<ElasticIdentityOptions>(r =>
                     r.Index(Options.Index).Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.IdentityOptionType))
                         .Version(true)
-                        .Take(10000)).ConfigureAwait(false);
+                        .Take(ElasticOptions.DefaultQuerySize)).ConfigureAwait(false);
                 if (!res.IsValid && res.ApiCall?.HttpStatusCode != 404)
                     throw new InvalidOperationException("Identity settings search failed.", res.OriginalException);
                 if (res.IsValid && res.Hits.Count > 0)

@@ -69,7 +69,7 @@ namespace AspNetCore.Identity.ElasticSearch
 
                 // At most 10000 groups are returned; any beyond that are not listed.
                 var querySearch = NestClient.Search<ElasticUserRoleGroup>(s => s.MatchAll()
-                    .Index(Indices.Index(Options.Index)).Take(10000).Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.Groups))
+                    .Index(Indices.Index(Options.Index)).Take(ElasticOptions.DefaultQuerySize).Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.Groups))
                 );
 
                 if (!querySearch.IsValid)

@@ -113,7 +113,7 @@ namespace AspNetCore.Identity.ElasticSearch
                 // returned.
                 var response = NestClient.Search<ElasticUserSite>(s =>
              s.MatchAll()
-             .Index(Options.Index).Take(10000)
+             .Index(Options.Index).Take(ElasticOptions.DefaultQuerySize)
             .Query(q => q.Term(t => t.DocType.Suffix("keyword"), ElasticOptions.Sites)));
 
                 if (!response.IsValid)
