@@ -45,7 +45,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             // finally chosen is the hit with the highest document version.
             var response = await _elastic.SearchAsync<GlobalOptions>(r => r.Index(_metadataIndex).Query(q => q.Term(t => t.DocType, ElasticOptions.GlobalOptions)).Version(true)
                 .Sort(sort => sort.Descending(i => i.TimeStamp))
-                .Take(10000)).ConfigureAwait(false);
+                .Take(ElasticOptions.DefaultQuerySize)).ConfigureAwait(false);
 
             if (response.IsValid && response.Hits.Count > 0)
             {

@@ -131,7 +131,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
             return (await _elastic.SearchAsync<PrintingOptions>(s => s
                        .Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<PrintingOptions>()))
                        .Index(_metadataIndex)
-                       .Take(10000))
+                       .Take(ElasticOptions.DefaultQuerySize))
                        .ConfigureAwait(false)).Hits.Select(h => h.Source).AsQueryable().ToList();
         }
 

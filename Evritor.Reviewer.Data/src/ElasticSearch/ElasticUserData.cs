@@ -135,7 +135,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                         s.Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<GroupRecord>()));
                         s.Index(_metadataIndex);
                         // Groups beyond the first 10000 returned are not included.
-                        s.Size(10000);
+                        s.Size(ElasticOptions.DefaultQuerySize);
 
                         return s;
                     }).ConfigureAwait(false);
@@ -177,7 +177,7 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 {
                     s.Index(_metadataIndex);
                     s.Query(x => x.Term(t => t.DocType, ESExtensions.GetDocType<GroupRecord>()));
-                    s.Size(10000);
+                    s.Size(ElasticOptions.DefaultQuerySize);
 
                     return s;
                 }).ConfigureAwait(false);
