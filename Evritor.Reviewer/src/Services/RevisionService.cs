@@ -75,7 +75,7 @@ namespace Evritor.Reviewer.Services
                       q.DateRange(d => d
                       .Field("@timestamp")
                       .GreaterThanOrEquals((DateMath)start)))
-              .Sort(x => x.Descending(y => y.TimeStamp)).Size(10000)
+              .Sort(x => x.Descending(y => y.TimeStamp)).Size(ElasticOptions.DefaultQuerySize)
           ).ConfigureAwait(false);
 
             if (revs.IsValid && revs.Hits.Count > 0)

@@ -512,7 +512,7 @@ namespace Evritor.Reviewer.Services
             var results = await _elastic.SearchAsync<T>(s => s
                .Query(q => q.Term(t => t.DocType, ESExtensions.GetDocType<T>()))
                .Index(_metadataIndex)
-               .Take(10000)
+               .Take(ElasticOptions.DefaultQuerySize)
             ).ConfigureAwait(false);
 
             return results.Hits.Select(h => h.Source).AsQueryable();
