@@ -257,7 +257,7 @@ namespace Evritor.Data.Uhh
             // The raw value is in milliseconds and is cast to long before scaling to 100 ns ticks,
             // so fractions of a millisecond are dropped. For example, 3,723,000 ms is 1 h 2 min 3
             // s.
-            var time = new TimeSpan((long)rawValue * 10000);
+            var time = new TimeSpan((long)rawValue * TimeSpan.TicksPerMillisecond);
             int vmins = time.Minutes;
             // Days are folded into hours so that durations over 24 h keep counting up. For
             // example, 100 h stays 100 h rather than 4 days 4 h.
