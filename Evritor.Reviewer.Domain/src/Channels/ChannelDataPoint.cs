@@ -8,7 +8,7 @@ public class ChannelDataPoint
     /// <summary>
     /// Integer division of 100 ns ticks truncates to whole milliseconds since 0001-01-01.
     /// </summary>
-    public double RecordedMilliseconds => Recorded.Ticks / 10000;
+    public double RecordedMilliseconds => Recorded.Ticks / TimeSpan.TicksPerMillisecond;
     public ChannelMode Mode { get; set; }
     public string ValueText { get; set; }
     public IChannelDataValue Value { get; set; }
