@@ -320,7 +320,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                             {
                                 // Recorded.Ticks / 10000 turns the 100 ns ticks into milliseconds,
                                 // so it can be compared with RecordedMilliseconds and the delay.
-                                if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / 10000 + excursionDelayMilliseconds && config.UseLowerLimit)
+                                if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / TimeSpan.TicksPerMillisecond + excursionDelayMilliseconds && config.UseLowerLimit)
                                 {
                                     DateTime start = currentSample.Recorded;
                                     DateTime end = recordedPoint.Recorded;
@@ -351,7 +351,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                                 isExcursion = true;
                                 excursionType = "high";
                             }
-                            else if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / 10000)
+                            else if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / TimeSpan.TicksPerMillisecond)
                             {
                                 minMaxValue = Math.Max(minMaxValue, recordedPoint.Value.PointValue);
                             }
@@ -363,7 +363,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                             if (isExcursion && excursionType == "high")
                             {
                                 //so to be a Exclusion, the inverse value must come after a delay with limit inverted
-                                if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / 10000 + excursionDelayMilliseconds && config.UseUpperLimit)
+                                if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / TimeSpan.TicksPerMillisecond + excursionDelayMilliseconds && config.UseUpperLimit)
                                 {
                                     DateTime start = currentSample.Recorded;
                                     DateTime end = recordedPoint.Recorded;
@@ -388,7 +388,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                                 isExcursion = true;
                                 excursionType = "low";
                             }
-                            else if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / 10000)
+                            else if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / TimeSpan.TicksPerMillisecond)
                             {
                                 minMaxValue = Math.Min(minMaxValue, recordedPoint.Value.PointValue);
                             }
@@ -400,7 +400,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting
                             // the delay.
                             if (isExcursion)
                             {
-                                if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / 10000 + excursionDelayMilliseconds)
+                                if (recordedPoint.RecordedMilliseconds > currentSample.Recorded.Ticks / TimeSpan.TicksPerMillisecond + excursionDelayMilliseconds)
                                 {
                                     if ((excursionType == "low" && config.UseLowerLimit) || (excursionType == "high" && config.UseUpperLimit))
                                     {

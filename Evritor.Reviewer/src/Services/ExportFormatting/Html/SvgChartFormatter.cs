@@ -1820,7 +1820,7 @@ namespace Evritor.Reviewer.Services.ExportFormatting.Html
             chartBuilder.Append(FormattableString.Invariant($"<text x=\"{chartCenterX - 22}\" y=\"2\"") + FormattableString.Invariant($" text-anchor=\"middle\" font-family=\"Arial\" font-size=\"2\" fill=\"rgb(0,0,0)\">{endTimeString}</text>"));
 
             // Gridlines for sections in circle
-            var gridSegmentNumber = CalculateNumberOfXGridSegments((Definition.Sample.End.Ticks - Definition.Sample.Start.Ticks) / 36000000000);
+            var gridSegmentNumber = CalculateNumberOfXGridSegments((Definition.Sample.End.Ticks - Definition.Sample.Start.Ticks) / TimeSpan.TicksPerHour);
             string color = "#BBB";
             string editColor = "#DDD";
             i = 0;
