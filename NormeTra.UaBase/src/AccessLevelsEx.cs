@@ -1,4 +1,4 @@
-// Extended access-level flags and the value-handle type that the web service's OPC UA model (002 OpcUaServerConfigService) sets on its variables.
+// Extended access-level flags and the value-handle type that the web service's OPC UA model (OpcUaServerConfigService) sets on its variables.
 namespace NormeTra.UaBase
 {
     #region AccessLevelsEx Constants

@@ -35,7 +35,7 @@ using Xunit;
 namespace Reviewer.Tests;
 
 /// <summary>
-/// The data-collection service (019). Its constructor stops at the OPC UA licence check (no
+/// The data-collection service (ReviewerServices). Its constructor stops at the OPC UA licence check (no
 /// License.lic), and ConfigureServices is private and only called from there, so the tests begin
 /// behind that check: they run the program's own ConfigureServices on an instance whose
 /// constructor has not run, with appsettings.json (read beside the program) pointing DataPath at

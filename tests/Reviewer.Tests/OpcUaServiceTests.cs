@@ -16,7 +16,7 @@ using Xunit;
 namespace Reviewer.Tests;
 
 /// <summary>
-/// The web service's OPC UA server (006 OpcUaService) starts behind the application's licence call.
+/// The web service's OPC UA server (Evritor.Reviewer.OpcUa's OpcUaService) starts behind the application's licence call.
 /// </summary>
 [Collection("web service")]
 public class OpcUaServiceTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace Reviewer.Tests;
 
 /// <summary>
-/// The SDK client (025) with a Session on the SDK server (027) at opc.tcp://127.0.0.1 without
+/// The SDK client (NormeTra.UaClient) with a Session on the SDK server (NormeTra.UaServer) at opc.tcp://127.0.0.1 without
 /// security, as the data-collection service's OpcUaClient writes live values into the web service.
 /// </summary>
 public class UaClientTests
@@ -18,14 +18,14 @@ public class UaClientTests
     [Fact]
     public void Session_reads_writes_and_subscribes_to_a_variable_on_the_server()
     {
-        // The application's own licence call (019 WindowService) finds no License.lic: none is
+        // The application's own licence call (ReviewerServices' WindowService) finds no License.lic: none is
         // made, so client and server run in the SDK's trial time.
         Assert.Throws<ApplicationLicenseException>(() =>
             ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(UaClientTests)), "License.lic"));
 
         using var server = new UaTestServer("ReviewerUaClientTest");
 
-        // A writable live value, created as 002's OpcUaServerConfigService creates them.
+        // A writable live value, created as Evritor.Reviewer.Api's OpcUaServerConfigService creates them.
         var nodeManager = new BaseNodeManager(server.Server, new string[] { });
         nodeManager.Startup();
         var nodeId = new NodeId("live_s1_d1_dv1", nodeManager.AddNamespaceUri("http://evritor.com/reviewer/"));
@@ -42,7 +42,7 @@ public class UaClientTests
             ParentAsOwner = true,
         });
 
-        // The client application as 019's ReviewerOPCUAApplication builds it.
+        // The client application as ReviewerServices' ReviewerOPCUAApplication builds it.
         ApplicationInstanceBase application = ApplicationInstanceBase.Default;
         application.AutoCreateCertificate = true;
         application.SecurityProvider = new BouncyCastleSecurityProvider();

@@ -6,7 +6,7 @@ using Xunit;
 namespace Reviewer.Tests;
 
 /// <summary>
-/// The SDK server (027) on opc.tcp://127.0.0.1, started the way 006's OpcUaService starts it, with a
+/// The SDK server (NormeTra.UaServer) on opc.tcp://127.0.0.1, started the way Evritor.Reviewer.OpcUa's OpcUaService starts it, with a
 /// real OPC UA client (node-opcua, tests/opcua-peer/client.js) reading and browsing it.
 /// </summary>
 public class UaServerTests
@@ -38,7 +38,7 @@ public class UaServerTests
     [Fact]
     public void ServerManager_serves_read_and_browse_to_a_real_client_on_opc_tcp()
     {
-        // The application's own licence call (006 OpcUaService.StartAsync) finds no License.lic:
+        // The application's own licence call (Evritor.Reviewer.OpcUa's OpcUaService.StartAsync) finds no License.lic:
         // none is made, so the server below runs in the SDK's evaluation time.
         Assert.Throws<ApplicationLicenseException>(() =>
             ApplicationLicenseManager.AddProcessLicenses(PlatformUtils.GetAssembly(typeof(UaServerTests)), "License.lic"));

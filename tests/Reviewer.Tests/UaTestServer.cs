@@ -7,8 +7,8 @@ using NormeTra.UaServer;
 namespace Reviewer.Tests;
 
 /// <summary>
-/// A 027 ServerManager on one opc.tcp endpoint at 127.0.0.1 without security, with the
-/// configuration as 006's OpcUaSetServerSettings builds it (shared by the OPC UA tests).
+/// A NormeTra.UaServer ServerManager on one opc.tcp endpoint at 127.0.0.1 without security, with the
+/// configuration as Evritor.Reviewer.OpcUa's OpcUaSetServerSettings builds it (shared by the OPC UA tests).
 /// </summary>
 internal sealed class UaTestServer : IDisposable
 {

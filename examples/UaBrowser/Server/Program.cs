@@ -8,7 +8,7 @@ using NormeTra.UaServer;
 namespace NormeTra.UaClient.Controls.Examples
 {
     /// <summary>
-    /// The server the UaBrowser example connects to: a 027 ServerManager on one opc.tcp endpoint at
+    /// The server the UaBrowser example connects to: a NormeTra.UaServer ServerManager on one opc.tcp endpoint at
     /// 127.0.0.1 without security (port 4840 unless one is given), until Ctrl+C.
     /// </summary>
     internal static class Program
