@@ -26,7 +26,7 @@ using Xunit;
 namespace Reviewer.Tests;
 
 [Collection("web service")]
-public class Evritor008Tests
+public class EvritorReviewerTests
 {
     // The Elasticsearch stand-in that .ci/run starts; REVIEWER_ES_URL points elsewhere for a local run.
     private static readonly string EsUrl = Environment.GetEnvironmentVariable("REVIEWER_ES_URL") ?? "http://127.0.0.1:9200";
