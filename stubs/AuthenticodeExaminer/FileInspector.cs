@@ -5,6 +5,19 @@ using System.IO;
 
 namespace AuthenticodeExaminer
 {
+	public enum SignatureCheckResult
+	{
+		Valid,
+		NoSignature
+	}
+
+	public enum RevocationChecking
+	{
+		None,
+		Offline,
+		Online
+	}
+
 	public class TimestampSignature
 	{
 		public DateTimeOffset? TimestampDateTime { get; set; }
@@ -35,6 +48,19 @@ namespace AuthenticodeExaminer
 				throw new FileNotFoundException("File not found", m_filePath);
 			}
 			return Array.Empty<AuthenticodeSignature>();
+		}
+
+		/// <summary>
+		/// Whether the file's signature verifies: never, for the same reason as
+		/// <see cref="GetSignatures"/>; a missing file throws <see cref="FileNotFoundException"/>.
+		/// </summary>
+		public SignatureCheckResult Validate(RevocationChecking revocationChecking = RevocationChecking.Offline)
+		{
+			if (!File.Exists(m_filePath))
+			{
+				throw new FileNotFoundException("File not found", m_filePath);
+			}
+			return SignatureCheckResult.NoSignature;
 		}
 	}
 }

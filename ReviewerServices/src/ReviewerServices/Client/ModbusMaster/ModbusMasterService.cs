@@ -1219,9 +1219,13 @@ namespace ReviewerServices.Client.ModbusMaster
                     try
                     {
                         // The first signature's first countersignature timestamp serves as the
-                        // file's identity. Any missing part throws, and the catch below treats the
-                        // file as unsigned.
+                        // file's identity. Any missing part, or a signature that does not verify,
+                        // throws, and the catch below treats the file as unsigned.
                         var modifiedTime = fi.GetSignatures().First().TimestampSignatures.First().TimestampDateTime.Value.UtcDateTime.Ticks;
+                        if (fi.Validate(RevocationChecking.None) != SignatureCheckResult.Valid)
+                        {
+                            throw new InvalidDataException(file);
+                        }
                         if (knownDlls.Any(x => x.Name == Path.GetFileName(file)))
                         {
                             var existing = knownDlls.First(x => x.Name == Path.GetFileName(file));
@@ -1362,8 +1366,8 @@ namespace ReviewerServices.Client.ModbusMaster
                     var modifiedTime = fi.GetSignatures().First().TimestampSignatures.First().TimestampDateTime.Value.UtcDateTime.Ticks;
                     var existing = knownDlls.FirstOrDefault(x => x.Name == Path.GetFileName(file));
                     // A timestamp mismatch skips the file, so a replaced dll is not loaded until
-                    // it is approved again.
-                    if (existing != null && existing.DllTimestamp == modifiedTime)
+                    // it is approved again; a signature that does not verify skips it too.
+                    if (existing != null && existing.DllTimestamp == modifiedTime && fi.Validate(RevocationChecking.None) == SignatureCheckResult.Valid)
                     {
                         var dllBytes = File.ReadAllBytes(file);
 
