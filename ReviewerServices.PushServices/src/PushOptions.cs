@@ -59,9 +59,12 @@ namespace ReviewerServices.PushServices
 
                     var rrePostServices = localKey.OpenSubKey(@"Software\Zallanex-Electric\Reviewer settings");
 
-                    // A missing ServerPort value converts to 0, and a missing key or a value
-                    // outside 0–65535 throws; the empty catch then keeps whatever was already set.
-                    Port = Convert.ToUInt16(rrePostServices.GetValue("ServerPort"));
+                    // A missing ServerPort value keeps the port already set; a missing key or a
+                    // value outside 0–65535 throws, and the empty catch then keeps it too.
+                    if (rrePostServices.GetValue("ServerPort") != null)
+                    {
+                        Port = Convert.ToUInt16(rrePostServices.GetValue("ServerPort"));
+                    }
 
                     if (rrePostServices.GetValue("Protocol") != null)
                     {
