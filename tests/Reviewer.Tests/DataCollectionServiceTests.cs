@@ -311,7 +311,7 @@ public class DataCollectionServiceTests : IDisposable
     }
 
     [Fact]
-    public void TheNanodacReportsBothAlarmsOfChannel5OnceFromItsOwnAlarmRegisters()
+    public void TheNanodacReportsBothAlarmsOfChannel5OnceFromItsOwnAlarmRegistersUnderTheirNumbers()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -332,7 +332,7 @@ public class DataCollectionServiceTests : IDisposable
 
             var alarms = new EvritorNanodacSeries(info).GetInstrumentResponse().Groups[0].Channels[0].Alarms;
 
-            Assert.Equal(new[] { "True False", "False True" }, alarms.Select(a => $"{a.Active} {a.Unacknoledged}"));
+            Assert.Equal(new[] { "1 True False", "2 False True" }, alarms.Select(a => $"{a.AlarmNo} {a.Active} {a.Unacknoledged}"));
         }
         finally
         {

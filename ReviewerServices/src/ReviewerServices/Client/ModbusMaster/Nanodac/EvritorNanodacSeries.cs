@@ -118,7 +118,7 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
                                     {
                                         ChannelNo = channel.ChannelNo,
                                         ChannelType = channel.ChannelType,
-                                        AlarmNo = index,
+                                        AlarmNo = index + 1,
                                         Active = alarmResponse[index * 32 + 0] == 1,
                                         Inactive = alarmResponse[index * 32 + 3] == 1,
                                         Unacknoledged = alarmResponse[index * 32 + 4] == 1
@@ -141,7 +141,7 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
                                     {
                                         ChannelNo = channel.ChannelNo,
                                         ChannelType = channel.ChannelType,
-                                        AlarmNo = index,
+                                        AlarmNo = index + 1,
                                         Active = alarmResponse[index * 32 + 0] == 1,
                                         Inactive = alarmResponse[index * 32 + 3] == 1,
                                         Unacknoledged = alarmResponse[index * 32 + 4] == 1
