@@ -230,7 +230,7 @@ namespace NormeTra.UaBase
             StructureDefinitionDataType definition = new StructureDefinitionDataType()
             {
                 BaseDataType = SuperTypeId != null ? SuperTypeId : 
-                                (Type == StructureType.Union) ? DataTypeIds.Union : DataTypeIds.Structure,
+                                (Type == StructureType.Union || Type == StructureType.UnionWithSubtypedValues) ? DataTypeIds.Union : DataTypeIds.Structure,
                 DefaultEncodingId = (messageEncoding == RequestEncoding.Binary) ? BinaryEncodingId : XmlEncodingId,
                 StructureType = this.Type
             };

@@ -150,6 +150,14 @@ public class UaBaseEncodingTests
     }
 
     [Fact]
+    public void AUnionWithSubtypedValuesWithoutASuperTypeDerivesFromUnion()
+    {
+        var settings = new StructureDefinitionSettings { Type = StructureType.UnionWithSubtypedValues };
+        var definition = (StructureDefinitionDataType)settings.ToExtensionObject(RequestEncoding.Binary).Body;
+        Assert.Equal(DataTypeIds.Union, definition.BaseDataType);
+    }
+
+    [Fact]
     public void ReferencesOfOneTypeAreFoundWithoutTheOtherTypesToTheSameTarget()
     {
         // An area that organizes an object and is also its notifier.
