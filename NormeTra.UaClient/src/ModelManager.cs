@@ -858,6 +858,8 @@ namespace NormeTra.UaClient
                 return;
             }
 
+            // The handler is removed first so that a new or reused subscription has it only once.
+            request.Subscription.DataChanged -= this.Subscription_DataChanged;
             request.Subscription.DataChanged += this.Subscription_DataChanged;
 
             request.Subscription.BeginCreateMonitoredItems(

@@ -106,6 +106,16 @@ public class UaClientTests
             Assert.True(events.TryTake(out NodeId refreshEnd, 10000), "no RefreshEndEvent");
             Assert.Equal(ObjectTypeIds.RefreshEndEventType, refreshEnd);
 
+            // A model subscribe raises ObjectChanged once per data change.
+            using (var models = new ModelManager(session))
+            {
+                var objectChanges = new System.Collections.Concurrent.BlockingCollection<ModelHandle>();
+                models.ObjectChanged += (s, e) => objectChanges.Add(e.ModelHandle);
+                models.Subscribe(ObjectIds.ObjectsFolder, new LiveValue(), 100);
+                Assert.True(objectChanges.TryTake(out _, 10000), "no ObjectChanged for the initial value");
+                Assert.False(objectChanges.TryTake(out _, 1000), "ObjectChanged raised twice for one data change");
+            }
+
             // A stream closed inside its using block is then disposed without an error.
             using (var stream = new FileObjectStream(session, nodeId))
             {
@@ -131,5 +141,12 @@ public class UaClientTests
         {
             session.Disconnect();
         }
+    }
+
+    [UaTypeDefinition(NodeId = 58u)]
+    private class LiveValue
+    {
+        [UaInstanceDeclaration(BrowseName = "live_s1_d1_dv1", NamespaceUri = "http://evritor.com/reviewer/")]
+        public double Value { get; set; }
     }
 }
