@@ -568,9 +568,9 @@ namespace JaldeMex.SutBrick
             {
                 if (disposing)
                 {
-                    // The flush only runs if a proxy exists right now, so items queued while the
-                    // shared proxy is null are not flushed.
-                    if (_proxy != null)
+                    // Proxy builds a new channel when a failed call cleared the shared one, so the
+                    // queued items are still flushed.
+                    if (Proxy != null)
                     {
                         // Flush comes before Close so the pending items still have an open
                         // channel.
