@@ -174,12 +174,9 @@ namespace NormeTra.UaServer
                                     // MethodNode and its TypeDefinitionId matter here.
                                     _ = method.BrowseName;
                                     methodDeclarationId = ((MethodNode)method).TypeDefinitionId;
+                                    isMethodFound = true;
+                                    break;
                                 }
-                                // The method counts as found even when its node is not in m_nodes,
-                                // in which case method stays null. Building the BrowseHandle then
-                                // dereferences it.
-                                isMethodFound = true;
-                                break;
                             }
                         }
                     }

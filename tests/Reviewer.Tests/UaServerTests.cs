@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Text.Json;
+using System.Xml;
 using NormeTra.UaBase;
+using NormeTra.UaServer;
 using Xunit;
 
 namespace Reviewer.Tests;
@@ -67,5 +69,27 @@ public class UaServerTests
         List<string> names = browse.GetProperty("references").EnumerateArray().Select(r => r.GetProperty("browseName").GetString()).ToList();
         Assert.Contains("Server", names);
         Assert.DoesNotContain("Aliases", names);
+    }
+
+    [Fact]
+    public void BaseNodeManager_refuses_a_method_component_whose_node_is_missing()
+    {
+        using var server = new UaTestServer("ReviewerUaServerMethods");
+        var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
+        RequestContext context = server.Server.DefaultRequestContext;
+        ushort ns = manager.NamespaceIndexes[0];
+
+        ObjectNode pump = manager.CreateObject(context, new CreateObjectSettings
+        {
+            ParentNodeId = ObjectIds.ObjectsFolder,
+            ReferenceTypeId = ReferenceTypeIds.Organizes,
+            RequestedNodeId = new NodeId("Pump", ns),
+            BrowseName = new QualifiedName("Pump", ns),
+            TypeDefinitionId = ObjectTypeIds.BaseObjectType,
+        });
+        var start = new NodeId("Pump.Start", ns);
+        Assert.Equal(StatusCodes.Good, manager.AddReference(context, pump.NodeId, ReferenceTypeIds.HasComponent, false, start, false));
+
+        Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, pump.NodeId, start, out _));
     }
 }
