@@ -524,9 +524,6 @@ namespace NormeTra.UaServer
                             break;
                         }
                         case GenericDataTypeClass.Union:
-                        // Structures with optional fields are parented under Union here as well,
-                        // not under Structure.
-                        case GenericDataTypeClass.StructureWithOptionalFields:
                         {
                             parentId = DataTypeIds.Union;
                             break;
