@@ -577,10 +577,9 @@ namespace NormeTra.UaServer
                 // encodings are optional.
                 if (structureType != null)
                 {
-                    // A structure without an encoding id gets null here. This line dereferences it
-                    // before AddEncoding's null check can skip it.
-                    AddEncoding(context, node.NodeId, browseName, "Default Binary", binaryEncodingId.ToNodeId(context.NamespaceUris), builder.BinaryDictionaryId);
-                    AddEncoding(context, node.NodeId, browseName, "Default XML", xmlEncodingId.ToNodeId(context.NamespaceUris), builder.XmlDictionaryId);
+                    // A missing encoding id converts to a null node id, which AddEncoding skips.
+                    AddEncoding(context, node.NodeId, browseName, "Default Binary", ExpandedNodeId.ToNodeId(binaryEncodingId, context.NamespaceUris), builder.BinaryDictionaryId);
+                    AddEncoding(context, node.NodeId, browseName, "Default XML", ExpandedNodeId.ToNodeId(xmlEncodingId, context.NamespaceUris), builder.XmlDictionaryId);
                 }
 
                 // upload the dictionaries.
