@@ -169,29 +169,37 @@ namespace NormeTra.UaServer
                         StructureType = structDef.StructureType
                     };
 
-                    // copy the fields.
-                    foreach (StructureFieldDataType field in structDef.Fields)
-                    {
-                        // Field types are resolved recursively before this structure is cached.
-                        // Every nested type is then cached on its own, so later lookups hit the
-                        // cache.
-                        GenericDataTypeDefinition dataType = GetGenericDataTypeDefinition(context, field.DataType);
-                        genericDef.AddField(field, dataType);
-                    }
+                    // cached before the field types are resolved, so a field of this type (or a
+                    // cycle back to it) finds it instead of recursing without end. It is taken out
+                    // again if resolving fails.
+                    m_genericDataTypeDefinitions.Add(dataTypeId, genericDef);
 
-                    if (structDef.BaseDataType != null)
+                    try
                     {
-                        // Structure and Union are the abstract roots. Only a user-defined base
-                        // type is resolved and linked as SuperType.
-                        if (structDef.BaseDataType != DataTypeIds.Structure && structDef.BaseDataType != DataTypeIds.Union)
+                        // copy the fields.
+                        foreach (StructureFieldDataType field in structDef.Fields)
                         {
-                            // The as cast leaves SuperType null when the base resolves to a
-                            // non-structured definition.
-                            genericDef.SuperType = GetGenericDataTypeDefinition(context, structDef.BaseDataType) as NormeTra.UaBase.GenericStructuredDataTypeDefinition;
+                            GenericDataTypeDefinition dataType = GetGenericDataTypeDefinition(context, field.DataType);
+                            genericDef.AddField(field, dataType);
+                        }
+
+                        if (structDef.BaseDataType != null)
+                        {
+                            // Structure and Union are the abstract roots. Only a user-defined base
+                            // type is resolved and linked as SuperType.
+                            if (structDef.BaseDataType != DataTypeIds.Structure && structDef.BaseDataType != DataTypeIds.Union)
+                            {
+                                // The as cast leaves SuperType null when the base resolves to a
+                                // non-structured definition.
+                                genericDef.SuperType = GetGenericDataTypeDefinition(context, structDef.BaseDataType) as NormeTra.UaBase.GenericStructuredDataTypeDefinition;
+                            }
                         }
                     }
-
-                    m_genericDataTypeDefinitions.Add(dataTypeId, genericDef);
+                    catch
+                    {
+                        m_genericDataTypeDefinitions.Remove(dataTypeId);
+                        throw;
+                    }
 
                     if (TraceBase<TraceServerModuleInfo>.IncludeInfo)
                     {

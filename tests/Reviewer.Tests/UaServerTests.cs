@@ -92,4 +92,28 @@ public class UaServerTests
 
         Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, pump.NodeId, start, out _));
     }
+
+    [Fact]
+    public void BaseNodeManager_creates_a_structure_without_encodings_and_reads_back_its_field_of_its_own_type()
+    {
+        using var server = new UaTestServer("ReviewerUaServerTypes");
+        var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
+        RequestContext context = server.Server.DefaultRequestContext;
+        ushort ns = manager.NamespaceIndexes[0];
+
+        manager.CreateTypeDictionary(context, new CreateTypeDictionarySettings
+        {
+            NamespaceUriForSchema = "urn:reviewer:test:types",
+            BrowseName = new QualifiedName("ReviewerTypes", ns),
+            BinaryDictionaryNodeId = new NodeId("BinaryDictionary", ns),
+            XmlDictionaryNodeId = new NodeId("XmlDictionary", ns),
+        });
+        var tree = new GenericStructureDataType { Name = new XmlQualifiedName("Tree", "urn:reviewer:test:types"), DataTypeId = new NodeId("Tree", ns) };
+        tree.Add(new GenericStructureDataTypeField { Name = "Children", TypeDescription = tree, ValueRank = ValueRanks.OneDimension });
+
+        manager.CreateGenericDataType(context, tree, ns);
+
+        var definition = (GenericStructuredDataTypeDefinition)manager.GetGenericDataTypeDefinition(context, new NodeId("Tree", ns));
+        Assert.Same(definition, definition.Fields.Single().DataType);
+    }
 }
