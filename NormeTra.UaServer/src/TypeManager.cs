@@ -721,10 +721,9 @@ namespace NormeTra.UaServer
                 variableInstance.Description = TypeNode.Description;
                 variableInstance.TypeDefinitionId = TypeNode.NodeId;
 
-                // DataType, ValueRank and ArrayDimensions are taken from the type even when a
-                // source variable was copied, so the instance always matches its type's value
-                // shape.
-                if (TypeNode is VariableTypeNode variableType)
+                // DataType, ValueRank and ArrayDimensions are taken from the type only when no
+                // source variable was copied, so a declaration that refines them keeps its own.
+                if (!(Node is VariableNode) && TypeNode is VariableTypeNode variableType)
                 {
                     variableInstance.DataType = variableType.DataType;
                     variableInstance.ValueRank = variableType.ValueRank;

@@ -94,6 +94,50 @@ public class UaServerTests
     }
 
     [Fact]
+    public void BaseNodeManager_instantiates_a_refined_variable_declaration_with_its_own_data_type()
+    {
+        using var server = new UaTestServer("ReviewerUaServerInstances");
+        var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
+        RequestContext context = server.Server.DefaultRequestContext;
+        ushort ns = manager.NamespaceIndexes[0];
+
+        ObjectTypeNode tankType = manager.CreateObjectTypeNode(context, new CreateObjectTypeSettings
+        {
+            ParentNodeId = ObjectTypeIds.BaseObjectType,
+            ReferenceTypeId = ReferenceTypeIds.HasSubtype,
+            RequestedNodeId = new NodeId("TankType", ns),
+            BrowseName = new QualifiedName("TankType", ns),
+        });
+        var level = new QualifiedName("Level", ns);
+        manager.CreateVariable(context, new CreateVariableSettings
+        {
+            ParentNodeId = tankType.NodeId,
+            ReferenceTypeId = ReferenceTypeIds.HasComponent,
+            RequestedNodeId = new NodeId("TankType.Level", ns),
+            BrowseName = level,
+            TypeDefinitionId = VariableTypeIds.BaseDataVariableType,
+            ModellingRuleId = ObjectIds.ModellingRule_Mandatory,
+            DataType = DataTypeIds.Double,
+            ValueRank = ValueRanks.Scalar,
+        });
+
+        ObjectNode tank = manager.CreateObject(context, new CreateObjectSettings
+        {
+            ParentNodeId = ObjectIds.ObjectsFolder,
+            ReferenceTypeId = ReferenceTypeIds.Organizes,
+            RequestedNodeId = new NodeId("Tank", ns),
+            BrowseName = new QualifiedName("Tank", ns),
+            TypeDefinitionId = tankType.NodeId,
+            SubtypeOverrides = new[] { new SubtypeOverride(level.ToString(), VariableTypeIds.DataItemType) },
+        });
+
+        var tankLevel = (VariableNode)manager.FindInMemoryNode(tank.NodeId, ReferenceTypeIds.HasComponent, false, level);
+        Assert.Equal(VariableTypeIds.DataItemType, tankLevel.TypeDefinitionId);
+        Assert.Equal(DataTypeIds.Double, tankLevel.DataType);
+        Assert.Equal(ValueRanks.Scalar, tankLevel.ValueRank);
+    }
+
+    [Fact]
     public void BaseNodeManager_creates_a_structure_without_encodings_and_reads_back_its_field_of_its_own_type()
     {
         using var server = new UaTestServer("ReviewerUaServerTypes");
