@@ -324,10 +324,10 @@ namespace NormeTra.UaServer
             SecurityKeyServices = configuration.SecurityKeyServices?.ToArray();
             SecurityMode = configuration.SecurityMode;
             WriterGroupId = configuration.WriterGroupId;
-            // Unlike the constructor, a null argument here clears roles and locales to empty
-            // arrays instead of falling back to the values held in the configuration properties.
-            m_roleIds = roles ?? Array.Empty<NodeId>();
-            m_preferredLocales = preferredLocales ?? Array.Empty<string>();
+            // As in the constructor, a null argument falls back to the values held in the
+            // configuration properties.
+            m_roleIds = roles ?? propRoles;
+            m_preferredLocales = preferredLocales ?? propLocales;
 
             Status.SetEnabled(configuration.Enabled);
 
