@@ -168,10 +168,10 @@ namespace NormeTra.UaServer
                         {
                             if (reference.TargetId == methodId)
                             {
-                                if (m_nodes.TryGetValue(methodId, out method))
+                                if (m_nodes.TryGetValue(methodId, out method) && method is MethodNode)
                                 {
-                                    // The BrowseName is read and discarded; only the cast to
-                                    // MethodNode and its TypeDefinitionId matter here.
+                                    // The BrowseName is read and discarded; only the
+                                    // TypeDefinitionId of the MethodNode matters here.
                                     _ = method.BrowseName;
                                     methodDeclarationId = ((MethodNode)method).TypeDefinitionId;
                                     isMethodFound = true;

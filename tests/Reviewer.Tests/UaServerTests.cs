@@ -72,7 +72,7 @@ public class UaServerTests
     }
 
     [Fact]
-    public void BaseNodeManager_refuses_a_method_component_whose_node_is_missing()
+    public void BaseNodeManager_refuses_a_method_component_that_is_missing_or_no_method()
     {
         using var server = new UaTestServer("ReviewerUaServerMethods");
         var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
@@ -90,7 +90,18 @@ public class UaServerTests
         var start = new NodeId("Pump.Start", ns);
         Assert.Equal(StatusCodes.Good, manager.AddReference(context, pump.NodeId, ReferenceTypeIds.HasComponent, false, start, false));
 
+        VariableNode speed = manager.CreateVariable(context, new CreateVariableSettings
+        {
+            ParentNodeId = pump.NodeId,
+            ReferenceTypeId = ReferenceTypeIds.HasComponent,
+            RequestedNodeId = new NodeId("Pump.Speed", ns),
+            BrowseName = new QualifiedName("Speed", ns),
+            TypeDefinitionId = VariableTypeIds.BaseDataVariableType,
+            DataType = DataTypeIds.Double,
+        });
+
         Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, pump.NodeId, start, out _));
+        Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, pump.NodeId, speed.NodeId, out _));
     }
 
     [Fact]
