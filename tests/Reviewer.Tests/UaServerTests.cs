@@ -72,42 +72,9 @@ public class UaServerTests
     }
 
     [Fact]
-    public void BaseNodeManager_refuses_a_method_component_that_is_missing_or_no_method()
+    public void BaseNodeManager_instantiates_types_and_refuses_components_that_are_no_method_nodes()
     {
-        using var server = new UaTestServer("ReviewerUaServerMethods");
-        var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
-        RequestContext context = server.Server.DefaultRequestContext;
-        ushort ns = manager.NamespaceIndexes[0];
-
-        ObjectNode pump = manager.CreateObject(context, new CreateObjectSettings
-        {
-            ParentNodeId = ObjectIds.ObjectsFolder,
-            ReferenceTypeId = ReferenceTypeIds.Organizes,
-            RequestedNodeId = new NodeId("Pump", ns),
-            BrowseName = new QualifiedName("Pump", ns),
-            TypeDefinitionId = ObjectTypeIds.BaseObjectType,
-        });
-        var start = new NodeId("Pump.Start", ns);
-        Assert.Equal(StatusCodes.Good, manager.AddReference(context, pump.NodeId, ReferenceTypeIds.HasComponent, false, start, false));
-
-        VariableNode speed = manager.CreateVariable(context, new CreateVariableSettings
-        {
-            ParentNodeId = pump.NodeId,
-            ReferenceTypeId = ReferenceTypeIds.HasComponent,
-            RequestedNodeId = new NodeId("Pump.Speed", ns),
-            BrowseName = new QualifiedName("Speed", ns),
-            TypeDefinitionId = VariableTypeIds.BaseDataVariableType,
-            DataType = DataTypeIds.Double,
-        });
-
-        Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, pump.NodeId, start, out _));
-        Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, pump.NodeId, speed.NodeId, out _));
-    }
-
-    [Fact]
-    public void BaseNodeManager_instantiates_a_refined_variable_declaration_with_its_own_data_type()
-    {
-        using var server = new UaTestServer("ReviewerUaServerInstances");
+        using var server = new UaTestServer("ReviewerUaServerNodes");
         var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
         RequestContext context = server.Server.DefaultRequestContext;
         ushort ns = manager.NamespaceIndexes[0];
@@ -146,16 +113,13 @@ public class UaServerTests
         Assert.Equal(VariableTypeIds.DataItemType, tankLevel.TypeDefinitionId);
         Assert.Equal(DataTypeIds.Double, tankLevel.DataType);
         Assert.Equal(ValueRanks.Scalar, tankLevel.ValueRank);
-    }
 
-    [Fact]
-    public void BaseNodeManager_creates_a_structure_without_encodings_and_reads_back_its_field_of_its_own_type()
-    {
-        using var server = new UaTestServer("ReviewerUaServerTypes");
-        var manager = new BaseNodeManager(server.Server, "urn:reviewer:test");
-        RequestContext context = server.Server.DefaultRequestContext;
-        ushort ns = manager.NamespaceIndexes[0];
+        var fill = new NodeId("Tank.Fill", ns);
+        Assert.Equal(StatusCodes.Good, manager.AddReference(context, tank.NodeId, ReferenceTypeIds.HasComponent, false, fill, false));
+        Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, tank.NodeId, fill, out _));
+        Assert.Equal(StatusCodes.BadMethodInvalid, manager.GetMethodHandle(context, tank.NodeId, tankLevel.NodeId, out _));
 
+        // a structure without encoding ids whose field holds its own type.
         manager.CreateTypeDictionary(context, new CreateTypeDictionarySettings
         {
             NamespaceUriForSchema = "urn:reviewer:test:types",
