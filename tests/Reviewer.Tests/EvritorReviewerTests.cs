@@ -211,4 +211,19 @@ public class EvritorReviewerTests
             Directory.Delete(dataPath, true);
         }
     }
+
+    [Fact]
+    public void ALiveInstrumentPointKeepsHistoryForItsRecordingTimespanOnly()
+    {
+        var source = new ReviewerServices.Data.Models.ViewModels.InstrumentCardViewModel { ModbusInfo = new ReviewerServices.Data.Models.ModbusInstrumentInfo { RecordingTimespan = 10 } };
+        var node = new Evritor.Reviewer.Services.OpcUaModel.Nodes.LiveInstrumentNode(null, source, null);
+        node.LiveInstrumentNodeUpdate("Temp", true);
+
+        // A value from an hour ago is dropped when the next one is written.
+        node.WriteValue("Temp", 20.5, NormeTra.UaBase.StatusCodes.Good, DateTime.UtcNow.AddHours(-1));
+        node.WriteValue("Temp", 21.5, NormeTra.UaBase.StatusCodes.Good, DateTime.UtcNow);
+
+        var history = node.GetHistoricalValue("Temp", DateTime.MinValue, DateTime.MaxValue, 0, false, NormeTra.UaBase.TimestampsToReturn.Source);
+        Assert.Equal(21.5, Assert.Single(history).Value.Value);
+    }
 }

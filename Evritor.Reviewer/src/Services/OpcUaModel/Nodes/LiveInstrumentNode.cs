@@ -208,8 +208,9 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 if (!_historicalValues.ContainsKey(offset))
                     _historicalValues[offset] = new List<HistoryDataRow>();
 
-                // Unlike the group node, no rows are trimmed here, so a history grows with every
-                // write.
+                // As in the group node, rows older than the recording timespan in minutes are
+                // dropped before each append, so each history holds a rolling window.
+                _historicalValues[offset].RemoveAll(x => x.SourceTimestamp < DateTime.UtcNow.AddMinutes(-_recordingTimespan));
                 _historicalValues[offset].Add(new HistoryDataRow() { Value = newValue, StatusCode = newValue.StatusCode, SourceTimestamp = newValue.SourceTimestamp });
             }
 
