@@ -154,4 +154,35 @@ public class ReviewerDataTests
             Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public async Task ABatchHeaderStoresItsBatchWithTheSegmentsTimezoneOffset()
+    {
+        // Start at 01:00:00 (2020, one tick a second), a segment at UTC+1 (3600000 ms) without
+        // channels, a batch header at 01:00:01 with no later batch, and the end at 01:00:05.
+        var w = new EvritorDataTests.UhhWriter();
+        w.Record(256).Bytes((byte)'U', (byte)'H', (byte)'H', 0, 35).VarUInt(3600).VarUInt(0).Bytes(0, 0, 0, 0).Bytes(0, 0, 1, 0).Checksum();
+        w.Record(258).Str("2.0").VarUInt(60).Bytes(0, 0x1A, 0x2B, 0x3C, 0x4D, 0xFE).Bytes(1).U16(2020).Bytes(1).Checksum();
+        w.Record(259).Str("1.0").Bytes(0).Str("Oven").Str("Line 4").Str("").U16(0).VarUInt(1).VarUInt(1).Bytes(0)
+            .Str("en").Str("GB").Str("CET").Bytes(0, 0x36, 0xEE, 0x80).Str("").Str("").Bytes(0).Checksum();
+        w.Record(284).Bytes(1).VarUInt(3601).Bytes(0, 0, 0, 0).Str("op").VarUInt(1).Str("Batch").Str("b1").Checksum();
+        w.Record(257).VarUInt(0).VarUInt(3605).VarUInt(0).VarUInt(1).Bytes(0).Checksum();
+        string file = Path.Combine(Path.GetTempPath(), "batch-" + Guid.NewGuid().ToString("N") + ".uhh");
+        File.WriteAllBytes(file, w.ToArray());
+        try
+        {
+            var store = new Store();
+            Assert.True(await store.Indexing.DatabaseInit());
+
+            store.Import(file);
+
+            var start = new DateTimeOffset(2020, 1, 1, 1, 0, 0, TimeSpan.Zero);
+            var batch = Assert.Single(await new ElasticBatchData(store.Client, store.Indexing, store.Config).GetBatches(start, start.AddSeconds(10)));
+            Assert.Equal(("b1", 3600000), (batch.BatchName, batch.TimezoneOffset));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
 }

@@ -690,7 +690,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch.DataConsumers
                     _segmentRecord.TzDstUse, _segmentRecord.TzDstStart, _segmentRecord.TzDstEnd).Offset.TotalHours,
                 DaylightSavingsStart = _segmentRecord.TzDstStart,
                 DaylightSavingsEnd = _segmentRecord.TzDstEnd,
-                DaylightSavingsUse = _segmentRecord.TzDstUse
+                DaylightSavingsUse = _segmentRecord.TzDstUse,
+                TimezoneOffset = _segmentRecord.TzOffset
             };
 
             if (_batch.FieldData != null && _batch.FieldData.Count > 0)
