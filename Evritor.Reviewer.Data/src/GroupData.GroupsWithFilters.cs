@@ -85,9 +85,9 @@ namespace Evritor.Reviewer.Data
                         .Where(instrument => instrument.RecordedBy != null)
                         .Select(instrument => instrument.RecordedBy)
                         .ToList();
-                    // RecordedBy values are matched against group.Username, which is the same
-                    // value the instrument list places in UserName.
-                    groups = groups.Where(group => instrumentsSelected.Contains(group.Username));
+                    // RecordedBy values are matched against the instrument name, or the uploader
+                    // without one, which is the value the instrument list places in RecordedBy.
+                    groups = groups.Where(group => instrumentsSelected.Contains(group.InstrumentName ?? group.UploadedBy));
                 }
             }
 
@@ -101,12 +101,10 @@ namespace Evritor.Reviewer.Data
                     var groupsSelected = query.Instruments.SelectMany(instrument => instrument.GroupNameInstrument)
                         .ToList();
                     // The recorded-by value falls back to UploadedBy when the instrument name is
-                    // null or empty. For example, a group named "Run1" with no instrument and
-                    // UploadedBy "lab" matches only the pair ("Run1", "lab").
+                    // null, as in the instrument list. For example, a group named "Run1" with no
+                    // instrument and UploadedBy "lab" matches only the pair ("Run1", "lab").
                     groups = groups.Where(group => groupsSelected.Any(groupName =>
-                        groupName.Key == group.GroupName && groupName.Value == (string.IsNullOrEmpty(group.InstrumentName)
-                            ? group.UploadedBy
-                            : group.InstrumentName)));
+                        groupName.Key == group.GroupName && groupName.Value == (group.InstrumentName ?? group.UploadedBy)));
                 }
             }
 

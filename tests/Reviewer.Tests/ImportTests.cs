@@ -271,5 +271,27 @@ public class ImportTests
         Assert.Equal(new[] { "Gamma", "Alpha", "Beta" }, instrument["groups"].Select(x => (string)x["name"]));
     }
 
+    [Fact]
+    public async Task AnInstrumentPickedFromTheGroupListsInstrumentsFiltersToItsGroups()
+    {
+        await using var web = await WebService.StartAsync();
+        var admin = await web.AddUserAsync("picker" + Guid.NewGuid().ToString("N")[..8], "Passw0rd!Reviewer", "Admin");
+        await web.LogInAsync(admin.UserName, "Passw0rd!Reviewer");
+        // Line 4 from the instrument Oven, and Line 5 from one with an empty name.
+        await ImportAsync(web, "oven.uhh", EvritorDataTests.BuildUhh(false, "Line 4"));
+        await ImportAsync(web, "unnamed.uhh", EvritorDataTests.BuildUhh(false, "Line 5", instrument: "", macEnd: 0xFD));
+
+        using var scope = web.Host.Services.CreateScope();
+        var groups = scope.ServiceProvider.GetRequiredService<IGroups>();
+        GroupDataRangeQuery Query(List<Evritor.Reviewer.Domain.InstrumentResponse> instruments) => new() { Start = FileStart.AddHours(-1), End = FileStart.AddHours(1), CurrentPage = 1, PageSize = 10, Instruments = instruments };
+        var instruments = (await groups.GetGroupsWithFilters(admin, Query(null), false)).Instruments;
+        Assert.Equal(2, instruments.Count);
+        foreach (var instrument in instruments)
+        {
+            var picked = await groups.GetGroupsWithFilters(admin, Query(new() { instrument }), false);
+            Assert.Equal(instrument.GroupNameInstrument.Keys, picked.Groups.Select(x => x.GroupName));
+        }
+    }
+
     private static StringContent Json(object body) => new(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
 }
