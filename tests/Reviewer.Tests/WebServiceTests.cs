@@ -260,7 +260,16 @@ public class WebServiceTests
         Assert.Equal(name, await web.Http.GetStringAsync("api/login/whoAmI"));
 
         // Signing asks for the password again and a role of the user's group (Admin holds them all).
-        Assert.Equal(name, (string)(await web.CheckPasswordAsync("Passw0rd!Reviewer"))["signedBy"]);
+        var signed = await web.CheckPasswordAsync("Passw0rd!Reviewer");
+        Assert.Equal(name, (string)signed["signedBy"]);
+
+        // The signature the service gave is accepted with its fields; a plain SHA-256 of the fields,
+        // which any client could work out for other fields, is not.
+        var request = signed.ToObject<Evritor.Reviewer.Api.Models.UserSignatureRequest>();
+        request.Token = (string)signed["access_Token"];
+        Assert.True(request.IsValid());
+        request.Signature = Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(request.Payload)));
+        Assert.False(request.IsValid());
     }
 
     [Fact]

@@ -35,7 +35,7 @@ public class UserSignatureQuery
     {
         StringBuilder Sb = new StringBuilder();
 
-        using (var hash = SHA256.Create())
+        using (var hash = new HMACSHA256(Encoding.ASCII.GetBytes(JwtConstants.GetSK())))
         {
             Encoding enc = Encoding.UTF8;
             byte[] result = hash.ComputeHash(enc.GetBytes(value));

@@ -80,7 +80,7 @@ public class UserSignatureRequest
     {
         StringBuilder Sb = new StringBuilder();
 
-        using (var hash = SHA256.Create())
+        using (var hash = new HMACSHA256(Encoding.ASCII.GetBytes(AspNetCore.Identity.ElasticSearch.Token.JwtConstants.GetSK())))
         {
             Encoding enc = Encoding.UTF8;
             byte[] result = hash.ComputeHash(enc.GetBytes(value));
