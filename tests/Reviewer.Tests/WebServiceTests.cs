@@ -340,6 +340,8 @@ public class WebServiceTests
                 return await web.PostAsync("api/login/changeFundationPassword", new { password = WebService.Encrypt("Foundation-Passw0rd", nonce), confirmPassword = WebService.Encrypt(confirmation, nonce) });
             }
             Assert.Equal("Change_password_error", (string)(await SetPasswordAsync("Other-Passw0rd"))["error"]);
+            // A nonce given and not used (the page opened again) gives way to the next one.
+            await web.PostAsync("api/login/getNonce", new { uuid = "autologin" });
             Assert.True((bool)await SetPasswordAsync("Foundation-Passw0rd"));
 
             // The first run is over: the foundation (no password asked) hands out the auto-login's token.

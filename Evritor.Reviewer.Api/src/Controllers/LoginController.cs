@@ -343,7 +343,7 @@ namespace Evritor.Reviewer.Api.Controllers
                 return new BadRequestResult();
 
             var nonce = Common.Utils.GetUniqueString(16);
-            ReviewerWebHostBuilder.CurrentSignAuthSessions.TryAdd(nonceQuery.Uuid, nonce);
+            ReviewerWebHostBuilder.CurrentSignAuthSessions[nonceQuery.Uuid] = nonce;
             return Ok(nonce);
         }
         
