@@ -334,12 +334,18 @@ public class WebServiceTests
         var defaultHash = users.Users.First(x => x.IsAutologin).PasswordHash;
         try
         {
-            async Task<JToken> SetPasswordAsync(string confirmation)
+            async Task<JToken> SetPasswordAsync(string confirmation, WebService on = null)
             {
-                var nonce = (string)await web.PostAsync("api/login/getNonce", new { uuid = "autologin" });
-                return await web.PostAsync("api/login/changeFundationPassword", new { password = WebService.Encrypt("Foundation-Passw0rd", nonce), confirmPassword = WebService.Encrypt(confirmation, nonce) });
+                on ??= web;
+                var nonce = (string)await on.PostAsync("api/login/getNonce", new { uuid = "autologin" });
+                return await on.PostAsync("api/login/changeFundationPassword", new { password = WebService.Encrypt("Foundation-Passw0rd", nonce), confirmPassword = WebService.Encrypt(confirmation, nonce) });
             }
             Assert.Equal("Change_password_error", (string)(await SetPasswordAsync("Other-Passw0rd"))["error"]);
+            // An Enterprise start sends no first run to this step, so there it is refused.
+            await using (var enterprise = await WebService.StartAsync(new TestLicense(ReviewerMode.Enterprise)))
+            {
+                Assert.NotNull((string)(await SetPasswordAsync("Foundation-Passw0rd", enterprise))["error"]);
+            }
             // A nonce given and not used (the page opened again) gives way to the next one.
             await web.PostAsync("api/login/getNonce", new { uuid = "autologin" });
             Assert.True((bool)await SetPasswordAsync("Foundation-Passw0rd"));

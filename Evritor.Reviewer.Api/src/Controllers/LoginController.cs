@@ -510,7 +510,10 @@ namespace Evritor.Reviewer.Api.Controllers
         [Route("api/login/changeFundationPassword")]
         public async Task<ActionResult> ChangeFundationPassword([FromBody] ConfirmAccount model)
         {
-            if (model != null)
+            // Only in the modes where api/setup/initAdmin sends the first run to this step; in the
+            // others nobody sets the auto-login account's password, so it keeps its default.
+            var mode = await _licence.GetMode().ConfigureAwait(false);
+            if (model != null && mode != Brick.ReviewerMode.Reviewer && mode != Brick.ReviewerMode.LicenseError)
             {
                 ReviewerWebHostBuilder.CurrentSignAuthSessions.TryRemove("autologin", out string clientNonce);
                 var decryptedPassword = Common.Utils.DecryptStringAES(model.Password, clientNonce);
