@@ -14,8 +14,7 @@ namespace AuthenticodeExaminer
 	public enum RevocationChecking
 	{
 		None,
-		Offline,
-		Online
+		Offline
 	}
 
 	public class TimestampSignature
