@@ -396,18 +396,18 @@ namespace Evritor.Reviewer.Data.ElasticSearch
         public static string SerializeToBase64(this object value, bool indent = false)
         {
             // Writes camelCase property names, leaves dictionary keys unchanged and uses the date
-            // format from GetSettings. ASCII encoding turns any non-ASCII character into '?', so
-            // such text does not round-trip.
+            // format from GetSettings. UTF-8 keeps non-ASCII text; ASCII-only text gives the same
+            // bytes as before.
             var serializedValue = JsonConvert.SerializeObject(value, indent ? Formatting.Indented : Formatting.None, GetSettings());
 
-            return Convert.ToBase64String(Encoding.ASCII.GetBytes(serializedValue));
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(serializedValue));
         }
 
         public static T DeserializeFromBase64<T>(this string encodedData)
         {
             // Must be paired with SerializeToBase64 so the same naming and date settings apply.
             // Input that is not valid Base64 throws FormatException.
-            return JsonConvert.DeserializeObject<T>(Encoding.ASCII.GetString(Convert.FromBase64String(encodedData)), GetSettings());
+            return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(Convert.FromBase64String(encodedData)), GetSettings());
         }
 
         /// <summary>
