@@ -213,6 +213,24 @@ public class ImportTests
     }
 
     [Fact]
+    public async Task SamplesOfAWindowWithMoreMessagesThanMaxElasticResultsCarryEveryMessage()
+    {
+        await using var web = await WebService.StartAsAdminAsync();
+        // BuildUhh's file with 12,000 Power messages at 2 s before its end record, besides its alarm at 3 s.
+        byte[] uhh = EvritorDataTests.BuildUhh(false, "Oven");
+        var records = new EvritorDataTests.UhhWriter();
+        for (int i = 0; i < 12000; i++)
+        {
+            records.Record(280).VarUInt(2).VarUInt((ulong)(2 + 2 * ("Power on".Length + 1))).U16(4).Str("Power on").VarUInt(0).VarUInt((ulong)MessageCategories.Power).Checksum();
+        }
+        int end = uhh.AsSpan().LastIndexOf(new byte[] { 0xFE, 257 - 256 });
+        await ImportAsync(web, "oven.uhh", uhh[..end].Concat(records.ToArray()).Concat(uhh[end..]).ToArray());
+
+        var messages = (await web.PostAsync("api/groupsamples", SampleQuery(await GroupIdAsync(web, "Oven"), 0)))["groupSample"]["messages"];
+        Assert.Equal((12000, 1), (messages.Count(x => (string)x["content"] == "Power on"), messages.Count(x => (string)x["content"] == "Alarm 1 on Channel 3")));
+    }
+
+    [Fact]
     public async Task TheReportBridgeListsTheImportedInstrumentsWithTheirGroupsChannelsAndValues()
     {
         await using var web = await WebService.StartAsAdminAsync();

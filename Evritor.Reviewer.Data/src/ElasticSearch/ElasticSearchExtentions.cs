@@ -84,8 +84,9 @@ namespace Evritor.Reviewer.Data.ElasticSearch
 
         /// <summary>
         /// Returns every match, even beyond the server's result window. The first search fetches up
-        /// to size hits. If Total is larger, the index's max_result_window is raised to Total, and
-        /// the search runs again with Size = Total. For example, size 100 and Total 25000 set the
+        /// to size hits and counts every match, not only the 10000 the server counts by default. If
+        /// Total is larger, the index's max_result_window is raised to Total, and the search runs
+        /// again with Size = Total. For example, size 100 and Total 25000 set the
         /// window to 25000 and then ask for 25000 hits. The settings change stays on the index
         /// after the call.
         /// </summary>
@@ -102,7 +103,8 @@ namespace Evritor.Reviewer.Data.ElasticSearch
                 .Index(index)
                 .Query(x => x.Term(d => d.DocType, ESExtensions.GetDocType<T>()) && query(x))
                 .Sort(x => sort(x))
-                .Size(size)).ConfigureAwait(false);
+                .Size(size)
+                .TrackTotalHits()).ConfigureAwait(false);
 
             var esQuery = result;
 
