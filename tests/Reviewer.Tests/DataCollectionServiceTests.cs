@@ -341,6 +341,30 @@ public class DataCollectionServiceTests : IDisposable
     }
 
     [Fact]
+    public void TheNanodacReportsABatchStartOrStopThatTheDeviceDidNotTakeAsAFailure()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        // The device has no registers from 20000 up: it takes the write to 12380 but drops the
+        // connection at the batch text (30727), so neither the text nor the start flag is written.
+        _ = ServeHoldingRegisters(listener, new ushort[20000]);
+        var info = new ModbusInstrumentInfo { NetAddr = "127.0.0.1", NetPort = ((IPEndPoint)listener.LocalEndpoint).Port, ModbusSlaveAddr = 1 };
+        info.ModbusGroupsInfo.Add(new ModbusGroupInfo { GroupNo = 1 });
+        var nanodac = new EvritorNanodacSeries(info);
+        try
+        {
+            Assert.Equal(2147483648u, nanodac.StartBatch(1, new[] { "lot 7" }));
+        }
+        finally
+        {
+            listener.Stop();
+        }
+
+        // The device is now unreachable, so the stop flag is not written either.
+        Assert.Equal(2147483648u, nanodac.StopBatch(1, new string[0]));
+    }
+
+    [Fact]
     public void AcknowledgingA6000AlarmWritesTheRegisterOfItsChannelTypeAndKeepsItsActiveBit()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);

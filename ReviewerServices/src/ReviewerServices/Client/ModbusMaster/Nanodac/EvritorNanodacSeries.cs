@@ -390,13 +390,18 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
                     for (var index = 0; index < texts.Length; index++)
                     {
                         // Each text is written at one register per index from 30727, the same base
-                        // GetInstrumentResponse reads field values from.
-                        modbusClient.WriteString((ushort)(batchReg + index), texts[index], System.Text.Encoding.BigEndianUnicode, 30);
+                        // GetInstrumentResponse reads field values from. A failed text write
+                        // returns without starting the batch.
+                        if (!modbusClient.WriteString((ushort)(batchReg + index), texts[index], System.Text.Encoding.BigEndianUnicode, 30))
+                        {
+                            return 2147483648u;
+                        }
                     }
 
-                    // This write's result is not checked, so a success code can be returned even
-                    // if it failed.
-                    modbusClient.WriteSingleRegister((ushort)12376, 1);
+                    if (!modbusClient.WriteSingleRegister((ushort)12376, 1))
+                    {
+                        return 2147483648u;
+                    }
 
                     return 0u;
                 }
@@ -413,8 +418,11 @@ namespace ReviewerServices.Client.ModbusMaster.Nanodac
             {
                 if (_info.ModbusGroupsInfo.FirstOrDefault(x => x.GroupNo == groupNo) != null)
                 {
-                    // texts is not used, and the write's result is not checked.
-                    modbusClient.WriteSingleRegister((ushort)12377, 1);
+                    // texts is not used.
+                    if (!modbusClient.WriteSingleRegister((ushort)12377, 1))
+                    {
+                        return 2147483648u;
+                    }
 
                     return 0u;
                 }
