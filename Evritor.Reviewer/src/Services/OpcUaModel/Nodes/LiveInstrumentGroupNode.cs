@@ -218,7 +218,7 @@ namespace Evritor.Reviewer.Services.OpcUaModel.Nodes
                 batchfields = inputArguments.Select(x => x.Value is string ? (string)x.Value : string.Empty).ToArray();
                 var task = _instrumentConfigService.StopBatch(_datasource, (int)_lastValues["GroupNo"].Value, batchfields);
                 task.Wait();
-                return StatusCodes.Good;
+                return task.Result;
                 
             }
             return StatusCodes.BadMethodInvalid;
