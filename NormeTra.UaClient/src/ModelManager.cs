@@ -2647,17 +2647,19 @@ namespace NormeTra.UaClient
                 ModelMapping mapping = mappings[ii];
                 results.Add(StatusCodes.Good);
 
-                if (((int)mapping.AccessLevel & 1) == 0 || NodeId.IsNull(mapping.NodeId))
+                if (mapping.AccessLevel == 0 || NodeId.IsNull(mapping.NodeId))
                 {
                     continue;
                 }
 
                 // The value to write is taken from the application object through the mapper. A
-                // bad status from the mapper skips the mapping silently here.
+                // bad status from the mapper, such as BadNotReadable for a mapping without the
+                // read bit, is recorded for the mapping, and nothing is sent for it.
                 DataValue value = ModelMapper.GetValue(this.Session, mapping);
 
                 if (StatusCode.IsBad(value.StatusCode))
                 {
+                    results[ii] = value.StatusCode;
                     continue;
                 }
 

@@ -116,6 +116,30 @@ public class UaClientTests
                 Assert.False(objectChanges.TryTake(out _, 1000), "ObjectChanged raised twice for one data change");
             }
 
+            // A model write through the handle, whose node ids are then known, reports a value the
+            // mapper does not give (a write-only mapping) as the write after translation does, not as Good.
+            var writeOnlyId = new NodeId("wo_s1_d1_dv1", nodeId.NamespaceIndex);
+            nodeManager.CreateVariable(server.Server.DefaultRequestContext, new CreateVariableSettings
+            {
+                ParentNodeId = ObjectIds.ObjectsFolder,
+                ReferenceTypeId = ReferenceTypeIds.Organizes,
+                RequestedNodeId = writeOnlyId,
+                BrowseName = new QualifiedName(writeOnlyId.Identifier.ToString(), writeOnlyId.NamespaceIndex),
+                DisplayName = new LocalizedText("Write-only value"),
+                AccessLevel = AccessLevels.CurrentWrite,
+                DataType = DataTypeIds.Double,
+                TypeDefinitionId = VariableTypeIds.BaseDataVariableType,
+                ParentAsOwner = true,
+            });
+            using (var models = new ModelManager(session))
+            {
+                ModelHandle handle = models.Write(ObjectIds.ObjectsFolder, new WriteOnlyValue { Value = 3.5 });
+                StatusCode translated = handle.LastResults[0];
+                Assert.True(StatusCode.IsBad(translated), translated.ToString());
+                handle = models.Write(ObjectIds.ObjectsFolder, handle);
+                Assert.Equal(translated, handle.LastResults[0]);
+            }
+
             // A stream closed inside its using block is then disposed without an error.
             using (var stream = new FileObjectStream(session, nodeId))
             {
@@ -147,6 +171,13 @@ public class UaClientTests
     private class LiveValue
     {
         [UaInstanceDeclaration(BrowseName = "live_s1_d1_dv1", NamespaceUri = "http://evritor.com/reviewer/")]
+        public double Value { get; set; }
+    }
+
+    [UaTypeDefinition(NodeId = 58u)]
+    private class WriteOnlyValue
+    {
+        [UaInstanceDeclaration(BrowseName = "wo_s1_d1_dv1", NamespaceUri = "http://evritor.com/reviewer/", AccessLevel = AccessLevels.CurrentWrite)]
         public double Value { get; set; }
     }
 }
