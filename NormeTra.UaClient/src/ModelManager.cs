@@ -1012,8 +1012,14 @@ namespace NormeTra.UaClient
             for (int ii = 0; ii < e.DataChanges.Count; ii++)
             {
                 // UserData was set to a MonitoredModelMapping when the item was built. Items added
-                // to the subscription in other ways would fail this cast.
-                MonitoredModelMapping monitoredMapping = (MonitoredModelMapping)e.DataChanges[ii].MonitoredItem.UserData;
+                // to the subscription in other ways have none and are passed over.
+                MonitoredModelMapping monitoredMapping = e.DataChanges[ii].MonitoredItem.UserData as MonitoredModelMapping;
+
+                if (monitoredMapping == null)
+                {
+                    continue;
+                }
+
                 ModelMapping mapping = monitoredMapping.Handle.Mappings[monitoredMapping.Index];
 
                 // The application object is updated before any handler runs, so handlers see the

@@ -116,6 +116,23 @@ public class UaClientTests
                 Assert.False(objectChanges.TryTake(out _, 1000), "ObjectChanged raised twice for one data change");
             }
 
+            // A model subscribe on the caller's subscription, which also holds the caller's own
+            // item on the same variable, updates the object and raises ObjectChanged on a write.
+            using (var models = new ModelManager(subscription))
+            {
+                var objectChanges = new System.Collections.Concurrent.BlockingCollection<ModelHandle>();
+                models.ObjectChanged += (s, e) => objectChanges.Add(e.ModelHandle);
+                var live = new LiveValue();
+                models.Subscribe(ObjectIds.ObjectsFolder, live, 100);
+                Assert.True(objectChanges.TryTake(out _, 10000), "no ObjectChanged for the initial value");
+                session.Write(new List<WriteValue>
+                {
+                    new WriteValue { NodeId = nodeId, AttributeId = Attributes.Value, Value = new DataValue { WrappedValue = new Variant(3.75) } },
+                });
+                Assert.True(objectChanges.TryTake(out _, 10000), "no ObjectChanged after the write");
+                Assert.Equal(3.75, live.Value);
+            }
+
             // A model write through the handle, whose node ids are then known, reports a value the
             // mapper does not give (a write-only mapping) as the write after translation does, not as Good.
             var writeOnlyId = new NodeId("wo_s1_d1_dv1", nodeId.NamespaceIndex);
