@@ -13,8 +13,7 @@ namespace AuthenticodeExaminer
 
 	public enum RevocationChecking
 	{
-		None,
-		Offline
+		None
 	}
 
 	public class TimestampSignature
@@ -53,7 +52,7 @@ namespace AuthenticodeExaminer
 		/// Whether the file's signature verifies: never, for the same reason as
 		/// <see cref="GetSignatures"/>; a missing file throws <see cref="FileNotFoundException"/>.
 		/// </summary>
-		public SignatureCheckResult Validate(RevocationChecking revocationChecking = RevocationChecking.Offline)
+		public SignatureCheckResult Validate(RevocationChecking revocationChecking)
 		{
 			if (!File.Exists(m_filePath))
 			{
