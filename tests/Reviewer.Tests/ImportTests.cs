@@ -29,6 +29,19 @@ public class ImportTests
         Assert.Equal(HttpStatusCode.OK, (await web.Http.PostAsync("api/imports/single", form)).StatusCode);
     }
 
+    // BuildUhh's file for the group Oven (its alarm at 3 s) with the given messages before its end record.
+    private static async Task ImportOvenWithMessagesAsync(WebService web, IEnumerable<(ulong Seconds, string Text, MessageCategories Category)> messages)
+    {
+        byte[] uhh = EvritorDataTests.BuildUhh(false, "Oven");
+        var records = new EvritorDataTests.UhhWriter();
+        foreach (var (seconds, text, category) in messages)
+        {
+            records.Record(280).VarUInt(seconds).VarUInt((ulong)(2 + 2 * (text.Length + 1))).U16(4).Str(text).VarUInt(0).VarUInt((ulong)category).Checksum();
+        }
+        int end = uhh.AsSpan().LastIndexOf(new byte[] { 0xFE, 257 - 256 });
+        await ImportAsync(web, "oven.uhh", uhh[..end].Concat(records.ToArray()).Concat(uhh[end..]).ToArray());
+    }
+
     private static async Task<string> GroupIdAsync(WebService web, string groupName)
     {
         var groups = await web.Host.Services.GetRequiredService<IElasticGroupData>().GetGroups();
@@ -197,15 +210,8 @@ public class ImportTests
     public async Task UhhMessagesReadBackAsTheKindsOfTheirCategories()
     {
         await using var web = await WebService.StartAsAdminAsync();
-        // BuildUhh's file (its alarm at 3 s has no alarm type) with a Login and a Power message before its end record.
-        byte[] uhh = EvritorDataTests.BuildUhh(false, "Oven");
-        var records = new EvritorDataTests.UhhWriter();
-        foreach (var (seconds, text, category) in new[] { (2UL, "Logged in", MessageCategories.Login), (4UL, "Power on", MessageCategories.Power) })
-        {
-            records.Record(280).VarUInt(seconds).VarUInt((ulong)(2 + 2 * (text.Length + 1))).U16(4).Str(text).VarUInt(0).VarUInt((ulong)category).Checksum();
-        }
-        int end = uhh.AsSpan().LastIndexOf(new byte[] { 0xFE, 257 - 256 });
-        await ImportAsync(web, "oven.uhh", uhh[..end].Concat(records.ToArray()).Concat(uhh[end..]).ToArray());
+        // Its alarm at 3 s has no alarm type.
+        await ImportOvenWithMessagesAsync(web, new[] { (2UL, "Logged in", MessageCategories.Login), (4UL, "Power on", MessageCategories.Power) });
 
         var messages = (await web.PostAsync("api/groupsamples", SampleQuery(await GroupIdAsync(web, "Oven"), 0)))["groupSample"]["messages"];
         Assert.Equal(new[] { ("Logged in", MessageType.Login), ("Alarm 1 on Channel 3", MessageType.Alarm), ("Power on", MessageType.Power) },
@@ -216,15 +222,8 @@ public class ImportTests
     public async Task SamplesOfAWindowWithMoreMessagesThanMaxElasticResultsCarryEveryMessage()
     {
         await using var web = await WebService.StartAsAdminAsync();
-        // BuildUhh's file with 12,000 Power messages at 2 s before its end record, besides its alarm at 3 s.
-        byte[] uhh = EvritorDataTests.BuildUhh(false, "Oven");
-        var records = new EvritorDataTests.UhhWriter();
-        for (int i = 0; i < 12000; i++)
-        {
-            records.Record(280).VarUInt(2).VarUInt((ulong)(2 + 2 * ("Power on".Length + 1))).U16(4).Str("Power on").VarUInt(0).VarUInt((ulong)MessageCategories.Power).Checksum();
-        }
-        int end = uhh.AsSpan().LastIndexOf(new byte[] { 0xFE, 257 - 256 });
-        await ImportAsync(web, "oven.uhh", uhh[..end].Concat(records.ToArray()).Concat(uhh[end..]).ToArray());
+        // 12,000 Power messages at 2 s, besides the file's alarm at 3 s.
+        await ImportOvenWithMessagesAsync(web, Enumerable.Repeat((2UL, "Power on", MessageCategories.Power), 12000));
 
         var messages = (await web.PostAsync("api/groupsamples", SampleQuery(await GroupIdAsync(web, "Oven"), 0)))["groupSample"]["messages"];
         Assert.Equal((12000, 1), (messages.Count(x => (string)x["content"] == "Power on"), messages.Count(x => (string)x["content"] == "Alarm 1 on Channel 3")));
